@@ -1,0 +1,10 @@
+using UnityEngine;
+using ChaseGame.GameConstants;
+
+/// </summary>
+/// CpuOni以外でジャンプを使うタイミングを決定する
+/// <summary>
+public abstract class ACpuThinkUseAbilityTiming : ACpuThinkAction {
+    /// <summary>足場を飛び移る判断</summary>
+    public abstract bool IsTryPushingJumpBotton(IBattlePlayerUnit target, Vector3 distination);
+}

@@ -1,0 +1,27 @@
+/// <summary>
+/// CPUの目標行動
+/// </summary>
+public enum CpuTargetAction
+{
+	/// <summary>
+	/// The TO_HITO_ prefixes group collect, escape and runaway actions; NONE comes last, not at
+	/// zero.
+	/// </summary>
+	TO_HITO_RUNAWAY,
+	TO_HITO_COLLECT_CHECK,
+	TO_HITO_COLLECT_CHARGE,
+	TO_HITO_COLLECT_ITEM,
+	TO_HITO_COLLECT_FOUND_SHUTTER,
+	TO_HITO_COLLECT_BOOT_SHUTTER,
+	TO_HITO_COLLECT_WAIT_CHARGE,
+	TO_HITO_COLLECT_WAIT_WARP,
+	TO_HITO_ESCAPE_GOAL,
+	TO_HITO_ESCAPE_ITEM,
+	TO_HITO_ESCAPE_WAIT,
+	TO_HITO_ESCAPE_ATTACKPOINT,
+	TO_ENEMY,
+	TO_ENEMY_AFTER_OPEN_GATE,
+	TO_SEARCH_ENEMY,
+	TO_DEFENCE,
+	NONE,
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// デバイス動作タイプ
+/// </summary>
+public enum DeviceType
+{
+	/// <summary>
+	/// ICCC
+	/// </summary>
+	Iccc,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Generic clone contract that returns the concrete type T, avoiding a cast from object.
+/// </summary>
+public interface ICloneable<T>
+{
+	T Clone();
+}

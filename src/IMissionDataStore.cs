@@ -1,0 +1,14 @@
+using System;
+using ChaseGame;
+using ChaseGame.SaveData;
+
+/// <summary>
+/// Mission progress checks.
+/// </summary>
+public interface IMissionDataStore : IDisposable
+{
+    /// <summary>
+    /// スキル使用によるプログレス進行判定
+    /// </summary>
+    void JudgeSwitchSkill();
+}

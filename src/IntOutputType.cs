@@ -1,0 +1,8 @@
+/// <summary>
+/// Integer outputs, matching SetCoinCoounter and SetAmpVolume.
+/// </summary>
+public enum IntOutputType
+{
+    CoinCounter,
+    AmpVolume
+}

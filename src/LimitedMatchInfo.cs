@@ -1,0 +1,33 @@
+using UnityEngine;
+using TMPro;
+
+using TestModeSkeleton;
+
+public class LimitedMatchInfo : MonoBehaviour
+{
+	[SerializeField]
+	private TMP_Text m_TxtMessage = null;
+
+	/// <summary>
+	/// Shown only when the instance is active and private match is on. It then names this cabinet's
+	/// team, and any value other than Team_A reads as team B.
+	/// </summary>
+	private void Start()
+	{
+		var cynebex = CYNEBEX.CynebexInstance;
+		if (!cynebex.isActive) {
+			this.gameObject.SetActive(false);
+			return;
+		}
+
+		var matchCode = CabinetManager.Game.unSaveData.PrivateMatch;
+		if (matchCode == CabinetDef.GameOptionsDef.PrivateMatch.On) {
+			if (CabinetManager.Game.unSaveData.Team == CabinetDef.GameOptionsDef.Team.Team_A)
+				m_TxtMessage.text = "このゲーム機は チームＡ です";
+			else
+				m_TxtMessage.text = "このゲーム機は チームＢ です";
+		} else {
+			this.gameObject.SetActive(false);
+		}
+	}
+}
