@@ -1,0 +1,78 @@
+// Stand-in of the Unity engine's math types: Vector2.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public partial struct Vector2 : IEquatable<Vector2>
+	{
+		public float x;
+		public float y;
+
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+		public float this[int index]
+		{
+			get => index == 0 ? x : index == 1 ? y : throw new IndexOutOfRangeException("Invalid Vector2 index!");
+			set { if (index == 0) x = value; else if (index == 1) y = value; else throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
+		}
+
+		public static Vector2 zero => new Vector2(0f, 0f);
+		public static Vector2 one => new Vector2(1f, 1f);
+		public static Vector2 up => new Vector2(0f, 1f);
+		public static Vector2 down => new Vector2(0f, -1f);
+		public static Vector2 left => new Vector2(-1f, 0f);
+		public static Vector2 right => new Vector2(1f, 0f);
+
+		public float sqrMagnitude => x * x + y * y;
+		public float magnitude => (float)Math.Sqrt(x * x + y * y);
+
+		public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
+
+		public void Normalize()
+		{
+			float mag = magnitude;
+			this = mag > 1E-05f ? this / mag : zero;
+		}
+
+		public void Set(float newX, float newY) { x = newX; y = newY; }
+
+		public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+
+		public static float Angle(Vector2 from, Vector2 to)
+		{
+			float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+			if (denominator < 1E-15f) return 0f;
+			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
+			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
+		}
+
+		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+		public static Vector2 operator *(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
+		public static Vector2 operator /(Vector2 a, Vector2 b) => new Vector2(a.x / b.x, a.y / b.y);
+		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+
+		public static bool operator ==(Vector2 lhs, Vector2 rhs)
+		{
+			float dx = lhs.x - rhs.x, dy = lhs.y - rhs.y;
+			return dx * dx + dy * dy < 9.99999944E-11f;
+		}
+
+		public static bool operator !=(Vector2 lhs, Vector2 rhs) => !(lhs == rhs);
+
+		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
+
+		public override bool Equals(object other) => other is Vector2 v && Equals(v);
+		public bool Equals(Vector2 other) => x == other.x && y == other.y;
+		public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+
+		public override string ToString() =>
+			string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
+	}
+}
