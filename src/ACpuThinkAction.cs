@@ -418,7 +418,7 @@ public abstract class ACpuThinkAction : IDisposable
     /// </summary>
     protected bool IsEnemyTeamKeyPowerMax()
     {
-        BattleTeamDefs.EntryTeam enemyTeam = (ChaseGame.GameConstants.Team)playerUnit.TeamMember.Team == ChaseGame.GameConstants.Team.A ? BattleTeamDefs.EntryTeam.TeamB : BattleTeamDefs.EntryTeam.TeamA  ;
+        BattleTeamDefs.EntryTeam enemyTeam = playerUnit.TeamMember.Team == BattleTeamDefs.EntryTeam.TeamA ? BattleTeamDefs.EntryTeam.TeamB : BattleTeamDefs.EntryTeam.TeamA  ;
         // The enemy team is the opposite of this unit's team, which is read as Team.A or not.
         // Power counts as full only above 999.
         return gameMainDataStores.MasterKeyStore.MasterKeyPower(enemyTeam) > 999f;

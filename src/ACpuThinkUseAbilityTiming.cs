@@ -1,5 +1,5 @@
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 /// </summary>
 /// CpuOni以外でジャンプを使うタイミングを決定する

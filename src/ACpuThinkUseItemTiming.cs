@@ -1,6 +1,5 @@
 using System;
-using ChaseGame.GameConstants;
-using ChaseGame.ItemDefs;
+using static ChaseGame.GameConstants;
 using static PlayerCharaStateKey;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -1,7 +1,5 @@
-using ChaseGame.BattleTeamDefs;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using static PlayerCharaStateKey;
-using ChaseGame.SkillDefs;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -317,7 +317,7 @@ public class AbilityDataStore :
 
                             // The visual is raised only for self-targeted relative abilities;
                             // effects on other players are applied without an event.
-                            if (relativeAbility.Parameter.targetPlayer == GameConstants.AbilityTargetPlayer.Self)
+                            if (relativeAbility.Parameter.targetPlayer == GameConstants.AbilityEffectTargetPlayer.Myself)
                             {
                                 OnChangeEnableAbility?.Invoke(playerIdx, playerIdx, relativeAbility, alephUniqueAbilityContainAbilityEffect[abilityIdx]);
                             }
@@ -691,7 +691,7 @@ public class AbilityDataStore :
             }
         }
         else if (abilityDataSet.ParentAbilitySetPos == GameConstants.AbilitySetPosition.Unique
-            && abilityDataSet.Parameter.targetPlayer == GameConstants.AbilityTargetPlayer.Self)
+            && abilityDataSet.Parameter.targetPlayer == GameConstants.AbilityEffectTargetPlayer.Myself)
         {
             // ユーザーのユニークアビリティの効果を持つアビリティ
             var abiDataPlayerStore = this.abilityDataPlayerStores.FirstOrDefault((x) => x.EntryNumber == entryNum);

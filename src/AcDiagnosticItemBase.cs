@@ -1,5 +1,4 @@
 using UnityEngine;
-using AC = AmusementCore;
 
 /// <summary>
 /// ブート時の診断項目の基底クラス

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using AC = AmusementCore;
 
 /// <summary>
 /// Diagnosticの項目表示クラス

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using AmusementCore.Logger;
 
 /// <summary>
 /// エラーモードに遷移する条件

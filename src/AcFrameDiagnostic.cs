@@ -147,8 +147,8 @@ public class AcFrameDiagnostic : MonoBehaviour
 
     private IEnumerator CoCheckFactorySetting()
     {
-        // The factory reset is only offered when coming straight from BOOT.
-        if (AcFrameRoot.prevSceneMode != AcSceneMode.BOOT)
+        // The factory reset is only offered when coming straight from boot (Initial).
+        if (AcFrameRoot.prevSceneMode != AcSceneMode.Initial)
         {
             yield break;
         }

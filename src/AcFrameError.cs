@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.Collections;
-using AmusementCore.Logger;
 
 /// <summary>
 /// エラーモード

@@ -1,11 +1,3 @@
-/// <summary>
-/// アイルズマウディタスの当たり判定・チーム判定を行うインターフェイス
-/// </summary>
-public interface IAilesMauditasJugdement : System.IDisposable
-{
-    public bool CheckHit(int actEntryNumber, int entryNumber);
-    
-}
 
 public class NoAilesMauditasJugdement : IAilesMauditasJugdement
 {

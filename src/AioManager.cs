@@ -137,10 +137,10 @@ public class AioManager : IDisposable {
 
             // コインblock 初期値 false
             if (m_NodeCtlUJK != null) {
-                m_NodeCtlUJK.ControlCoinBlocker(aioIob2Bi2xUJK.SLOT.SLOT_1, false);
+                m_NodeCtlUJK.ControlCoinBlocker(aioIob2Bi2xUJK.SLOT.A, false);
             }
             else {
-                m_NodeCtlTBS.ControlCoinBlocker(aioIob2Bi2xTBS.SLOT.SLOT_1, false);
+                m_NodeCtlTBS.ControlCoinBlocker(aioIob2Bi2xTBS.SLOT.A, false);
                 m_NodeCtlTBS.SetIrLed(true);
             }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ChaseGame;
 using ChaseGame.BattleBuffConstants;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using UnityEngine;
 
 /// <summary>
@@ -130,7 +130,7 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 		// Controlの算出
 		BattleBuffPlayerStore.ControlType controlType = enable ? 
 														BattleBuffPlayerStore.ControlType.Add : 
-														BattleBuffPlayerStore.ControlType.Delete;
+														BattleBuffPlayerStore.ControlType.Remove;
 
 		// Sourceの算出
 		BuffSource bsSource = BuffSource.ABILITY;
@@ -283,108 +283,108 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 		switch( target )
 		{
 			case AbilityEffectTargetParam.BaseSpeedRate:
-				buffType = (int)EffectSpeedUpType.状態による変化速度割合加算;
+				buffType = (int)EffectSpeedUpType.COMMON_SPEED;
 				break;
 			case AbilityEffectTargetParam.BaseSpeedRateNonAdditive:
-				buffType = (int)EffectSpeedUpType.状態による変化速度割合乗算;
+				buffType = (int)EffectSpeedUpType.COMMON_SPEED_NON_ADD;
 				break;
 			case AbilityEffectTargetParam.DashSpeedDelta:
-				buffType = (int)EffectSpeedUpType.ダッシュ時上昇速度加算;
+				buffType = (int)EffectSpeedUpType.DASH_SPEED;
 				break;
 			case AbilityEffectTargetParam.DashGaugeConsumeRate:
-				buffType = (int)EffectDashGaugeType.ダッシュゲージ消費割合加算;
+				buffType = (int)EffectDashGaugeType.CONSUME_RATE;
 				break;
 			case AbilityEffectTargetParam.DashGaugeRecoveryRate:
-				buffType = (int)EffectDashGaugeType.ダッシュゲージ回復割合加算;
+				buffType = (int)EffectDashGaugeType.RECOVERY_RATE;
 				break;
 			case AbilityEffectTargetParam.DashGaugeRecoveryPenaltyRate:
-				buffType = (int)EffectDashGaugeType.ダッシュゲージ回復割合加算からのペナルティ倍率;
+				buffType = (int)EffectDashGaugeType.PENALTY_TIME_RATE;
 				break;
 			case AbilityEffectTargetParam.DashGaugeRecoveryFixed:
-				buffType = (int)EffectDashGaugeType.ダッシュゲージ回復量増加;
+				buffType = (int)EffectDashGaugeType.CHANGE_FIXED_VAL;
 				break;
 			case AbilityEffectTargetParam.SkillGaugeConsumeRate:
-				buffType = (int)EffectSkillGaugeType.スキルゲージ消費割合加算;
+				buffType = (int)EffectSkillGaugeType.CONSUME_RATE;
 				break;
 			case AbilityEffectTargetParam.SkillGaugeRecoveryRate:
-				buffType = (int)EffectSkillGaugeType.スキルゲージ回復割合加算;
+				buffType = (int)EffectSkillGaugeType.RECOVERY_RATE;
 				break;
 			case AbilityEffectTargetParam.SkillGaugeChangedFixedVal:
-				buffType = (int)EffectSkillGaugeType.スキルゲージ自動変化量固定;
+				buffType = (int)EffectSkillGaugeType.CHANGE_FIXED_VAL;
 				break;
 			case AbilityEffectTargetParam.SkillGaugeStealFixed:
-				buffType = (int)EffectSkillGaugeType.スキルゲージ抜き取り量追加;
+				buffType = (int)EffectSkillGaugeType.STEAL_FIXED_VAL;
 				break;
 			case AbilityEffectTargetParam.KeyPowerRate:
-				buffType = (int)EffectKeyPowerType.キーパワー割合;
+				buffType = (int)EffectKeyPowerType.GET_KEYPOWER_RATE;
 				break;
 			case AbilityEffectTargetParam.CaptureKeyPowerRate:
-				buffType = (int)EffectKeyPowerType.キーパワー抜き取られ時の獲得割合;
+				buffType = (int)EffectKeyPowerType.CAPTURE_KEYPOWER_FIXED_VAL;
 				break;
 			case AbilityEffectTargetParam.LoseKeyPowerRate:
-				buffType = (int)EffectKeyPowerType.キーパワー抜き取られ時の失う割合;
+				buffType = (int)EffectKeyPowerType.LOST_KEYPOWER_RATE;
 				break;
 			case AbilityEffectTargetParam.ChainKeyPowerRate:
-				buffType = (int)EffectKeyPowerType.キーパワーチェイン時獲得割合;
+				buffType = (int)EffectKeyPowerType.CHAIN_KEYPOWER_RATE;
 				break;
 			case AbilityEffectTargetParam.KeyPowerGainFixed:
-				buffType = (int)EffectKeyPowerType.キーパワー獲得追加;
+				buffType = (int)EffectKeyPowerType.CHANGE_FIXED_VAL;
 				break;
 			case AbilityEffectTargetParam.ChargeRate:
-				buffType = (int)EffectKeyPowerType.キーパワー充電割合;
+				buffType = (int)EffectKeyPowerType.CHARGE_SPEED_RATE;
 				break;
 			case AbilityEffectTargetParam.AutoChargeKeyPower:
-				buffType = (int)EffectKeyPowerType.キーパワー定数増加;
+				buffType = (int)EffectKeyPowerType.AUTO_CHARGE_KEYPOWER;
 				break;
 			case AbilityEffectTargetParam.Stealth:
-				buffType = (int)EffectHideType.ステルス化または見る側に適用;
+				buffType = (int)EffectHideType.ALL_STEALTH;
 				break;
 			case AbilityEffectTargetParam.HideMiniMap:
-				buffType = (int)EffectHideType.ミニマップから消える確率上昇;
+				buffType = (int)EffectHideType.HIDE_MINIMAP_ICON;
 				break;
 			case AbilityEffectTargetParam.HideNamePlate:
 				// The sign of the effect value chooses the variant. A value above 0 hides the
 				// other side's mark, and zero or below hides the player's own side's mark.
-				buffType = val > 0 ? (int)EffectHideType.相手側のプレイヤーマークを消す : (int)EffectHideType.自分側のプレイヤーマークを消す;
+				buffType = val > 0 ? (int)EffectHideType.HIDE_NAME_PLATE_OUTRANGE : (int)EffectHideType.HIDE_NAME_PLATE;
 				break;
 			case AbilityEffectTargetParam.ReviveStealthTime:
-				buffType = (int)EffectHideType.リスポーン時ステルス追加時間;
+				buffType = (int)EffectHideType.REVIVE_STEALTH_TIME;
 				break;
 			case AbilityEffectTargetParam.SearchEnemy:
-				buffType = (int)EffectHideType.敵を探して位置を表示します;
+				buffType = (int)EffectHideType.SEARCH_ENEMY;
 				break;
 			case AbilityEffectTargetParam.StunRate:
-				buffType = (int)EffectStunType.スタン割合;
+				buffType = (int)EffectStunType.STUN_TIME_RATE;
 				break;
 			case AbilityEffectTargetParam.GimmickShutterStunTime:
-				buffType = (int)EffectStunType.ギミックシャッター通過時スタン時間増加;
+				buffType = (int)EffectStunType.ADD_STUN_TIME_SHUTTER;
 				break;
 			case AbilityEffectTargetParam.JumpableOnWall:
-				buffType = (int)EffectCharacterControlType.伝わせによる移動を有効;
+				buffType = (int)EffectCharacterControlType.JUMPABLE_ON_WALL;
 				break;
 			case AbilityEffectTargetParam.DashableInAction:
-				buffType = (int)EffectCharacterControlType.状態によるスタートダッシュ不可能を解除;
+				buffType = (int)EffectCharacterControlType.DASHABLE_IN_ACTION;
 				break;
 			case AbilityEffectTargetParam.FallVelocityMin:
-				buffType = (int)EffectCharacterControlType.落下速度最小を追加;
+				buffType = (int)EffectCharacterControlType.SET_FALL_VELOCITY_MIN;
 				break;
 			case AbilityEffectTargetParam.GravitationalAcceleration:
-				buffType = (int)EffectCharacterControlType.重力加速割合の加算;
+				buffType = (int)EffectCharacterControlType.GRAVITATIONAL_ACCELERATION;
 				break;
 			case AbilityEffectTargetParam.ExtraShowTargetArrowTime:
-				buffType = (int)EffectCharacterControlType.鬼指名後の強制指名効果時間;
+				buffType = (int)EffectCharacterControlType.ADD_TARGET_NAVI_TIME;
 				break;
 			case AbilityEffectTargetParam.GimmickShutterBreak:
-				buffType = (int)EffectGimmickType.ギミックシャッター破壊;
+				buffType = (int)EffectGimmickType.SHUTTER_DAMAGE_UP;
 				break;
 			case AbilityEffectTargetParam.GimmickWarpUsetimeRate:
-				buffType = (int)EffectGimmickType.前方空間歪曲装置使用時間割合;
+				buffType = (int)EffectGimmickType.WAIT_WARP_TIME_RATE;
 				break;
 			case AbilityEffectTargetParam.GetItem:
-				buffType = (int)EffectItemType.アイテム獲得追加;
+				buffType = (int)EffectItemType.GET_ITEM;
 				break;
 			case AbilityEffectTargetParam.ChainTime:
-				buffType = (int)EffectOtherType.チェイン時間;
+				buffType = (int)EffectOtherType.ADD_CHAIN_TIME;
 				break;
 		}
 		return buffType;
@@ -439,7 +439,7 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 		// Controlの算出
 		BattleBuffPlayerStore.ControlType controlType = enable ?
 														BattleBuffPlayerStore.ControlType.Add :
-														BattleBuffPlayerStore.ControlType.Delete;
+														BattleBuffPlayerStore.ControlType.Remove;
 
 		switch( (SkillType)param.skillID )
 		{
@@ -450,41 +450,41 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 			{
 				// All four movement skills share the multiplicative speed type and use the
 				// level-dependent GetEffect2 value.
-				ApplySkillBuff( target, controlType, target, BuffTarget.MOVE_SPEED, (int)EffectSpeedUpType.状態による変化速度割合乗算, param.skillID, aID, param.GetEffect2( skillLevel ) );
+				ApplySkillBuff( target, controlType, target, BuffTarget.MOVE_SPEED, (int)EffectSpeedUpType.COMMON_SPEED_NON_ADD, param.skillID, aID, param.GetEffect2( skillLevel ) );
 				break;
 			}
 			case SkillType.DashGaugeKaifukuUp:
 			{
-				ApplySkillBuff( target, controlType, target, BuffTarget.DASH_GAUGE, (int)EffectDashGaugeType.ダッシュゲージ回復割合加算, param.skillID, aID, param.GetEffect2( skillLevel ) );
+				ApplySkillBuff( target, controlType, target, BuffTarget.DASH_GAUGE, (int)EffectDashGaugeType.RECOVERY_RATE, param.skillID, aID, param.GetEffect2( skillLevel ) );
 				break;
 			}
 			case SkillType.ChargeMainSkillGauge:
 			{
-				ApplySkillBuff( target, controlType, target, BuffTarget.SKILL_GAUGE, (int)EffectSkillGaugeType.スキルゲージ自動変化量加算, param.skillID, aID, param.GetEffect2( skillLevel ) );
+				ApplySkillBuff( target, controlType, target, BuffTarget.SKILL_GAUGE, (int)EffectSkillGaugeType.CHANGE_FIXED_VAL_MAIN_SKILL, param.skillID, aID, param.GetEffect2( skillLevel ) );
 				break;
 			}
 			case SkillType.Camouflage:
 			{
 				// Camouflage adds two entries under the same identifier but with different types.
-				ApplySkillBuff( target, controlType, target, BuffTarget.HIDE, (int)EffectHideType.自分側のプレイヤーマークを消す, param.skillID, aID, 1 );
-				ApplySkillBuff( target, controlType, target, BuffTarget.HIDE, (int)EffectHideType.ミニマップから消える確率上昇, param.skillID, aID, 1 );
+				ApplySkillBuff( target, controlType, target, BuffTarget.HIDE, (int)EffectHideType.HIDE_NAME_PLATE, param.skillID, aID, 1 );
+				ApplySkillBuff( target, controlType, target, BuffTarget.HIDE, (int)EffectHideType.HIDE_MINIMAP_ICON, param.skillID, aID, 1 );
 				break;
 			}
 			case SkillType.OniSearch:
 			{
-				ApplySkillBuff( target, controlType, target, BuffTarget.HIDE, (int)EffectHideType.敵を探して位置を表示します, param.skillID, aID, 1 );
+				ApplySkillBuff( target, controlType, target, BuffTarget.HIDE, (int)EffectHideType.SEARCH_ENEMY, param.skillID, aID, 1 );
 				break;
 			}
 			case SkillType.ZoomOut:
 			{
-				ApplySkillBuff( target, controlType, target, BuffTarget.OTHER, (int)EffectOtherType.カメラのズームアウト設定, param.skillID, aID, 1 );
+				ApplySkillBuff( target, controlType, target, BuffTarget.OTHER, (int)EffectOtherType.ZOOMOUT_CAMERA, param.skillID, aID, 1 );
 				break;
 			}
 			case SkillType.RecoveryDashGauge:
 			{
 				// The recovery amount is fixed at 100 whatever the skill level.
 				float val = 100;
-				ApplySkillBuff( target, controlType, target, BuffTarget.DASH_GAUGE, (int)EffectDashGaugeType.ダッシュゲージ回復量増加, param.skillID, aID, val );
+				ApplySkillBuff( target, controlType, target, BuffTarget.DASH_GAUGE, (int)EffectDashGaugeType.CHANGE_FIXED_VAL, param.skillID, aID, val );
 				break;
 			}
 		}
@@ -502,19 +502,19 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 		// Controlの算出
 		BattleBuffPlayerStore.ControlType controlType = enable ?
 														BattleBuffPlayerStore.ControlType.Add :
-														BattleBuffPlayerStore.ControlType.Delete;
+														BattleBuffPlayerStore.ControlType.Remove;
 
 		// Only Enki has a team effect. Any other skill ID falls through with no change.
 		if( param.skillID == (int)SkillType.Enki )
 		{
 			// ダッシュゲージ割合増加
-			ApplySkillBuff( target, controlType, actor, BuffTarget.DASH_GAUGE, (int)EffectDashGaugeType.ダッシュゲージ最大量割合加算, param.skillID, 0, 1 );
+			ApplySkillBuff( target, controlType, actor, BuffTarget.DASH_GAUGE, (int)EffectDashGaugeType.MAX_GAUGE_RATE, param.skillID, 0, 1 );
 
 			// ステルス化
-			ApplySkillBuff( target, controlType, actor, BuffTarget.HIDE, (int)EffectHideType.ステルス化または見る側に適用, param.skillID, 0, 1 );
+			ApplySkillBuff( target, controlType, actor, BuffTarget.HIDE, (int)EffectHideType.ALL_STEALTH, param.skillID, 0, 1 );
 
 			// スタン無効化
-			ApplySkillBuff( target, controlType, actor, BuffTarget.STUN, (int)EffectStunType.スタン無効化, param.skillID, 0, 1 );
+			ApplySkillBuff( target, controlType, actor, BuffTarget.STUN, (int)EffectStunType.INVALID, param.skillID, 0, 1 );
 		}
 	}
 
@@ -537,65 +537,65 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 		// Controlの算出
 		BattleBuffPlayerStore.ControlType controlType = enable ?
 														BattleBuffPlayerStore.ControlType.Add :
-														BattleBuffPlayerStore.ControlType.Delete;
+														BattleBuffPlayerStore.ControlType.Remove;
 		// Item IDs not listed add nothing.
 		switch( (ItemType)itemId )
 		{
 			case ItemType.SpeedupShoes:
 			{
 				// 速度上昇
-				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.MOVE_SPEED, (int)EffectSpeedUpType.状態による変化速度割合加算, itemId, 0.2f );
+				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.MOVE_SPEED, (int)EffectSpeedUpType.COMMON_SPEED, itemId, 0.2f );
 				break;
 			}
 			case ItemType.DashDrink:
 			{
 				// ダッシュゲージ増加
-				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.DASH_GAUGE, (int)EffectDashGaugeType.ダッシュゲージ回復量増加, itemId, 100 );
+				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.DASH_GAUGE, (int)EffectDashGaugeType.CHANGE_FIXED_VAL, itemId, 100 );
 				break;
 			}
 			case ItemType.KeyPowerBox:
 			{
 				// キーパワー増加
-				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.KEY_POWER, (int)EffectKeyPowerType.キーパワー獲得追加, itemId, 30 );
+				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.KEY_POWER, (int)EffectKeyPowerType.CHANGE_FIXED_VAL, itemId, 30 );
 				break;
 			}
 			case ItemType.HiJumpFeather:
 			{
 				// ジャンプ力上昇
-				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.MOVE_SPEED, (int)EffectSpeedUpType.状態による変化速度割合加算, itemId, 0.8f );
+				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.MOVE_SPEED, (int)EffectSpeedUpType.COMMON_SPEED, itemId, 0.8f );
 				break;
 			}
 			case ItemType.SmokeGenerator:
 			{
 				// プレイヤーマークを消す
-				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.HIDE, (int)EffectHideType.自分側のプレイヤーマークを消す, itemId, 1 );
+				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.HIDE, (int)EffectHideType.HIDE_NAME_PLATE, itemId, 1 );
 				break;
 			}
 			case ItemType.StealthPoncho:
 			{
 				// ステルス
-				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.HIDE, (int)EffectHideType.ステルス化または見る側に適用, itemId, 1 );
+				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.HIDE, (int)EffectHideType.ALL_STEALTH, itemId, 1 );
 				break;
 			}
 			case ItemType.MagicalStick:
 			{
-				ApplyItemBuff(entryNumber, controlType, entryNumber, BuffTarget.STUN, (int) EffectStunType.スタン無効化, itemId, 1);
+				ApplyItemBuff(entryNumber, controlType, entryNumber, BuffTarget.STUN, (int) EffectStunType.INVALID, itemId, 1);
 
 				// These three entries share the item ID as their identifier and differ only by
 				// type.
-				ApplyItemBuff(entryNumber, controlType, entryNumber, BuffTarget.ITEM, (int) EffectItemType.アイテム効果延長, itemId, 1);
+				ApplyItemBuff(entryNumber, controlType, entryNumber, BuffTarget.ITEM, (int) EffectItemType.EXTEND_ITEM_EFFECT, itemId, 1);
 
-				ApplyItemBuff(entryNumber, controlType, entryNumber, BuffTarget.HIDE, (int) EffectHideType.ステルス時間追加,
+				ApplyItemBuff(entryNumber, controlType, entryNumber, BuffTarget.HIDE, (int) EffectHideType.ADD_STEALTH_TIME,
 					itemId, 20);
 				break;
 			}
 			case ItemType.PoisonBottle:
 			{
 				// スキルゲージ減少
-				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.SKILL_GAUGE, (int)EffectSkillGaugeType.スキルゲージ自動変化量固定, itemId, -10 );
+				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.SKILL_GAUGE, (int)EffectSkillGaugeType.CHANGE_FIXED_VAL, itemId, -10 );
 
 				// キーパワー減少
-				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.KEY_POWER, (int)EffectKeyPowerType.キーパワー減少割合, itemId, 0.5f );
+				ApplyItemBuff( entryNumber, controlType, entryNumber, BuffTarget.KEY_POWER, (int)EffectKeyPowerType.CHANGE_VAL_RATE, itemId, 0.5f );
 				break;
 			}
 			// ここから下はスキルで対応する
@@ -629,7 +629,7 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 
 		BattleBuffPlayerStore.ControlType controlType = isEnter ?
 														BattleBuffPlayerStore.ControlType.Add :
-														BattleBuffPlayerStore.ControlType.Delete;
+														BattleBuffPlayerStore.ControlType.Remove;
 
 		BuffTarget target = ConvertAreaTypeToEffectTarget( area.EffectType );
 		int type = ConvertAreaTypeToEffectType( area.EffectType, bsSource );
@@ -686,7 +686,7 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 		// Controlの算出
 		BattleBuffPlayerStore.ControlType controlType = isEnter ?
 														BattleBuffPlayerStore.ControlType.Add :
-														BattleBuffPlayerStore.ControlType.Delete;
+														BattleBuffPlayerStore.ControlType.Remove;
 
 		// 属性の変換
 		BuffTarget target = ConvertAreaTypeToEffectTarget( area.EffectType );
@@ -775,20 +775,20 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 			case AreaEffectType.SpeedUp:
 				// エリアタイプを見て加算or乗算を使い分け
 				value = source == BuffSource.AREA ?
-						(int)EffectSpeedUpType.状態による変化速度割合加算 :
-						(int)EffectSpeedUpType.状態による変化速度割合乗算;
+						(int)EffectSpeedUpType.COMMON_SPEED :
+						(int)EffectSpeedUpType.COMMON_SPEED_NON_ADD;
 				break;
 			case AreaEffectType.CosumeDashGauge:
-				value = (int)EffectDashGaugeType.ダッシュゲージ消費割合加算;
+				value = (int)EffectDashGaugeType.CONSUME_RATE;
 				break;
 			case AreaEffectType.AddPower:
-				value = (int)EffectCharacterControlType.ベクトル加算;
+				value = (int)EffectCharacterControlType.ADD_POWER;
 				break;
 			case AreaEffectType.ForceHiJump:
-				value = (int)EffectCharacterControlType.強制ハイジャンプ;
+				value = (int)EffectCharacterControlType.FORCE_HIJUMP;
 				break;
 			case AreaEffectType.ForceDisplayMiniMap:
-				value = (int)EffectHideType.ミニマップに強制表示;
+				value = (int)EffectHideType.DISPLAY_MINIMAP_ICON;
 				break;
 		}
 		return value;
@@ -820,7 +820,7 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 	{
 		// Both the target and the type must match. CHARACTER_ADDPOWER with any other type gets no
 		// vector.
-		if( target == BuffTarget.CHARACTER_ADDPOWER && buffType == (int)EffectCharacterControlType.ベクトル加算 )
+		if( target == BuffTarget.CHARACTER_ADDPOWER && buffType == (int)EffectCharacterControlType.ADD_POWER )
 		{
 			return true;
 		}

@@ -472,8 +472,8 @@ public class BattleBuffPlayerStore : IDisposable
     {
         if (target == ChaseGame.BattleBuffConstants.BuffTarget.HIDE)
         {
-            if (type == (int)ChaseGame.BattleBuffConstants.Hide.Stealth ||
-                type == (int)ChaseGame.BattleBuffConstants.Hide.Hidden)
+            if (type == (int)ChaseGame.BattleBuffConstants.EffectHideType.ALL_STEALTH ||
+                type == (int)ChaseGame.BattleBuffConstants.EffectHideType.HIDE_NAME_PLATE)
             {
                 return true;
             }
@@ -481,7 +481,7 @@ public class BattleBuffPlayerStore : IDisposable
 
         if (target == ChaseGame.BattleBuffConstants.BuffTarget.OTHER)
         {
-            if (type == (int)ChaseGame.BattleBuffConstants.Other.Pcr)
+            if (type == (int)ChaseGame.BattleBuffConstants.EffectOtherType.PCR)
             {
                 return true;
             }
@@ -490,7 +490,7 @@ public class BattleBuffPlayerStore : IDisposable
         // アイテム・鍵・メダル関連
         if (target == ChaseGame.BattleBuffConstants.BuffTarget.KEY_POWER)
         {
-            if (type == (int)ChaseGame.BattleBuffConstants.KeyPower.Medal)
+            if (type == (int)ChaseGame.BattleBuffConstants.EffectKeyPowerType.MEDAL)
             {
                 return true;
             }
@@ -506,14 +506,14 @@ public class BattleBuffPlayerStore : IDisposable
     {
         bool isEnable = false;
 
-        if ((target == ChaseGame.BattleBuffConstants.BuffTarget.CHARACTER) &&
-            type == (int)ChaseGame.BattleBuffConstants.Character.Stun)
+        if ((target == ChaseGame.BattleBuffConstants.BuffTarget.STUN) &&
+            type == (int)ChaseGame.BattleBuffConstants.EffectStunType.STUN_TIME_RATE)
         {
             isEnable = true;
         }
 
         if (target == ChaseGame.BattleBuffConstants.BuffTarget.ITEM &&
-            type == (int)ChaseGame.BattleBuffConstants.ItemType.DIRECTION)
+            type == (int)ChaseGame.BattleBuffConstants.EffectItemType.DIRECTION)
         {
             isEnable = true;
         }

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using ChaseGame;
 
-using BcvCore = BattleConditionVoice.BcvCore;
 
 public partial class BattleConditionVoice : MonoBehaviour
 {
@@ -138,7 +137,7 @@ public partial class BattleConditionVoice : MonoBehaviour
 	public void GameEnd( GameConstants.WINTYPE winType, GameConstants.SETTLETYPE settleType )
 	{
 		m_Core.status.m_GameEnd = true;
-		if( settleType == GameConstants.SETTLETYPE.OVERTIME_GAUGE && winType == GameConstants.WINTYPE.DRAW )
+		if( settleType == GameConstants.SETTLETYPE.OVERTIME_DRAW && winType == GameConstants.WINTYPE.DRAW )
 		{
 			m_Core.PlaySysVox( BcvCore.PRIORITY.NORMAL, "W_EXTEND2" );
 		}

@@ -1,4 +1,3 @@
-using OBLAZAIndie.DomSys;
 using System;
 using System.Collections.Generic;
 using ChaseGame;
@@ -22,7 +21,7 @@ internal class BcvCore
             public int charaId;
             public int killCount;
             public int downCount;
-            public OBLAZAAudio.SLOT audioSlot;
+            public UJKAudio.SLOT audioSlot;
             public bool down;
         }
 
@@ -119,7 +118,7 @@ internal class BcvCore
     {
         // Cached once per update, so CanPlayVox reflects the state as of the last UpdateVox call.
         m_VoxPlaying = (this.m_VoxInstance != USnd.AudioDefine.INSTANCE_ID_ERROR)
-                       ? OBLAZAAudio.IsPlaying(this.m_VoxInstance)
+                       ? UJKAudio.IsPlaying(this.m_VoxInstance)
                        : false;
     }
 
@@ -128,9 +127,9 @@ internal class BcvCore
         return !(this.m_VoxPlaying);
     }
 
-    public int PlaySysVox(PRIORITY priority, OBLAZAAudio.SystemType type, string label)
+    public int PlaySysVox(PRIORITY priority, UJKAudio.SystemType type, string label)
     {
-        return this.PlaySysVox(priority, OBLAZAAudio.SystemTypeToString(type) + "_" + label);
+        return this.PlaySysVox(priority, UJKAudio.SystemTypeToString(type) + "_" + label);
     }
 
     public int PlaySysVox(PRIORITY priority, string label)
@@ -142,7 +141,7 @@ internal class BcvCore
         }
 
         // 再生中ボイス判定
-        if ((this.m_VoxInstance != USnd.AudioDefine.INSTANCE_ID_ERROR) && OBLAZAAudio.IsPlaying(this.m_VoxInstance))
+        if ((this.m_VoxInstance != USnd.AudioDefine.INSTANCE_ID_ERROR) && UJKAudio.IsPlaying(this.m_VoxInstance))
         {
             // NORMAL never interrupts a playing voice. HIGH stops it and takes over.
             if (priority == PRIORITY.NORMAL)
@@ -153,11 +152,11 @@ internal class BcvCore
             else
             {
                 UnityEngine.Debug.Log("BattleConditionVoice : " + label + "の再生のため" + this.m_VoxLabel + "を停止");
-                OBLAZAAudio.Stop(this.m_VoxInstance);
+                UJKAudio.Stop(this.m_VoxInstance);
             }
         }
 
-        this.m_VoxInstance = OBLAZAAudio.PlaySysVox(label);
+        this.m_VoxInstance = UJKAudio.PlaySysVox(label);
         this.m_VoxLabel = label;
 
         return this.m_VoxInstance;
@@ -207,7 +206,7 @@ internal abstract class BcvBehaviour : UnityEngine.Object
         return this.Core.CanPlayVox();
     }
 
-    protected int PlaySysVox(BcvCore.PRIORITY priority, OBLAZAAudio.SystemType type, string label)
+    protected int PlaySysVox(BcvCore.PRIORITY priority, UJKAudio.SystemType type, string label)
     {
         return this.Core.PlaySysVox(priority, type, label);
     }
@@ -243,7 +242,7 @@ internal class BcvTime : BcvBehaviour
         int time = this.Status.m_Time;
         int timePrev = this.m_TimePrev;
 
-        OBLAZAAudio.SystemType type = OBLAZAAudio.SystemType.White; // it doesn't matter
+        UJKAudio.SystemType type = UJKAudio.SystemType.White; // it doesn't matter
         // The checks run from the lowest threshold up, so a jump of several seconds at once plays
         // only the lowest crossed number. For example, going from 7 to 3 plays COUNT3.
         if (timePrev > 0 && time <= 0)

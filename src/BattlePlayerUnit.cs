@@ -1,8 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using cynebex;
-using static ChaseGame.BattleBuffConstants;
+using ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// Per-player runtime unit: binds the character GameObject's physics parts, reconciles server state

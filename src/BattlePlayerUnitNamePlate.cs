@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// Name tag for one player, seen from the client's side. Stores are read through
@@ -266,7 +267,7 @@ public class BattlePlayerUnitNamePlate : IDisposable {
         if (en == entryNumber) {
             _isEnable = enabled;
             // The charge prompt shows only while charging is allowed and not already under way.
-            playerCharaName.SetInfo(_isEnable && !_isCharging ? ChaseGame.PlayerCharaName.InfoType.ChargeKey : ChaseGame.PlayerCharaName.InfoType.None);
+            playerCharaName.SetInfo(_isEnable && !_isCharging ? ChaseGame.PlayerCharaName.InfoType.KeyPowerCharge : ChaseGame.PlayerCharaName.InfoType.None);
         }
     }
 
@@ -285,7 +286,7 @@ public class BattlePlayerUnitNamePlate : IDisposable {
     }
 
     public void OnShutterSwitchEnable(bool enabled) {
-        playerCharaName.SetInfo(enabled ? ChaseGame.PlayerCharaName.InfoType.ShutterKey : ChaseGame.PlayerCharaName.InfoType.None);
+        playerCharaName.SetInfo(enabled ? ChaseGame.PlayerCharaName.InfoType.Shutter : ChaseGame.PlayerCharaName.InfoType.None);
     }
 
     public void OnChargeStatus(bool charging) {
@@ -293,7 +294,7 @@ public class BattlePlayerUnitNamePlate : IDisposable {
         // uses the new state.
         playerCharaName.SeyChargeStatus(charging);
         _isCharging = charging;
-        playerCharaName.SetInfo(_isEnable && !_isCharging ? ChaseGame.PlayerCharaName.InfoType.ChargeKey : ChaseGame.PlayerCharaName.InfoType.None);
+        playerCharaName.SetInfo(_isEnable && !_isCharging ? ChaseGame.PlayerCharaName.InfoType.KeyPowerCharge : ChaseGame.PlayerCharaName.InfoType.None);
     }
 
     public void OnMasterKeyPowerFull(BattleTeamDefs.EntryTeam team) {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// プレイヤー 管理者
@@ -630,7 +631,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot, IDispo
         var state = shutter.ShutterState;
         // The shutter switch prompt is shown only to a runner standing in an open shutter. Any
         // other case clears the prompt and the map entry.
-        if (state == ISwitchedShutter.State.Open && unit.TeamMember.Role == GameConstants.Role.Getter)
+        if (state == ISwitchedShutter.State.Show && unit.TeamMember.Role == GameConstants.Role.Getter)
         {
             unit.NamePlate?.OnShutterSwitchEnable(true);
             // The map remembers which runner is at each shutter, so a later state change can
@@ -662,7 +663,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot, IDispo
             var unit = shutterUnitMap[shutter];
             if (unit != null)
             {
-                if (after == ISwitchedShutter.State.Open)
+                if (after == ISwitchedShutter.State.Show)
                 {
                     unit.NamePlate?.OnShutterSwitchEnable(true);
                     shutterUnitMap[shutter] = unit;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using ChaseGame;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 /// <summary>
 /// Per-entry state for one match slot: team, role, knockdown state and who caused the last

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using ChaseGame;
 
-using BcvCore = BattleConditionVoice.BcvCore;
 
 /// <summary>
 /// Speaks only when danger ends, and only if the local player is not down.

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using ChaseGame;
 
-using BcvCore = BattleConditionVoice.BcvCore;
 
 /// <summary>
 /// Warns the evading side when only one down remains.

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using ChaseGame;
 
-using PlayerData = BattleConditionVoice.BcvCore.Status.PlayerData;
+using PlayerData = BcvCore.Status.PlayerData;
 
 /// <summary>
 /// Plays character lines for catches and downs. When a catch uses up the last remaining down, it

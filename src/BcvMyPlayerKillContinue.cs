@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using ChaseGame;
 
-using BcvCore = BattleConditionVoice.BcvCore;
 
 /// <summary>
 /// Calls out when the local player catches two or more players within one role turn.

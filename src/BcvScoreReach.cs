@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using ChaseGame;
 
-using BcvCore = BattleConditionVoice.BcvCore;
 
 /// <summary>
 /// Calls out team score milestones once each. Each tier only plays when the team first rises past

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ChaseGame;
 
-using BcvCore = BattleConditionVoice.BcvCore;
 
 /// <summary>
 /// Announces when a skill becomes usable. With auto change on, it calls only for the current skill

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using ChaseGame;
 
-using BcvCore = BattleConditionVoice.BcvCore;
 
 /// <summary>
 /// Speaks when the target-near flag turns on or off, but not during role change, after game end, or

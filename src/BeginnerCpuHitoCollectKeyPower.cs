@@ -32,7 +32,7 @@ public class BeginnerCpuHitoCollectKeyPower : ACpuHitoCollectKeyPower
             else if (IsGoingToChargePoint(keyPower))
             {
                 TargetPosition = SearchChargePointNearTargetPlayer(receptionUnit);
-                resultAction = IsHitoCharge(playerUnit.Rigidbody.position, TargetPosition) ? CpuTargetAction.TO_HITO_CHARGING : CpuTargetAction.TO_HITO_CHARGING_APPROACH;
+                resultAction = IsHitoCharge(playerUnit.Rigidbody.position, TargetPosition) ? CpuTargetAction.TO_HITO_COLLECT_WAIT_CHARGE : CpuTargetAction.TO_HITO_COLLECT_CHARGE;
             }
             else
             {
@@ -68,7 +68,7 @@ public class BeginnerCpuHitoCollectKeyPower : ACpuHitoCollectKeyPower
                 else if (IsGoingToChargePoint(keyPower))
                 {
                     TargetPosition = SearchNearChargePoint();
-                    resultAction = IsHitoCharge(playerUnit.Rigidbody.position, TargetPosition) ? CpuTargetAction.TO_HITO_CHARGING : CpuTargetAction.TO_HITO_CHARGING_APPROACH;
+                    resultAction = IsHitoCharge(playerUnit.Rigidbody.position, TargetPosition) ? CpuTargetAction.TO_HITO_COLLECT_WAIT_CHARGE : CpuTargetAction.TO_HITO_COLLECT_CHARGE;
                 }
                 else
                 {

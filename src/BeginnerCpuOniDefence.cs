@@ -14,10 +14,10 @@ public class BeginnerCpuOniDefence : ACpuOniDefence
 
     public override bool IsDefence()
     {
-        // Any team other than BLUE is mapped to RED.
-        BattleTeamDefs.EntryTeam team = (playerUnit.TeamMember.Team == BattleTeamDefs.Team.BLUE)
-                ? BattleTeamDefs.EntryTeam.BLUE
-                : BattleTeamDefs.EntryTeam.RED;
+        // Any team other than TeamA is mapped to TeamB.
+        BattleTeamDefs.EntryTeam team = (playerUnit.TeamMember.Team == BattleTeamDefs.EntryTeam.TeamA)
+                ? BattleTeamDefs.EntryTeam.TeamA
+                : BattleTeamDefs.EntryTeam.TeamB;
         float nowTeamKeyPowerSum = gameMainDataStores.MasterKeyStore.MasterKeyPower(team);
         return nowTeamKeyPowerSum >= 900f;
     }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using ChaseGame.Timer;
 using ChaseGame.Auth;
-using ChaseGame.Battle;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Assertions;
@@ -279,7 +278,7 @@ public class BillingDialog : MonoBehaviour
 
 		bool finish = false;
 		UJKPlaySession.Result result = UJKPlaySession.Result.Failed;
-		EA3_EACOIN_ERROR err = EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_SUCCESS;
+		EA3_EACOIN_ERROR err = EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE;
 		UJKPlaySession.Instance.PaseliCheckin(pass, (_result, _err) => {
 			result = _result;
 			err = _err;
@@ -290,7 +289,7 @@ public class BillingDialog : MonoBehaviour
 			return finish == false;
 		});
 		
-		if(result == UJKPlaySession.Result.Success && err == EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_SUCCESS)
+		if(result == UJKPlaySession.Result.Success && err == EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE)
 		{
 			HideMessage();
 			m_ObjCaution.SetActive(true);
@@ -503,7 +502,7 @@ public class BillingDialog : MonoBehaviour
 				{
 					var op2 = PaseliReauth(parentSub, to);
 					yield return op2;
-					if(op2.result != EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_SUCCESS)
+					if(op2.result != EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE)
 					{
 						result.result = BillingResult.Result.PaseliError;
 						GameOverReserve.Reserve(2);
@@ -514,7 +513,7 @@ public class BillingDialog : MonoBehaviour
 				var op3 = CoConsumePaseli(consumeType);
 				yield return op3;
 
-				if(op3.result == EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_SUCCESS)
+				if(op3.result == EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE)
 				{
 					result.result = BillingResult.Result.Success;
 					result.billingType = BillingType.Paseli;
@@ -709,7 +708,7 @@ public class BillingDialog : MonoBehaviour
 			// over-limit notice then follows for 5 seconds and can't be skipped.
 			yield return CoWaitForSecOrDecide(DisplayTime, true, null);
 
-			if(op.result.consumeExcess != EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_SUCCESS)
+			if(op.result.consumeExcess != EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE)
 			{
 				var notch = UJKPlaySession.Instance.GetPaseliLastNotch();
 				SetWindowYellow();
@@ -836,11 +835,11 @@ public class BillingDialog : MonoBehaviour
 		to.SetTimerSystem(null);
 		
 		// Any auth status other than COMPLETE after PROCESSING counts as an auth failure.
-		EA3_EACOIN_ERROR result = (authDialog.DialogStatus == AuthDialog.Status.COMPLETE) ? EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_SUCCESS : EA3_EACOIN_ERROR.EA3_EACOIN_ERR_AUTH;
+		EA3_EACOIN_ERROR result = (authDialog.DialogStatus == AuthDialog.Status.COMPLETE) ? EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE : EA3_EACOIN_ERROR.EA3_EACOIN_ERR_AUTH;
 		
 		Destroy(authDialog.gameObject);
 
-		if(result != EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_SUCCESS)
+		if(result != EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE)
 		{
 			SetWindowRed();
 			SetMessage("ＰＡＳＥＬＩを利用できません。");

@@ -44,4 +44,7 @@ public enum BooleanInputType
 	StickClickPY,
 
 	StickClickMY,
+
+	/// <summary> 割り当てなし（対応するボタンがない） </summary>
+	Nothing,
 }

@@ -20,7 +20,7 @@ public class BootItemCredit : AcDiagnosticItemBase
         {
             return;
         }
-        creditSave = FindObjectOfType<UJKCreditSave>();
+        creditSave = UnityEngine.Object.FindObjectOfType<UJKCreditSave>();
         // Assumes the UJKCreditSave added in AcFrameRoot on the cabinet exists; the load result is
         // not used for the status.
         result = creditSave.Load();
@@ -55,6 +55,6 @@ public class BootItemCredit : AcDiagnosticItemBase
         {
             return;
         }
-        FindObjectOfType<UJKCreditSave>()?.Clear();
+        UnityEngine.Object.FindObjectOfType<UJKCreditSave>()?.Clear();
     }
 }

@@ -131,7 +131,7 @@ public class BootItemData : AcDiagnosticItemBase
     {
         var fcheckStat = default(bt_fcheck_stat);
         var status = FcheckMain(ref fcheckStat);
-        if (status == BT_FCHECK.BT_FCHECK_RUNNING)
+        if (status == BT_FCHECK.BT_FCHECK_STAT_INPROGRESS)
         {
             float progress = 0;
             // Guards against a zero total_size, where progress stays at 0.
@@ -142,7 +142,7 @@ public class BootItemData : AcDiagnosticItemBase
             SetProgress(progress);
             return true;
         }
-        if(status == BT_FCHECK.BT_FCHECK_OK)
+        if(status == BT_FCHECK.BT_FCHECK_STAT_SUCCEEDED)
         {
             var json = new datacheck();
             // Recorded only after a passing check, so a failed or broken check forces the next

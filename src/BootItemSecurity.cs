@@ -28,10 +28,10 @@ public static class SecurityKeyCheck
 		var result = CheckItem(status.license);
 		// Sub code is 100 plus the error for the license item (101 for NrToken, 102 for
 		// Novailable) and 200 plus it for the account item; only the first failure is returned.
-		if( result != Error.None ) return new AcErrorCode(1501, (ushort)(100 + result));
+		if( result != Error.None ) return new AcErrorCode((ushort)1501, (ushort)(100 + result));
 		
 		result = CheckItem(status.account);
-		if( result != Error.None ) return new AcErrorCode(1501, (ushort)(200 + result));
+		if( result != Error.None ) return new AcErrorCode((ushort)1501, (ushort)(200 + result));
 
 		return AcErrorCode.none;
 	}

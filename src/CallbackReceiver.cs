@@ -3,6 +3,31 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
+/// One-argument variant: the result lands in result.
+/// </summary>
+public class CallbackReceiver<T> : IEnumerator
+{
+    public T result;
+    public bool isFinish { get; protected set; }
+    public event Action<CallbackReceiver<T>> completed;
+    public void Callback( T arg )
+    {
+        result = arg;
+
+        isFinish = true;
+
+        CallbackUtil.InvokeSafety( completed, this );
+    }
+    object IEnumerator.Current => null;
+    bool IEnumerator.MoveNext()
+    {
+        return !isFinish;
+    }
+
+    void IEnumerator.Reset() {}
+}
+
+/// <summary>
 /// Coroutine-yieldable receiver: yielding it from a Unity coroutine waits until Callback has run
 /// once, because MoveNext stays true until isFinish is set.
 /// </summary>

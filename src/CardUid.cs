@@ -1,4 +1,4 @@
-using CYNEBEX.AvsTypes;
+using static CYNEBEX.AvsTypes;
 
 /// <summary>
 /// Identifies a read card by its type and uid string. GetCardUid returns null, not an empty

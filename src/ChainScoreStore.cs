@@ -1,4 +1,5 @@
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// チェイン回数を公開するインターフェイス
@@ -203,7 +204,7 @@ public class ChainScoreStore : IChainScoreStore
 	/// <param name="val"></param>
 	private void OnChangeBuffEffect(ChaseGame.BattleBuffConstants.BuffSource source, ChaseGame.BattleBuffConstants.EffectOtherType type, int targetEntryNumber, float val)
 	{
-		if ((int)type == (int)ChaseGame.BattleBuffConstants.EffectOtherType.CHAIN_ADD_TIME)
+		if ((int)type == (int)ChaseGame.BattleBuffConstants.EffectOtherType.ADD_CHAIN_TIME)
 		{
 			if (source != ChaseGame.BattleBuffConstants.BuffSource.ABILITY)
 			{
@@ -211,7 +212,7 @@ public class ChainScoreStore : IChainScoreStore
 			}
 			else
 			{
-				if ((int)type == (int)ChaseGame.BattleBuffConstants.EffectOtherType.CHAIN_ADD_TIME)
+				if ((int)type == (int)ChaseGame.BattleBuffConstants.EffectOtherType.ADD_CHAIN_TIME)
 				{
 					// targetEntryNumber is not range checked here, unlike resetParam.
 					this.effectAddTimes[targetEntryNumber] = val;

@@ -1,4 +1,3 @@
-using ContentsAssets;
 using System;
 using System.Collections;
 using System.Collections.Generic;

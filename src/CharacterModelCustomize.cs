@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using ChaseGame.Entity;
 using ChaseGame.UserData;
 using UnityEngine;
 

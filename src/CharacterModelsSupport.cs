@@ -119,7 +119,7 @@ public static class CharacterModelsSupport {
 		if (models == null)
 			return;
 		switch (role) {
-			case ChaseGame.System.CharaDispState.Normal:
+			case ChaseGame.System.CharaDispState.Hito:
 			default:
 				Activate(models, ChaseGame.GameConstants.Role.Getter, false);
 				break;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using ChaseGame;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using ChaseGame;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -306,7 +306,7 @@ public abstract class ChaseGamePlayerCharaState : StateBehaviourBase, IChasePlay
         Audio?.PlayVox(isPlayer, label, pri);
     }
 
-    public void PlayVox(bool isPlayer, OBLAZAAudio.CharaType type, string label, IChasePlayerAudio.Priority pri = IChasePlayerAudio.Priority.Normal)
+    public void PlayVox(bool isPlayer, UJKAudio.CharaType type, string label, IChasePlayerAudio.Priority pri = IChasePlayerAudio.Priority.Normal)
     {
         Audio?.PlayVox(isPlayer, type, label, pri);
     }
@@ -316,7 +316,7 @@ public abstract class ChaseGamePlayerCharaState : StateBehaviourBase, IChasePlay
         Audio?.PlayDemoVox(label, pri);
     }
 
-    public void PlayDemoVox(OBLAZAAudio.CharaType type, string label, IChasePlayerAudio.Priority pri = IChasePlayerAudio.Priority.Normal)
+    public void PlayDemoVox(UJKAudio.CharaType type, string label, IChasePlayerAudio.Priority pri = IChasePlayerAudio.Priority.Normal)
     {
         Audio?.PlayDemoVox(type, label, pri);
     }

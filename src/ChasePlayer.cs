@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ChaseGame;
-using CallbackDefs;
 using UnityEngine;
 using UnityEngine.Scripting;
 using Cinemachine;
@@ -706,7 +705,7 @@ public class ChasePlayer : IChasePlayerStateObserver, IDisposable
 			// The role decides whether the hito or oni variant of the voice plays. Win and Lose
 			// always use fixed labels.
 			UJKAudio.CharaType charaType = (StateBehaviour.Parameter.role == GameConstants.Role.Getter)
-					? UJKAudio.CharaType.HITO : UJKAudio.CharaType.ONI;
+					? UJKAudio.CharaType.Hito : UJKAudio.CharaType.Oni;
 
 			switch (eventName)
 			{

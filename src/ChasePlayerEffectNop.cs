@@ -1,4 +1,4 @@
-using ChaseGame.PlayerCharaEffects;
+using static ChaseGame.PlayerCharaEffects;
 using UnityEngine;
 
 /// <summary>

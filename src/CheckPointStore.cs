@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using ChaseGame;
 
 public class CheckPointStore : ICheckPointStore, IDisposable
 {

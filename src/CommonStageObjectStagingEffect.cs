@@ -19,7 +19,7 @@ public class CommonStageObjectStagingEffect : MonoBehaviour
             // No sound plays when the label is empty. The animator trigger is optional too.
             if ((this.LabelBgm != null) && (this.LabelBgm != string.Empty) )
             {
-                OBLAZAAudio.Play3DSfx(this.LabelBgm, gameObject);
+                UJKAudio.Play3DSfx(this.LabelBgm, gameObject);
             }
         }
     }

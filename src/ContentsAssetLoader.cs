@@ -46,7 +46,7 @@ public static class ContentsAssetLoader
     /// The returned operator owns the request; exclusionMode is handed to the request and read by
     /// AssetLoader, not here.
     /// </summary>
-    public static ContentsAssetLoadOperator<T> LoadAssetsByKey<T>(object key, bool exclusionMode) where T : Object
+    public static ContentsAssetLoadOperator<T> LoadAssetsByKey<T>(object key, bool exclusionMode = false) where T : Object
     {
         var ret = new ContentsAssetLoadOperator<T>();
         ret.request = new SimpleLoadRequest<T>(key, exclusionMode, ret.callback.Callback);

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ChaseGame;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 public class CpuAgentBrain : IDisposable
 {
@@ -266,7 +266,7 @@ public class CpuAgentBrain : IDisposable
     private void decideTargetAction()
     {
         ACpuThinkAction thinkAction = null;
-        if (playerUnit.TeamMember.Role == ChaseGame.GameConstants.Role.Oni)
+        if (playerUnit.TeamMember.Role == ChaseGame.GameConstants.Role.Chaser)
         {
             if( thinkOniDefence.IsDefence() )
             {
@@ -490,7 +490,7 @@ public class CpuAgentBrain : IDisposable
             // example, at 35 seconds (35 - 20) / 7.5 = 2, so the Oni goes up 2 and the Getter goes
             // down 2.
             var diff = (int)(Mathf.Max(currentTurnTime - LevelMaintainTime,0f) / LevelChangingTime);
-            diff *= (playerUnit.TeamMember.Role == ChaseGame.GameConstants.Role.Oni ) ? 1 : -1 ;
+            diff *= (playerUnit.TeamMember.Role == ChaseGame.GameConstants.Role.Chaser ) ? 1 : -1 ;
             thinkHitoCollectKey.SetLevel( personality.HitoCollectKey.PlaySkillLevel + diff );
             thinkHitoGotoGoal.SetLevel( personality.HitoEscapeAttack.PlaySkillLevel + diff );
             thinkUseItemTiming.SetLevel( personality.HitoUseItem.PlaySkillLevel + diff );
@@ -621,7 +621,7 @@ public class CpuAgentBrain : IDisposable
 
 
         //鬼行動入力関連
-        if( playerUnit.TeamMember.Role == Role.Oni )
+        if( playerUnit.TeamMember.Role == Role.Chaser )
         {
             //鬼アクション系入力
             updateOniActionInput( currentPos, rotation );
@@ -874,7 +874,7 @@ public class CpuAgentBrain : IDisposable
         {
             // Toggles between Skill0 and Skill1, then locks skill use from the current active
             // time.
-            Skill skill = playerUnit.PlayerSkill.SelectedSkill == Skill.Skill0 ? Skill.Skill1 : Skill.Skill0;
+            Skill skill = playerUnit.PlayerSkill.SelectedSkill == Skill.Unique ? Skill.Common : Skill.Unique;
             cpuInput.SetIntInput(global::CpuInput.IntInputType.SKILL_INDEX, skill );
             cpuInput.SetBoolInput(global::CpuInput.BoolInputType.SKILL_CHANGE, true );
             thinkUseSkillTiming.LockUseSkill(cpuActiveTime);
@@ -895,7 +895,7 @@ public class CpuAgentBrain : IDisposable
         var distance = float.MaxValue;
         foreach( var bpu in gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits )
         {
-            if( bpu.TeamMember.Role == Role.Oni && !bpu.TeamMember.IsDown)
+            if( bpu.TeamMember.Role == Role.Chaser && !bpu.TeamMember.IsDown)
             {
                 var tmpDistance = situationData.GetSqrDistanceBwCharacters( playerUnit.EntryNumber, bpu.EntryNumber );
                 // distance ends up as the squared distance to the nearest Oni that is not down, or
@@ -1115,7 +1115,7 @@ public class CpuAgentBrain : IDisposable
             forceDitectArrowTargetRemainTime -= Time.deltaTime;
         }
 
-        if(playerUnit.TeamMember.Role == Role.Oni)
+        if(playerUnit.TeamMember.Role == Role.Chaser)
         {
             updateOniSightAngle();
         }
@@ -1125,7 +1125,7 @@ public class CpuAgentBrain : IDisposable
         }
 
         //発見した相手プレイヤー情報を置き換え
-        if( playerUnit.TeamMember.Role == Role.Oni && thinkLevel >= RECOGNIZED_TARGET_ARROW_LEVEL_THREASHOLD
+        if( playerUnit.TeamMember.Role == Role.Chaser && thinkLevel >= RECOGNIZED_TARGET_ARROW_LEVEL_THREASHOLD
             && forceDitectArrowTargetRemainTime > 0 )
         {
             //矢印演出中は矢印に取り込まれた相手を必ず発見状態にする
@@ -1395,7 +1395,7 @@ public class CpuAgentBrain : IDisposable
         var bpus = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits;
         var distance = float.MaxValue;
 
-        if(playerUnit.TeamMember.Role == Role.Oni)
+        if(playerUnit.TeamMember.Role == Role.Chaser)
         {
             //鬼だった場合は対応した逃走者の方向を正面とする
             var arrowTarget = gameMainDataStores.RespawnPositionStore.GetTargetEntryNumber(playerUnit.EntryNumber);

@@ -89,7 +89,7 @@ public class CpuHitoCollectKeyPowerNormal : ACpuHitoCollectKeyPower
                 TargetPosition = SearchNearChargePoint();
                 //充電時の処理
                 renewCpuTargetAction = IsHitoCharge(playerUnit.Rigidbody.position, TargetPosition)
-                    ? CpuTargetAction.TO_HITO_CHARGE_KEY_POWER: CpuTargetAction.TO_HITO_COLLECT_KEYPOWER;
+                    ? CpuTargetAction.TO_HITO_COLLECT_WAIT_CHARGE: CpuTargetAction.TO_HITO_COLLECT_CHARGE;
             }
             else if (!gameMainDataStores.ItemDataStore.CanUse(playerUnit.EntryNumber) && ThinkLevel >= TO_GET_ITEM_ON_RUN_AWAY_THRESHOLD_LEVEL)
             {
@@ -145,7 +145,7 @@ public class CpuHitoCollectKeyPowerNormal : ACpuHitoCollectKeyPower
                 {
                     //充電時の処理
                     renewCpuTargetAction = IsHitoCharge(playerUnit.Rigidbody.position, targetPosition.Value)
-                        ? CpuTargetAction.TO_HITO_CHARGE_KEY_POWER : CpuTargetAction.TO_HITO_COLLECT_KEYPOWER;
+                        ? CpuTargetAction.TO_HITO_COLLECT_WAIT_CHARGE : CpuTargetAction.TO_HITO_COLLECT_CHARGE;
                 }
             }
 
@@ -153,7 +153,7 @@ public class CpuHitoCollectKeyPowerNormal : ACpuHitoCollectKeyPower
             // picked one is reported as BOOT.
             if (!targetPosition.HasValue && ThinkLevel >= TO_CLOSE_SHUTTER_ON_RUN_AWAY_THRESHOLD_LEVEL)
             {
-                if (targetShutter != null && targetShutter.ShutterState == ShutterState.OPEN)
+                if (targetShutter != null && targetShutter.ShutterState == ISwitchedShutter.State.Show)
                 {
                     targetPosition = AdjustShutterPosition(targetShutter);
                     renewCpuTargetAction = CpuTargetAction.TO_HITO_COLLECT_FOUND_SHUTTER;
@@ -389,7 +389,7 @@ public class CpuHitoCollectKeyPowerNormal : ACpuHitoCollectKeyPower
                 continue;
             }
 
-            if (shutter.ShutterState == ShutterState.OPEN)
+            if (shutter.ShutterState == ISwitchedShutter.State.Show)
             {
                 Vector3 playerToShutterObjectVector = shutter.Transform.position - playerUnit.Rigidbody.position;
                 float angle = CalcXZPlaneAngle(enemyToPlayerVector, playerToShutterObjectVector);

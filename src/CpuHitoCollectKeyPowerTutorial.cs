@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NortaNix;
 using UnityEngine;
 
 /// <summary>
@@ -40,7 +39,7 @@ public class CpuHitoCollectKeyPowerTutorial : ACpuHitoCollectKeyPower
         foreach (var i in gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits)
         {
             // Downed Oni are ignored, and the first match in unit order wins, not the closest one.
-            if (i.TeamMember.Role == PlayerRole.Oni && !i.TeamMember.IsDown &&
+            if (i.TeamMember.Role == ChaseGame.GameConstants.Role.Chaser && !i.TeamMember.IsDown &&
                 situationData.GetSqrDistanceBwCharacters(playerUnit.EntryNumber, i.EntryNumber) < DASH_FOR_RUNAWAY_SQR_DISTANCE_THRESHOLD)
             {
                 firstTargetAction = CpuTargetAction.TO_HITO_RUNAWAY;

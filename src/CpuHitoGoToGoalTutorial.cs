@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NortaNix;
 using UnityEngine;
 
 /// <summary>
@@ -36,7 +35,7 @@ public class CpuHitoGoToGoalTutorial : ACpuHitoGoToGoal
 			//近くに鬼が来たら
 			foreach (var i in gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits)
 			{
-				if (i.TeamMember.Role == PlayerRole.Oni && !i.TeamMember.IsDown &&
+				if (i.TeamMember.Role == ChaseGame.GameConstants.Role.Chaser && !i.TeamMember.IsDown &&
 					situationData.GetSqrDistanceBwCharacters(playerUnit.EntryNumber, i.EntryNumber) < DASH_FOR_RUNAWAY_SQR_DISTANCE_THRESHOLD)
 				{
 					ret = CpuTargetAction.TO_HITO_RUNAWAY;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using ChaseGame;
 
 public class CpuOniChaseTutorial : ACpuOniChase {

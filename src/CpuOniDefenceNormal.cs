@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 /// <summary>
 /// Goal guarding once the opposing team's master key power reaches 950.
@@ -171,7 +171,7 @@ public class CpuOniDefenceNormal : ACpuOniDefence {
         if (ThinkLevel <= DoNotDefenceLevelThreshold)
             return false;
         // Checks the opposing team's key power.
-        var team    = playerUnit.TeamMember.Team != BattleTeamDefs.EntryTeam.A ? BattleTeamDefs.EntryTeam.A : BattleTeamDefs.EntryTeam.B;
+        var team    = playerUnit.TeamMember.Team != BattleTeamDefs.EntryTeam.TeamA ? BattleTeamDefs.EntryTeam.TeamA : BattleTeamDefs.EntryTeam.TeamB;
         return 950f <= this.gameMainDataStores.MasterKeyStore.MasterKeyPower(team);
     }
 

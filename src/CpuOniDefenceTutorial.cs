@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 public class CpuOniDefenceTutorial : ACpuOniDefence {
     const float TO_LAST_BATTLE_RATE = 0.95f;
@@ -96,7 +96,7 @@ public class CpuOniDefenceTutorial : ACpuOniDefence {
     public override bool IsDefence() {
         // Unlike the normal variant there is no level gate: this always defends at 950 opposing
         // key power.
-        var team    = playerUnit.TeamMember.Team != BattleTeamDefs.EntryTeam.A ? BattleTeamDefs.EntryTeam.A : BattleTeamDefs.EntryTeam.B;
+        var team    = playerUnit.TeamMember.Team != BattleTeamDefs.EntryTeam.TeamA ? BattleTeamDefs.EntryTeam.TeamA : BattleTeamDefs.EntryTeam.TeamB;
         return 950f <= this.gameMainDataStores.MasterKeyStore.MasterKeyPower(team);
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// Builds the CPU-side picture of the match. Init sizes every table from the stage counts, events
@@ -518,15 +519,15 @@ public class CpuSituationDataManager
     /// <param name="isActive"></param>
     private void onChangeItemEffective(int actEntryNumber, int itemId, bool isActive)
     {
-        // Only these two items change sight states; any other item ID is ignored. Prison hides the
-        // name plate, and SuperMagnet hides both the name plate and the map marker.
+        // Only these two items change sight states; any other item ID is ignored. SmokeGenerator hides the
+        // name plate, and StealthPoncho hides both the name plate and the map marker.
         switch (itemId)
         {
-            case (int)InGameItemData.ItemID.Prison:
+            case (int)ChaseGame.GameConstants.ItemType.SmokeGenerator:
                 situationData.SetPlayerSightState(actEntryNumber, ICpuSituationData.PlayerSightState.HideNamePlateEffect, isActive);
                 break;
 
-            case (int)InGameItemData.ItemID.SuperMagnet:
+            case (int)ChaseGame.GameConstants.ItemType.StealthPoncho:
                 situationData.SetPlayerSightState(actEntryNumber, ICpuSituationData.PlayerSightState.HideNamePlateEffect, isActive);
                 situationData.SetPlayerSightState(actEntryNumber, ICpuSituationData.PlayerSightState.HideMapEffect, isActive);
                 break;
@@ -553,15 +554,15 @@ public class CpuSituationDataManager
     /// <param name="enabled"></param>
     private void onChangeSkillActivated(int aID, int entryNumber, ChaseGame.SkillDataParam skillParam, int skillLevel, bool enabled)
     {
-        // Only Searching and Undercover are tracked. Undercover reuses the same name-plate flag as
+        // Only OniSearch and Camouflage are tracked. Camouflage reuses the same name-plate flag as
         // the items, so whichever event fires last sets that single bit.
         switch (skillParam.skillID)
         {
-            case (int)global::SkillDefine.SkillID.Searching:
+            case (int)ChaseGame.GameConstants.SkillType.OniSearch:
                 situationData.SetPlayerSightState(entryNumber, ICpuSituationData.PlayerSightState.UseSearching, enabled);
                 break;
 
-            case (int)global::SkillDefine.SkillID.Undercover:
+            case (int)ChaseGame.GameConstants.SkillType.Camouflage:
                 situationData.SetPlayerSightState(entryNumber, ICpuSituationData.PlayerSightState.HideNamePlateEffect, enabled);
                 break;
         }
@@ -579,14 +580,14 @@ public class CpuSituationDataManager
     }
 
     /// <summary>
-    /// Only the RIDING control buff is tracked. Its state is stored as dashable-in-action for the
+    /// Only the DASHABLE_IN_ACTION control buff is tracked. Its state is stored for the
     /// target player.
     /// </summary>
     private void onBuff(int targetEntryNumber, IBattleBuffInfo info, bool enable)
     {
         if (info.Target == ChaseGame.BattleBuffConstants.BuffTarget.CHARACTER_CONTROL)
         {
-            if(info.BuffType == (int)ChaseGame.BattleBuffConstants.ControlBuffType.RIDING)
+            if(info.BuffType == (int)ChaseGame.BattleBuffConstants.EffectCharacterControlType.DASHABLE_IN_ACTION)
             {
                 situationData.SetDashableInAction(targetEntryNumber, enable);
             }

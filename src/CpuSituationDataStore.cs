@@ -487,7 +487,7 @@ public class CpuSituationDataStore : ICpuSituationData
     /// <param name="entryNum"></param>
     /// <param name="situationState"></param>
     /// <returns></returns>
-    public bool IsTargetPlayerSightState(int entryNum, PlayerSightState playerSightState)
+    public bool IsTargetPlayerSightState(int entryNum, ICpuSituationData.PlayerSightState playerSightState)
     {
         // Each player's states are packed into one int of bit flags. This is true if any bit of
         // the given state is set.
@@ -500,7 +500,7 @@ public class CpuSituationDataStore : ICpuSituationData
     /// <param name="entryNum"></param>
     /// <param name="situationState"></param>
     /// <returns></returns>
-    public void SetPlayerSightState(int entryNum, PlayerSightState playerSightState, bool value)
+    public void SetPlayerSightState(int entryNum, ICpuSituationData.PlayerSightState playerSightState, bool value)
     {
         // Checking the current bit first makes the add and subtract act as set and clear. For
         // example, with 0b0101, setting 0b0010 gives 0b0111, and setting it again leaves it

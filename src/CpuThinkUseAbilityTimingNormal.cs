@@ -1,4 +1,4 @@
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using static PlayerCharaStateKey;
 using System.Collections.Generic;
 using UnityEngine;
@@ -28,7 +28,7 @@ public class CpuThinkUseAbilityTimingNormal : ACpuThinkUseAbilityTiming
             {
                 
                 // チアモアップ(10)
-                if (ab.ID == AbilityOrder.ID.CheeringAndJump)
+                if (ab.ID == (int)AbilityType.ChiamoUnique)
                 {
                     // Other ability IDs are ignored here, so only this ability can trigger a
                     // jump-button press.

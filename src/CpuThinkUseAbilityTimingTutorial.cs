@@ -1,4 +1,4 @@
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using static PlayerCharaStateKey;
 using System.Collections.Generic;
 using UnityEngine;

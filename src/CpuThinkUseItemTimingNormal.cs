@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using ChaseGame.GameConstants;
-using ChaseGame.ItemDefs;
+using static ChaseGame.GameConstants;
 using static PlayerCharaStateKey;
 using System.Collections.Generic;
 using UnityEngine;
@@ -118,47 +117,47 @@ public class CpuThinkUseItemTimingNormal : ACpuThinkUseItemTiming
         switch (itemId)
         {
             // スピードアップシューズ
-            case ItemDef.ID.SpeedUpShoes:
+            case (int)ItemType.SpeedupShoes:
                 IsTryUsingItemFunc = isTryUsingSpeedUpShoes;
                 break;
 
             // 虎の子ドリンク
-            case ItemDef.ID.DashDrink:
+            case (int)ItemType.DashDrink:
                 IsTryUsingItemFunc = isTryUsingDashDrink;
                 break;
 
             // キーパワー
-            case ItemDef.ID.KeyPower:
+            case (int)ItemType.KeyPowerBox:
                 IsTryUsingItemFunc = isTryUsingKeyPower;
                 break;
 
             // ハイジャンプの羽
-            case ItemDef.ID.HiJumpFeather:
+            case (int)ItemType.HiJumpFeather:
                 IsTryUsingItemFunc = isTryUsingHiJumpFeather;
                 break;
 
             // 煙り玉
-            case ItemDef.ID.SmokeGenerator:
+            case (int)ItemType.SmokeGenerator:
                 IsTryUsingItemFunc = isTryUsingSmokeGenerator;
                 break;
 
             // ステルスポンチョ
-            case ItemDef.ID.StealthPoncho:
+            case (int)ItemType.StealthPoncho:
                 IsTryUsingItemFunc = isTryUsingStealthPoncho;
                 break;
 
             // ドンガラガッシャン
-            case ItemDef.ID.Wall:
+            case (int)ItemType.PortableWall:
                 IsTryUsingItemFunc = isTryUsingWall;
                 break;
 
             // タイマンパワー(毒瓶)
-            case ItemDef.ID.PoisonBottle:
+            case (int)ItemType.PoisonBottle:
                 IsTryUsingItemFunc = isTryUsingPoisonBottle;
                 break;
 
             // アイテムなし
-            case ItemDef.ID.NONE:
+            case (int)ItemType.NoItem:
                 // No item: a judge that always says no, so IsTryUsingItem returns false without a
                 // null check.
                 IsTryUsingItemFunc = (x, y, z) => false;
@@ -530,10 +529,10 @@ public class CpuThinkUseItemTimingNormal : ACpuThinkUseItemTiming
     /// </summary>
     bool isMaxFriendsTeamKeyPower()
     {
-        // Anything other than Team1 is mapped to Team2.
-        var team = playerUnit.TeamMember.Team == BattleTeamDefs.EntryTeam.Team1
-            ? BattleTeamDefs.EntryTeam.Team1
-            : BattleTeamDefs.EntryTeam.Team2;
+        // Anything other than TeamA is mapped to TeamB.
+        var team = playerUnit.TeamMember.Team == BattleTeamDefs.EntryTeam.TeamA
+            ? BattleTeamDefs.EntryTeam.TeamA
+            : BattleTeamDefs.EntryTeam.TeamB;
         var keyPower = gameMainDataStores.MasterKeyStore.MasterKeyPower(team);
         const float maxKeyPower = 999f;
         // Strictly greater, so exactly 999 does not count as maximum.

@@ -1,5 +1,4 @@
-using ChaseGame.GameConstants;
-using ChaseGame.ItemDefs;
+using static ChaseGame.GameConstants;
 using static PlayerCharaStateKey;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 public class CpuThinkUseSkillTimingNormal : ACpuThinkUseSkillTiming
 {
@@ -84,17 +84,17 @@ public class CpuThinkUseSkillTimingNormal : ACpuThinkUseSkillTiming
 		}
 		bool flag = false;
 		switch (this.playerUnit.PlayerSkill.CurrentSkill.skillID) {
-			case (int)Skill.Kagiko:
+			case (int)SkillType.KagikoRashoGan:
 				flag = this.isTryUsingKagikoSkill(target);
 				break;
-			case (int)Skill.Chinon:
+			case (int)SkillType.ChinonAilesMaudites:
 				flag = this.isTryUsingChinonSkill(target);
 				break;
-			case (int)Skill.TsubakiKai:
+			case (int)SkillType.TsubakiInvide:
 				flag = this.isTryUsingTsubakiKaiSkill(target);
 				break;
 
-			case (int)Skill.Kureha:
+			case (int)SkillType.KurehaIssen:
 				// For Kureha and Jouka the button is held across calls: from Release a press is
 				// attempted, and while pressed the end check alone decides when to release,
 				// bypassing the 0.3 s delay below.
@@ -110,7 +110,7 @@ public class CpuThinkUseSkillTimingNormal : ACpuThinkUseSkillTiming
 				}
 				break;
 
-			case (int)Skill.Jouka:
+			case (int)SkillType.JoukaSlash:
 				if (this.State == CpuSkillButtonState.Release) {
 					flag = this.isTryUsingJoukaSkill(target);
 					this.inSkillMotion = flag;
@@ -125,43 +125,43 @@ public class CpuThinkUseSkillTimingNormal : ACpuThinkUseSkillTiming
 
 			// These skills are evaluated every call with no delay, so the button follows the
 			// condition directly.
-			case (int)Skill.Miyomi:
+			case (int)SkillType.Chokurei:
 				this.State = this.isTryUsingMiyomiSkill(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.Pine:
+			case (int)SkillType.PineBomb:
 				this.State = this.isTryUsingPineSkill(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.Sadako:
+			case (int)SkillType.Enki:
 				this.State = this.isTryUsingSadakoSkill(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.Botan:
+			case (int)SkillType.EquipGhosts:
 				this.State = this.isTryUsingBotanSkill(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.Chiamo:
+			case (int)SkillType.ChiamoHeavenWings:
 				this.State = this.isTryUsingChiamoSKill(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.Malariya:
+			case (int)SkillType.MarariyaWakuwakuAlchemy:
 				this.State = this.isTryUsingMalariyaSkill(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.Kururu:
+			case (int)SkillType.KururuAmoreOverdose:
 				this.State = this.isTryUsingKururuSkill(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.HighJump:
+			case (int)SkillType.HiJump:
 				this.State = this.isTryUsingHighJump(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.OniSearch:
+			case (int)SkillType.OniSearch:
 				this.State = this.isTryUsingOniSearch(target, enemyInSightList) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.SpeedUp:
+			case (int)SkillType.SpeedUp:
 				this.State = this.isTryUsingSpeedUp(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.Camouflage:
+			case (int)SkillType.Camouflage:
 				this.State = this.isTryUsingCamouflage(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.ReturnBase:
+			case (int)SkillType.ReturnBase:
 				this.State = this.isTryUsingReturnBase(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
-			case (int)Skill.ChargeMainSkillGauge:
+			case (int)SkillType.ChargeMainSkillGauge:
 				this.State = this.isTryUsingChargeMainSkillGauge(target) ? CpuSkillButtonState.Press : CpuSkillButtonState.Release;
 				return;
 		}
@@ -845,7 +845,7 @@ public class CpuThinkUseSkillTimingNormal : ACpuThinkUseSkillTiming
 		}
 		IPlayerSkillUseCase playerSkill = this.playerUnit.PlayerSkill;
 		// The candidate is Unique when another skill is selected, otherwise None.
-		var skill = (playerSkill.SelectedSkill != Skill.Unique) ? Skill.Unique : Skill.None;
+		var skill = (playerSkill.SelectedSkill != Skill.Unique) ? Skill.Unique : Skill.NONE;
 		// 奥義使用可能なら切り替える
 		if (skill == Skill.Unique) {
 			if (playerSkill.CanUse(Skill.Unique)) {

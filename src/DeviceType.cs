@@ -7,4 +7,9 @@ public enum DeviceType
 	/// ICCC
 	/// </summary>
 	Iccc,
+
+	/// <summary>
+	/// トラックボール
+	/// </summary>
+	Trackball,
 }

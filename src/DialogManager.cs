@@ -161,8 +161,8 @@ public class DialogManager : MonoBehaviour
             // A capacity of 17 leaves room for a 16-character user code plus a terminator. The
             // same capacity is passed as the buffer size.
             StringBuilder usercode = new StringBuilder(17);
-            Cardnumber.ConvertCardNumberToUserCode(OBLAZAPlaySession.Instance.cardUid.type,
-                OBLAZAPlaySession.Instance.cardUid.uid,
+            Cardnumber.ConvertCardNumberToUserCode(UJKPlaySession.Instance.cardUid.type,
+                UJKPlaySession.Instance.cardUid.uid,
                 usercode,
                 usercode.Capacity);
             // If the conversion produced fewer than 16 characters, CreateUserCodeToString throws

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 
 /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using JALTEDOR.UjkXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 
 /// <summary>

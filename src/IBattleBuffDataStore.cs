@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ChaseGame;
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary> Buff状態を管理するStore </summary>
 public interface IBattleBuffDataStore : IDisposable

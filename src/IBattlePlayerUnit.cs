@@ -1,6 +1,7 @@
 using System;
 using ChaseGame;
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// BattlePlayerUnitのインターフェイス（BattlePlayerUnitから操作するものが多いため、

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using ChaseGame;
-using ChaseGame.Stage;
 
 /// <summary>
 /// Runs the computer-controlled players; IsFinishInitialize and OnInitializeCpuManger show when

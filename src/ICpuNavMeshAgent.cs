@@ -1,5 +1,4 @@
 using UnityEngine.AI;
-using VolumetricLines;
 using UnityEngine;
 using ChaseGame;
 using System;

@@ -1,5 +1,4 @@
 using ChaseGame;
-using ChaseGame.Stage;
 using System;
 using UnityEngine;
 

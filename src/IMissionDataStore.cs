@@ -1,6 +1,5 @@
 using System;
 using ChaseGame;
-using ChaseGame.SaveData;
 
 /// <summary>
 /// Mission progress checks.

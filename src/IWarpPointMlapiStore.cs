@@ -1,5 +1,4 @@
 using UnityEngine;
-using Aio.Unity;
 using System;
 
 /// <summary>

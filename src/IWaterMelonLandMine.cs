@@ -1,5 +1,4 @@
 using System;
-using Aio.Unity;
 using UnityEngine;
 
 /// <summary>

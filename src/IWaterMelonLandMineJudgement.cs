@@ -1,4 +1,3 @@
-using Aio.Unity;
 using UnityEngine;
 
 /// <summary>

@@ -9,5 +9,9 @@ public enum IntInputType
     TrackBallX,
     TrackBallY,
     TrackBallClickX,
-    TrackBallClickY
+    TrackBallClickY,
+    /// <summary>
+    /// Value of an attached peripheral; the aging run passes it through from the real IO.
+    /// </summary>
+    Peripheral
 }

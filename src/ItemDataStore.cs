@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ChaseGame;
 using ChaseGame.BattleBuffConstants;
-using ChaseGame.GameConstants;
-using JALTEDOR.OblazaXrpcModuleTypes;
+using static ChaseGame.GameConstants;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -320,9 +320,9 @@ public class ItemDataStore : IItemDataStore, IDisposable
     public void ResetItemBox()
     {
         var entryTeam = BattleTeamDefs.EntryTeam.TeamA;
-        // Before the warning phase the TeamA flag is used. From the warning phase on, the flag of
+        // Before the role change the TeamA flag is used. From RoleChangeEnter on, the flag of
         // whichever team holds the Getter role is used.
-        if (gameMainDataStores.PhaseStore.Phase >= GameMainPhaseDefine.Phase.Warnning)
+        if (gameMainDataStores.PhaseStore.Phase >= GameMainPhaseDefine.Phase.RoleChangeEnter)
             entryTeam = gameMainDataStores.BattleTeamStore
                 .ServerGetRole(BattleTeamDefs.EntryTeam.TeamA) ==
                         Role.Getter
@@ -406,7 +406,7 @@ public class ItemDataStore : IItemDataStore, IDisposable
         var localPlayer = gameMainDataStores.BattlePlayerUnitRoot.ClientBattlePlayerUnit();
 
         if (localPlayer != null && localPlayer.EntryNumber == entryNumber)
-            OBLAZAAudio.PlaySfx("SFX_BTL_ITEMBOX1");
+            UJKAudio.PlaySfx("SFX_BTL_ITEMBOX1");
 
         // 所持アイテムを更新
         setPlayerItem(entryNumber, item.SettingItemId);
@@ -614,7 +614,7 @@ public class ItemDataStore : IItemDataStore, IDisposable
 
             var localP = gameMainDataStores.BattlePlayerUnitRoot.ClientBattlePlayerUnit();
             if (isGotItem && localP != null && i == localP.EntryNumber)
-                OBLAZAAudio.PlaySfx("SFX_BTL_ITEMBOX1");
+                UJKAudio.PlaySfx("SFX_BTL_ITEMBOX1");
         }
     }
 
@@ -805,7 +805,7 @@ public class ItemDataStore : IItemDataStore, IDisposable
 
         if (db == null) return;
 
-        if (type == EffectItemType.ITEM)
+        if (type == EffectItemType.GET_ITEM)
         {
             // A buff grants an item only when the player holds nothing or has used their item. A
             // val of 0 grants nothing.

@@ -1,4 +1,4 @@
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 /// <summary>
 /// Stealth item whose start and stop effects are paired through PlayUseEffect and StopUseEffect.

@@ -1,4 +1,4 @@
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 public class ItemSmokeGenerator : ITemplateItem
 {
@@ -35,7 +35,7 @@ public class ItemSmokeGenerator : ITemplateItem
         //スモークエフェクト生成
         gameMainDataStores.SyncStageObjects.SyncBattleItemObject.Activate(entryNumber, ItemType.SmokeGenerator);
         if (entryNumber == gameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber)
-            OBLAZAAudio.PlaySfx("SFX_BTL_ITEM1");
+            UJKAudio.PlaySfx("SFX_BTL_ITEM1");
     }
 
     public void Deactivate(int entryNumber)

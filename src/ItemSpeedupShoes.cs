@@ -1,4 +1,4 @@
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using UnityEngine;
 
 public class ItemSpeedupShoes : ITemplateItem
@@ -43,8 +43,8 @@ public class ItemSpeedupShoes : ITemplateItem
         // the effects without hearing them.
         if (entryNumber == clientUnit.EntryNumber)
         {
-            OBLAZAAudio.PlaySfx("SFX_BTL_ITEM1");
-            OBLAZAAudio.PlaySfx("SFX_BTL_BOOST1");
+            UJKAudio.PlaySfx("SFX_BTL_ITEM1");
+            UJKAudio.PlaySfx("SFX_BTL_BOOST1");
         }
     }
 

@@ -10,19 +10,18 @@ public class LimitedMatchInfo : MonoBehaviour
 
 	/// <summary>
 	/// Shown only when the instance is active and private match is on. It then names this cabinet's
-	/// team, and any value other than Team_A reads as team B.
+	/// team, and any value other than A reads as team B.
 	/// </summary>
 	private void Start()
 	{
-		var cynebex = CYNEBEX.CynebexInstance;
-		if (!cynebex.isActive) {
+		if (!CYNEBEX.CynebexInstance.isActive) {
 			this.gameObject.SetActive(false);
 			return;
 		}
 
 		var matchCode = CabinetManager.Game.unSaveData.PrivateMatch;
-		if (matchCode == CabinetDef.GameOptionsDef.PrivateMatch.On) {
-			if (CabinetManager.Game.unSaveData.Team == CabinetDef.GameOptionsDef.Team.Team_A)
+		if (matchCode == TestModeSkeleton.CabinetDef.GameOptionsDef.PrivateMatch.On) {
+			if (CabinetManager.Game.unSaveData.Team == TestModeSkeleton.CabinetDef.GameOptionsDef.Team.A)
 				m_TxtMessage.text = "このゲーム機は チームＡ です";
 			else
 				m_TxtMessage.text = "このゲーム機は チームＢ です";

@@ -310,7 +310,7 @@ public class MasterKeyStore : IMasterKeyStore
 			{
 				float Adjuster = CalcAdjustChargeRate(_timeLeft, teamPower[(int)team], team);
 				var fval = 1.0f * ConvertRate * Adjuster;
-				if(UJKAgingPlayManager.EnableAging && UJKAgingPlayManager.isShortMode)
+				if(OBLAZAAgingPlayManager.EnableAging && OBLAZAAgingPlayManager.isShortMode)
 					fval *= 4;				// エージング短縮した場合は4倍にしてゲージをたくさん回収する
 				fval *= mag;
 				// Any charge while below the cap gains at least 1 point, and fractions are cut

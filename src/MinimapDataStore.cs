@@ -139,7 +139,7 @@ public class MinimapDataStore : IMinimapDataStore, IDisposable
                                                 break;
                                 }
                         }
-                        else if (type == EffectHideType.STEALTH)
+                        else if (type == EffectHideType.ALL_STEALTH)
                         {
                                 switch (source)
                                 {

@@ -1,19 +1,5 @@
 using System;
 using ChaseGame;
-/// <summary>
-/// プレイヤーが見よみチョクレイトレインに当たったかの判定を行うのインターフェイス
-/// </summary>
-public interface IMiyomiChokureiJudgement : IDisposable
-{
-    /// <summary>
-    /// entryNumber指定のプレイヤーが見よみチョクレイトレインにあたったかを返す
-    /// falseの場合はそのまま、trueの場合は見よみチョクレイトレインの役割が増える
-    /// </summary>
-    /// <param name="entryNumber"></param>
-    /// <returns></returns>
-
-    public bool CheckHit(int entryNumber);
-}
 public class NoMiyomiChokureiJudgement : IMiyomiChokureiJudgement
 {
     public bool CheckHit(int entryNumber)

@@ -1,5 +1,5 @@
 using System;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,4 @@
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 /// <summary>
 /// Input source that never reports movement or buttons, while still counting as enabled.

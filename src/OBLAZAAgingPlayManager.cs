@@ -1,5 +1,4 @@
 using ChaseGame;
-using Cpu;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 using JALTEDOR;
 using CYNEBEX;
-using CYNEBEX.AvsTypes;
+using static CYNEBEX.AvsTypes;
 
 /* ------------------------------------------------------------------- */
 /**

@@ -1,11 +1,4 @@
 using System;
-/// <summary>
-/// プレイヤーがパイン仕掛け爆弾にあたったかの判定を行うのインターフェイス
-/// </summary>
-public interface IPineBombJudgement : IDisposable
-{
-    public bool CheckHitBomb(int entryNumber, BattleTeamDefs.EntryTeam team);
-}
 
 public class NoPineBombJudgement : IPineBombJudgement
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using cynebex;
 
 /// <summary>
 /// 攻撃状態

@@ -1,6 +1,6 @@
 using UnityEngine;
 using ChaseGame;
-using UJKAudio;
+using static UJKAudio;
 using USnd;
 
 /// <summary>
@@ -32,7 +32,7 @@ public class PlayerCharaStateChargingUniqueSkillCharacterMovable : ChaseGamePlay
     {
         if (seInstace != AudioDefine.INSTANCE_ID_ERROR)
         {
-            UJKAudio.UJKAudio.Stop(seInstace);
+            UJKAudio.Stop(seInstace);
         }
 
         // A dash started while charging must not outlive the state, so it is switched off on exit.

@@ -1,9 +1,8 @@
 using System;
 using System.Text;
 using UnityEngine;
-using cynebex;
 using Cinemachine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 /// <summary>
 /// 待機 IdleRun, IdleWalk

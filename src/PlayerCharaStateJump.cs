@@ -1,6 +1,5 @@
-using cynebex;
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 /// <summary>
 /// ジャンプ状態

@@ -1,7 +1,5 @@
 using ChaseGame;
-using ChaseGame.AppSystem;
-using ChaseGame.GameConstants;
-using GameDataEditor;
+using static ChaseGame.GameConstants;
 using System;
 using UnityEngine;
 

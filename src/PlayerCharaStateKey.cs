@@ -1,5 +1,4 @@
 using ChaseGame;
-using ChaseGame.Define;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 using ChaseGame;
-using ChaseGame.GameConstants;
-using UJKAudio;
+using static ChaseGame.GameConstants;
+using static UJKAudio;
 
 /// <summary>
 /// Slide state: lasts SLIDING_TIME, stays in place under a "NeedSliding" ceiling, and may hand off

@@ -1,6 +1,6 @@
 using ChaseGame;
 using UnityEngine;
-using UJKAudio;
+using static UJKAudio;
 using USnd;
 
 /// <summary>
@@ -18,7 +18,7 @@ public class PlayerCharaStateStun : ChaseGamePlayerCharaState
 	public override void OnEnter(Animator animator)
 	{
 		Effect?.StartStunEffect();
-		PlayVox(true, parameter.role == GameConstants.Role.Getter ? UJKAudio.UJKAudio.CharaType.H : UJKAudio.UJKAudio.CharaType.O, "DAMAGE1");
+		PlayVox(true, parameter.role == GameConstants.Role.Getter ? UJKAudio.CharaType.Hito : UJKAudio.CharaType.Oni, "DAMAGE1");
 		stunSfxInstance = PlaySfx(true, "SFX_BTL_STUN1");
 		PlayVox(
 			false,
@@ -42,7 +42,7 @@ public class PlayerCharaStateStun : ChaseGamePlayerCharaState
 
 		if (stunSfxInstance != AudioDefine.INSTANCE_ID_ERROR)
 		{
-			UJKAudio.UJKAudio.Stop(stunSfxInstance);
+			UJKAudio.Stop(stunSfxInstance);
 			stunSfxInstance = AudioDefine.INSTANCE_ID_ERROR;
 		}
 	}

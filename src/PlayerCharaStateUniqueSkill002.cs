@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using UJKAudio;
+using static UJKAudio;
 using ChaseGame;
 
 /// <summary>

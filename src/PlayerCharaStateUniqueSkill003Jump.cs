@@ -1,6 +1,6 @@
 using ChaseGame;
 using UnityEngine;
-using UJKAudio;
+using static UJKAudio;
 
 /// <summary>
 /// One hop of skill 003: upward speed on the first frame only, then landing leads to another hop,

@@ -1,7 +1,7 @@
 using System;
 using ChaseGame;
 using UnityEngine;
-using UJKAudio;
+using static UJKAudio;
 using USnd;
 
 /// <summary>
@@ -34,7 +34,7 @@ public class PlayerCharaStateUniqueSkill006Start : ChaseGamePlayerCharaState
     {
         if (seInstace != AudioDefine.INSTANCE_ID_ERROR)
         {
-            UJKAudio.UJKAudio.Stop(seInstace);
+            UJKAudio.Stop(seInstace);
         }
         Debug.Log("PlayerCharaStateUniqueSkill006 exit");
     }

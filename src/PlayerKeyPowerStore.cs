@@ -2,7 +2,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using ChaseGame;
 using ChaseGame.BattleBuffConstants;
-using BattleTeamDefs = ChaseGame.BattleTeamDefine;
 
 /// <summary>
 /// Holds one ByPlayer per battle team member; the array index is the entry number, and every public
@@ -234,7 +233,7 @@ public class PlayerKeyPowerStore : IPlayerKeyPowerStore, System.IDisposable
         /// </summary>
         public bool CanUse()
         {
-            if (_gameMainDataStores.BattleTeamStore.Member(_entryNumber).Role == BattleTeamDefs.RoleType.LIBERO) return false;
+            if (_gameMainDataStores.BattleTeamStore.Member(_entryNumber).Role == GameConstants.Role.LIBERO) return false;
             if (_chargePoint == null) return false;
             if (KeyPower < 1) return false;
             if (!IsCharging && KeyPower < ChargeRequireNum) return false;
@@ -711,7 +710,7 @@ public class PlayerKeyPowerStore : IPlayerKeyPowerStore, System.IDisposable
 
         // The chain total only counts from the RoleChange phase on, and only when the server chain
         // count is positive.
-        if (GameMainPhaseDefine.Phase.RoleChange <= gameMainDataStores.PhaseStore.Phase)
+        if (GameMainPhaseDefine.Phase.RoleChangeEnter <= gameMainDataStores.PhaseStore.Phase)
         {
             bp.TotalChainCount += (0 < c) ? 1 : 0;
         }

@@ -1,5 +1,5 @@
 using ChaseGame;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using System;
 
 /// <summary>

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using JALTEDOR;
-using JALTEDOR.UjkXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 using UnityEngine;
 
 

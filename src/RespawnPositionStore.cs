@@ -165,7 +165,7 @@ public class RespawnPositionStore : IRespawnPositionStore
         ServerRespawnPositionUpdate();
     }
 
-    public void RenewPlayRank(List<(int entryNumber, int killCount, float gameTime, int dummy)> result, int turnChangeCount)
+    public void RenewPlayRank(List<(int entryNumber, int rank, float dist, int findCount)> result, int turnChangeCount)
     {
         // Tie-break direction flips every two turn changes: counts 0-1 reverse, 2-3 forward, 4-5
         // reverse.
@@ -175,10 +175,10 @@ public class RespawnPositionStore : IRespawnPositionStore
         int ReverseCount(int x) => ((isReverse ? result.Count - x : x) + turnChangeCount) % result.Count;
 
         //逃げ順位
-        List<int> escapeRankingsInGame = result.OrderBy(x => x.dummy).ThenBy(x => ReverseCount(x.entryNumber)).Select(x => x.entryNumber).ToList();
+        List<int> escapeRankingsInGame = result.OrderBy(x => x.findCount).ThenBy(x => ReverseCount(x.entryNumber)).Select(x => x.entryNumber).ToList();
         SetRanking(teamEscapeRanking, escapeRankingsInGame);
         //キル順位
-        List<int> killRankingsInGame = result.OrderByDescending(x => x.killCount).ThenBy(x => ReverseCount(x.entryNumber)).Select(x => x.entryNumber).ToList();
+        List<int> killRankingsInGame = result.OrderByDescending(x => x.rank).ThenBy(x => ReverseCount(x.entryNumber)).Select(x => x.entryNumber).ToList();
         SetRanking(teamKillRanking, killRankingsInGame);
     }
 
@@ -193,7 +193,7 @@ public class RespawnPositionStore : IRespawnPositionStore
         {
             var member = iGMDS.BattleTeamStore.Members[entryNumber];
             var role = member.Role;
-            if (member.Team == GameConstants.Team.Friend)
+            if (member.Team == BattleTeamDefs.EntryTeam.TeamA)
             {
                 targetDict.Add(entryNumber, escapeCountForGetter++);
                 continue;

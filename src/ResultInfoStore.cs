@@ -143,10 +143,10 @@ public class ResultInfoStore : IResultInfoStore, IDisposable
     /// <summary>チェックポイント数変更通知</summary>
     private void onChangeCheckPointCount(int entryNumber, int count, bool isUp)
     {
-        // Counted only for the local player, and only in phases at or after BATTLE_FINISH in enum
+        // Counted only for the local player, and only in phases at or after BattleIsOver in enum
         // order.
         if (this.gameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber == entryNumber &&
-            this.gameMainDataStores.PhaseStore.Phase >= GameConstants.Phase.BATTLE_FINISH)
+            this.gameMainDataStores.PhaseStore.Phase >= GameMainPhaseDefine.Phase.BattleIsOver)
         {
             this.resultInfo.KeyPowertGetCount++;
         }
@@ -156,7 +156,7 @@ public class ResultInfoStore : IResultInfoStore, IDisposable
     private void onBattleChat(int entryNumber, int chatId)
     {
         if (this.gameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber == entryNumber &&
-            this.gameMainDataStores.PhaseStore.Phase >= GameConstants.Phase.BATTLE_FINISH)
+            this.gameMainDataStores.PhaseStore.Phase >= GameMainPhaseDefine.Phase.BattleIsOver)
         {
             this.resultInfo.ChatCount++;
         }

@@ -68,25 +68,25 @@ public class ResultSakasamaTower : IResultSakasamaTower
 		}
 
 		// サカサ回廊の結果は、「ゲームクリア時、かつ、どれも失敗していない時は勝利扱い」
-		this.Result = isWin && isFailedExist == false ? IResultSakasamaTower.RESULT.WIN : IResultSakasamaTower.RESULT.LOSE;
-		if( this.Result == IResultSakasamaTower.RESULT.WIN )
+		this.Result = isWin && isFailedExist == false ? IResultSakasamaTower.RESULT.SUCCESS : IResultSakasamaTower.RESULT.FAILED;
+		if( this.Result == IResultSakasamaTower.RESULT.SUCCESS )
 		{
 			// A win merges with the stored status: clearing solo after a multiplayer clear, or the
-			// reverse, becomes SINGLE_MULTI_PLAY_CLEAR.
+			// reverse, becomes CLEAR.
 			GameConstants.SakasamaFloorStatus beforeStatus = XrpcDataManager.Instance.UserPlay.GetSakasamaFloorStatus(this.FloorID);
 			// A floor not yet cleared gets the clear type of this play.
-			if( beforeStatus == GameConstants.SakasamaFloorStatus.NOT_WIN || beforeStatus == GameConstants.SakasamaFloorStatus.PLAY )
+			if( beforeStatus == GameConstants.SakasamaFloorStatus.NO_CHALLENGE || beforeStatus == GameConstants.SakasamaFloorStatus.PLAY )
 			{
 				// 未クリアだった時。
 				this.FloorStatus = this.IsMulti == false ? GameConstants.SakasamaFloorStatus.SINGLE_CLEAR : GameConstants.SakasamaFloorStatus.MULTI_CLEAR;
 			}else if( beforeStatus == GameConstants.SakasamaFloorStatus.SINGLE_CLEAR )
 			{
 				// シングルプレイでのクリア済みの時。
-				this.FloorStatus = this.IsMulti == false ? GameConstants.SakasamaFloorStatus.SINGLE_CLEAR : GameConstants.SakasamaFloorStatus.SINGLE_MULTI_PLAY_CLEAR;
+				this.FloorStatus = this.IsMulti == false ? GameConstants.SakasamaFloorStatus.SINGLE_CLEAR : GameConstants.SakasamaFloorStatus.CLEAR;
 			}else if( beforeStatus == GameConstants.SakasamaFloorStatus.MULTI_CLEAR )
 			{
 				// マルチプレイでのクリア済みの時。
-				this.FloorStatus = this.IsMulti == false ? GameConstants.SakasamaFloorStatus.SINGLE_MULTI_PLAY_CLEAR : GameConstants.SakasamaFloorStatus.MULTI_CLEAR;
+				this.FloorStatus = this.IsMulti == false ? GameConstants.SakasamaFloorStatus.CLEAR : GameConstants.SakasamaFloorStatus.MULTI_CLEAR;
 			}else
 			{
 				// それ以外。
@@ -96,7 +96,7 @@ public class ResultSakasamaTower : IResultSakasamaTower
 		{
 			// A loss never lowers an earlier clear; an uncleared floor only becomes PLAY.
 			GameConstants.SakasamaFloorStatus beforeStatus = XrpcDataManager.Instance.UserPlay.GetSakasamaFloorStatus(this.FloorID);
-			if( beforeStatus == GameConstants.SakasamaFloorStatus.NOT_WIN || beforeStatus == GameConstants.SakasamaFloorStatus.PLAY )
+			if( beforeStatus == GameConstants.SakasamaFloorStatus.NO_CHALLENGE || beforeStatus == GameConstants.SakasamaFloorStatus.PLAY )
 			{
 				// 未クリアだった時。
 				this.FloorStatus = GameConstants.SakasamaFloorStatus.PLAY;

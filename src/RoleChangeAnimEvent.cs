@@ -62,18 +62,18 @@ public class RoleChangeAnimEvent : MonoBehaviour
     {
         // The labels are set in the inspector. Each of these methods is meant to be bound to a
         // separate animation event.
-        OBLAZAAudio.PlaySfx(role1SfxLabel);
+        UJKAudio.PlaySfx(role1SfxLabel);
     }
 
     /// <summary>チュートリアル役割変更時に2回目に再生する効果音を再生する</summary>
     public void PlayRoll2Sfx()
     {
-        OBLAZAAudio.PlaySfx(role2SfxLabel);
+        UJKAudio.PlaySfx(role2SfxLabel);
     }
 
     /// <summary>チュートリアル役割変更時に3回目に再生する効果音を再生する</summary>
     public void PlayRoll3Sfx()
     {
-        OBLAZAAudio.PlaySfx(role3SfxLabel);
+        UJKAudio.PlaySfx(role3SfxLabel);
     }
 }

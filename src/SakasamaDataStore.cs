@@ -243,4 +243,8 @@ public class SakasamaDataStore : ISakasamaDataStore
 			return 0;
 		return (byte)status[index];
 	}
+
+	public void Dispose() {
+		OnChangeRuleStatus = null;
+	}
 }

@@ -59,6 +59,10 @@ public class SceneFlowBase : MonoBehaviour
         this.timestampCreate = Time.realtimeSinceStartup;
     }
 
+    protected virtual void Update()
+    {
+    }
+
     /// <summary>
     /// シーン破棄
     /// </summary>
@@ -209,6 +213,54 @@ public class SceneFlowBase : MonoBehaviour
         Debug.Log("unloaded scene : " + scene_name);
     }
 
+
+    /// <summary>
+    /// whiteList にないシーンを読み込み順にアンロードする
+    /// </summary>
+    public static IEnumerator CoUnloadScenesAsc(List<string> whiteList)
+    {
+        List<string> unloadList = new List<string>();
+
+        // The names are collected first, because unloading while indexing would change
+        // sceneCount.
+        for (int i = 0; i < SceneManager.sceneCount; i++)
+        {
+            var scene = SceneManager.GetSceneAt(i);
+            if (whiteList.FindIndex((name) => string.Compare(name, scene.name) == 0) < 0)
+            {
+                unloadList.Add(scene.name);
+            }
+        }
+
+        foreach (var name in unloadList)
+        {
+            Debug.LogFormat("Unload scene : {0}", name);
+            yield return SceneManager.UnloadSceneAsync(name);
+        }
+    }
+
+    /// <summary>
+    /// whiteList にないシーンを最後に読み込んだものからアンロードする
+    /// </summary>
+    public static IEnumerator CoUnloadScenesDesc(List<string> whiteList)
+    {
+        List<string> unloadList = new List<string>();
+
+        for (int i = SceneManager.sceneCount - 1; i >= 0; i--)
+        {
+            var scene = SceneManager.GetSceneAt(i);
+            if (whiteList.FindIndex((name) => string.Compare(name, scene.name) == 0) < 0)
+            {
+                unloadList.Add(scene.name);
+            }
+        }
+
+        foreach (var name in unloadList)
+        {
+            Debug.LogFormat("Unload scene : {0}", name);
+            yield return SceneManager.UnloadSceneAsync(name);
+        }
+    }
 
     private class SceneLoadedCallback
     {

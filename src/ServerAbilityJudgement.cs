@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 // 効果発動条件 判定プロセス
 
@@ -984,9 +984,9 @@ public class ServerAbilityJudgement : IAbilityJudgement {
         // キーポイント
         int myTeamScore = gameMainDataStores.MasterKeyStore.ServerGetMasterKeyPower(myUnit.TeamMember.Team);
         int n;
-        // The opponent team is chosen by enum value. AType maps to value 1 and any other team maps
+        // The opponent team is chosen by enum value. TeamA maps to value 1 and any other team maps
         // to value 0. This holds only while those two values name the two teams.
-        if ((myUnit.TeamMember.Team != BattleTeamDefs.EntryTeam.AType)) {
+        if ((myUnit.TeamMember.Team != BattleTeamDefs.EntryTeam.TeamA)) {
             n = 0;
         } else {
             n = 1;

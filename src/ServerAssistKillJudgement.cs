@@ -1,6 +1,7 @@
 using ChaseGame;
 using System.Linq;
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// Awards assist points to a player on a takedown. Only the first condition that matches, in a
@@ -178,7 +179,7 @@ public class ServerAssistKillJudgement : IAssistKillJudgement
 	bool IsPossessItem(int target, int senderEntryNumber)
 	{
 		var possessSenderEntryNumber = gameMainDataStores.ItemDataStore.GetSenderEntryNumber(target);
-		var isPossesedBreak = gameMainDataStores.ItemDataStore.GetPlayerPossessItem(target) == (int)GameConstants.ItemType.Break;
+		var isPossesedBreak = gameMainDataStores.ItemDataStore.GetPlayerPossessItem(target) == (int)GameConstants.ItemType.PoisonBottle;
 		if(!possessSenderEntryNumber.HasValue || !isPossesedBreak)
 		{
 			return false;
@@ -220,7 +221,7 @@ public class ServerAssistKillJudgement : IAssistKillJudgement
 	{
 		int point = 0;
 		// 効果対象
-		if (info.Target == BattleBuffConstants.BuffTarget.MyPlayer)
+		if (info.Target == BattleBuffConstants.BuffTarget.MOVE_SPEED)
 		{
 			switch ((BattleBuffConstants.EffectSpeedUpType)info.BuffType)
 			{
@@ -239,7 +240,7 @@ public class ServerAssistKillJudgement : IAssistKillJudgement
 					break;
 				// 速度増加(common)
 				case BattleBuffConstants.EffectSpeedUpType.COMMON_SPEED:
-				case BattleBuffConstants.EffectSpeedUpType.MOVE_SPEED:
+				case BattleBuffConstants.EffectSpeedUpType.COMMON_SPEED_NON_ADD:
 					if (0 < info.Value && isfriend)       //ダッシュと共有
 					{
 						point = ASSISTPOINT_COMMON_SPEED_BUFF;

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using ChaseGame.BattleBuffConstants;
 
 // DashGaugeの判定処理サーバ

@@ -1,4 +1,4 @@
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 // ServerでItemを判定する処理
 public class ServerItemJudgement : IItemJudgement

@@ -60,11 +60,11 @@ public class ServerRespawnJudgement : IRespawnJudgement
         Debug.Log($"{GetType()} Entry:{killerEntryNumber}->{entryNumber}");
         var entry = entryEntities[entryNumber];
 
-        // The entry event fires even when instant respawn is active; in that case no timer starts
+        // The entry event fires even when the Sakasama rule BLOCK_RESPAWN is active; in that case no timer starts
         // and no respawn callback is raised here.
         respawnStore.ServerEntried?.Invoke(killerEntryNumber, entryNumber);
 
-        if (!iGMDS.SakasamaDataStore.IsCheckRuleActive(RuleDefinition.Rule.S_RESPAWN_INSTANT))
+        if (!iGMDS.SakasamaDataStore.IsCheckRuleActive((int)ChaseGame.SakasamaTowerParam.TYPE.BLOCK_RESPAWN))
         {
             // The returned task is not awaited, so Entry returns at once and the callback runs
             // later.

@@ -10,9 +10,12 @@ public class ServerSakasamaJudgement : ISakasamaJudgement
     /// <param name="iGMDS">ゲームメインデータストア</param>
     public ServerSakasamaJudgement(IGameMainDataStores iGMDS)
     {
-        // Holds the stores only; nothing else is done with them.
+        // Holds the stores; IsClear reads the phase from them.
         this.gameMainDataStores = iGMDS;
     }
+
+    /// <summary>ゲームが終了しているかどうか</summary>
+    public bool IsClear => gameMainDataStores != null && GameMainPhaseDefine.Phase.BattleIsOver <= gameMainDataStores.PhaseStore.Phase;
 
     #region IDisposable Support
     /// <summary>破棄</summary>

@@ -1,5 +1,6 @@
 using ChaseGame;
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// サーバー側のシャッター判定
@@ -159,7 +160,7 @@ public class ServerShutterJudgement : IShutterJudgement
         {
             switch (type)
             {
-                case BattleBuffConstants.EffectGimmickType.DAMAGE_TO_SHUTTER:
+                case BattleBuffConstants.EffectGimmickType.SHUTTER_DAMAGE_UP:
                     switch (source)
                     {
                         case BattleBuffConstants.BuffSource.SKILL:

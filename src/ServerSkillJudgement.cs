@@ -1,6 +1,6 @@
 using System;
 using ChaseGame;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 using ChaseGame;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// サーバー側のスタン判定

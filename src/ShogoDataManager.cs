@@ -138,7 +138,7 @@ public class ShogoDataManager
         // this scan are still awarded.
         try
         {
-            var placeId = JALTEDOR.UjkXrpcModule.XrpcMethodPcbBoot.GetFacilityString(AvsEa3.FACILITY_PATH_STRING.TENPO_FACILITY_ID);
+            var placeId = JALTEDOR.OblazaXrpcModule.XrpcMethodPcbBoot.GetFacilityString(AvsEa3.FACILITY_PATH_STRING.TENPO_FACILITY_ID);
             shogos.AddRange(GetPlayPlace(placeId));
         }
         catch (Exception ex)
@@ -187,7 +187,7 @@ public class ShogoDataManager
         // try/catch here.
         if (CynebexInstance.isActive)
         {
-            var placeId = JALTEDOR.UjkXrpcModule.XrpcMethodPcbBoot.GetFacilityString(AvsEa3.FACILITY_PATH_STRING.TENPO_FACILITY_ID);
+            var placeId = JALTEDOR.OblazaXrpcModule.XrpcMethodPcbBoot.GetFacilityString(AvsEa3.FACILITY_PATH_STRING.TENPO_FACILITY_ID);
             shogos.AddRange(GetPlayPlace(placeId));
         }
 

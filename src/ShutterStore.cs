@@ -30,15 +30,15 @@ public class ShutterStore : IShutterStore
 			ISwitchedShutter.NetState netState = ISwitchedShutter.NetState.Show;
 			switch (state)
 			{
-				case ISwitchedShutter.State.Shown:
+				case ISwitchedShutter.State.Show:
 					netState = ISwitchedShutter.NetState.Show;
 					break;
 				case ISwitchedShutter.State.Crashed:
-					netState = ISwitchedShutter.NetState.CloseCrashStart + CloseCrashEntryNumber;
+					netState = ISwitchedShutter.NetState.Crashed0 + CloseCrashEntryNumber;
 					break;
 				default:
 				case ISwitchedShutter.State.Closed:
-					netState = ISwitchedShutter.NetState.OpenningCrashStart + CloseCrashEntryNumber;
+					netState = ISwitchedShutter.NetState.Closed0 + CloseCrashEntryNumber;
 					break;
 			}
 			return netState;
@@ -163,7 +163,7 @@ public class ShutterStore : IShutterStore
 		{
 			foreach (var shutter in switchedShutters)
 			{
-				if (shutter.ShutterState == ISwitchedShutter.State.Shown)
+				if (shutter.ShutterState == ISwitchedShutter.State.Show)
 				{
 					shutter.ServerClose(0);
 				}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using TMPro;
-using UJKStateProcess;
 
 public class SkillAbilityLevelupDialog : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using ChaseGame;
 using System.Linq;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 /// <summary>
 /// スキル
 ///  共通：スキルゲージ（メイン）、スキル（サブ）
@@ -481,7 +482,7 @@ public class SkillDataStore : ISkillDataStore, System.IDisposable
       if (sparam != null)
       {
         var currentRole = gameMainDataStores.BattleTeamStore.Member(entryNumber).Role;
-        if (currentRole == BattleConstants.Role.RUNNER)
+        if (currentRole == GameConstants.Role.Getter)
         {
           return true;
         }
@@ -691,8 +692,8 @@ public class SkillDataStore : ISkillDataStore, System.IDisposable
           }
           break;
         case GameMainPhaseDefine.Phase.RoleChanging:
-        case GameMainPhaseDefine.Phase.TimeUp:
-        case GameMainPhaseDefine.Phase.GameSet:
+        case GameMainPhaseDefine.Phase.OverTimeFinish:
+        case GameMainPhaseDefine.Phase.BattleIsOver:
           {
             // Role changes and end-of-round phases force every player's skills to end and clear
             // global effects such as mines and slashes, so none carry over into the next role or

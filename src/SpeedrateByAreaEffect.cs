@@ -1,5 +1,6 @@
 using ChaseGame;
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// Area speed effect per player; the value is kept as a rate of 1 plus the effect, not multiplied

@@ -1,6 +1,7 @@
 using System;
 using ChaseGame;
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// 求めるスピードレートを加算して返す

@@ -1,5 +1,6 @@
 using ChaseGame;
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// 求めるスピードレートをそのまま返す

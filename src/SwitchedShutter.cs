@@ -117,12 +117,12 @@ public class SwitchedShutter : AReuseGimmick, ISwitchedShutter
 
 		ISwitchedShutter.State cls;
 		int cen = -1;
-		if (ISwitchedShutter.NetState.Open == state)
+		if (ISwitchedShutter.NetState.Show == state)
 		{
 			cls = ISwitchedShutter.State.Show;
 		}
 		else if (ISwitchedShutter.NetState.Crashed0 <= state
-				&& state <= ISwitchedShutter.NetState.Crasheded5)
+				&& state <= ISwitchedShutter.NetState.Crashed5)
 		{
 			cls = ISwitchedShutter.State.Crashed;
 			// The entry number is packed into the NetState value as an offset. Example: Crashed0
@@ -133,7 +133,7 @@ public class SwitchedShutter : AReuseGimmick, ISwitchedShutter
 		else
 		{
 			cls = ISwitchedShutter.State.Closed;
-			cen = state - ISwitchedShutter.NetState.Close0;
+			cen = state - ISwitchedShutter.NetState.Closed0;
 		}
 
 		// Only a change in state or entry number replays the transition, so repeated syncs do not

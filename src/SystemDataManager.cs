@@ -1,7 +1,7 @@
 using CYNEBEX;
 using JALTEDOR;
-using JALTEDOR.UjkXrpcModule;
-using JALTEDOR.UjkXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModule;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 using System;
 using System.Linq;
 using System.Collections;

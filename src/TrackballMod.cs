@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Trackball;
+using static Trackball;
 
 /// <summary>
 /// Turns raw trackball deltas into whole click steps and a smoothed acceleration factor; call

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-public interface ITurnedGameObjectRoot
-{
-	void ChangeTurn( int turn );
-}
-
 public class TurnedGameObjectRoot : MonoBehaviour, ITurnedGameObjectRoot
 {
 	[SerializeField]

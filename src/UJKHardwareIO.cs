@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Text;
 using System.Threading;
-using ExtraHWTypes;
 using CYNEBEX.IO.SERIAL;
 using CYNEBEX.IO.SERIAL.DEVICE;
 using Garvetra.Aio;

@@ -1,4 +1,4 @@
-using CYNEBEX.AvsTypes;
+using static CYNEBEX.AvsTypes;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -324,11 +324,11 @@ public class UJKPlaySession : MonoBehaviour
             case UJKConsumeType.Play:
                 if (isFreePlay)
                 {
-                    CreditManager.Instance.ConsumeCredit(need_credits, AcPosevType.Free, CreditManager.SlotIndex.Slot1);
+                    CreditManager.Instance.ConsumeCredit(need_credits, AcPosevType.GameStartFree, CreditManager.SlotIndex.Slot1);
                 }
                 else
                 {
-                    CreditManager.Instance.ConsumeCredit(need_credits, AcPosevType.Coin, CreditManager.SlotIndex.Slot1);
+                    CreditManager.Instance.ConsumeCredit(need_credits, AcPosevType.GameStart, CreditManager.SlotIndex.Slot1);
                 }
 
                 break;
@@ -336,11 +336,11 @@ public class UJKPlaySession : MonoBehaviour
             case UJKConsumeType.Continue:
                 if (isFreePlay)
                 {
-                    CreditManager.Instance.ConsumeCredit(need_credits, AcPosevType.FreeContinue, CreditManager.SlotIndex.Slot1);
+                    CreditManager.Instance.ConsumeCredit(need_credits, AcPosevType.ContinuationFree, CreditManager.SlotIndex.Slot1);
                 }
                 else
                 {
-                    CreditManager.Instance.ConsumeCredit(need_credits, AcPosevType.CoinContinue, CreditManager.SlotIndex.Slot1);
+                    CreditManager.Instance.ConsumeCredit(need_credits, AcPosevType.Continuation, CreditManager.SlotIndex.Slot1);
                 }
 
                 break;
@@ -637,7 +637,7 @@ public class UJKPlaySession : MonoBehaviour
         // クレジット表示の保存.
         var save = GameObject.FindObjectOfType<UJKCreditSave>();
         // Does nothing when no credit-save object is in the scene.
-        save?.SetGameMode(isPaseli ? CreditSaveGameMode.Paseli : CreditSaveGameMode.CreditService);
+        save?.SetGameMode(isPaseli ? CreditSaveGameMode.GamePaseli : CreditSaveGameMode.GameCredit);
     }
 
     public void GamePlayEndEvent()

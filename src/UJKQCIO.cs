@@ -18,7 +18,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	/**
 	 * @brief   UJKQCIO初期化の為の非同期処理
 	 */
-	public override System.Collections.IEnumerator CoStartup()
+	public System.Collections.IEnumerator CoStartup()
 	{
 		// Needs no asynchronous setup; completes immediately.
 		yield break;
@@ -29,7 +29,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @brief UJKQCIO初期化
 	 * @param[in]	io	デフォルトで処理しないIOの機能を受け継ぐ
 	 */
-	public override void Startup( IOBehaviour io )
+	public void Startup( IOBehaviour io )
 	{
 		// Must be called before forwarding works; until then all reads return defaults.
 		m_Io = io;
@@ -55,7 +55,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @details	１フレーム間目のみtrueを返します。
 	 * @details	２フレーム間以降はfalseを返します。
 	 */
-	public override bool GetBoolean( BooleanInputType type )
+	public bool GetBoolean( BooleanInputType type )
 	{
 		if( m_Io != null )
 		{
@@ -70,7 +70,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @retval	アクセス中のカード
 	 * @retval	アクセス中でない場合はnull
 	 */
-	public	override	CardUid	GetCardUid()
+	public	CardUid	GetCardUid()
 	{
 		if( m_Io != null )
 		{
@@ -85,7 +85,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @param[in]	type	デバイスタイプ
 	 * @retval	常に空のJSON文字列
 	 */
-	public	override	string	GetDeviceInfo( DeviceType type )
+	public	string	GetDeviceInfo( DeviceType type )
 	{
 		// Always returns an empty JSON object whatever the device type, even when an inner IO
 		// exists.
@@ -99,7 +99,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @retval	AcErrorCode.busy		アクセス中
 	 * @retval	AcErrorCode.terminate	終了処理中
 	 */
-	public	override	AcErrorCode	GetErrorCode()
+	public	AcErrorCode	GetErrorCode()
 	{
 		if( m_Io != null )
 		{
@@ -113,7 +113,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @brief 指定した値を取得する
 	 * @param[in]	type	値タイプ
 	 */
-	public	override	int	GetInt( IntInputType type )
+	public	int	GetInt( IntInputType type )
 	{
 		if( m_Io != null )
 		{
@@ -128,7 +128,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @param[in]	type	スティックの入力タイプ
 	 * @details	X、Yをそれぞれ－１．０～＋１．０の範囲で入力値を返します。
 	 */
-	public	override	Vector2	GetVector2( Vector2InputType type )
+	public	Vector2	GetVector2( Vector2InputType type )
 	{
 		if( m_Io != null )
 		{
@@ -142,7 +142,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @retval	true	異常あり
 	 * @retval	false	異常なし
 	 */
-	public	override	bool	IsError()
+	public	bool	IsError()
 	{
 		if( m_Io != null )
 		{
@@ -155,7 +155,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @brief アプリケーションフォーカスの状態が変化した時の処理
 	 * @param[in]	hasFocus	true:フォーカス獲得時 false:フォーカスロス時
 	 */
-	public	override	void	OnApplicationFocus( bool hasFocus )
+	public	void	OnApplicationFocus( bool hasFocus )
 	{
 		// Null-conditional calls make these no-ops when no inner IO is set.
 		m_Io?.OnApplicationFocus( hasFocus );
@@ -165,7 +165,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	/**
 	 * @brief   カード読み取り異常のリセット
 	 */
-	public	override	void	ResetError()
+	public	void	ResetError()
 	{
 		m_Io?.ResetError();
 	}
@@ -174,7 +174,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	/**
 	 * @brief   boolean型の値を設定する
 	 */
-	public	override	void	SetBoolean( BooleanOutputType type, bool val )
+	public	void	SetBoolean( BooleanOutputType type, bool val )
 	{
 	}
 
@@ -182,7 +182,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	/**
 	 * @brief   byte列の値を設定する
 	 */
-	public	override	void	SetByteArray( ByteArrayOutputType type, byte[] val )
+	public	void	SetByteArray( ByteArrayOutputType type, byte[] val )
 	{
 
 	}
@@ -191,7 +191,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	/**
 	 * @brief	int型の値を設定する
 	 */
-	public	override	void	SetInt( IntOutputType type, int val )
+	public	void	SetInt( IntOutputType type, int val )
 	{
 		// Only coin counter and amp volume reach the inner IO; other int outputs are dropped here.
 		switch( type )
@@ -205,7 +205,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	/**
 	 * @brief   毎フレーム更新
 	 */
-	public	override void	Update()
+	public	void	Update()
 	{
 		m_Io?.Update();
 	}
@@ -217,7 +217,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @param[in]	length	移動量( 0～ )
 	 * @details	この実装では何も行いません。
 	 */
-	public	override	void	MoveGimmick( short speed, short length )
+	public	void	MoveGimmick( short speed, short length )
 	{
 		//なし
 	}
@@ -228,7 +228,7 @@ public class UJKQCIO : IOBehaviour, System.IDisposable
 	 * @retval	false	移動していない
 	 * @details	この実装では常にfalseを返します。
 	 */
-	public	override	bool	IsGimmickBusy()
+	public	bool	IsGimmickBusy()
 	{
 		//なし
 		return false;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ChaseGame;
 using UnityEngine;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 /// <summary>
 /// Speed factors for one player; most are multipliers where 1 means no change.

@@ -2,7 +2,8 @@ using System;
 using System.Linq;
 using UnityEngine;
 using ChaseGame;
-using static ChaseGame.BattleBuffConstants;
+using ChaseGame.BattleBuffConstants;
+using BattleBuffConstants = ChaseGame.BattleBuffConstants;
 
 public class WarpPointMlapiStore : IWarpPointMlapiStore
 {
@@ -256,21 +257,21 @@ public class WarpPointMlapiStore : IWarpPointMlapiStore
             if (applyPlayerWarpCounts[entryNumber].WarpState == IWarpPointPlayer.State.Stay)
             {
                 // SE:取得状態開始
-                OBLAZAAudio.PlaySfx("SFX_BTL_WARP1");
+                UJKAudio.PlaySfx("SFX_BTL_WARP1");
                 // SE:ループ
                 if (warpSe != USnd.AudioDefine.INSTANCE_ID_ERROR)
                 {
-                    OBLAZAAudio.Stop(warpSe, -1.0f);
+                    UJKAudio.Stop(warpSe, -1.0f);
                     warpSe = USnd.AudioDefine.INSTANCE_ID_ERROR;
                 }
-                warpSe = OBLAZAAudio.PlaySfx("SFX_BTL_WARP3");
+                warpSe = UJKAudio.PlaySfx("SFX_BTL_WARP3");
             }
             else
             {
                 // SE:ループ停止
                 if (warpSe != USnd.AudioDefine.INSTANCE_ID_ERROR)
                 {
-                    OBLAZAAudio.Stop(warpSe, -1.0f);
+                    UJKAudio.Stop(warpSe, -1.0f);
                     warpSe = USnd.AudioDefine.INSTANCE_ID_ERROR;
                 }
             }
@@ -287,12 +288,12 @@ public class WarpPointMlapiStore : IWarpPointMlapiStore
             if (locks[entryNumber])
             {
                 // SE:成功
-                OBLAZAAudio.PlaySfx("SFX_BTL_WARP2");
+                UJKAudio.PlaySfx("SFX_BTL_WARP2");
 
                 // SE:ループ停止
                 if (warpSe != USnd.AudioDefine.INSTANCE_ID_ERROR)
                 {
-                    OBLAZAAudio.Stop(warpSe, -1.0f);
+                    UJKAudio.Stop(warpSe, -1.0f);
                     warpSe = USnd.AudioDefine.INSTANCE_ID_ERROR;
                 }
             }
@@ -364,7 +365,7 @@ public class WarpPointMlapiStore : IWarpPointMlapiStore
             var playerState = warpPointPlayerStates[entryNumber];
             OnChangePlayerWarpState?.Invoke(entryNumber , IWarpPointPlayer.State.Success);
             // Warps before loading has finished are reported but not counted.
-            if (gameMainDataStores.PhaseStore.Phase >= GamePhaseConstants.GamePhase.LoadCompleted)
+            if (gameMainDataStores.PhaseStore.Phase > GameMainPhaseDefine.Phase.BattleLoading)
             {
                 warpedCount[entryNumber]++;
             }
@@ -386,7 +387,7 @@ public class WarpPointMlapiStore : IWarpPointMlapiStore
                 // passed on.
                 if (playerState.ClientState == IWarpPointPlayer.State.Success)
                 {
-                    if (gameMainDataStores.PhaseStore.Phase >= GamePhaseConstants.GamePhase.LoadCompleted)
+                    if (gameMainDataStores.PhaseStore.Phase > GameMainPhaseDefine.Phase.BattleLoading)
                     {
                         warpedCount[entryNumber]++;
                     }

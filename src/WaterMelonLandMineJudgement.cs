@@ -1,29 +1,3 @@
-/// <summary>
-/// スイカの地雷あたり判定を行うインターフェース
-/// </summary>
-public interface IWaterMelonLandMineJudgement
-{
-    /// <summary>
-    /// スイカの地雷にあたったかを判定
-    /// </summary>
-    /// <param name="entryNumber"></param>
-    /// <param name="team"></param>
-    /// <returns></returns>
-    bool CheckPlayerHit(int entryNumber, BattleTeamDefs.EntryTeam team);
-
-    /// <summary>
-    /// スイカの地雷を起動済みかを判定する
-    /// </summary>
-    /// <returns></returns>
-    bool CheckAttackHit();
-
-    /// <summary>
-    /// スイカの地雷を設置済での始動の可否の判定をおこなう
-    /// </summary>
-    /// <param name="input"></param>
-    /// <returns></returns>
-    bool CheckBooting(IChaseBattleInput input);
-}
 
 
 public class NoWaterMelonLandMineJudgement : IWaterMelonLandMineJudgement

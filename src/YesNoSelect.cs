@@ -23,6 +23,11 @@ public class YesNoSelect : MonoBehaviour
         /// With this flag, No plays the same decide sound as Yes instead of the cancel sound.
         /// </summary>
         NoToYesSfx = 1 << 0,  // Noを選択したときSEYesを鳴らす
+
+        /// <summary>
+        /// Starts with neither choice under the cursor (StartSelect always does so).
+        /// </summary>
+        NoCursorPosition = 1 << 1,
     }
 
     public enum Result

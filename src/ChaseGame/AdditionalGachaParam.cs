@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace ChaseGame
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class AdditionalGachaItemDataParam
     {
         public string description;                  //!< 設定説明

@@ -8,7 +8,7 @@ namespace ChaseGame
     /// </summary>
     public class BalloonTipsModel : ScriptableObject
     {
-        [System.Serializable]
+        [global::System.Serializable]
         public class Param
         {
             public int id;                          //ID

@@ -1,4 +1,3 @@
-using Aio;
 
 namespace ChaseGame
 {

@@ -5,7 +5,7 @@ namespace ChaseGame
     /// <summary>
     /// 各キャラの誕生日データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class BirthdayDataParam
     {
         public string id;                 //キーワード

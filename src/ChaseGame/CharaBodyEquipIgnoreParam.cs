@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace ChaseGame
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class CharaBodyEquipIgnoreParam
     {
         public CharaBodyEquipIgnoreParam()

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using XrpcGetCharaBothHitoOni;
 
 namespace ChaseGame
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class CharaBodyEquipParam
     {
         public CharaBodyEquipParam()

@@ -17,8 +17,8 @@ namespace ChaseGame
 
         private static UnityEngine.SceneManagement.Scene s_Scene;
 
-        private System.Collections.Generic.List<GameObject> m_PointList;
-        private System.Collections.Generic.List<GameObject> m_LineList;
+        private global::System.Collections.Generic.List<GameObject> m_PointList;
+        private global::System.Collections.Generic.List<GameObject> m_LineList;
         private static int m_PointIndex = 0;
         private static int m_LineIndex = 0;
 
@@ -55,7 +55,7 @@ namespace ChaseGame
         {
             var shader = Shader.Find("Universal Render Pipeline/Unlit");
 
-            m_PointList = new System.Collections.Generic.List<GameObject>();
+            m_PointList = new global::System.Collections.Generic.List<GameObject>();
             // A pool of 50 spheres and 50 cubes is reused in a ring, so the oldest primitives are
             // moved to new places once more are drawn.
             for (int i = 0; i < 50; ++i)
@@ -74,7 +74,7 @@ namespace ChaseGame
                 obj.GetComponent<MeshRenderer>().material = new Material(shader);
             }
 
-            m_LineList = new System.Collections.Generic.List<GameObject>();
+            m_LineList = new global::System.Collections.Generic.List<GameObject>();
             for (int i = 0; i < 50; ++i)
             {
                 GameObject obj = GameObject.CreatePrimitive(PrimitiveType.Cube);

@@ -171,7 +171,7 @@ namespace ChaseGame
                     {
                         if (param.isOpenRule[i])
                         {
-                            ruleInfoNumberImage[i_index].enabled = param.ruleType[i] != SakasamaRuleType.Null;
+                            ruleInfoNumberImage[i_index].enabled = param.ruleType[i] != (int)SakasamaTowerParam.TYPE.NONE;
                             TextMeshProUtility.SetTextAdjustSize(ruleInfoText[i_index], param.ruleInfo[i]);
 
                             i_index++;

@@ -152,7 +152,8 @@ namespace ChaseGame
 			Getter,
 			MAX,
 			DEFAULT = 0,
-			NONE = -1
+			NONE = -1,
+			LIBERO = MAX + 1
 		}
 
 		public enum WINTYPE
@@ -412,7 +413,16 @@ namespace ChaseGame
 			WaterMelonLandMine,
 			JoukaSlash,
 			ZoomOut,
-			MirokuThunderbolt
+			MirokuThunderbolt,
+			KennRyuukyakuwari,
+			SaiUchigiri,
+			IzanamiBolt,
+			Harukami,
+			KousetsuSlash,
+			KousetsuWind,
+			GinrinkoPierce,
+			GinrinkoFusuma,
+			BotanBomb
 		}
 
 		public enum AbilityCategory
@@ -592,7 +602,9 @@ namespace ChaseGame
 			ChangeAbilityPointByRelativeAbilities,
 			AbilityPointAdditive,
 			AbilityPointAdditivePerSecond,
-			AbilityPointMultiple
+			AbilityPointMultiple,
+			DashAttackDelayRate,
+			DashAttackDelayFixed
 		}
 
 		public enum AbilityEffectRequirementInput

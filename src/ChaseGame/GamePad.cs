@@ -385,7 +385,7 @@ namespace ChaseGame
 
 		private bool IsArcadeButton()
 		{
-			var isAging = UJKAgingPlayManager.EnableAging;
+			var isAging = OBLAZAAgingPlayManager.EnableAging;
 			// Always true, so the keyboard branches in the input methods are never taken.
 			return true;
 		}

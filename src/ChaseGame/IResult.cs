@@ -1,5 +1,5 @@
 using System;
-using JALTEDOR.OblazaXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 using UnityEngine;
 
 namespace ChaseGame

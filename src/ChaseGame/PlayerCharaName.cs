@@ -464,8 +464,8 @@ namespace ChaseGame
 			// 画像切り替え
 			if ( null != m_RoleImage )
 			{
-				// Hider gets the Oni sprite and every other role gets the Hito sprite.
-				m_RoleImage.sprite = (role == GameConstants.Role.Hider) ? m_SpriteRoleOni : m_SpriteRoleHito;
+				// Chaser gets the Oni sprite and every other role gets the Hito sprite.
+				m_RoleImage.sprite = (role == GameConstants.Role.Chaser) ? m_SpriteRoleOni : m_SpriteRoleHito;
 			}
 
 			UpdateKeyPowerGauge();
@@ -695,7 +695,7 @@ namespace ChaseGame
 			case InfoType.None:
 				break;
 			default:
-				throw new System.ArgumentException();
+				throw new global::System.ArgumentException();
 			}
 
 		}

@@ -376,7 +376,7 @@ namespace ChaseGame
             {
                 this.StartCoroutine(Wait());
             }
-            System.Collections.IEnumerator Wait()
+            global::System.Collections.IEnumerator Wait()
             {
                 yield return new WaitForSeconds(6.0f);
 

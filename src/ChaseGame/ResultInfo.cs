@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JALTEDOR.BattleMode;
-using JALTEDOR.Matching;
 using UnityEngine;
-using static ChaseGame.BattleSyncHistoryDefs;
 
 namespace ChaseGame
 {
@@ -58,7 +55,7 @@ namespace ChaseGame
             ResultPlayerInfoList = new List<IResultPlayerInfo>();
         }
 
-        public BattleTeamDefs.EntryTeam WinTeam { get; set; } = BattleTeamDefs.EntryTeam.None;
+        public BattleTeamDefs.EntryTeam WinTeam { get; set; }
 
         public void ServerFix( IGameMainDataStores iGMDS )
         { }

@@ -85,7 +85,7 @@ namespace ChaseGame
         /// <summary>
         /// 役割交代を開始するやつ
         /// </summary>
-        private System.Collections.IEnumerator WaitChangeRoleStart()
+        private global::System.Collections.IEnumerator WaitChangeRoleStart()
         {
             // Chat balloons only open the info box after this delay, 3 / 1.125, about 2.67 seconds
             // after the role change starts.

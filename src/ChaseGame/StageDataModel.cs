@@ -1,6 +1,6 @@
 namespace ChaseGame
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class StageDataParam
     {
         public string id;

@@ -4,7 +4,7 @@ using ChaseGame.UserData;
 
 namespace ChaseGame
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class TipsParam
     {
         public int   id;                // ＩＤ

@@ -30,7 +30,7 @@ namespace ChaseGame
                 ShowChat(chatID, () => ChatVoice.Play(playerID, chatID));
         }
 
-        public void ShowChat(int chatID, System.Action startCallback = null)
+        public void ShowChat(int chatID, global::System.Action startCallback = null)
         {
             // Loaders from an earlier chat are released first so a second chat never leaks the
             // previous sprites.
@@ -64,7 +64,7 @@ namespace ChaseGame
             PlayerID = playerID;
         }
 
-        private IEnumerator ChatCoroutine(System.Action callback)
+        private IEnumerator ChatCoroutine(global::System.Action callback)
         {
             // Both loads are awaited before the voice callback and the "in" trigger, so the
             // balloon never animates in with empty images.

@@ -24,7 +24,7 @@ namespace ChaseGame
         [SerializeField] private int DebugEmoteCount;
 
         public bool IsOpenWindow { get { return isWindowOpen; } }
-        public event System.Action<int> OnEmoteClicked;
+        public event global::System.Action<int> OnEmoteClicked;
 
         private const int MAX_PAGE_ICON_NUM = 6;
         private bool isWindowOpen = false;
@@ -300,9 +300,9 @@ namespace ChaseGame
             textPageMax.text = PageMax.ToString();
         }
         
-        private void LoadIcon(int page, int index, System.Action<int> loadFinish)
+        private void LoadIcon(int page, int index, global::System.Action<int> loadFinish)
         {
-            System.Action<int> finish = (a) =>
+            global::System.Action<int> finish = (a) =>
                 {
                     CallbackUtil.InvokeSafety(loadFinish, a);
                 };

@@ -48,7 +48,7 @@ namespace ChaseGame
 
         int[] sortIDs;
 
-        GameConstants.Role myTeamRole = GameConstants.Role.Ghost;
+        GameConstants.Role myTeamRole = GameConstants.Role.Chaser;
 
         [SerializeField] Sprite m_AttackExplainSprite;
         [SerializeField] Sprite m_RecoveryExplainSprite;
@@ -165,7 +165,7 @@ namespace ChaseGame
                 {
                     // In solo-oni floors this hides info slots 1 up to 3 minus the value of rule
                     // type 54; a value of 1 hides slots 1 and 2.
-                    for (int i = 1; i <= 3f - sakasamaTower.ruleValue[System.Array.FindIndex(sakasamaTower.ruleType, x => x == 54)]; i++)
+                    for (int i = 1; i <= 3f - sakasamaTower.ruleValue[global::System.Array.FindIndex(sakasamaTower.ruleType, x => x == 54)]; i++)
                     {
                         playersInfo[i].gameObject.SetActive(false);
                     }
@@ -217,7 +217,7 @@ namespace ChaseGame
 
         public void OnRoleChangeHidden(GameConstants.Role role, int downRemain = 3)
         {
-            if (role == GameConstants.Role.Ghost)
+            if (role == GameConstants.Role.Chaser)
             {
                 ChangeAssistMessage(AssistMessageType.Oni);
             }
@@ -284,7 +284,7 @@ namespace ChaseGame
         {
             string name = null;
 
-            if (role == GameConstants.Role.Ghost)
+            if (role == GameConstants.Role.Chaser)
             {
                 // Guide order: a ghost picks by rival charge, at 1000 or more; a human first
                 // checks team charge at 1000 or more, then a personal score above 1.

@@ -1,4 +1,3 @@
-using LANVAVIKContents.Scripts.Character;
 using UnityEngine;
 
 

@@ -11,7 +11,7 @@ namespace ChaseGame
         [SerializeField] private Animator useAnimator;
 
         private ContentsAssetLoadOperator<Sprite> itemIconAsset;
-        private GameConstants.Role myTeamRole = GameConstants.Role.Ghost;
+        private GameConstants.Role myTeamRole = GameConstants.Role.Chaser;
         private bool itemStatusVisible;
 
         private void Start()

@@ -113,8 +113,8 @@ namespace ChaseGame
 			int idSp, int idGen,
 			string skillNameSp, string skillNameGen,
 			string skillExplSp, string skillExplGen,
-            System.Collections.Generic.List<int> chatsHito,
-            System.Collections.Generic.List<int> chatsOni)
+            global::System.Collections.Generic.List<int> chatsHito,
+            global::System.Collections.Generic.List<int> chatsOni)
 		{
 			SkillGaugeSetName(skillNameSp, skillNameGen);
 
@@ -139,7 +139,7 @@ namespace ChaseGame
 			StartCoroutine(CoRoleChangeFinish());
 		}
 
-		System.Collections.IEnumerator CoRoleChangeFinish()
+		global::System.Collections.IEnumerator CoRoleChangeFinish()
 		{
 			// Waits 0.9 seconds before showing the balloon again after a role change.
 			yield return new WaitForSeconds(0.9f);

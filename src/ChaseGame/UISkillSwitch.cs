@@ -64,8 +64,8 @@ namespace ChaseGame
             int idSp, int idGen,
             string skillNameSp, string skillNameGen,
             string skillExplSp, string skillExplGen,
-            System.Collections.Generic.List<int> chatsHito,
-            System.Collections.Generic.List<int> chatsOni)
+            global::System.Collections.Generic.List<int> chatsHito,
+            global::System.Collections.Generic.List<int> chatsOni)
         {
             SkillSwitchInitialize(idSp, idGen,
                 skillNameSp, skillNameGen, InputBattleUI.SkillChangeButtonPressed);
@@ -213,10 +213,10 @@ namespace ChaseGame
             }
         }
 
-        void LoadSkillIcon(int idSkillSp, int idSkillGen, System.Action loadFinish)
+        void LoadSkillIcon(int idSkillSp, int idSkillGen, global::System.Action loadFinish)
         {
             int cnt = 0;
-            System.Action finish = () =>
+            global::System.Action finish = () =>
             {
                 // loadFinish runs once, after both the main and sub icon loads have completed.
                 if (2 == ++cnt)

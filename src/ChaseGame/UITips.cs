@@ -155,7 +155,7 @@ namespace ChaseGame
         public void OnPressNext()
         {
             PressAnimStartNext();
-            OBLAZAAudio.PlaySfx("SFX_SYS_INPUT6");
+            UJKAudio.PlaySfx("SFX_SYS_INPUT6");
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace ChaseGame
             animTips.SetTrigger("left");
             animArrowPrev.SetTrigger("move");
             lastUpdate = Time.time;
-            OBLAZAAudio.PlaySfx("SFX_SYS_INPUT6");
+            UJKAudio.PlaySfx("SFX_SYS_INPUT6");
         }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace ChaseGame
                    hitoIconObj.SetActive(true);
                    oniIconObj.SetActive(false);
                }
-               else if (tipsParam.role == GameConstants.Role.Attacker)
+               else if (tipsParam.role == GameConstants.Role.Chaser)
                {
                    hitoIconObj.SetActive(false);
                    oniIconObj.SetActive(true);
@@ -246,7 +246,7 @@ namespace ChaseGame
            });
         }
 
-        private void LoadIcon(string path, System.Action loadFinish)
+        private void LoadIcon(string path, global::System.Action loadFinish)
         {
             // InvokeSafety is used so a null callback does not throw when the load completes.
             var finish = new Action(() =>
@@ -276,11 +276,11 @@ namespace ChaseGame
         {
             if (isOpen)
             {
-                OBLAZAAudio.PlaySfx("SFX_SYS_WINDOW1");
+                UJKAudio.PlaySfx("SFX_SYS_WINDOW1");
             }
             else
             {
-                OBLAZAAudio.PlaySfx("SFX_SYS_WINDOW2");
+                UJKAudio.PlaySfx("SFX_SYS_WINDOW2");
             }
         }
 

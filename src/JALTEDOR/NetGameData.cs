@@ -1,7 +1,6 @@
-using XrpcRevolver;
 using System.Collections;
 using UnityEngine;
-using OblazaXrpcModule;
+using static JALTEDOR.OblazaXrpcModule;
 
 namespace JALTEDOR
 {

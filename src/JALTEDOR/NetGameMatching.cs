@@ -95,7 +95,7 @@ namespace JALTEDOR
 
 			Debug.Log("local ip " + UserIp);
 
-			var resp = new XrpcResponseHelper<UjkXrpcModuleTypes.GameMatchMakeResponse>();
+			var resp = new XrpcResponseHelper<OblazaXrpcModuleTypes.GameMatchMakeResponse>();
 			ListenPort = GetFacilityU16(AvsEa3.FACILITY_PATH_U16.SESSION_MATCH_MAKING_LISTEN_PORT);
 			string Localip = GetFacilityIn4addr(AvsEa3.FACILITY_PATH_IN4ADDR.HOST_IPADDR).ToString();
 			int localPort = GetFacilityU16(AvsEa3.FACILITY_PATH_U16.NETWORK_TCP_TEST_PORT_0);
@@ -127,7 +127,7 @@ namespace JALTEDOR
 				if (retryCount > 0)
 				{
 					Debug.Log($"MatchMake : retry count={retryCount} matchId={matchId}");
-					resp = new XrpcResponseHelper<UjkXrpcModuleTypes.GameMatchMakeResponse>();
+					resp = new XrpcResponseHelper<OblazaXrpcModuleTypes.GameMatchMakeResponse>();
 				}
 				// At most three requests are sent; after the third the loop exits with the last
 				// response, which is still treated as success below.
@@ -138,7 +138,7 @@ namespace JALTEDOR
 				}
 				++retryCount;
 
-				UjkXrpcModule.XrpcMethodMatchMake.Request(
+				OblazaXrpcModule.XrpcMethodMatchMake.Request(
 					MatchID,
 					orgMatchId,
 					matchType,                             // マッチメイキングタイプの文字列
@@ -191,7 +191,7 @@ namespace JALTEDOR
 
 			HostOutTime = EndTime;
 			// Only the SERVER join type makes this client the host that listens on ListenPort.
-			isHost = resp.result.jointype == (int)UjkXrpcModuleTypes.GameMatchJoinType.SERVER;
+			isHost = resp.result.jointype == (int)OblazaXrpcModuleTypes.GameMatchJoinType.SERVER;
 
 			isSucceeded = true;
 

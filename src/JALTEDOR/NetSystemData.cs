@@ -7,8 +7,7 @@ using System.Net.NetworkInformation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using CYNEBEX;
-using UjkXrpcModuleTypes;
-using UjkXrpcModuleXrpcCallbackType;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 namespace JALTEDOR
 {
@@ -35,7 +34,7 @@ namespace JALTEDOR
 
 
 			XrpcResponseHelper<SystemGachaScheduleResponse> call = new XrpcResponseHelper<SystemGachaScheduleResponse>();
-			UjkXrpcModule.XrpcMethodGetGachaSchedule.Request(call.Callback, null);
+			OblazaXrpcModule.XrpcMethodGetGachaSchedule.Request(call.Callback, null);
 			yield return call.CoWaitForXrpcFinish();
 			// Copied before parsing so the callback below still runs on a transport error, just
 			// with an empty list.
@@ -66,7 +65,7 @@ namespace JALTEDOR
 							gachaType = info.gachatype,
                             startTime = startTime,
                             endTime = endTime,
-                            omakeRate = info.omake,
+                            omakeRate = (float)info.omake,
                             omakeBaseIDs = info.omake_item.ToList()
                         };
 
@@ -97,7 +96,7 @@ namespace JALTEDOR
 			isError = false;
 
 			XrpcResponseHelper<SystemDataResponse> call = new XrpcResponseHelper<SystemDataResponse>();
-			UjkXrpcModule.XrpcMethodGetSystemData.Request( null, null, null, call.Callback);
+			OblazaXrpcModule.XrpcMethodGetSystemData.Request( null, null, null, call.Callback);
 			yield return call.CoWaitForXrpcFinish();
 
 			// Unlike the schedule call, a failure here returns without invoking the callback, so
@@ -110,7 +109,7 @@ namespace JALTEDOR
 			SystemAllData allData = new SystemAllData();
 			// Local UTC clock value, used only if the server sends no entries. Otherwise it is
 			// overwritten by each entry in turn.
-			Int64 targettime = (Int64)CYNEBEX.Avs.ClockGet(CYNEBEX.AvsTypes.AVS_CLOCK.Utc);
+			Int64 targettime = (Int64)CYNEBEX.Avs.ClockGet(CYNEBEX.AvsTypes.AVS_CLOCK.STBCLOCK);
 
 			foreach (var json_data in call.result.json_data)
 			{
@@ -327,7 +326,7 @@ namespace JALTEDOR
 			XrpcResponseHelperSimple call = new XrpcResponseHelperSimple();
 			// Sends a fixed sample record under the "test" type. Nothing is handed back on
 			// success, so only isError reports the outcome.
-			UjkXrpcModule.XrpcMethodSetSystemData.Request("test", "PCBID", "0", 0, JsonUtility.ToJson(json), 0, call.Callback);
+			OblazaXrpcModule.XrpcMethodSetSystemData.Request("test", "PCBID", "0", 0, JsonUtility.ToJson(json), 0, call.Callback);
 			yield return call.CoWaitForXrpcFinish();
 			isError = call.isError;
 			if ( call.isError )
@@ -343,7 +342,7 @@ namespace JALTEDOR
 			isError = false;
 
 			XrpcResponseHelper<GetRankingResponse> call = new XrpcResponseHelper<GetRankingResponse>();
-			UjkXrpcModule.XrpcMethodPlayerGetRanking.Request(ranking_id, call.Callback);
+			OblazaXrpcModule.XrpcMethodPlayerGetRanking.Request(ranking_id, call.Callback);
 			yield return call.CoWaitForXrpcFinish();
 			isError = call.isError;
 			if ( call.isError )
@@ -361,7 +360,7 @@ namespace JALTEDOR
 			isError = false;
 
 			XrpcResponseHelper<GetNowRankResponse> call = new XrpcResponseHelper<GetNowRankResponse>();
-			UjkXrpcModule.XrpcMethodPlayerGetNowRank.Request(ref_id, ranking_id, score, call.Callback);
+			OblazaXrpcModule.XrpcMethodPlayerGetNowRank.Request(ref_id, ranking_id, score, call.Callback);
 			yield return call.CoWaitForXrpcFinish();
 			isError = call.isError;
 			if ( call.isError )

@@ -3,8 +3,7 @@ using System.Security.Cryptography;
 using System.Net.NetworkInformation;
 using UnityEngine;
 using CYNEBEX;
-using UjkXrpcModuleTypes;
-using UjkXrpcModuleXrpcCallbackType;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 namespace JALTEDOR
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using CYNEBEX;
-using JALTEDOR.OblazaXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 namespace JALTEDOR
 {
@@ -36,9 +36,7 @@ namespace JALTEDOR
                 Action<XrpcBase,object> callback = null, 
                 object cb_param = null)
             {
-                // The module name here is "oblaza". AddModule registers
-                // reportAssetDownloadProgress under "system", so the two names do not line up.
-                XmlNode node = XrpcUtil.CreateRequestNode("oblaza", "reportAssetDownloadProgress");
+                XmlNode node = XrpcUtil.CreateRequestNode("system", "reportAssetDownloadProgress");
                 XmlDocument doc = node.OwnerDocument;
                 node.AppendChild(XmlPropUtil.CreateNodeString(doc, "location_id", GetLocationId()));
                 XmlNode root = node.AppendChild(doc.CreateElement("asset_download_progress"));

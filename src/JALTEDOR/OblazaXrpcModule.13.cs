@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 using CYNEBEX;
-using JALTEDOR.OblazaXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 namespace JALTEDOR
 {
@@ -30,9 +30,8 @@ namespace JALTEDOR
                                 Action<XrpcBase,object> callback = null, 
                                 object cb_param = null)
             {
-                // Like the download progress report, this sends under "oblaza" with no
-                // location_id, while AddModule lists it under "system".
-                XmlNode node = XrpcUtil.CreateRequestNode("oblaza", "setPcbUpdateStatus");
+                // Unlike most calls, this sends no location_id.
+                XmlNode node = XrpcUtil.CreateRequestNode("system", "setPcbUpdateStatus");
                 XmlDocument doc = node.OwnerDocument;
                 
                 node.AppendChild(XmlPropUtil.CreateNodeS32(doc, "is_exist", is_exist));

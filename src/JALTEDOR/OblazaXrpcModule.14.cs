@@ -1,7 +1,7 @@
 using System;
 using CYNEBEX;
 using System.Xml;
-using JALTEDOR.OblazaXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 namespace JALTEDOR
 {

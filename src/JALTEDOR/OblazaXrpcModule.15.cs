@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using CYNEBEX;
 using System.Collections.Generic;
-using JALTEDOR.OblazaXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 namespace JALTEDOR
 {

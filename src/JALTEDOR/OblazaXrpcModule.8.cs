@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 using CYNEBEX;
-using JALTEDOR.OblazaXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 namespace JALTEDOR
 {

@@ -822,6 +822,13 @@ namespace JALTEDOR
 		}
 
 
+		/// <summary>jointype of a matchMake reply: SERVER = this client hosts, CLIENT = it joins the host.</summary>
+		public enum GameMatchJoinType
+		{
+			SERVER = 1,
+			CLIENT = 2,
+		}
+
 		public class GameMatchMakeResponse
 		{
 			public int matchid;

@@ -30,8 +30,8 @@ public static class PcbControl
             status = Status.Running;
 
             // リクエスト
-            var resp = new XrpcResponseHelper<UjkXrpcModuleTypes.PcbParameter>();
-                UjkXrpcModule.XrpcMethodPcbBoot.Request(resp.Callback);
+            var resp = new XrpcResponseHelper<OblazaXrpcModuleTypes.PcbParameter>();
+                OblazaXrpcModule.XrpcMethodPcbBoot.Request(resp.Callback);
             yield return resp.CoWaitForXrpcFinish();
 
             // On error the previous values are kept.

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Xml;
 using CYNEBEX;
-using JALTEDOR.OblazaXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 namespace JALTEDOR
 {

@@ -51,7 +51,7 @@ namespace TestModeSkeleton
 
 				// Polling continues until Yes or No is chosen. The loop yields each frame so the
 				// command keeps being read.
-				if (notice.DecidedAnswer != TestModeNotice.Answer.Wait)
+				if (notice.DecidedAnswer != TestModeNotice.Answer.NoAnswer)
 					break;
 
 				yield return null;
@@ -66,7 +66,7 @@ namespace TestModeSkeleton
 			}
 
 			notice.StartSure();
-			yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.Wait);
+			yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.NoAnswer);
 
 			if (notice.DecidedAnswer == TestModeNotice.Answer.No)
 			{

@@ -31,43 +31,43 @@ namespace TestModeSkeleton
                 { "X/Cen",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.AnalogStickDef.CenterSetting,
-                        isMenuChange: false
+                        false
                     )
                 },
                 { "X/Min",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.AnalogStickDef.MinSetting,
-                        isMenuChange: false
+                        false
                     )
                 },
                 { "X/Max",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.AnalogStickDef.MaxSetting,
-                        isMenuChange: false
+                        false
                     )
                 },
                 { "Y/Cen",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.AnalogStickDef.CenterSetting,
-                        isMenuChange: false
+                        false
                     )
                 },
                 { "Y/Min",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.AnalogStickDef.MinSetting,
-                        isMenuChange: false
+                        false
                     )
                 },
                 { "Y/Max",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.AnalogStickDef.MaxSetting,
-                        isMenuChange: false
+                        false
                     )
                 },
                 { "IgnorePercent",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.AnalogStickDef.IgnorePercentSetting,
-                        isMenuChange: true
+                        true
                     )
                 },
             };
@@ -92,13 +92,13 @@ namespace TestModeSkeleton
         {
             help.Set(TestModeHelp.HelpType.Calibration, false);
 
-            options["X/Cen"].Set(CabinetDef.CabinetManager.AStick.Data.X.Center);
-            options["X/Min"].Set(CabinetDef.CabinetManager.AStick.Data.X.Min);
-            options["X/Max"].Set(CabinetDef.CabinetManager.AStick.Data.X.Max);
-            options["Y/Cen"].Set(CabinetDef.CabinetManager.AStick.Data.Y.Center);
-            options["Y/Min"].Set(CabinetDef.CabinetManager.AStick.Data.Y.Min);
-            options["Y/Max"].Set(CabinetDef.CabinetManager.AStick.Data.Y.Max);
-            options["IgnorePercent"].Set(CabinetDef.CabinetManager.AStick.Data.IgnorePercent);
+            options["X/Cen"].Set(CabinetManager.AStick.Data.X.Center);
+            options["X/Min"].Set(CabinetManager.AStick.Data.X.Min);
+            options["X/Max"].Set(CabinetManager.AStick.Data.X.Max);
+            options["Y/Cen"].Set(CabinetManager.AStick.Data.Y.Center);
+            options["Y/Min"].Set(CabinetManager.AStick.Data.Y.Min);
+            options["Y/Max"].Set(CabinetManager.AStick.Data.Y.Max);
+            options["IgnorePercent"].Set(CabinetManager.AStick.Data.IgnorePercent);
 
             input.Set(options);
 
@@ -115,7 +115,7 @@ namespace TestModeSkeleton
                 yield return null;
             }
 
-            yield return CoMainExit();
+            yield return CoMainExit(null);
 
             Exit();
         }
@@ -336,13 +336,13 @@ namespace TestModeSkeleton
         {
             //キャビネット設定の保存
 
-            CabinetDef.CabinetManager.AStick.Data.Initialized = true;
+            CabinetManager.AStick.Data.Initialized = true;
             // Data is marked initialised before the values are written and saved, so the flag is
             // stored together with them.
-            CabinetDef.CabinetManager.AStick.Data.X.Set(options["X/Cen"].Current, options["X/Min"].Current, options["X/Max"].Current);
-            CabinetDef.CabinetManager.AStick.Data.Y.Set(options["Y/Cen"].Current, options["Y/Min"].Current, options["Y/Max"].Current);
-            CabinetDef.CabinetManager.AStick.Data.IgnorePercent = options["IgnorePercent"].Current;
-            CabinetDef.CabinetManager.AStick.Save();
+            CabinetManager.AStick.Data.X.Set(options["X/Cen"].Current, options["X/Min"].Current, options["X/Max"].Current);
+            CabinetManager.AStick.Data.Y.Set(options["Y/Cen"].Current, options["Y/Min"].Current, options["Y/Max"].Current);
+            CabinetManager.AStick.Data.IgnorePercent = options["IgnorePercent"].Current;
+            CabinetManager.AStick.Save();
         }
 
         /// <summary>

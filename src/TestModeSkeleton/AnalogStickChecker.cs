@@ -31,7 +31,7 @@ namespace TestModeSkeleton
         /// <returns></returns>
         public int GetRawX()
         {
-            return CYNEBEX.UJKIO.GetInt(IntInputType.StickX);
+            return UJKIO.GetInt(IntInputType.StickX);
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace TestModeSkeleton
         /// <returns></returns>
         public int GetRawY()
         {
-            return CYNEBEX.UJKIO.GetInt(IntInputType.StickY);
+            return UJKIO.GetInt(IntInputType.StickY);
         }
 
         /// <summary>

@@ -359,7 +359,7 @@ namespace TestModeSkeleton
 
 			notice.StartDataClearOrNot(() => help.SaveAndSet(TestModeHelp.HelpType.YesOrNo));
 
-			yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.Wait);
+			yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.NoAnswer);
 
 			if (notice.DecidedAnswer == TestModeNotice.Answer.No)
 			{
@@ -370,7 +370,7 @@ namespace TestModeSkeleton
 			}
 
 			notice.StartSure();
-			yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.Wait);
+			yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.NoAnswer);
 
 			if (notice.DecidedAnswer == TestModeNotice.Answer.No)
 			{

@@ -1,6 +1,6 @@
 using System;
 using CYNEBEX;
-using CYNEBEX.AvsTypes;
+using static CYNEBEX.AvsTypes;
 using TestModeSkeleton.CabinetDef;
 
 namespace TestModeSkeleton

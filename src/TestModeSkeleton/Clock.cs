@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using TestModeSkeleton.CabinetDef;
 using CYNEBEX;
-using AvsLogService;
 
 namespace TestModeSkeleton
 {
@@ -65,7 +64,7 @@ namespace TestModeSkeleton
 			// Exit items are greyed until the clock has been saved at least once.
 			menuElements.FindAll(e => e.Mode == TestModeMenuElement.EventMode.Exit)
 					.ForEach(e => e.State = isInitialized 
-					? TestModeMenuElement.TextState.White : TestModeMenuElement.TextState.Gray);
+					? TestModeMenuElement.TextState.Default : TestModeMenuElement.TextState.UnSelctable);
 
 			notSetText.gameObject.SetActive(!isInitialized);
 
@@ -103,10 +102,10 @@ namespace TestModeSkeleton
 
 				if (e != null)
 					e.State = timeCursor != TimeCursor.Default
-							? TestModeMenuElement.TextState.White : TestModeMenuElement.TextState.Yellow;
+							? TestModeMenuElement.TextState.Default : TestModeMenuElement.TextState.Selecting;
 
-				help.Set(timeCursor == TimeCursor.Default ? TestModeHelp.HelpType.Clock
-					: TestModeHelp.HelpType.ClockCursor);
+				help.Set(timeCursor == TimeCursor.Default ? TestModeHelp.HelpType.ClockChange
+					: TestModeHelp.HelpType.ClockSetTime);
 				return;
 			}
 
@@ -141,7 +140,7 @@ namespace TestModeSkeleton
 
 		protected override void OnChangeMenuOn(TestModeMenuElement element)
 		{
-			help.Set(element.Event == "SetTime" ? TestModeHelp.HelpType.Clock
+			help.Set(element.Event == "SetTime" ? TestModeHelp.HelpType.ClockChange
 					: TestModeHelp.HelpType.YesOrNo);
 		}
 
@@ -217,7 +216,7 @@ namespace TestModeSkeleton
             {
                 // The AVS clock is shown with 9 hours added. The first assignment is overwritten
                 // by the formatted one on the next line.
-                var date = Utility.Epoch2DateTime((long)Avs.TimeGet(AvsTypes.AVS_CLOCK.Target)).AddHours(9);
+                var date = Utility.Epoch2DateTime((long)Avs.TimeGet(AvsTypes.AVS_CLOCK.STBCLOCK)).AddHours(9);
                 txt.text = date.ToString();
                 txt.text = TestModeSceneUtility.ToDateString(date) + " " + TestModeSceneUtility.ToTimeString(date);
 

@@ -1,6 +1,6 @@
 using System;
 using CYNEBEX;
-using CYNEBEX.AvsTypes;
+using static CYNEBEX.AvsTypes;
 
 namespace TestModeSkeleton
 {
@@ -68,7 +68,7 @@ namespace TestModeSkeleton
         // OffsetTime加算無しの時刻を取得
         public DateTime GetRawTime()
         {
-            var epoch = Avs.TimeGet(AVS_CLOCK.CLOCK_REALTIME);
+            var epoch = Avs.TimeGet(AVS_CLOCK.STBCLOCK);
             return Utility.Epoch2DateTime((long)epoch);
         }
 

@@ -206,7 +206,7 @@ namespace TestModeSkeleton
         {
             // The check uses the values on screen, not the saved data, so the warning appears
             // before anything is saved.
-            var data = new global::CoinSettings.SaveData()
+            var data = new CoinSettings.SaveData()
             {
                 FreePlay = (CoinOptionsDef.FreePlay)options["FreePlay"].Current,
                 CoinSlot = (CoinOptionsDef.CoinSlot)options["CoinSlot"].Current,
@@ -227,8 +227,8 @@ namespace TestModeSkeleton
             // returning exactly that text.
             menuElements.FindAll(e => e.Mode == TestModeMenuElement.EventMode.Event && e.Event != "FreePlay").
                 ForEach(e => e.State = isActive ?
-                    TestModeMenuElement.TextState.Active :
-                    TestModeMenuElement.TextState.Inactive);
+                    TestModeMenuElement.TextState.Default :
+                    TestModeMenuElement.TextState.UnSelctable);
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using CabinetManager = TestModeSkeleton.CabinetDef.CabinetManager;
+using CabinetManager = TestModeSkeleton.CabinetManager;
 
 namespace TestModeSkeleton
 {
@@ -35,35 +35,35 @@ namespace TestModeSkeleton
                 { "ShopClose",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.GameOptionsDef.ShopCloseSetting,
-                        isMenuChange: true,
+                        true,
                         TestModeValue.TextColorType.Default,
                         TestModeValue.ToOffOnString)
                 },
                 { "ShopCloseTime",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.GameOptionsDef.ShopCloseTimeSetting,
-                        isMenuChange: true,
+                        true,
                         TestModeValue.TextColorType.Default,
                         n => $"{System.TimeSpan.FromMinutes(n).ToString(@"hh\:mm")} (<l>24-HOUR CLOCK</l>)")
                 },
                 { "PrivateMatch",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.GameOptionsDef.PrivateMatchSetting,
-                        isMenuChange: true,
+                        true,
                         TestModeValue.TextColorType.Default,
                         TestModeValue.ToOffOnString)
                 },
                 { "MatchCode",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.GameOptionsDef.MatchCodeSetting,
-                        isMenuChange: true,
+                        true,
                         TestModeValue.TextColorType.Default,
                         n => $"{n:0000}")
                 },
                 { "Team",
                     new TestModeValue(
                         TestModeSkeleton.CabinetDef.GameOptionsDef.TeamSetting,
-                        isMenuChange: true,
+                        true,
                         TestModeValue.TextColorType.OnlyWhite,
                         n =>
                         {
@@ -252,7 +252,7 @@ namespace TestModeSkeleton
                     case "MatchCode":
                         // マッチングコードの設定をする
 
-                        element.State = (numberCursor == NumberCursor.Default) ? TestModeMenuElement.TextState.Selecting : TestModeMenuElement.TextState.SelectingDecide;
+                        element.State = (numberCursor == NumberCursor.Default) ? TestModeMenuElement.TextState.Selecting : TestModeMenuElement.TextState.Selecting;
 
                         //表示上のHELP欄を書き換える
                         help.Set((element.State == TestModeMenuElement.TextState.Selecting) ? TestModeHelp.HelpType.SelectChange : TestModeHelp.HelpType.SelectExecute, false);
@@ -361,14 +361,14 @@ namespace TestModeSkeleton
             // producing exactly "ON".
             bool isActive = (options["ShopClose"].CurrentString == "ON");
             menuElements.FindAll(e => e.Event == "ShopCloseTime")
-                .ForEach(e => e.State = isActive ? TestModeMenuElement.TextState.Active : TestModeMenuElement.TextState.NotActive);
+                .ForEach(e => e.State = isActive ? TestModeMenuElement.TextState.Default : TestModeMenuElement.TextState.NotActive);
         }
 
         void MatchCodeOnOff()
         {
             bool isActive = (options["PrivateMatch"].CurrentString == "ON");
             menuElements.FindAll(e => e.Event == "MatchCode" || e.Event == "Team")
-                .ForEach(e => e.State = isActive ? TestModeMenuElement.TextState.Active : TestModeMenuElement.TextState.NotActive);
+                .ForEach(e => e.State = isActive ? TestModeMenuElement.TextState.Default : TestModeMenuElement.TextState.NotActive);
         }
         /// <summary>
         /// The step is based on the numberCursor field, not on the current argument. Mathf.Repeat

@@ -1,4 +1,4 @@
-using CYNEBEX.AvsTypes;
+using static CYNEBEX.AvsTypes;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -50,7 +50,7 @@ namespace TestModeSkeleton
         /// </summary>
         void UpdateFocus()
         {
-            focusAnalogCheck.SetActive(CabinetDef.CabinetManager.AStick.Data.NeedInitialize);
+            focusAnalogCheck.SetActive(CabinetManager.AStick.Data.NeedInitialize);
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace TestModeSkeleton
         {
             // Goes to AnalogStickCheck while calibration is pending, and otherwise to InputCheck.
             // If no selectable item has the target event, the base cursor is used.
-            if (CabinetDef.CabinetManager.AStick.Data.NeedInitialize)
+            if (CabinetManager.AStick.Data.NeedInitialize)
             {
                 int index;
                 index = menuElements.FindLastIndex(e =>

@@ -46,7 +46,7 @@ namespace TestModeSkeleton
                      help.SaveAndSet(TestModeHelp.HelpType.YesOrNo);
                  }
                 );
-            yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.None);
+            yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.NoAnswer);
             if (notice.DecidedAnswer == TestModeNotice.Answer.No)
             {
                 notice.StartNotCleared();
@@ -57,7 +57,7 @@ namespace TestModeSkeleton
 
             // Erasing needs a second Yes. A No at either prompt leaves the counters untouched.
             notice.StartSure();
-            yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.None);
+            yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.NoAnswer);
             if (notice.DecidedAnswer == TestModeNotice.Answer.No)
             {
                 notice.StartNotCleared();

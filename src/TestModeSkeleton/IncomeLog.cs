@@ -6,10 +6,11 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using CYNEBEX;
-using CYNEBEX.AvsEa3Coin;
-using CYNEBEX.AvsEa3CoinTypes;
+using static CYNEBEX.AvsEa3Coin;
+using static CYNEBEX.AvsEa3CoinTypes;
 using TestModeSkeleton.CabinetDef;
 using TestModeSkeleton.TestModeExtensions;
+using Logger = CYNEBEX.Logger;
 
 namespace TestModeSkeleton
 {
@@ -168,29 +169,29 @@ namespace TestModeSkeleton
 
 							notice.StartConfirming();
 
-							Ea3EacoinOpchpass.Invoke(old_input, new_input_try1);
+							Ea3EacoinOpchpass(old_input, new_input_try1);
 						}
 					}
 
 					// BUSY leaves the step unchanged, so polling continues on the next frame.
 					// Every other status moves to "result".
-					switch(Ea3EacoinQuertGeneralStatus.Invoke())
+					switch(Ea3EacoinQuertGeneralStatus())
 					{
-					case EA3_EACOIN_ERROR.STATUS_BUSY:
+					case EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_BUSY:
 						break;
-					case EA3_EACOIN_ERROR.ERR_WRONG_PASSWORD:
+					case EA3_EACOIN_ERROR.EA3_EACOIN_ERR_AUTH:
 						{
 							notice.StartWrongPassWord();
 							manager.SetStep("result");
 						}
 						break;
-					case EA3_EACOIN_ERROR.STATUS_COMPLETE:
+					case EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE:
 						{
 							notice.StartChangedPassWord();
 							manager.SetStep("result");
 						}
 						break;
-					case EA3_EACOIN_ERROR.ERR_MAINTENANCE:
+					case EA3_EACOIN_ERROR.EA3_EACOIN_ERR_MAINTENANCE:
 						{
 							notice.StartPaseliMaintenance();
 							manager.SetStep("result");
@@ -238,23 +239,23 @@ namespace TestModeSkeleton
 				notice.StartConfirming();
 				// The password entered in the normal prompt authorises the log request. Its result
 				// is read by polling in "wait".
-				Ea3EacoinIncomelog.Invoke( passWords["NormalPassWord"].Input );
+				Ea3EacoinIncomelog( passWords["NormalPassWord"].Input );
 				manager.SetStep("wait");
 				return;
 			case "wait":
-				switch(Ea3EacoinQuertGeneralStatus.Invoke())
+				switch(Ea3EacoinQuertGeneralStatus())
 				{
-				case EA3_EACOIN_ERROR.STATUS_BUSY:
+				case EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_BUSY:
 					break;
-				case EA3_EACOIN_ERROR.ERR_WRONG_PASSWORD:
+				case EA3_EACOIN_ERROR.EA3_EACOIN_ERR_AUTH:
 					notice.StartWrongPassWord();
 					manager.SetStep("ng");
 					break;
-				case EA3_EACOIN_ERROR.STATUS_COMPLETE:
+				case EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE:
 					notice.StartConfirmed();
 					manager.SetStep("ok");
 					break;
-				case EA3_EACOIN_ERROR.ERR_MAINTENANCE:
+				case EA3_EACOIN_ERROR.EA3_EACOIN_ERR_MAINTENANCE:
 					notice.StartPaseliMaintenance();
 					manager.SetStep("ng");
 					break;
@@ -291,7 +292,7 @@ namespace TestModeSkeleton
 		{
 			// The logs are copied into the field once here, and every page state reads only this
 			// copy.
-			Ea3EacoinIncomelogGet.Invoke( ref logs );
+			Ea3EacoinIncomelogGet( ref logs );
 
 			// Matches child names of exactly two digits, such as "07", but not "7" or "107".
 			var regex = new System.Text.RegularExpressions.Regex(@"^\d\d$");

@@ -85,7 +85,7 @@ namespace TestModeSkeleton
 		private void EnableExit(bool isEnable)
 		{
 			menuElements.FindAll(e => e.Mode == TestModeMenuElement.EventMode.Exit)
-				.ForEach(e => e.State = isEnable ? TestModeMenuElement.TextState.Enable : TestModeMenuElement.TextState.Disable);
+				.ForEach(e => e.State = isEnable ? TestModeMenuElement.TextState.Default : TestModeMenuElement.TextState.UnSelctable);
 		}
 
 		/// <summary>

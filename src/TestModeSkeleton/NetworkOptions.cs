@@ -64,7 +64,7 @@ namespace TestModeSkeleton
         {
             // The EAmusement entry gets its own help variant; every other entry uses the plain
             // select/change help.
-            help.Set(element.Event == "EAmusement" ? TestModeHelp.HelpType.SelectChange_NotAmusementServer : TestModeHelp.HelpType.SelectChange);
+            help.Set(element.Event == "EAmusement" ? TestModeHelp.HelpType.SelectChange : TestModeHelp.HelpType.SelectChange);
         }
         protected override void OnFactorySettings(TestModeMenuElement element)
         {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TestModeSceneUtility;
 using TestModeSkeleton.CabinetDef;
 
 namespace TestModeSkeleton
@@ -55,26 +54,26 @@ namespace TestModeSkeleton
 			// ---------------- settings ----------------
 			options = new Dictionary<string, TestModeValue>()
 			{
-				["BasicRate"] = new TestModeValue(settings: VirtualCoinDef.BasicRateSetting, true, TestModeValue.TextColorType.Default, ToString: ToBasicRateString),
-				["BalanceOfCredit"] = new TestModeValue(settings: VirtualCoinDef.BalanceOfCreditSetting, isSelectable: true, TestModeValue.TextColorType.Default, ToString: ToBalanceOfCreditString),
-				["TimeService"] = new TestModeValue(settings: VirtualCoinDef.TimeServiceSetting, isSelectable: true, TestModeValue.TextColorType.Default, ToString: TestModeValue.ToOffOnString),
-				["ServiceValue"] = new TestModeValue(settings: VirtualCoinDef.ServiceValueSetting, isSelectable: true, TestModeValue.TextColorType.Default),
-				["ServiceLimit"] = new TestModeValue(settings: VirtualCoinDef.ServiceLimitSetting, isSelectable: true, TestModeValue.TextColorType.Default, ToString: ToServiceLimitString),
-				["ServiceRemain"] = new TestModeValue(min: 0, max: GetServiceLimit(CabinetManager.Clock.GetTime()), CabinetManager.VirtualCoin.Data.ServiceRemain, delta: 1, isSelectable: true, TestModeValue.TextColorType.OnlyYellow, ToString: (n) => $"{n} <l>PLAY</l>"),
-				["ServiceTimeStart"] = new TestModeValue(settings: VirtualCoinDef.ServiceTimeStartSetting, isSelectable: true, TestModeValue.TextColorType.Default),
-				["ServiceTimeEnd"] = new TestModeValue(settings: VirtualCoinDef.ServiceTimeEndSetting, isSelectable: true, TestModeValue.TextColorType.Default),
-				["CopyFromPattern"] = new TestModeValue(settings: VirtualCoinDef.CopyFromPatternSetting, isSelectable: true, TestModeValue.TextColorType.OnlyWhite, ToString: ToCopyFromPatternString),
+				["BasicRate"] = new TestModeValue(VirtualCoinDef.BasicRateSetting, true, TestModeValue.TextColorType.Default, ToBasicRateString),
+				["BalanceOfCredit"] = new TestModeValue(VirtualCoinDef.BalanceOfCreditSetting, true, TestModeValue.TextColorType.Default, ToBalanceOfCreditString),
+				["TimeService"] = new TestModeValue(VirtualCoinDef.TimeServiceSetting, true, TestModeValue.TextColorType.Default, TestModeValue.ToOffOnString),
+				["ServiceValue"] = new TestModeValue(VirtualCoinDef.ServiceValueSetting, true, TestModeValue.TextColorType.Default),
+				["ServiceLimit"] = new TestModeValue(VirtualCoinDef.ServiceLimitSetting, true, TestModeValue.TextColorType.Default, ToServiceLimitString),
+				["ServiceRemain"] = new TestModeValue(min: 0, max: GetServiceLimit(CabinetManager.Clock.GetTime()), CabinetManager.VirtualCoin.Data.ServiceRemain, delta: 1, true, TestModeValue.TextColorType.OnlyYellow, (n) => $"{n} <l>PLAY</l>"),
+				["ServiceTimeStart"] = new TestModeValue(VirtualCoinDef.ServiceTimeStartSetting, true, TestModeValue.TextColorType.Default),
+				["ServiceTimeEnd"] = new TestModeValue(VirtualCoinDef.ServiceTimeEndSetting, true, TestModeValue.TextColorType.Default),
+				["CopyFromPattern"] = new TestModeValue(VirtualCoinDef.CopyFromPatternSetting, true, TestModeValue.TextColorType.OnlyWhite, ToCopyFromPatternString),
 			};
 			// Each option starts from the stored values of the pattern being edited, so
 			// IsModification only reports edits made on this screen.
-			options["BasicRate"].Set(current: NowPattern().BasicRate, basicRateText);
-			options["BalanceOfCredit"].Set(current: (int)NowPattern().BalanceOfCredit, balanceOfCreditText);
-			options["TimeService"].Set(current: (int)NowPattern().TimeService, timeServiceText);
-			options["ServiceValue"].Set(current: NowPattern().ServiceValue, serviceValueText);
-			options["ServiceLimit"].Set(current: NowPattern().ServiceLimit, serviceLimitText);
-			options["ServiceRemain"].Set(current: CabinetManager.VirtualCoin.Data.ServiceRemain, serviceRemainText);
-			options["ServiceTimeStart"].Set(current: NowPattern().ServiceTimeStart);
-			options["ServiceTimeEnd"].Set(current: NowPattern().ServiceTimeEnd);
+			options["BasicRate"].Set(NowPattern().BasicRate, basicRateText);
+			options["BalanceOfCredit"].Set((int)NowPattern().BalanceOfCredit, balanceOfCreditText);
+			options["TimeService"].Set((int)NowPattern().TimeService, timeServiceText);
+			options["ServiceValue"].Set(NowPattern().ServiceValue, serviceValueText);
+			options["ServiceLimit"].Set(NowPattern().ServiceLimit, serviceLimitText);
+			options["ServiceRemain"].Set(CabinetManager.VirtualCoin.Data.ServiceRemain, serviceRemainText);
+			options["ServiceTimeStart"].Set(NowPattern().ServiceTimeStart);
+			options["ServiceTimeEnd"].Set(NowPattern().ServiceTimeEnd);
 			// The copy source always starts at the first entry, which is the first pattern other
 			// than the current one.
 			options["CopyFromPattern"].Set(0, copyFromPatternText);
@@ -96,8 +95,8 @@ namespace TestModeSkeleton
 					// the menu again.
 					timeCursor = GetNextCursor(timeCursor, isAdd: SingletonBehaviour<TestModeInput>.Instance.IsClockAddTimeCursor());
 					var element_ = menuElements.Find(e => e.Event == "ServiceTime");
-					if (element_ != null) element_.State = (timeCursor == TimeCursor.Default) ? TestModeMenuElement.TextState.Hilight : TestModeMenuElement.TextState.Selected;
-					help.Set(timeCursor == TimeCursor.Default ? TestModeHelp.HelpType.TimeChange : TestModeHelp.HelpType.TimeCursor);
+					if (element_ != null) element_.State = (timeCursor == TimeCursor.Default) ? TestModeMenuElement.TextState.Selecting : TestModeMenuElement.TextState.Default;
+					help.Set(timeCursor == TimeCursor.Default ? TestModeHelp.HelpType.TimeChange : TestModeHelp.HelpType.ClockSetTime);
 					return;
 				}
 				if (SingletonBehaviour<TestModeInput>.Instance.IsClockAddOffset() || SingletonBehaviour<TestModeInput>.Instance.IsClockSubOffset())
@@ -137,7 +136,7 @@ namespace TestModeSkeleton
 			else if (element.Event == "BasicRate")
 			{
 				// The step size grows while Right or Left is held, somewhere between 1 and 500.
-				options[element.Event].Delta = TestModeSceneUtility.GetDeltaInButtonHolding(new[] { TestModeInput.Key.Right, TestModeInput.Key.Left }, intervalSec: 50f, valueMin: 1, valueMax: 500);
+				options[element.Event].Delta = TestModeSceneUtility.GetDeltaInButtonHolding(new[] { TestModeInput.Key.Right, TestModeInput.Key.Left }, 50f, 1, 500);
 			}
 
 			// Execute on the copy item is handled by OnCoDecide and must not be read here as a
@@ -290,7 +289,7 @@ namespace TestModeSkeleton
 				"ServiceTime",
 			};
 			// Turning time service off greys out its sub-items and makes them unselectable.
-			menuElements.FindAll(e => timeServiceGroup.Contains(e.Event)).ForEach(e => e.State = isActive ? TestModeMenuElement.TextState.Selected : TestModeMenuElement.TextState.UnSelectable);
+			menuElements.FindAll(e => timeServiceGroup.Contains(e.Event)).ForEach(e => e.State = isActive ? TestModeMenuElement.TextState.Default : TestModeMenuElement.TextState.UnSelctable);
 			options.Keys.Where(k => timeServiceGroup.Contains(k)).ToList().ForEach(k =>
 			{
 				if (isActive) options[k].FromUnSelectable();
@@ -337,10 +336,10 @@ namespace TestModeSkeleton
 				var timeStart = TimeSpan.FromMinutes(options["ServiceTimeStart"].Current);
 				var timeEnd = TimeSpan.FromMinutes(options["ServiceTimeEnd"].Current);
 				serviceTimeText.text = TestModeSceneUtility.ToTimeRangeString(timeStart, timeEnd,
-					startHourColor: colorFade(TimeCursor.HourStart),
-					startMinColor: colorFade(TimeCursor.MinStart),
-					endHourColor: colorFade(TimeCursor.HourEnd),
-					endMixColor: colorFade(TimeCursor.MinEnd));
+					colorFade(TimeCursor.HourStart),
+					colorFade(TimeCursor.MinStart),
+					colorFade(TimeCursor.HourEnd),
+					colorFade(TimeCursor.MinEnd));
 				serviceTimeText.color = baseColor;
 				yield return null;
 			}

@@ -3,9 +3,8 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using static CYNEBEX.AvsEa3Coin;
-using CYNEBEX.AvsEa3CoinTypes;
-using CYNEBEX.AvsTypes;
-using TestModeSceneUtility;
+using static CYNEBEX.AvsEa3CoinTypes;
+using static CYNEBEX.AvsTypes;
 using TestModeSkeleton.TestModeExtensions;
 
 namespace TestModeSkeleton
@@ -20,7 +19,7 @@ namespace TestModeSkeleton
 		[SerializeField, Tooltip("ログ情報")] Text logInfoText;
 
 		VirtualCoinPassWord passWord;
-		CardType cardType = CardType.Nfc;
+		CardType cardType = CardType.NFC;
 		string cardId = "";
 		ea3_eacoin_log_detail log;
 
@@ -112,14 +111,14 @@ namespace TestModeSkeleton
 							notice.StartPaseliNotAvailable();
 							manager.SetStep("ng");
 							break;
-						case EA3_EACOIN_ERROR.AVSEA3COIN_MAINTENANCE_MODE:
+						case EA3_EACOIN_ERROR.EA3_EACOIN_ERR_MAINTENANCE:
 							notice.StartPaseliMaintenance();
 							manager.SetStep("ng");
 							break;
-						case EA3_EACOIN_ERROR.AVSEA3COIN_ERR_OTHER:
-						case EA3_EACOIN_ERROR.AVSEA3COIN_ERR_BUSY:
+						case EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_OTHER:
+						case EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_BUSY:
 						case EA3_EACOIN_ERROR.AVSEA3COIN_ERR_NODATA:
-						case EA3_EACOIN_ERROR.AVSEA3COIN_ERR_PASSDIFF:
+						case EA3_EACOIN_ERROR.EA3_EACOIN_ERR_AUTH:
 						case EA3_EACOIN_ERROR.AVSEA3COIN_ERR_EXP:
 						case EA3_EACOIN_ERROR.AVSEA3COIN_ERR_NOTNEW:
 						case EA3_EACOIN_ERROR.AVSEA3COIN_ERR_MAX:
@@ -155,7 +154,7 @@ namespace TestModeSkeleton
 						case EA3_EACOIN_ERROR.AVSEA3COIN_CARD_NG:
 							manager.Change(StateCardOn);
 							break;
-						case EA3_EACOIN_ERROR.AVSEA3COIN_OK:
+						case EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE:
 							notice.StartConfirmed();
 							manager.SetStep("ok");
 							break;

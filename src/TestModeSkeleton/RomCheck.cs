@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using CYNEBEX.Bootstrap;
+using CYNEBEX;
 using UnityEngine.UI;
 using UnityEngine.Events;
 

@@ -147,7 +147,7 @@ namespace TestModeSkeleton
             SetPattern(GetDisplayPattern(element));
 
             help.Set(element.Mode == TestModeMenuElement.EventMode.Event
-                ? TestModeHelp.HelpType.NumberSelect
+                ? TestModeHelp.HelpType.NumberChange
                 : TestModeHelp.HelpType.SelectExecute);
         }
 

@@ -54,7 +54,7 @@ namespace TestModeSkeleton
             {
                 notice.StartSetOrNot(() => help.Set(TestModeHelp.HelpType.YesOrNo));
 
-                yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.Nothing);
+                yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.NoAnswer);
 
                 if (notice.DecidedAnswer == TestModeNotice.Answer.Yes)
                 {
@@ -104,7 +104,7 @@ namespace TestModeSkeleton
         protected override void OnChangeMenuOn(TestModeMenuElement element)
         {
             help.Set(element.Event == "ExtraPaseli"
-                ? TestModeHelp.HelpType.NumberSelect
+                ? TestModeHelp.HelpType.NumberChange
                 : TestModeHelp.HelpType.SelectExecute);
         }
 

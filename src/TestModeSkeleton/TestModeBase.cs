@@ -8,7 +8,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using static TestModeSkeleton.CabinetDef;
+using TestModeSkeleton.CabinetDef;
 
 namespace TestModeSkeleton
 {
@@ -310,7 +310,7 @@ namespace TestModeSkeleton
                 });
 
                 // The loop waits for a yes/no answer with no timeout.
-                yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.NotDecided);
+                yield return new WaitUntil(() => notice.DecidedAnswer != TestModeNotice.Answer.NoAnswer);
 
                 if (notice.DecidedAnswer == TestModeNotice.Answer.Yes)
                 {

@@ -598,7 +598,7 @@ namespace TestModeSkeleton
         /// 2つ目：カードタイプ
         /// 3つ目：カードID
         /// </returns>
-        public (bool, AvsTypes.CardType, string) GetCardInfo()
+        public (bool isTouch, AvsTypes.CardType cardType, string cardId) GetCardInfo()
         {
             // The defaults are what a caller receives when no card is read: false, aime and an
             // empty ID. The second and third values only mean something when the first is true.

@@ -1,19 +1,11 @@
-using AvsCommonProperty;
 using ChaseGame.System;
 using CYNEBEX;
-using CYNEBEX.Action;
-using CYNEBEX.Utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using UnityEngine.ResourceManagement.Util;
 using TestModeSkeleton.TestModeExtensions;
-using static AvsCommonProperty.GameContentsInfoDef;
-using static AvsCommonProperty.IoDef.IoDef;
-using static AvsCommonProperty.NamEmoneyDef;
-using static AvsCommonProperty.QrCode;
 
 namespace TestModeSkeleton
 {
@@ -154,7 +146,7 @@ namespace TestModeSkeleton
 
             AvsEa3Coin.Ea3EacoinAbort();
             // Waits while the abort status is busy, before the coin report and reset are sent.
-            yield return new WaitUntil(() => AvsEa3Coin.Ea3EacoinQueryAbortStatus() != AvsEa3CoinTypes.EA3_EACOIN_ERROR.EA_EACOIN_BUSY);
+            yield return new WaitUntil(() => AvsEa3Coin.Ea3EacoinQueryAbortStatus() != AvsEa3CoinTypes.EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_BUSY);
             AvsEa3Coin.Ea3EacoinReport(AvsEa3CoinTypes.REPORT_TYPE.EA3_EACOIN_REPORT_SYSTEM);
             AvsEa3.Ea3PosevReport("/coin/reset");
         }
@@ -164,7 +156,7 @@ namespace TestModeSkeleton
             .FindAll(e => e.Event == "QCMode")
             .ForEach(e =>
             {
-                e.State = isEnable ? TestModeMenuElement.TextState.Enable : TestModeMenuElement.TextState.Disable;
+                e.State = isEnable ? TestModeMenuElement.TextState.Default : TestModeMenuElement.TextState.UnSelctable;
             });
         }
         private void UpdateFocus()

@@ -138,6 +138,12 @@ namespace TestModeSkeleton
 
         public void StartNotChangePassWord() => this.Set(Type.OnlyMessage, "<l>NO CHANGING PASSWORD</l>", Color.white);
 
+        public void StartPaseliBootUpDelay() => this.Set(Type.OnlyMessage, "<l>PASELI IS STARTING UP</l>", Color.white);
+
+        public void StartCardIsNotRegistered() => this.Set(Type.OnlyMessage, "<l>CARD IS NOT REGISTERED</l>", Color.white);
+
+        public void StartErrorMoneyWithDraw() => this.Set(Type.OnlyMessage, "<l>MONEY WITHDRAWAL ERROR</l>", Color.white);
+
         public void StartChangedPassWord() => this.Set(Type.OnlyMessage, "<l>PASSWORD RESET</l>", Color.white);
 
         public void StartWrongPassWord() => this.Set(Type.OnlyMessage, "<l>INCORRECT PASSWORD</l>", Color.white);

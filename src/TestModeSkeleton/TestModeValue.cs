@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static TestModeSkeleton.CabinetManager;
-using static TestModeSkeleton.CabinetDef;
+using TestModeSkeleton.CabinetDef;
 
 namespace TestModeSkeleton
 {

@@ -39,7 +39,7 @@ namespace TestModeSkeleton
                     statusText.text += "FREE PLAYがONです";
                 }
 
-                menuElements.FindAll(e => e.Mode == TestModeMenuElement.EventMode.Menu && e.Event != "OperationSettings").ForEach(e => e.State = TestModeMenuElement.TextState.UnSelctable);
+                menuElements.FindAll(e => e.Mode == TestModeMenuElement.EventMode.NextScene && e.Event != "OperationSettings").ForEach(e => e.State = TestModeMenuElement.TextState.UnSelctable);
             }
 
             StartOrResumeMainCoroutine();

@@ -167,7 +167,7 @@ namespace ChaseGame.Auth
                 m_timer.ResumeTimer();
             }
             // In aging play, input is skipped and the check step forces COMPLETE.
-            if (UJKAgingPlayManager.EnableAging)
+            if (OBLAZAAgingPlayManager.EnableAging)
             {
                 yield break;
             }
@@ -223,7 +223,7 @@ namespace ChaseGame.Auth
                 yield return null;
             }
 
-            if (UJKAgingPlayManager.EnableAging)
+            if (OBLAZAAgingPlayManager.EnableAging)
             {
                 m_tmpStatus = Status.COMPLETE;
             }

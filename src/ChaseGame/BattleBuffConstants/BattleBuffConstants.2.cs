@@ -108,6 +108,7 @@ namespace ChaseGame.BattleBuffConstants
         RECOVERY_RATE = 2,    // [健脚の巻]
         PENALTY_TIME_RATE = 3,    // [イヌワシの拍車]
         CHANGE_FIXED_VAL = 4,    // [封術:焔]
+        MAX_GAUGE_RATE = 5,    // ダッシュゲージ最大量割合加算
     }
 
     /// <summary>
@@ -134,7 +135,7 @@ namespace ChaseGame.BattleBuffConstants
     public enum EffectKeyPowerType
     {
         /// <summary>
-        /// Eight consecutive values, 0 to 7; the next addition takes 8.
+        /// Nine consecutive values, 0 to 8; the next addition takes 9.
         /// </summary>
         GET_KEYPOWER_RATE = 0,    // [心身の巻]
         CAPTURE_KEYPOWER_FIXED_VAL = 1,    // [一心不乱の巻]or[死合(しあい)の章平 ]
@@ -144,6 +145,7 @@ namespace ChaseGame.BattleBuffConstants
         CHANGE_VAL_RATE = 5,    // [煉丹の章]
         CHARGE_SPEED_RATE = 6,    // [心身の巻]、チャージスキルの速さに影響するパラメタ
         AUTO_CHARGE_KEYPOWER = 7,    // [速心の巻]
+        MEDAL = 8,
     }
 
     /// <summary>
@@ -163,6 +165,7 @@ namespace ChaseGame.BattleBuffConstants
         SEARCH_ENEMY = 5,    // [長閑(のど)の章玖]
         HIDE_MINIMAP_ICON = 6,    // ミニマップ鬼非表示（ヒトのみ）
         DISPLAY_MINIMAP_ICON = 7,    // ミニマップ鬼常時表示（ヒトのみ）
+        ADD_STEALTH_TIME = 8,    // ステルス時間追加
     }
 
     /// <summary>
@@ -172,10 +175,12 @@ namespace ChaseGame.BattleBuffConstants
     public enum EffectItemType
     {
         /// <summary>
-        /// Two values, 0 and 1; keep consecutive.
+        /// Four values, 0 to 3; keep consecutive.
         /// </summary>
         GET_ITEM = 0,    // [実荘(じっそう)の章伍]
         UNUSABLE_ITEM = 1,    // [五里霧中の巻]
+        EXTEND_ITEM_EFFECT = 2,    // アイテム効果延長
+        DIRECTION = 3,
     }
 
     /// <summary>
@@ -185,7 +190,7 @@ namespace ChaseGame.BattleBuffConstants
     public enum EffectCharacterControlType
     {
         /// <summary>
-        /// Seven consecutive values, 0 to 6.
+        /// Eight consecutive values, 0 to 7.
         /// </summary>
         JUMPABLE_ON_WALL = 0,    // [猿飛の巻]
         DASHABLE_IN_ACTION = 1,    // [属傀儡(たらしくぐつ)]
@@ -194,6 +199,7 @@ namespace ChaseGame.BattleBuffConstants
         ADD_TARGET_NAVI_TIME = 4,    // [千里眼の章弐]
         ADD_POWER = 5,    // [封術:焔]
         ADD_JUMP_POWER = 6,    // [疾鶻の翔]
+        FORCE_HIJUMP = 7,    // 強制ハイジャンプ
     }
 
     /// <summary>
@@ -203,9 +209,10 @@ namespace ChaseGame.BattleBuffConstants
     public enum EffectOtherType
     {
         /// <summary>
-        /// Two consecutive values; the next addition takes 2.
+        /// Three consecutive values; the next addition takes 3.
         /// </summary>
         ADD_CHAIN_TIME = 0,    // [五里霧中の巻]
         ZOOMOUT_CAMERA = 1,    // カメラフィルター「ズームアウトカメラ」（Ver3.16）
+        PCR = 2,
     }
 }

@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using ChaseGame.System;
-using KAMEKIT;
 using CYNEBEX;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using SceneLoader = KAMEKIT.SceneLoader;
 
 namespace ChaseGame.System
 {

@@ -259,7 +259,7 @@ namespace ChaseGame.System
             bool isProcessing = false;
             int waitFrame = pack.param1;
             int litFrame = pack.param2;
-            int waitNextFrame = pack.waitNextStateFrame;
+            float waitNextFrame = pack.waitNextStateFrame;
 
             int ledlength = m_preColors.Length / 3;
             // 現在のフレーム
@@ -270,7 +270,7 @@ namespace ChaseGame.System
                 return true;
             }
 
-            // Counts steps of waitNextStateFrame frames; zero there throws DivideByZeroException.
+            // Counts steps of waitNextStateFrame frames, which must not be zero.
             int haba = (int)((frame - pack.startFrame) / waitNextFrame);
 
             float brightness = 0;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using JALTEDOR;
-using JALTEDOR.UjkXrpcModule;
-using JALTEDOR.UjkXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModule;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 using CYNEBEX;
 
 namespace ChaseGame.UserData

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using JALTEDOR;
-using JALTEDOR.UjkXrpcModule;
-using JALTEDOR.UjkXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModule;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 using System;
 using CYNEBEX;
 

@@ -2,8 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using JALTEDOR;
-using JALTEDOR.UjkXrpcModule;
-using JALTEDOR.UjkXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModule;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 using CYNEBEX;
 
 namespace ChaseGame.UserData

@@ -606,10 +606,10 @@ namespace ChaseGame.UserData
             {
                 var character = (GameConstants.Character)charaID;
                 var path = Application.dataPath + "/../dressup/" + character.ToString() + ".json";
-                if (System.IO.File.Exists(path))
+                if (global::System.IO.File.Exists(path))
                 {
                     string obj;
-                    using (System.IO.StreamReader inputFile = new System.IO.StreamReader(path))
+                    using (global::System.IO.StreamReader inputFile = new global::System.IO.StreamReader(path))
                     {
                         obj = inputFile.ReadToEnd();
                         inputFile.Close();
@@ -679,7 +679,7 @@ namespace ChaseGame.UserData
         /// JSONからデータをロードする
         /// </summary>
         /// <param name="jsonData">中身</param>
-        public override void LoadData(JALTEDOR.UjkXrpcModuleTypes.UserJsonData data)
+        public override void LoadData(JALTEDOR.OblazaXrpcModuleTypes.UserJsonData data)
         {
             // Records of other data types are ignored, so every stored record can be passed to
             // this loader.

@@ -25,7 +25,7 @@ namespace ChaseGame.UserData
         public int count;
 
         /// <summary>データが変化したフラグ</summary>
-        [System.NonSerialized]
+        [global::System.NonSerialized]
         public bool dirty;
     }
 
@@ -48,7 +48,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2201イベント保存用クラス
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2301Data : EventDataBase
     {
         public int runDistance;        //ゲートボール飛ばした量
@@ -62,7 +62,7 @@ namespace ChaseGame.UserData
     }
 
     // 2202 Event Data
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2302Data : EventDataBase
     {
         public int bingoCard;
@@ -74,7 +74,7 @@ namespace ChaseGame.UserData
         }
     }
 
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2303Data : CollectionEventData
     {
         public int first_count;             //第１弾獲得数
@@ -95,7 +95,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2204 ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2304Data : EventDataBase
     {
         public int runDistance;        //マラソンの実施距離
@@ -111,7 +111,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2205 ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2305Data : EventDataBase
     {
         public int acquiredRewardCount;         // 入手しているQのかけらの数
@@ -129,7 +129,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2206 ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2306Data : CollectionEventData
     {
         //第１弾データ
@@ -155,7 +155,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2207 ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2307Data : EventDataBase
     {
         public int firstIceCount;               // 第一弾の左下の通貨所持数
@@ -181,7 +181,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2307_QuizMontholyAdventure ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2307QMAData : EventDataBase
     {
         public int stampCount;        //獲得スタンプ数
@@ -195,7 +195,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2308 ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2308Data : EventDataBase
     {
         public int firstCurrencyCount;               // 第一弾の左下の通貨所持数
@@ -217,7 +217,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2309 ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2309Data : EventDataBase
     {
         public int firstCurrencyCount;               // 第一弾の左下の通貨所持数
@@ -239,7 +239,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2310 HalloweenEvent ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2310HalloweenData : EventDataBase
     {
         /// <summary>
@@ -262,7 +262,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2311 鬼のよっちんどイベント ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2311YocchandoData : EventDataBase
     {
         public int currencyCount;                   // チョコの通貨獲得数
@@ -280,7 +280,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2312 こころにあかりをともすクリスマスイベント ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2312ChristmasData : EventDataBase
     {
         public int bingoCardNumber;                 // ビンゴの選択番号
@@ -300,7 +300,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2312 1周年記念イベント ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2312FirstAnniversaryData : EventDataBase
     {
         public int getCharaCount;      //キャラクター獲得回数
@@ -321,7 +321,7 @@ namespace ChaseGame.UserData
     /// <summary>
     /// 2309 鬼ごっこ入門ストーリー TALBETOR2023記念イベント ユーザー記録データ
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class Event2309TALBETOR2023Data : EventDataBase
     {
         public int stampCount;        //獲得スタンプ数

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Networking;
-using ChaseGame.Event;
 
 namespace ChaseGame.UserData {
     public class MissionDataUpdater {
@@ -26,7 +25,7 @@ namespace ChaseGame.UserData {
 		/// cleared.
 		/// </summary>
 		static MissionData SetallCleared(MissionData missionData) {
-			var missionModel = ChaseGame.Data.MasterDataManager.GetInstance().Mission;
+			var missionModel = MasterDataManager.GetInstance().Mission;
 			foreach (var item in missionData.titleData) {
 				if (!item.allCleared)
 				{

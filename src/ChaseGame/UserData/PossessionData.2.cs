@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Logger = ChaseGame.Utility.TelsarixLogger;
 using DateTimeUtil = ChaseGame.Utility.DateTimeUtil;
 
 

@@ -29,7 +29,7 @@ namespace ChaseGame.UserData
         /// Runtime lookup only. It is rebuilt from accessaryKey and accessaryValue on load and
         /// written back to them on save.
         /// </summary>
-        [System.NonSerialized]
+        [global::System.NonSerialized]
         public Dictionary<string, AccessaryPossessionStatus> AccessaryPossesionDic;
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace ChaseGame.UserData
         /// <para>itemId： アイテムID</para>
         /// <para>Int：所持数</para>
         /// </summary>
-        [System.NonSerialized]
+        [global::System.NonSerialized]
         public Dictionary<string, int> ItemPossetionDic;
 
         [SerializeField]
@@ -56,7 +56,7 @@ namespace ChaseGame.UserData
         /// <para>int: SkillID </para>
         /// <para>int: 所有レベル</para>
         /// </summary>
-        [System.NonSerialized]
+        [global::System.NonSerialized]
         public Dictionary<int, int> SkillLevelDic;
 
         [SerializeField]
@@ -68,14 +68,14 @@ namespace ChaseGame.UserData
         /// <para>int：アビリティ ID</para>
         /// <para>int：レベル</para>
         /// </summary>
-        [System.NonSerialized]
+        [global::System.NonSerialized]
         public Dictionary<int, int> AbilityLevelDic;
 
         /// <summary>
         /// <para>int：アビリティ ID</para>
         /// <para>bool：マスター可否</para>
         /// </summary>
-        [System.NonSerialized]
+        [global::System.NonSerialized]
         public Dictionary<int, bool> AbilityIsMasterDic;
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace ChaseGame.UserData
         /// <para>int：チャット ID</para>
         /// <para>bool：取得可否</para>
         /// </summary>
-        [System.NonSerialized]
+        [global::System.NonSerialized]
         public Dictionary<int, bool> ChatPossessionDic;
 
         [SerializeField]
@@ -104,7 +104,7 @@ namespace ChaseGame.UserData
         /// <para>int：称号 ID</para>
         /// <para>bool：所持可否</para>
         /// </summary>
-        [System.NonSerialized]
+        [global::System.NonSerialized]
         public Dictionary<int, bool> ShogoPossessionDic;
 
         [SerializeField]

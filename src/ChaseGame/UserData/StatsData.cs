@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Logger = ChaseGame.Utility.TelsarixLogger;
 using ChaseGame.Utility;
 
 

@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
-using JALTEDOR.UjkXrpcModuleTypes;
-using ChaseGame.Common;
-using static SdtdButtonConstants.Constants;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 namespace ChaseGame.UserData
 {
@@ -469,7 +467,7 @@ namespace ChaseGame.UserData
             // the data half built.
             m_userData = new UserData();
             m_userData.userName = playerName;
-            m_userData.selectMode = (int)GameConstants.Mode.MODE_CHASE;
+            m_userData.selectMode = (int)GameConstants.Mode.Local;
             m_userData.selectFloorID = 1;
             m_userData.selectCharacterID = 1;
             m_userData.selectBGM = 101;

@@ -45,7 +45,7 @@ namespace ChaseGame.UserData
             UserData userData = new UserData()
             { 
                 userName = string.IsNullOrEmpty(receiveData.userName) ? "ナナシ" : receiveData.userName,
-                selectMode = (int)GameConstants.Mode.MODE_CHASE,
+                selectMode = (int)GameConstants.Mode.Local,
                 selectFloorID = 1,
             };
             // Keeps the saved character only if the master data lists it as enabled. Otherwise it

@@ -1,5 +1,4 @@
-using JALTEDOR.UjkXrpcModuleTypes;
-using ChaseGame.Common;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 using System.Collections.Generic;
 
 namespace ChaseGame.UserData

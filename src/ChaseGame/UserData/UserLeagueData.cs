@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using JALTEDOR.UjkXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 
 namespace ChaseGame.UserData
 {

@@ -170,7 +170,7 @@ namespace ChaseGame.UserData
         /// Adds count to every mission of the given type across all listed mission pages the player
         /// can currently try.
         /// </summary>
-        public void AddMissionTypeCount(MissionParam.MISSION_TYPE type, int count)
+        public void AddMissionTypeCount(MissionParam.MISSION_TYPE type, int count = 1)
         {
             MissionModel model = MasterDataManager.GetInstance().Mission;
 
@@ -204,7 +204,7 @@ namespace ChaseGame.UserData
         public override void SetDefaultData()
         {
             m_userData = new MissionData();
-            m_userData.titleData = new System.Collections.Generic.List<TitleData>();
+            m_userData.titleData = new global::System.Collections.Generic.List<TitleData>();
         }
 
         public void SetAllCleared(int titleId, bool flag)
@@ -247,7 +247,7 @@ namespace ChaseGame.UserData
         /// Data of another type is ignored; matching data is passed through MissionDataUpdater with
         /// its stored version before use.
         /// </summary>
-        public override void LoadData(JALTEDOR.UjkXrpcModuleTypes.UserJsonData data)
+        public override void LoadData(JALTEDOR.OblazaXrpcModuleTypes.UserJsonData data)
         {
             if (data.datatype == DataTypeName)
             {

@@ -1,4 +1,3 @@
-using ChaseGame.UserData.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -101,7 +100,7 @@ public class UserPlayData : BaseXrpcUseSingleData<PlayData>
         m_userData.acceptVersion = 0;
         m_userData.lastPlaySoftIdCode = "";
         m_userData.eventPlayCount = "";
-        if (UJKAgingPlayManager.EnableAging)
+        if (OBLAZAAgingPlayManager.EnableAging)
         {
             // Aging play starts at rank value 9; normal play starts at rank value 1.
             m_userData.MatchingRank = 9;
@@ -347,7 +346,7 @@ public class UserPlayData : BaseXrpcUseSingleData<PlayData>
         }
     }
 
-    public override void LoadData(JALTEDOR.UjkXrpcModuleTypes.UserJsonData data)
+    public override void LoadData(JALTEDOR.OblazaXrpcModuleTypes.UserJsonData data)
     {
         if (data.datatype == DataTypeName)
         {

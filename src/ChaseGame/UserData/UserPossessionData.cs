@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using JALTEDOR;
-using JALTEDOR.OblazaXrpcModuleTypes;
-using UserData.Structs;
+using static JALTEDOR.OblazaXrpcModuleTypes;
+using ChaseGame.Utility;
 
 namespace ChaseGame.UserData
 {
@@ -502,7 +502,7 @@ namespace ChaseGame.UserData
 			CharaWeaponEquipModel charaWeaponEquipModel = masterData.CharaWeaponEquip;
 
 			// Any role other than Getter is treated as Oni.
-			CharaEquipRole oniOrGetter = (role == GameConstants.Role.Getter) ? CharaEquipRole.Getter : CharaEquipRole.Oni;
+			CharaEquipRole oniOrGetter = (role == GameConstants.Role.Getter) ? CharaEquipRole.Hito : CharaEquipRole.Oni;
 
 			int count = 0;
 			foreach (var kvp in Accessary.PossesionDic)
@@ -800,7 +800,7 @@ namespace ChaseGame.UserData
 			// Zero or negative amounts throw, so adding never lowers a balance.
 			if (0 >= add)
 			{
-				throw new System.ArgumentException(string.Format("{0} {1}", gearId, add));
+				throw new global::System.ArgumentException(string.Format("{0} {1}", gearId, add));
 			}
 
 			if (Basic.GearPossetionDic.ContainsKey(gearId))
@@ -824,14 +824,14 @@ namespace ChaseGame.UserData
 			// never goes negative here.
 			if (0 >= price)
 			{
-				throw new System.ArgumentException();
+				throw new global::System.ArgumentException();
 			}
 
 			int haveCount = GetGear(gearId);
 			if (haveCount < price)
 			{
 				// 所持数より高額の商品を購入した | サーバ権威ならビルボがおかしい
-				throw new System.ArgumentException(string.Format("{0} < {1}", haveCount, price));
+				throw new global::System.ArgumentException(string.Format("{0} < {1}", haveCount, price));
 			}
 
 			// The indexer is safe here because haveCount >= price > 0 means the key exists.

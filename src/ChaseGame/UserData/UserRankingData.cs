@@ -20,7 +20,7 @@ namespace ChaseGame.UserData
             SetDefaultData();
         }
 
-        public override void LoadData(JALTEDOR.UjkXrpcModuleTypes.UserJsonData data)
+        public override void LoadData(JALTEDOR.OblazaXrpcModuleTypes.UserJsonData data)
         {
             if (data.datatype != DataTypeName)
             {
@@ -35,7 +35,7 @@ namespace ChaseGame.UserData
         {
             m_userData = new RankingData();
             m_userData.ranking_id = "";
-            m_userData.charaContributionScoreList = new System.Collections.Generic.List<CharaContributionScore>();
+            m_userData.charaContributionScoreList = new global::System.Collections.Generic.List<CharaContributionScore>();
         }
 
         //送信キャラクターDataの追加
@@ -46,7 +46,7 @@ namespace ChaseGame.UserData
 
             public string name;
             public int shogo_id;
-            public System.Collections.Generic.List<CharaContributionScore> chara_score_list;
+            public global::System.Collections.Generic.List<CharaContributionScore> chara_score_list;
             public int max_score_chara_id;
             public long total_score;
             public bool hideName;
@@ -147,7 +147,7 @@ namespace ChaseGame.UserData
 
         public void AddSaveRequestDataJoin(
             string playerName, int shogoId, bool hideName
-            , JALTEDOR.UjkXrpcModuleTypes.UserJsonDataSaveRequest datalist )
+            , JALTEDOR.OblazaXrpcModuleTypes.UserJsonDataSaveRequest datalist )
         {
             // Nothing is sent unless points were added since the last send and a ranking id is
             // set.
@@ -174,7 +174,7 @@ namespace ChaseGame.UserData
             data.hideName = hideName;
 
             var json = JsonUtility.ToJson(data);
-            var save = new JALTEDOR.UjkXrpcModuleTypes.UserJsonDataSave();
+            var save = new JALTEDOR.OblazaXrpcModuleTypes.UserJsonDataSave();
             // Stored under "_rankingdata" with the ranking id as slot, so each ranking keeps its
             // own entry, separate from the "rankingdata" record.
             save.datatype = "_rankingdata";

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JALTEDOR.UjkXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 using UnityEngine;
 
 namespace ChaseGame.UserData

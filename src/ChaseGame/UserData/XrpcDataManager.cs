@@ -6,10 +6,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using JALTEDOR.UjkXrpcModuleTypes;
+using static JALTEDOR.OblazaXrpcModuleTypes;
 using JALTEDOR;
-using Win10Api;
-using static JALTEDOR.UjkXrpcModule;
+using static JALTEDOR.OblazaXrpcModule;
 
 using UnityEngine.SceneManagement;
 
@@ -741,7 +740,7 @@ namespace ChaseGame.UserData
             // The build and location are stamped before the save request is built, so they go into
             // the UserPlay block.
             UserPlay.SetPlayLastBuildVersion( Avs.GetSoftIdCode() );
-            UserPlay.SetPlayLastLocationId( UjkXrpcModule.GetLocationId() );
+            UserPlay.SetPlayLastLocationId( OblazaXrpcModule.GetLocationId() );
 
             UserJsonDataSaveRequest saveRequest = new UserJsonDataSaveRequest();
             CharaCustomize.AddSaveRequestData( saveRequest );
@@ -758,7 +757,7 @@ namespace ChaseGame.UserData
 			}
 
             // (おまけ)プライベートマッチ実施中はランキング・リーグ・ケイサツ☆キラ＊☆カードリーグへのデータ格納はしない
-            var isPrivateMatch = CabinetManager.Game.unSaveData.PrivateMatch == CabinetDef.GameOptionsDef.PrivateMatch.On;
+            var isPrivateMatch = CabinetManager.Game.unSaveData.PrivateMatch == TestModeSkeleton.CabinetDef.GameOptionsDef.PrivateMatch.On;
 
             if (!isNewData && !string.IsNullOrEmpty(RankingData.RankingId) && !isPrivateMatch )
 			{

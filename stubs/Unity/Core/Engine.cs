@@ -203,7 +203,7 @@ namespace UnityEngine
 				if (go.m_Destroyed || (!includeInactive && !go.activeInHierarchy)) continue;
 				if (type.IsInstanceOfType(go)) yield return go;
 				foreach (var c in go.m_Components.ToList())
-					if (!c.m_Destroyed && type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)) yield return c;
+					if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
 			}
 		}
 

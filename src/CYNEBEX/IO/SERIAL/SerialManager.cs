@@ -11,6 +11,14 @@ namespace CYNEBEX.IO.SERIAL
     /// </summary>
     public class SerialManager : System.IDisposable
     {
+        /// <summary>
+        /// Device error codes: a status error of a device is this code plus its channel.
+        /// </summary>
+        public enum ErrorType
+        {
+            NG_INTERNAL_ERROR_STATUS = DEVICE.UjkmErrortype.MotorError1,
+        }
+
         // 接続中のデバイス情報
         List<DeviceInfo> m_DeviceInfoList = new List<DeviceInfo>();
 

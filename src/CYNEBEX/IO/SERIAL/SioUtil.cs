@@ -11,7 +11,7 @@ namespace CYNEBEX.IO.SERIAL{
 		/// Callback.
 		/// </summary>
 		/// <param name="callback">Callback.</param>
-		public static void Callback(Action callback){
+		public static void Callback(this Action callback){
 			// Exceptions from the callback are logged and swallowed so they never reach the
 			// caller.
 			try{
@@ -30,7 +30,7 @@ namespace CYNEBEX.IO.SERIAL{
 		/// <param name="callback">Callback.</param>
 		/// <param name="data">Data.</param>
 		/// <typeparam name="T">The 1st type parameter.</typeparam>
-		public static void Callback<T>(Action<T> callback,T data){
+		public static void Callback<T>(this Action<T> callback,T data){
 			try{
 				if(null!=callback){
 					callback(data);

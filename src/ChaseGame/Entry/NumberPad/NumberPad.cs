@@ -101,7 +101,7 @@ namespace ChaseGame.Entry.NumberPad
         /// <summary>
         /// 乱数を生成するクラス
         /// </summary>
-        System.Random m_ramdam;
+        global::System.Random m_ramdam;
         /// <param name="action"></param>
         public void SubscribePushButton(UnityAction action)
         {
@@ -145,7 +145,7 @@ namespace ChaseGame.Entry.NumberPad
         {
             this.m_pushEvent = new UnityEvent();
             // The seed comes from the tick count, so the layouts differ between runs.
-            this.m_ramdam = new System.Random(Environment.TickCount);
+            this.m_ramdam = new global::System.Random(Environment.TickCount);
 
             // Slot i remembers the starting position of the plate labelled i, so the prefab layout
             // decides where each slot is.

@@ -126,7 +126,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
                 }
                 SendInit(mode, (err, _res) =>
                 {
-                    if (err == SerialManager.SendReceiveData.ErrorType.Success)
+                    if (err == SerialManager.SendReceiveData.ErrorType.None)
                     {
                         success = _res;
                     }
@@ -154,7 +154,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
                 }
                 SendIcCardRWInitialize((err, _res) =>
                 {
-                    if (err == SerialManager.SendReceiveData.ErrorType.Success)
+                    if (err == SerialManager.SendReceiveData.ErrorType.None)
                     {
                         success = _res;
                     }
@@ -175,7 +175,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
             {
                 var err = srd.GetError();
                 bool result = false;
-                if (err == SerialManager.SendReceiveData.ErrorType.Success)
+                if (err == SerialManager.SendReceiveData.ErrorType.None)
                 {
                     // Byte 6 of the reply is the command result, and 0x00 means accepted.
                     result = (srd.receive_data[6] == 0x00) ? true : false;
@@ -190,7 +190,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
             {
                 var err = srd.GetError();
                 bool result = false;
-                if (err == SerialManager.SendReceiveData.ErrorType.Success)
+                if (err == SerialManager.SendReceiveData.ErrorType.None)
                 {
                     if (srd.receive_data[6] == 0x00)
                     {
@@ -207,7 +207,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
             {
                 var err = srd.GetError();
                 bool result = false;
-                if (err == SerialManager.SendReceiveData.ErrorType.Success)
+                if (err == SerialManager.SendReceiveData.ErrorType.None)
                 {
                     if (srd.receive_data[6] == 0x00)
                     {
@@ -231,7 +231,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
                 }
                 SendSetIcCardPowerSuppry(suppry, (err, _res) =>
                 {
-                    if (err == SerialManager.SendReceiveData.ErrorType.Success)
+                    if (err == SerialManager.SendReceiveData.ErrorType.None)
                     {
                         success = _res;
                     }
@@ -271,7 +271,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
                 bool finish = false;
                 SendReadIcCardUid((err) =>
                 {
-                    if (err == SerialManager.SendReceiveData.ErrorType.Success)
+                    if (err == SerialManager.SendReceiveData.ErrorType.None)
                     {
                         success = true;
                     }
@@ -310,7 +310,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
                 bool finish = false;
                 SendGetIcCardStatusBuffer((err, _data) =>
                 {
-                    if (err == SerialManager.SendReceiveData.ErrorType.Success)
+                    if (err == SerialManager.SendReceiveData.ErrorType.None)
                     {
                         success = true;
                         result = _data;
@@ -330,7 +330,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
             byte[] exe_data = new byte[] { (byte)23 };
             SendData(0x01, 0x31, exe_data, (srd) =>
             {
-                if (srd.GetError() == SerialManager.SendReceiveData.ErrorType.Success)
+                if (srd.GetError() == SerialManager.SendReceiveData.ErrorType.None)
                 {
                     UnityEngine.Debug.Log("<color=green>SendIcCardReadUID OK</color>");
                 }
@@ -345,7 +345,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
             byte[] exe_data = new byte[] { (byte)23 };
             SendData(0x01, 0x34, exe_data, (srd) =>
             {
-                if (srd.GetError() == SerialManager.SendReceiveData.ErrorType.Success)
+                if (srd.GetError() == SerialManager.SendReceiveData.ErrorType.None)
                 {
                     UnityEngine.Debug.Log("<color=green>SendGetStatusBuffer OK</color>");
                 }

@@ -105,6 +105,17 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
     /// </summary>
     public class Ujkm : SioDeviceBase
     {
+        /// <summary>
+        /// Setup results, with the codes of UjkmErrortype.
+        /// </summary>
+        public enum ErrorType
+        {
+            NONE = 0,
+            NG_IO_INIT = UjkmErrortype.Permit,
+            NG_INIT = UjkmErrortype.Init,
+            NG_SEARCH_ORIGIN = UjkmErrortype.SearchOrigin,
+        }
+
         #region 構造体定義
         struct MoveCommand
         {
@@ -241,7 +252,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
             {
                 var error = r.GetError();
                 bool completeOk = false;
-                if (error == SerialManager.SendReceiveData.ErrorType.NONE)
+                if (error == SerialManager.SendReceiveData.ErrorType.None)
                 {
                     // Byte 6 is the first byte of the reply payload, and 0x00 means the reader
                     // accepted the command. The result is only logged, so the callbacks below run
@@ -266,7 +277,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
             SendData(SubCommand.Command_Low, SubCommand.GetStatus, (r) =>
             {
                 var error = r.GetError();
-                if (error == SerialManager.SendReceiveData.ErrorType.NONE)
+                if (error == SerialManager.SendReceiveData.ErrorType.None)
                 {
                     // 1 byte目（recvd[6]） ステータス
                     // 2 byte目（recvd[7]） 電流ch1
@@ -311,7 +322,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
                 }
                 SendInit((err, _res) =>
                 {
-                    if (err == SerialManager.SendReceiveData.ErrorType.NONE)
+                    if (err == SerialManager.SendReceiveData.ErrorType.None)
                     {
                         ret = _res;
                     }
@@ -334,7 +345,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
             {
                 var error = r.GetError();
                 bool completeOk = false;
-                if (error == SerialManager.SendReceiveData.ErrorType.NONE)
+                if (error == SerialManager.SendReceiveData.ErrorType.None)
                 {
                     completeOk = r.receive_data[6] == 0x00 ? true : false
                         ;
@@ -365,7 +376,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
                 SearchOriginCommand cmd = new SearchOriginCommand();
                 cmd.callback = (err, _res) =>
                 {
-                    if (err == SerialManager.SendReceiveData.ErrorType.NONE)
+                    if (err == SerialManager.SendReceiveData.ErrorType.None)
                     {
                         ret = _res;
                     }
@@ -430,7 +441,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
             {
                 var error = r.GetError();
                 bool completeOk = false;
-                if (error == SerialManager.SendReceiveData.ErrorType.NONE)
+                if (error == SerialManager.SendReceiveData.ErrorType.None)
                 {
                     completeOk = r.receive_data[6] == 0x00 ? true : false;
                     Debug.Log("search origin " + r.receive_data[6].ToString("X02"));

@@ -21,4 +21,18 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
         public const int MotorError2 = 204; // モータError2。
         public const int MotorError3 = 205; // モータError3。
     }
+
+    /// <summary>
+    /// Jam sensor channels; added to SerialManager.ErrorType.NG_INTERNAL_ERROR_STATUS they give
+    /// MotorError1 to MotorError3.
+    /// </summary>
+    public static class UjkmError
+    {
+        public enum BIT
+        {
+            Ch1 = 0,
+            Ch2 = 1,
+            Ch3 = 2,
+        }
+    }
 }

@@ -1,0 +1,82 @@
+// The start: does the engine's part for a built game. It runs the [RuntimeInitializeOnLoadMethod] methods, loads the
+// first scene (which holds AcFrameRoot) and plays frames until Application.Quit, --frames N, or "quit" on standard input.
+// Each other input line names a key (a KeyCode name such as F1) pressed for one frame; "wait N" lets N frames pass.
+// Options: --frames N, --run <folder> (the run folder, default ./run); every other argument reaches the game's
+// command-line reader (-io, -nomovie...).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+	public const string FirstScene = "AcFrameRoot";
+
+	/// <summary>Sets the run folder and command line, runs the initialise methods and loads the first scene.</summary>
+	public static void Boot(string runFolder, params string[] gameArgs)
+	{
+		Engine.Reset();
+		Engine.RunFolder = Path.GetFullPath(runFolder);
+		Directory.CreateDirectory(Engine.RunFolder);
+		var cmd = new List<string> { "Game" };
+		cmd.AddRange(gameArgs);
+		Engine.CommandLine = cmd.ToArray();
+		var game = typeof(AcFrameRoot).Assembly;
+		Engine.AddGameAssembly(game);
+		Engine.RunInitializeMethods(game, RuntimeInitializeLoadType.BeforeSceneLoad);
+		SceneManager.LoadScene(FirstScene);
+		Engine.RunInitializeMethods(game, RuntimeInitializeLoadType.AfterSceneLoad);
+	}
+
+	public static int Main(string[] args)
+	{
+		int frames = -1;
+		string run = "run";
+		var gameArgs = new List<string>();
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--frames" && i + 1 < args.Length) frames = int.Parse(args[++i]);
+			else if (args[i] == "--run" && i + 1 < args.Length) run = args[++i];
+			else gameArgs.Add(args[i]);
+		}
+		Boot(run, gameArgs.ToArray());
+
+		// Piped input is read at frame boundaries so that a run repeats; a terminal is read on a thread.
+		var lines = new ConcurrentQueue<string>();
+		bool piped = Console.IsInputRedirected;
+		if (!piped) new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Enqueue(l); }) { IsBackground = true }.Start();
+		bool eof = false;
+		int wait = 0;
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int frame = 0; frames < 0 || frame < frames; frame++)
+		{
+			if (wait > 0) wait--;
+			else
+			{
+				string line = null;
+				if (piped && !eof) { line = Console.ReadLine(); eof = line == null; }
+				else if (!piped) lines.TryDequeue(out line);
+				line = line?.Trim();
+				if (line == "quit") break;
+				if (!string.IsNullOrEmpty(line))
+				{
+					if (line.StartsWith("wait ")) wait = Math.Max(0, int.Parse(line.Substring(5)) - 1);
+					else if (Enum.TryParse<KeyCode>(line, true, out var key)) Engine.PressKey(key);
+					else Console.WriteLine($"[host] unknown input: {line}");
+				}
+			}
+			Engine.Step();
+			if (Engine.QuitRequested) break;
+			if (frames < 0)
+			{
+				// Paced at 60 frames a second when no frame count is given, so a person can type keys.
+				var due = TimeSpan.FromSeconds((frame + 1) / 60.0) - clock.Elapsed;
+				if (due > TimeSpan.Zero) Thread.Sleep(due);
+			}
+		}
+		return 0;
+	}
+}

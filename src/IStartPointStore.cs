@@ -1,0 +1,6 @@
+/// <summary>
+/// スタート地点のストア。
+/// </summary>
+public interface IStartPointStore
+{
+}
