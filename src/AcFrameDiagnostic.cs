@@ -88,6 +88,7 @@ public class AcFrameDiagnostic : MonoBehaviour
 
             // 失敗
             var status = m_ItemList[loop].item.status;
+            Debug.Log($"diagnostic {m_ItemList[loop].item.GetType().Name} : {status}");
             if (status == AcDiagnosticStatus.Ng)
             {
                 m_TextFinalStatus.text = "FAILED";

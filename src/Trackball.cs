@@ -256,6 +256,7 @@ public class Trackball : IDisposable
                             else {
                                 var data = Marshal.PtrToStructure<NativeMethods.RAWINPUT>(s_RawData);
                                 if (data.header.dwType == NativeMethods.RIM_TYPEHID) {
+                                    data.hid.dwSizeHid = (uint)Marshal.ReadInt32(s_RawData, 24);
                                     data.hid.bRawData = new byte[data.hid.dwSizeHid];
                                     for (int i = 0; i < data.hid.dwSizeHid; i++) {
                                         // HID report bytes start after the header and the two
@@ -511,8 +512,10 @@ public class Trackball : IDisposable
         }
 
         /// <summary>
-        /// The mouse and HID bodies overlap at offset 24, which fits a header of two 32-bit fields
-        /// and two pointers on a 64-bit process.
+        /// The mouse body starts at offset 24, which fits a header of two 32-bit fields and two
+        /// pointers on a 64-bit process. The HID body also starts there in the raw data, but its
+        /// byte array can't overlap the mouse fields in a managed struct, so it sits after them
+        /// and WindowHookProc reads its size from offset 24 itself.
         /// </summary>
         [StructLayout(LayoutKind.Explicit, Pack = 8)]
         public struct RAWINPUT
@@ -521,7 +524,7 @@ public class Trackball : IDisposable
             public RAWINPUTHEADER header;
             [FieldOffset(24)]
             public RAWMOUSE mouse;
-            [FieldOffset(24)]
+            [FieldOffset(48)]
             public RAWHID hid;
         }
 
@@ -546,11 +549,19 @@ public class Trackball : IDisposable
             public UInt32 ulExtraInformation;
         }
 
-        [StructLayout(LayoutKind.Sequential, Pack = 8)]
+        /// <summary>
+        /// The array reference lies past the end of RAWMOUSE (24 bytes), since the runtime refuses a
+        /// reference that overlaps the mouse fields in the RAWINPUT union. Its marshalled byte is not
+        /// used: the report bytes are copied from offset 24 + 8 of the raw buffer.
+        /// </summary>
+        [StructLayout(LayoutKind.Explicit, Pack = 8)]
         public struct RAWHID
         {
+            [FieldOffset(0)]
             public uint dwSizeHid;
+            [FieldOffset(4)]
             public uint dwCount;
+            [FieldOffset(24)]
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
             public byte[] bRawData;
         }

@@ -13,10 +13,12 @@ namespace ChaseGame
         /// </summary>
         public static void Setup()
         {
+            JALTEDOR.OblazaXrpcModule.AddModule();
             for (int i = 1; i < Display.displays.Length; i++)
             {
                 Display.displays[i].Activate();
             }
+            UJKAudio.Instance.Initialize();
         }
     }
 }

@@ -104,7 +104,7 @@ namespace CYNEBEX
 	public static partial class AvsEa3Coin
 	{
 		static int? s_Balance;                       // null: no e-money account (unpaid)
-		static readonly HashSet<string> s_CheckedIn = new HashSet<string>();
+		static readonly Dictionary<string, string> s_CheckedIn = new Dictionary<string, string>(); // slot -> PIN given at check-in
 		static readonly Dictionary<string, int> s_Extra = new Dictionary<string, int>();
 		static EA3_EACOIN_ERROR s_Checkin = EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_FAILED;
 		static EA3_EACOIN_ERROR s_Consume = EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_FAILED;
@@ -121,12 +121,12 @@ namespace CYNEBEX
 
 		public static EA3_EACOIN_STATUS Ea3EacoinGetStatus() =>
 			Available ? EA3_EACOIN_STATUS.EA3_EACOIN_STATUS_OK : EA3_EACOIN_STATUS.EA3_EACOIN_STATUS_NOT_AVAILABLE;
-		public static bool Ea3EacoinQuerySessionIsOpen(string slot) => Available && s_CheckedIn.Contains(slot);
+		public static bool Ea3EacoinQuerySessionIsOpen(string slot) => Available && s_CheckedIn.ContainsKey(slot);
 
 		public static EA3_EACOIN_ERROR Ea3EacoinCheckin(string slot, CardType type, string uid, string password)
 		{
 			if (!Available || string.IsNullOrEmpty(uid)) { s_Checkin = EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_FAILED; return s_Checkin; }
-			s_CheckedIn.Add(slot);
+			s_CheckedIn[slot] = password;
 			s_Checkin = EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE;
 			return EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE;
 		}
@@ -137,8 +137,10 @@ namespace CYNEBEX
 			return EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE;
 		}
 		public static EA3_EACOIN_ERROR Ea3EacoinQuertReauthNeed(string slot) => EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE;
+		/// <summary>Re-authenticates the open session: the PIN must be the one given at check-in (AUTH_ERROR, -6, when not).</summary>
 		public static EA3_EACOIN_ERROR Ea3EacoinReauth(string slot, string password) =>
-			Ea3EacoinQuerySessionIsOpen(slot) ? EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE : EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_FAILED;
+			!Ea3EacoinQuerySessionIsOpen(slot) ? EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_FAILED
+			: s_CheckedIn[slot] == password ? EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE : EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_AUTH_ERROR;
 
 		/// <summary>Price of an article, from the settings file (PRICE).</summary>
 		public static int Ea3EacoinQueryPrice(string articlePath) => (int)PlatformSettings.GetLong("PRICE");

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Xml;
 
 namespace CYNEBEX
@@ -172,6 +173,11 @@ namespace CYNEBEX
                 set.UnionWith(methods);
             }
             return 0;
+        }
+        /// <summary>Test hook: forgets every module the program registered (the transport's own cardmng stays).</summary>
+        public static void ResetModules()
+        {
+            lock (s_modules) foreach (var m in s_modules.Keys.Where(k => k != "cardmng").ToList()) s_modules.Remove(m);
         }
         public static bool IsRegistered(string module, string method)
         {

@@ -35,6 +35,8 @@ namespace CYNEBEX
         public static readonly List<XmlNode> Reports = new List<XmlNode>();
         public static readonly Dictionary<string, Card> Cards = new Dictionary<string, Card>();
         public static readonly List<Match> Matches = new List<Match>();
+        /// <summary>Test hook: the next N calls of "module.method" fail with STATUS_ERROR, as a server fault would.</summary>
+        public static readonly Dictionary<string, int> FailNext = new Dictionary<string, int>();
         public static long BootId { get; private set; }
         static long s_nextId = 1;
         static int s_nextMatch = 1;
@@ -45,7 +47,7 @@ namespace CYNEBEX
             lock (Players)
             {
                 Players.Clear(); Joins.Clear(); PendingReceipts.Clear(); CheckedIn.Clear(); SystemData.Clear(); GachaSchedules.Clear();
-                Results.Clear(); Reports.Clear(); Cards.Clear(); Matches.Clear(); BootId = 0; s_nextId = 1; s_nextMatch = 1; s_random = new Random(1);
+                Results.Clear(); Reports.Clear(); FailNext.Clear(); Cards.Clear(); Matches.Clear(); BootId = 0; s_nextId = 1; s_nextMatch = 1; s_random = new Random(1);
             }
         }
 
@@ -74,7 +76,9 @@ namespace CYNEBEX
             var res = (XmlElement)doc.AppendChild(doc.CreateElement("response")).AppendChild(doc.CreateElement(module));
             lock (Players)
             {
-                try { status = Answer(module + "." + method, req, res); }
+                string call = module + "." + method;
+                if (FailNext.TryGetValue(call, out int fails) && fails > 0) { FailNext[call] = fails - 1; status = STATUS_ERROR; }
+                else try { status = Answer(call, req, res); }
                 catch (Exception e) { UnityEngine.Debug.LogWarning($"server {module}.{method}: {e.Message}"); status = STATUS_ERROR; }
             }
             res.SetAttribute("status", status.ToString(CultureInfo.InvariantCulture));

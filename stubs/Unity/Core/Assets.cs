@@ -77,6 +77,7 @@ namespace UnityEngine
 		{
 			var file = FindFile(key);
 			var name = Path.GetFileNameWithoutExtension(key);
+			if (type == typeof(Object) && file != null) type = TypeOfFile(file);
 			if (type == typeof(TextAsset))
 				return file == null ? null : new TextAsset(File.ReadAllText(file)) { name = name };
 			if (type == typeof(string))
@@ -88,12 +89,18 @@ namespace UnityEngine
 			if (typeof(Object).IsAssignableFrom(type))
 			{
 				if (type.IsAbstract) return null;
-				var asset = Engine.BlankAsset(type, name);
-				if (file != null) JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset);
-				return asset;
+				return Engine.BlankAsset(type, name, file != null ? File.ReadAllText(file) : null);
 			}
 			if (file == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
 			return JsonUtility.FromJson(File.ReadAllText(file), type);
+		}
+
+		/// <summary>The asset type of a file loaded as any Object: a .json file names it in "$type" (else a prefab), any other file is a TextAsset.</summary>
+		static Type TypeOfFile(string file)
+		{
+			if (!file.EndsWith(".json")) return typeof(TextAsset);
+			using var doc = JsonDocument.Parse(File.ReadAllText(file));
+			return doc.RootElement.TryGetProperty("$type", out var t) ? Engine.FindType(t.GetString()) ?? typeof(Object) : typeof(GameObject);
 		}
 
 		/// <summary>A prefab: a GameObject tree outside every scene, built from the file (or blank).</summary>

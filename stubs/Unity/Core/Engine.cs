@@ -483,7 +483,8 @@ namespace UnityEngine
 				foreach (var f in x.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					yield return f;
 		}
-		static bool IsEngineType(Type t) => t.Assembly == typeof(Engine).Assembly;
+		static readonly string[] s_EngineNamespaces = { "UnityEngine", "TMPro", "Cinemachine", "Unity.", "AmazingAssets", "AOT" };
+		internal static bool IsEngineType(Type t) => t.Assembly == typeof(Engine).Assembly && t.Namespace != null && s_EngineNamespaces.Any(n => t.Namespace.StartsWith(n));
 		static void CopyFields(object from, object to, Dictionary<Object, Object> map, bool all)
 		{
 			foreach (var f in Fields(from.GetType()))
@@ -535,7 +536,12 @@ namespace UnityEngine
 				var ft = f.FieldType;
 				try
 				{
-					if (ft == typeof(GameObject))
+					if (ft == typeof(string)) f.SetValue(c, "");
+					else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+					else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(ft))
+						f.SetValue(c, Activator.CreateInstance(ft, true));
+					else if (ft == typeof(GameObject))
 						f.SetValue(c, MakeChild(c, f.Name, null, depth));
 					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
 						f.SetValue(c, MakeChild(c, f.Name, ft, depth));
@@ -559,10 +565,12 @@ namespace UnityEngine
 		}
 		static bool IsUiType(Type t) => t == typeof(RectTransform) || (t.Namespace != null && (t.Namespace.StartsWith("UnityEngine.UI") || t.Namespace.StartsWith("TMPro")));
 		/// <summary>A blank asset of the asked type.</summary>
-		public static Object BlankAsset(Type t, string name)
+		public static Object BlankAsset(Type t, string name, string json = null)
 		{
-			Object o = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (Object)Activator.CreateInstance(t, true);
+			var o = (Object)Activator.CreateInstance(t, true);
 			o.name = name;
+			if (json != null) JsonUtility.FromJsonOverwrite(json, o);
+			if (o is ScriptableObject) { Call(o, "Awake"); Call(o, "OnEnable"); }
 			return o;
 		}
 	}

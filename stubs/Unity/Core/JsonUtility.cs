@@ -39,7 +39,7 @@ namespace UnityEngine
 
 		static IEnumerable<FieldInfo> SerializedFields(Type t)
 		{
-			bool engine = t.Assembly == typeof(JsonUtility).Assembly;
+			bool engine = Engine.IsEngineType(t);
 			return Engine.Fields(t).Where(f => Engine.IsSerialized(f, engine) && f.DeclaringType != typeof(Object));
 		}
 		static string JsonName(FieldInfo f) => f.Name.Contains("k__BackingField") ? f.Name.Substring(1, f.Name.IndexOf('>') - 1) : f.Name;
@@ -79,6 +79,9 @@ namespace UnityEngine
 			if (typeof(Object).IsAssignableFrom(t))
 			{
 				if (e.ValueKind == JsonValueKind.String && resolve != null) return resolve(t, e.GetString());
+				// A sub-asset written in place (a ScriptableObject held by an asset, e.g. the tables of a master set).
+				if (e.ValueKind == JsonValueKind.Object && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract)
+					return ReadObject(current ?? Engine.BlankAsset(t, t.Name), t, e, resolve);
 				return current;
 			}
 			if (t.IsArray)

@@ -130,12 +130,11 @@ namespace UnityEngine.SceneManagement
 				Engine.Register(root);
 				roots.Add(root);
 				var type = Engine.FindType(name);
+				Component c = null;
 				if (type != null && typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract)
-				{
-					var c = root.AddComponent(type);
-					Engine.FillPlaceholders(c, 3);
-				}
+					c = root.AddComponent(type);
 				roots.AddRange(AssetData.ApplyScene(name, scene, root));
+				if (c != null) Engine.FillPlaceholders(c, 3);
 			}
 			finally { Engine.Resume(); }
 			foreach (var r in roots.Distinct()) Engine.WakeTree(r);
