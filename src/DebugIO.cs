@@ -72,6 +72,11 @@ public class DebugIO : IOBehaviour
 
     public void Update()
     {
+        // Logs each mapped key as the button it stands for, so a key press can be followed in the log.
+        foreach (var pair in s_KeyMap)
+        {
+            if (Input.GetKeyDown(pair.Value)) Debug.Log($"DebugIO: {pair.Value} -> {pair.Key}");
+        }
         if (Input.GetKeyDown(KeyCode.F3))
         {
             ++m_CoinCount;
@@ -111,9 +116,10 @@ public class DebugIO : IOBehaviour
         switch (type)
         {
             case IntInputType.Coin: return m_CoinCount;
-            case IntInputType.StickX: return Axis(KeyCode.LeftArrow, KeyCode.RightArrow);
-            // The raw Y value grows downwards; the calibration turns it round.
-            case IntInputType.StickY: return Axis(KeyCode.UpArrow, KeyCode.DownArrow);
+            // Raw values as the board gives them: X grows to the left and Y upwards (see
+            // AnalogStickCalibration.GetCalibratedData).
+            case IntInputType.StickX: return Axis(KeyCode.RightArrow, KeyCode.LeftArrow);
+            case IntInputType.StickY: return Axis(KeyCode.DownArrow, KeyCode.UpArrow);
             default: return 0;
         }
     }

@@ -21,7 +21,8 @@ public class CreditTests
 		var log = new System.Collections.Generic.List<string>();
 		Engine.Output = l => { lock (log) log.Add(l); };
 		Program.Boot(folder ?? Run.NewFolder());
-		Assert.True(Engine.RunUntil(() => AcFrameRoot.sceneMode == AcSceneMode.Error && !AcFrameRoot.IsModeChanging, 900));
+		// The mode is static: wait for this boot's own switch to the error screen.
+		Assert.True(Engine.RunUntil(() => log.Has("Diagnostic -> Error") && !AcFrameRoot.IsModeChanging, 900));
 		return log;
 	}
 
@@ -69,5 +70,134 @@ public class CreditTests
 		Assert.Equal(0, Credit);
 		Assert.True(log.Has("AcPosev.Report /coin/start 1"));
 		op.Destroy();
+
+		// A card with e-money: the account the test opens holds nothing, so PASELI refuses the payment.
+		XrpcGameServer.RegisterCard(Card, RefId, Pin);
+		AvsEa3Coin.SetBalanceForTest(0);
+		var card = new CardUid(AvsTypes.CardType.FELICA, Card);
+		UJKPlaySession.Startup(card);
+		UJKPlaySession.Instance.SetEntryResult(card, true, true, RefId, RefId, false);
+		var check = BillingDialog.CreateCheckin(main, Pin, to);
+		Assert.True(Engine.RunUntil(() => check.m_CallbackOpCheckin.isFinish, 900));
+		Assert.True(check.isChekinSuccess);
+		Assert.True(UJKPlaySession.Instance.isPaseliSessionOpen);
+		check.Destroy();
+
+		op = BillingDialog.CreateBilling(main, sub, UJKConsumeType.Play, to);
+		Assert.True(Engine.RunUntil(() => op.dialog != null, 60));
+		Engine.RunFrames(3);
+		Assert.True(UJKPlaySession.Instance.isPaseliSessionOpen, "open");
+		Assert.Equal("100", op.dialog.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).First(t => t.name == "TextPaseli").text);
+		Press(KeyCode.RightArrow);  // stick right: PASELI
+		Press(KeyCode.C);
+		Assert.True(Engine.RunUntil(() => Message(op.dialog).StartsWith("ＰＡＳＥＬＩを使用できません。"), 600));
+		Assert.True(Engine.RunUntil(() => op.m_CallbackOpResult.isFinish, 600));
+		Assert.Equal(BillingResult.Result.PaseliError, op.result.result);
+		Assert.Equal(BillingType.Invalid, op.result.billingType);
+		Assert.False(UJKPlaySession.Instance.isPaseliSessionOpen);   // refused: checked out at once
+		Assert.Equal(0, UJKPlaySession.Instance.consumePaseliPrice);
+	}
+
+	[Fact]
+	public void FreePlayConsumesNoCreditAndOpensNoDialog()
+	{
+		var log = BootBehindLicence();
+		Coin(1);
+		var coin = TestModeSkeleton.CabinetManager.Coin.Data;
+		coin.FreePlay = TestModeSkeleton.CabinetDef.CoinOptionsDef.FreePlay.On;
+		try
+		{
+			var (main, sub, to) = Parents();
+			var op = BillingDialog.CreateBilling(main, sub, UJKConsumeType.Play, to);
+			Assert.True(op.m_CallbackOpResult.isFinish);   // at once, without loading the dialog
+			Assert.Null(op.dialog);
+			Assert.Equal(BillingResult.Result.Success, op.result.result);
+			Assert.Equal(1, Credit);
+			Assert.True(log.Has("AcPosev.Report /coin/sfree 1"));
+			Coin(1);
+			Assert.Equal(1, Credit);   // coins add no credit in free play
+		}
+		finally { coin.FreePlay = TestModeSkeleton.CabinetDef.CoinOptionsDef.FreePlay.Off; }
+	}
+
+	[Fact]
+	public void CreditsSurviveARestartThroughTheCreditSave()
+	{
+		var folder = Run.NewFolder();
+		BootBehindLicence(folder);
+		Coin(2);
+		Engine.RunFrames(2);
+		Assert.Equal(2, Credit);
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(folder, "dev/nvram/credit.json")));
+
+		BootBehindLicence(folder);
+		Assert.Equal(0, Credit);
+		Assert.True(Object.FindObjectOfType<UJKCreditSave>().Load());   // as BootItemCredit does at boot
+		Assert.Equal(2, Credit);
+	}
+
+	static void EnterPin(AuthDialog dialog, string pin)
+	{
+		var plates = dialog.GetComponentsInChildren<NumberPlate>(true);
+		foreach (var c in pin) { plates.First(p => p.GetLabel() == (NumberPlateLabel)(c - '0')).OnButtonPressed(); Engine.RunFrames(1); }
+	}
+
+	static AuthDialog OpenAuth(AuthDialogCreator.DialogAuthType type, RectTransform main, RectTransform sub)
+	{
+		AuthDialogCreator.Create(type, main, sub);
+		var dialog = AuthDialogCreator.AuthDialogComponent;
+		Assert.NotNull(dialog);
+		dialog.SetTimerSystem(new GameObject("AuthTimer").AddComponent<TimerSystem>());
+		Engine.RunFrames(2);
+		return dialog;
+	}
+
+	[Fact]
+	public void ThreeWrongPinsEndTheReauth()
+	{
+		BootBehindLicence();
+		XrpcGameServer.RegisterCard(Card, RefId, Pin);
+		AvsEa3Coin.SetBalanceForTest(500);
+		var card = new CardUid(AvsTypes.CardType.FELICA, Card);
+		UJKPlaySession.Startup(card);
+		UJKPlaySession.Instance.SetEntryResult(card, true, true, RefId, RefId, false);
+		var (main, sub, to) = Parents();
+		var check = BillingDialog.CreateCheckin(main, Pin, to);
+		Assert.True(Engine.RunUntil(() => check.m_CallbackOpCheckin.isFinish, 900));
+		Assert.True(check.isChekinSuccess);
+
+		// E-money re-auth: a wrong PIN is -6 and may be tried again; the third checks out and reserves game over (2).
+		UJKPlaySession.Instance.BeginBilling();
+		var auth = OpenAuth(AuthDialogCreator.DialogAuthType.AUTH_PASELI, main, sub);
+		for (int i = 0; i < 3; i++)
+		{
+			EnterPin(auth, "9999");
+			Engine.RunFrames(3);
+			Assert.Equal(-6, auth.ErrorCode);
+		}
+		Assert.True(Engine.RunUntil(() => auth.DialogStatus != AuthDialog.Status.PROCESSING, 600));
+		Assert.Equal(AuthDialog.Status.ERROR_AUTH, auth.DialogStatus);
+		Assert.True(GameOverReserve.isReserved);
+		Assert.Equal(2u, (uint)GameOverReserve.reason);
+		Assert.False(UJKPlaySession.Instance.isPaseliSessionOpen);
+		UJKPlaySession.Instance.EndBilling();
+		Object.Destroy(auth.gameObject);
+
+		// Card PIN: the server answers 116 to a wrong PIN; the third ends the dialog as an auth error, the right PIN completes it.
+		auth = OpenAuth(AuthDialogCreator.DialogAuthType.AUTH_CARD, main, sub);
+		for (int i = 0; i < 3; i++)
+		{
+			EnterPin(auth, "9999");
+			Assert.True(Engine.RunUntil(() => auth.StatusCode == 116 && auth.GetComponentInChildren<NumberPad>().GetDigitInputted == 0 || auth.DialogStatus != AuthDialog.Status.PROCESSING, 1800));
+		}
+		Assert.True(Engine.RunUntil(() => auth.DialogStatus != AuthDialog.Status.PROCESSING, 900));
+		Assert.Equal(AuthDialog.Status.ERROR_AUTH, auth.DialogStatus);
+		Object.Destroy(auth.gameObject);
+
+		auth = OpenAuth(AuthDialogCreator.DialogAuthType.AUTH_CARD, main, sub);
+		EnterPin(auth, Pin);
+		Assert.True(Engine.RunUntil(() => auth.DialogStatus != AuthDialog.Status.PROCESSING, 900));
+		Assert.Equal(AuthDialog.Status.COMPLETE, auth.DialogStatus);
+		Assert.Equal(Pin, auth.CardPass);
 	}
 }

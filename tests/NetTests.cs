@@ -15,10 +15,11 @@ public class NetTests
 	static System.Collections.Generic.List<string> Fresh(string refId = "REF0001")
 	{
 		var log = Run.Scene("NetTest");
-		// Master tables not shipped in Assets/ stand empty here (no characters, no items).
-		var set = typeof(MasterDataManager).GetField("m_MasterSet", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(MasterDataManager.LoadMasterData());
-		foreach (var f in typeof(MasterSet).GetFields())
-			if (f.GetValue(set) == null && typeof(ScriptableObject).IsAssignableFrom(f.FieldType)) f.SetValue(set, ScriptableObject.CreateInstance(f.FieldType));
+		// The player data rests on master data, another area's: its tables stand empty here (no characters, no items).
+		var set = ScriptableObject.CreateInstance<MasterSet>();
+		foreach (var f in typeof(MasterSet).GetFields().Where(f => typeof(ScriptableObject).IsAssignableFrom(f.FieldType)))
+			f.SetValue(set, ScriptableObject.CreateInstance(f.FieldType));
+		typeof(MasterDataManager).GetField("m_MasterSet", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(MasterDataManager.LoadMasterData(), set);
 		XrpcGameServer.Reset();
 		ChaseGame.GameSystemInitializer.Setup();
 		UJKPlaySession.Instance.SetEntryResult(null, false, true, refId, refId, false);
@@ -133,6 +134,7 @@ public class NetTests
 		var mgr = XrpcDataManager.Instance;
 		mgr.SetNewData();
 		Play(mgr.CoSaveAll(true));
+		Play(mgr.CoCheckIn());
 		Play(mgr.CoDrawGacha("G1", GachaType.KAISU.GOREN));
 		Assert.Equal(XrpcMethodErrorType.E_NON, mgr.GachaErrorType);
 		Assert.Equal(5, mgr.GachaDataList.Count());

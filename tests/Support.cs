@@ -20,6 +20,7 @@ static class Run
 	/// <summary>Boots as the start does and keeps the log lines.</summary>
 	public static System.Collections.Generic.List<string> Boot(params string[] args)
 	{
+		Settle();
 		var log = new System.Collections.Generic.List<string>();
 		Engine.Output = l => { lock (log) log.Add(l); };
 		Program.Boot(NewFolder(), args);
@@ -29,6 +30,7 @@ static class Run
 	/// <summary>Loads a scene behind the licence check without the start (the scene's own MonoBehaviour only).</summary>
 	public static System.Collections.Generic.List<string> Scene(string name)
 	{
+		Settle();
 		var log = new System.Collections.Generic.List<string>();
 		Engine.Output = l => { lock (log) log.Add(l); };
 		Engine.Reset();
@@ -36,6 +38,30 @@ static class Run
 		Engine.AddGameAssembly(typeof(AcFrameRoot).Assembly);
 		UnityEngine.SceneManagement.SceneManager.LoadScene(name);
 		return log;
+	}
+
+	/// <summary>Runs the finalizers of the last run's objects (some release loads) before the next run starts.</summary>
+	static void Settle()
+	{
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
+		AcError.Clear();
+		// The frame keeps its state in statics, which a new process would start without.
+		Reset(typeof(AcFrameRoot), "<sceneMode>k__BackingField", "<requestSceneMode>k__BackingField", "<prevSceneMode>k__BackingField", "<IsModeChanging>k__BackingField", "<bootFromRoot>k__BackingField");
+		Reset(typeof(AcFrameDiagnostic), "<diagnosticFinish>k__BackingField");
+		Reset(typeof(BootItemIO), "processed");
+		Reset(typeof(BootItemCredit), "processed");
+		Reset(typeof(BootItemEamusement), "s_ResumeErrored");
+		Reset(typeof(TestModeSkeleton.CabinetManager), "<IsStartup>k__BackingField", "<IsQCMode>k__BackingField");
+	}
+
+	static void Reset(Type type, params string[] fields)
+	{
+		foreach (var name in fields)
+		{
+			var f = type.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+			f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		}
 	}
 
 	public static bool Has(this System.Collections.Generic.List<string> log, string text) { lock (log) return log.Any(l => l.Contains(text)); }

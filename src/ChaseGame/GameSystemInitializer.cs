@@ -8,8 +8,8 @@ namespace ChaseGame
     public static class GameSystemInitializer
     {
         /// <summary>
-        /// Switches on every connected display after the main one, so that the sub touch screen
-        /// (SubTouchSystem) shows its window.
+        /// Registers the server modules once, switches on every connected display after the main
+        /// one (the sub touch screen of SubTouchSystem) and initialises the audio once.
         /// </summary>
         public static void Setup()
         {

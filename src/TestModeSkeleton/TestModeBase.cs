@@ -105,8 +105,9 @@ namespace TestModeSkeleton
             help = GameObject.Find("TestModeMain")?.GetComponent<TestModeHelp>();
 
             // OverPriceOnOff dereferences overPrice without a null check, so
-            // "TestModeMain/Canvas/OverPrice" must exist in the scene.
-            overPrice = GameObject.Find("TestModeMain/Canvas/OverPrice");
+            // "TestModeMain/Canvas/OverPrice" must exist in the scene. It is looked up through the
+            // menu's transform, since a page before may have hidden it.
+            overPrice = GameObject.Find("TestModeMain")?.transform.Find("Canvas/OverPrice")?.gameObject;
             OverPriceOnOff();
 
             // 入力

@@ -55,6 +55,7 @@ namespace UnityEngine
 				var cur = f.GetValue(target);
 				f.SetValue(target, ReadValue(f.FieldType, p.Value, cur, resolve));
 			}
+			(target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 			return target;
 		}
 		internal static object ReadValue(Type t, JsonElement e, object current, Func<Type, string, object> resolve)
@@ -111,6 +112,7 @@ namespace UnityEngine
 
 		static void WriteObject(StringBuilder sb, object obj, int depth)
 		{
+			(obj as ISerializationCallbackReceiver)?.OnBeforeSerialize();
 			sb.Append('{');
 			bool first = true;
 			foreach (var f in SerializedFields(obj.GetType()))

@@ -43,12 +43,13 @@ namespace UnityEngine.SceneManagement
 		static int s_NextHandle = 1;
 		static int s_Active;
 		static SceneData s_DontDestroy;
+		static SceneData s_Unloading;	// the scene that sceneUnloaded reports keeps its name during the event
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 		public static event Action<Scene> sceneUnloaded;
 		public static event Action<Scene, Scene> activeSceneChanged;
 
-		internal static SceneData Get(int handle) => handle == 0 ? null : (s_DontDestroy?.handle == handle ? s_DontDestroy : s_Scenes.FirstOrDefault(s => s.handle == handle));
+		internal static SceneData Get(int handle) => handle == 0 ? null : (s_DontDestroy?.handle == handle ? s_DontDestroy : s_Scenes.FirstOrDefault(s => s.handle == handle) ?? (s_Unloading?.handle == handle ? s_Unloading : null));
 		internal static Scene DontDestroyScene
 		{
 			get
@@ -115,11 +116,16 @@ namespace UnityEngine.SceneManagement
 		/// <summary>Loads the scene by name: its root object with the MonoBehaviour of that name, then its Assets/ data.</summary>
 		internal static Scene DoLoad(string name, LoadSceneMode mode)
 		{
+			// What was made before the first load (in BeforeSceneLoad) lands in the first scene, as in the engine.
+			var startup = mode == LoadSceneMode.Single ? s_Scenes.FirstOrDefault(s => s.name == "") : null;
+			var kept = startup != null ? Engine.RootsOf(new Scene(startup.handle)).ToList() : new List<GameObject>();
+			foreach (var g in kept) g.m_Scene = default;
 			if (mode == LoadSceneMode.Single)
 				foreach (var old in s_Scenes.ToList()) DoUnload(old);
 			var data = new SceneData { handle = s_NextHandle++, name = name, loaded = true, buildIndex = s_Scenes.Count };
 			s_Scenes.Add(data);
 			var scene = new Scene(data.handle);
+			foreach (var g in kept) g.m_Scene = scene;
 			if (mode == LoadSceneMode.Single) s_Active = data.handle;
 			Debug.Log($"Scene loaded: {name} ({mode})");
 			var roots = new List<GameObject>();
@@ -167,7 +173,9 @@ namespace UnityEngine.SceneManagement
 			d.loaded = false;
 			if (s_Active == d.handle) s_Active = s_Scenes.Count > 0 ? s_Scenes[0].handle : 0;
 			Debug.Log($"Scene unloaded: {d.name}");
-			sceneUnloaded?.Invoke(scene);
+			s_Unloading = d;
+			try { sceneUnloaded?.Invoke(scene); }
+			finally { s_Unloading = null; }
 		}
 	}
 
