@@ -65,8 +65,12 @@ public class IoTests
 	[Fact]
 	public void IoCountsAddUpPerPlayAndClear()
 	{
-		var log = Run.Boot();
-		Assert.True(Engine.RunUntil(() => IoStarted() && UJKIOCount.instance != null, 2000), "DBG " + IoStarted() + " " + (UJKIOCount.instance != null) + " " + string.Join("\n", log.Where(l => !l.Contains("FileOpen")).Take(40)));
+		// Behind the licence check, as AcFrameRoot joins them: the cabinet settings, the common prefab's counter, the IO.
+		Run.Scene("AcFrameEmpty");
+		CabinetManager.Startup();
+		new GameObject("UJKIOCount").AddComponent<UJKIOCount>();
+		UJKIO.Instance.Startup();
+		Assert.True(Engine.RunUntil(() => IoStarted() && UJKIOCount.instance != null, 60));
 		Engine.SetKey(KeyCode.RightArrow, true);
 		Engine.RunFrames(5);
 		Engine.SetKey(KeyCode.RightArrow, false);

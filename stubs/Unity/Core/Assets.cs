@@ -100,7 +100,7 @@ namespace UnityEngine
 		{
 			if (!file.EndsWith(".json")) return typeof(TextAsset);
 			using var doc = JsonDocument.Parse(File.ReadAllText(file));
-			return doc.RootElement.TryGetProperty("$type", out var t) ? Engine.FindType(t.GetString()) ?? typeof(Object) : typeof(GameObject);
+			return doc.RootElement.TryGetProperty("$type", out var t) ? Engine.FindType(t.GetString(), typeof(Object)) ?? typeof(Object) : typeof(GameObject);
 		}
 
 		/// <summary>A prefab: a GameObject tree outside every scene, built from the file (or blank).</summary>
@@ -153,7 +153,7 @@ namespace UnityEngine
 				foreach (var ce in comps.EnumerateArray())
 				{
 					var tn = ce.GetProperty("type").GetString();
-					var t = Engine.FindType(tn) ?? throw new Exception($"Assets data: no component type {tn}");
+					var t = Engine.FindType(tn, typeof(Component)) ?? throw new Exception($"Assets data: no component type {tn}");
 					var c = go.GetComponent(t);
 					if (c == null || c.GetType() != t) { c = go.AddComponent(t); created.Add(c); }
 					if (ce.TryGetProperty("enabled", out var en) && c is Behaviour b) b.enabled = en.GetBoolean();

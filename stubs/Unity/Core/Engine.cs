@@ -68,17 +68,18 @@ namespace UnityEngine
 		}
 
 		/// <summary>Finds a type of the program by its simple or full name.</summary>
-		public static Type FindType(string name)
+		public static Type FindType(string name, Type baseType = null)
 		{
 			var asms = s_GameAssemblies.Concat(AppDomain.CurrentDomain.GetAssemblies()).Distinct();
+			bool Fits(Type t) => t != null && (baseType == null || baseType.IsAssignableFrom(t));
 			foreach (var a in asms)
 			{
 				var t = a.GetType(name, false);
-				if (t != null) return t;
+				if (Fits(t)) return t;
 			}
 			foreach (var a in asms.Where(a => !a.FullName.StartsWith("System") && !a.FullName.StartsWith("Microsoft")))
 				foreach (var t in SafeTypes(a))
-					if (t.Name == name && !t.IsGenericTypeDefinition) return t;
+					if (t.Name == name && !t.IsGenericTypeDefinition && Fits(t)) return t;
 			return null;
 		}
 
@@ -149,7 +150,7 @@ namespace UnityEngine
 
 		static IEnumerable<MonoBehaviour> Live()
 		{
-			var list = s_Behaviours.Where(mb => !mb.m_Destroyed && mb.enabled && mb.gameObject.activeInHierarchy).ToList();
+			var list = s_Behaviours.Where(mb => !mb.m_Destroyed && mb.m_Awoken && mb.enabled && mb.gameObject.activeInHierarchy).ToList();
 			list.Sort((a, b) => Order(a.GetType()).CompareTo(Order(b.GetType())));
 			return list;
 		}

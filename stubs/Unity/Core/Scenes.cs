@@ -135,7 +135,7 @@ namespace UnityEngine.SceneManagement
 				var root = new GameObject(name, false) { m_Scene = scene };
 				Engine.Register(root);
 				roots.Add(root);
-				var type = Engine.FindType(name);
+				var type = Engine.FindType(name, typeof(MonoBehaviour));
 				Component c = null;
 				if (type != null && typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract)
 					c = root.AddComponent(type);
