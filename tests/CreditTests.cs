@@ -18,9 +18,7 @@ public class CreditTests
 		GameOverReserve.Clear();
 		AvsEa3Coin.SetBalanceForTest(null);
 		XrpcGameServer.Reset();
-		var log = new System.Collections.Generic.List<string>();
-		Engine.Output = l => { lock (log) log.Add(l); };
-		Program.Boot(folder ?? Run.NewFolder());
+		var log = Run.BootIn(folder ?? Run.NewFolder());
 		// The mode is static: wait for this boot's own switch to the error screen.
 		Assert.True(Engine.RunUntil(() => log.Has("Diagnostic -> Error") && !AcFrameRoot.IsModeChanging, 900));
 		return log;

@@ -18,12 +18,15 @@ static class Run
 	}
 
 	/// <summary>Boots as the start does and keeps the log lines.</summary>
-	public static System.Collections.Generic.List<string> Boot(params string[] args)
+	public static System.Collections.Generic.List<string> Boot(params string[] args) => BootIn(NewFolder(), args);
+
+	/// <summary>Boots into a given run folder (a restart keeps what the last run saved there).</summary>
+	public static System.Collections.Generic.List<string> BootIn(string folder, params string[] args)
 	{
 		Settle();
 		var log = new System.Collections.Generic.List<string>();
 		Engine.Output = l => { lock (log) log.Add(l); };
-		Program.Boot(NewFolder(), args);
+		Program.Boot(folder, args);
 		return log;
 	}
 

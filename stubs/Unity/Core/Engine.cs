@@ -192,7 +192,6 @@ namespace UnityEngine
 			try { m.Invoke(target, null); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
-		internal static void CallIfExists(Object target, string name) => Call(target, name);
 
 		// ---------- registry and life cycle ----------
 		internal static void Register(GameObject go) { if (!s_Objects.Contains(go)) s_Objects.Add(go); }
@@ -314,7 +313,7 @@ namespace UnityEngine
 		internal static IEnumerable<GameObject> RootsOf(Scene scene) => s_Objects.Where(g => !g.m_Destroyed && g.transform.parent == null && g.m_Scene.handle == scene.handle).ToList();
 
 		// ---------- coroutines ----------
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name = null)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (!owner.gameObject.activeInHierarchy)
@@ -322,20 +321,11 @@ namespace UnityEngine
 				Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { m_Owner = owner, m_Root = routine, m_Name = name ?? routine.GetType().Name };
+			var co = new Coroutine { m_Owner = owner, m_Root = routine, m_Name = routine.GetType().Name };
 			co.m_Stack.Push(routine);
 			s_Coroutines.Add(co);
 			Resume(co);
 			return co;
-		}
-		internal static IEnumerator CoInvoke(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			yield return new WaitForSeconds(time);
-			do
-			{
-				Call(owner, method);
-				if (repeat >= 0) yield return new WaitForSeconds(repeat);
-			} while (repeat >= 0);
 		}
 		internal static void StopCoroutine(MonoBehaviour owner, Coroutine co) { if (co != null) Finish(co); }
 		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -344,9 +334,8 @@ namespace UnityEngine
 		}
 		internal static void StopCoroutine(MonoBehaviour owner, string name)
 		{
-			foreach (var co in s_Coroutines.Where(c => c.m_Owner == owner && c.m_Name != null && (c.m_Name.Contains("<" + name + ">") || c.m_Name == name || (name.EndsWith(":") && c.m_Name.StartsWith(name)))).ToList()) Finish(co);
+			foreach (var co in s_Coroutines.Where(c => c.m_Owner == owner && c.m_Name != null && (c.m_Name.Contains("<" + name + ">") || c.m_Name == name)).ToList()) Finish(co);
 		}
-		internal static bool HasCoroutine(MonoBehaviour owner, string name) => s_Coroutines.Any(c => c.m_Owner == owner && c.m_Name == name);
 		internal static void StopAllCoroutines(MonoBehaviour owner)
 		{
 			foreach (var co in s_Coroutines.Where(c => c.m_Owner == owner).ToList()) Finish(co);
@@ -408,7 +397,7 @@ namespace UnityEngine
 		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
 		{
 			if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is Component comp && !(original is Transform && false))
+			if (original is Component comp)
 			{
 				var cloneGo = (GameObject)Clone(comp.gameObject, parent, position, rotation);
 				int idx = comp.gameObject.m_Components.IndexOf(comp);

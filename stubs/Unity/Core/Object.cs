@@ -258,26 +258,13 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) => Engine.StopCoroutine(this, methodName);
 		public void StopAllCoroutines() => Engine.StopAllCoroutines(this);
 
-		public void Invoke(string methodName, float time) => StartCoroutine(Engine.CoInvoke(this, methodName, time, -1f));
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => StartCoroutine(Engine.CoInvoke(this, methodName, time, repeatRate));
-		public void CancelInvoke() => Engine.StopCoroutine(this, "Invoke:");
-		public void CancelInvoke(string methodName) => Engine.StopCoroutine(this, "Invoke:" + methodName);
-		public bool IsInvoking(string methodName) => Engine.HasCoroutine(this, "Invoke:" + methodName);
-
 		public static void print(object message) => Debug.Log(message);
 	}
 
 	public partial class ScriptableObject : Object
 	{
 		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-		public static ScriptableObject CreateInstance(Type type)
-		{
-			var so = (ScriptableObject)Activator.CreateInstance(type, true);
-			so.name = type.Name;
-			Engine.CallIfExists(so, "Awake");
-			Engine.CallIfExists(so, "OnEnable");
-			return so;
-		}
+		public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Engine.BlankAsset(type, type.Name);
 	}
 
 	public sealed partial class Coroutine : YieldInstruction
