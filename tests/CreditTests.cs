@@ -16,7 +16,6 @@ public class CreditTests
 	static System.Collections.Generic.List<string> BootBehindLicence(string folder = null)
 	{
 		GameOverReserve.Clear();
-		AvsEa3Coin.SetBalanceForTest(null);
 		XrpcGameServer.Reset();
 		var log = Run.BootIn(folder ?? Run.NewFolder());
 		// The mode is static: wait for this boot's own switch to the error screen.

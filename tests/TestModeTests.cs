@@ -10,7 +10,7 @@ using Xunit;
 public class TestModeTests
 {
 	/// <summary>Behind the licence check: the frame's test scene with the cabinet I/O started, until the main menu takes keys.</summary>
-	static List<string> Menu()
+	internal static List<string> Menu()
 	{
 		AcError.Clear();
 		var log = Run.Scene("AcFrameEmpty");
@@ -23,19 +23,19 @@ public class TestModeTests
 		return log;
 	}
 
-	static TestModeBase Page(string scene)
+	internal static TestModeBase Page(string scene)
 	{
 		var s = SceneManager.GetSceneByName(scene);
 		return s.IsValid() ? s.GetRootGameObjects().Select(g => g.GetComponent<TestModeBase>()).FirstOrDefault(c => c != null) : null;
 	}
 
-	static List<TestModeMenuElement> Elements(TestModeBase page) =>
+	internal static List<TestModeMenuElement> Elements(TestModeBase page) =>
 		(List<TestModeMenuElement>)typeof(TestModeBase).GetField("menuElements", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page);
 
-	static TestModeMenuElement Selected(TestModeBase page) => page == null ? null : Elements(page).FirstOrDefault(e => e.State == TestModeMenuElement.TextState.Selecting);
+	internal static TestModeMenuElement Selected(TestModeBase page) => page == null ? null : Elements(page).FirstOrDefault(e => e.State == TestModeMenuElement.TextState.Selecting);
 
 	/// <summary>Moves the cursor down (the arrow key) to the element of that event and mode.</summary>
-	static void Select(string scene, string ev, TestModeMenuElement.EventMode? mode = null)
+	internal static void Select(string scene, string ev, TestModeMenuElement.EventMode? mode = null)
 	{
 		Engine.RunUntil(() => Selected(Page(scene)) != null, 600);
 		var page = Page(scene);
@@ -44,10 +44,10 @@ public class TestModeTests
 		Assert.True(ev == Selected(page)?.Event, scene + ": " + string.Join(",", Elements(page).Select(e => e.Event + "/" + e.State)));
 	}
 
-	static void Press(KeyCode key, int frames = 3) { Engine.PressKey(key); Engine.RunFrames(frames); }
+	internal static void Press(KeyCode key, int frames = 3) { Engine.PressKey(key); Engine.RunFrames(frames); }
 
 	/// <summary>Opens a page from its hub and leaves it again: its Exit element, else SERVICE or the Return key.</summary>
-	static string Visit(List<string> log, string hub, string page)
+	internal static string Visit(List<string> log, string hub, string page)
 	{
 		Select(hub, page, TestModeMenuElement.EventMode.NextScene);
 		Press(KeyCode.Return, 10);
@@ -70,7 +70,7 @@ public class TestModeTests
 	}
 
 	/// <summary>The settings store as the next start finds it: CabinetManager started again over the run folder.</summary>
-	static void RestartCabinet()
+	internal static void RestartCabinet()
 	{
 		typeof(CabinetManager).GetProperty("IsStartup").SetValue(null, false);
 		CabinetManager.Startup();
@@ -149,21 +149,43 @@ public class TestModeTests
 	}
 
 	[Fact]
-	public void SecretCommandOpensQcModeAndTheQcElementSetsIt()
+	public void TestFromACheckSettingsErrorLeadsThroughTheSecretCommandToQcMode()
 	{
-		Menu();
-		Assert.False(Elements(Page("TestModeMain")).Single(e => e.Event == "QCMode").IsSelectable);
-		// After a quiet spell, three TEST presses within a second, the third held over two seconds.
-		Engine.RunFrames(200);
-		for (int i = 0; i < 2; i++) Press(KeyCode.F1, 4);
-		Engine.SetKey(KeyCode.F1, true);
-		Engine.RunFrames(150);
-		Engine.SetKey(KeyCode.F1, false);
-		Engine.RunFrames(3);
-		Assert.Equal("QCMode", Selected(Page("TestModeMain"))?.Event);
-		Press(KeyCode.Return);
-		Assert.True(Engine.RunUntil(() => Page("TestModeMain") == null, 300));
-		Assert.True(CabinetManager.IsQCMode);
-		CabinetManager.IsQCMode = false;
+		var log = Run.Boot();
+		Assert.True(Engine.RunUntil(() => log.Has("chage mode Diagnostic -> Error"), 900));
+		try
+		{
+			// Behind the licence check: the diagnostics count as finished, the game runs and raises a CheckSettings error.
+			Engine.RunFrames(60);
+			AcError.Clear();
+			AcFrameRoot.ChangeMode(AcSceneMode.Initial);
+			typeof(AcFrameDiagnostic).GetProperty("diagnosticFinish").SetValue(null, true);
+			AcFrameRoot.ChangeMainMode();
+			Assert.True(Engine.RunUntil(() => AcFrameRoot.sceneMode == AcSceneMode.Game && !AcFrameRoot.IsModeChanging, 300));
+			AcFrameRoot.ChangeErrorMode(new AcErrorCode(1504, 0));
+			Assert.True(Engine.RunUntil(() => AcFrameRoot.sceneMode == AcSceneMode.Error && !AcFrameRoot.IsModeChanging, 300));
+			Engine.RunFrames(30);
+			Press(KeyCode.F1);
+			Assert.True(Engine.RunUntil(() => Selected(Page("TestModeMain")) != null, 900));
+			Assert.False(Elements(Page("TestModeMain")).Single(e => e.Event == "QCMode").IsSelectable);
+
+			// After a quiet spell, three TEST presses within a second, the third held over two seconds.
+			Engine.RunFrames(200);
+			for (int i = 0; i < 2; i++) Press(KeyCode.F1, 4);
+			Engine.SetKey(KeyCode.F1, true);
+			Engine.RunFrames(150);
+			Engine.SetKey(KeyCode.F1, false);
+			Engine.RunFrames(3);
+			Assert.Equal("QCMode", Selected(Page("TestModeMain"))?.Event);
+			Press(KeyCode.Return);
+			Assert.True(Engine.RunUntil(() => AcFrameRoot.sceneMode == AcSceneMode.Qc && SceneManager.GetSceneByName("QC").IsValid(), 900));
+			Assert.True(CabinetManager.IsQCMode);
+			Assert.IsType<UJKQCIO>(typeof(UJKIO).GetField("m_Current", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UJKIO.Instance));
+		}
+		finally
+		{
+			typeof(AcFrameDiagnostic).GetProperty("diagnosticFinish").SetValue(null, false);
+			CabinetManager.IsQCMode = false;
+		}
 	}
 }

@@ -140,7 +140,7 @@ namespace TestModeSkeleton
                     // on every frame.
                     if (element.Event != "FreePlay")
                     {
-                        options[element.Event].Change(TestModeInput.Instance.IsAddValueTrigger());
+                        options[element.Event].Change(TestModeInput.Instance.IsAddValue());
                     }
                 }
 

@@ -115,7 +115,7 @@ namespace CYNEBEX
 		public static void SetBalanceForTest(int? balance)
 		{
 			s_Balance = balance;
-			if (balance == null) s_CheckedIn.Clear();
+			if (balance == null) { s_CheckedIn.Clear(); s_Extra.Clear(); s_OperatorPass = FactoryOperatorPass; }
 		}
 		static bool Available => s_Balance != null;
 
@@ -182,13 +182,21 @@ namespace CYNEBEX
 			return EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE;
 		}
 
-		// Operator requests to the e-money server (password change, income log, player log): no e-money service here.
-		public static readonly Func<string, string, EA3_EACOIN_ERROR> Ea3EacoinOpchpass = (oldPass, newPass) => Request();
-		public static readonly Func<string, EA3_EACOIN_ERROR> Ea3EacoinIncomelog = pass => Request();
-		public static readonly Func<CardType, string, string, EA3_EACOIN_ERROR> Ea3EacoinPlayerlog = (type, cardId, pass) => Request();
+		// Operator requests to the e-money server (password change, income log, player log): unavailable without an account;
+		// with one, the operator password (factory "0000") is checked (ERR_AUTH when wrong), and a player's log needs a card.
+		const string FactoryOperatorPass = "0000";
+		static string s_OperatorPass = FactoryOperatorPass;
+		public static readonly Func<string, string, EA3_EACOIN_ERROR> Ea3EacoinOpchpass = (oldPass, newPass) =>
+		{
+			if (Request(oldPass == s_OperatorPass) == EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE) s_OperatorPass = newPass;
+			return s_General;
+		};
+		public static readonly Func<string, EA3_EACOIN_ERROR> Ea3EacoinIncomelog = pass => Request(pass == s_OperatorPass);
+		public static readonly Func<CardType, string, string, EA3_EACOIN_ERROR> Ea3EacoinPlayerlog = (type, cardId, pass) =>
+			!Available || !string.IsNullOrEmpty(cardId) ? Request(true) : s_General = EA3_EACOIN_ERROR.AVSEA3COIN_CARD_NG;
 		public static readonly Func<EA3_EACOIN_ERROR> Ea3EacoinQuertGeneralStatus = () => s_General;
-		static EA3_EACOIN_ERROR Request() =>
-			s_General = Available ? EA3_EACOIN_ERROR.ERR_NO_AVAILABLE : EA3_EACOIN_ERROR.ERR_SERVICE_UNAVAILABLE;
+		static EA3_EACOIN_ERROR Request(bool authorised) => s_General =
+			!Available ? EA3_EACOIN_ERROR.ERR_SERVICE_UNAVAILABLE : authorised ? EA3_EACOIN_ERROR.EA3_EACOIN_ERROR_NONE : EA3_EACOIN_ERROR.EA3_EACOIN_ERR_AUTH;
 
 		public delegate int IncomelogGetFunc(ref ea3_eacoin_logs logs);
 		public delegate int PlayerlogGetFunc(ref ea3_eacoin_log_detail log);
@@ -206,7 +214,8 @@ namespace CYNEBEX
 			};
 			return 0;
 		};
-		public static readonly PlayerlogGetFunc Ea3EacoinPlayerlogGet = (ref ea3_eacoin_log_detail log) => { log = EmptyDetail(); return 0; };
+		/// <summary>No play has been logged; the player's balance is the account's.</summary>
+		public static readonly PlayerlogGetFunc Ea3EacoinPlayerlogGet = (ref ea3_eacoin_log_detail log) => { log = EmptyDetail(); log.balance = s_Balance ?? 0; return 0; };
 		static int[] Fill(int n) { var a = new int[n]; Array.Fill(a, -1); return a; }
 		static ea3_eacoin_log_detail EmptyDetail() => new ea3_eacoin_log_detail { detail = new ea3_eacoin_log_detail_item[0], sumdate = "" };
 	}

@@ -155,7 +155,7 @@ namespace UnityEngine
 					var tn = ce.GetProperty("type").GetString();
 					var t = Engine.FindType(tn, typeof(Component)) ?? throw new Exception($"Assets data: no component type {tn}");
 					var c = go.GetComponent(t);
-					if (c == null || c.GetType() != t) { c = go.AddComponent(t); created.Add(c); }
+					if (c == null || c.GetType() != t || created.Contains(c)) { c = go.AddComponent(t); created.Add(c); }
 					if (ce.TryGetProperty("enabled", out var en) && c is Behaviour b) b.enabled = en.GetBoolean();
 					if (ce.TryGetProperty("fields", out var f)) pending.Add((c, f.Clone()));
 				}

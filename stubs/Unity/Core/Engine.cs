@@ -43,6 +43,7 @@ namespace UnityEngine
 			SceneManager.Reset();
 			Time.Reset();
 			QuitRequested = false;
+			CommandLine = new[] { "Game" };
 			Resources.Reset();
 		}
 
