@@ -28,7 +28,6 @@ namespace USnd
 	{
 		public float minDistance = 1f;
 		public float maxDistance = 500f;
-		public float dopplerLevel = 1f;
 	}
 
 	public static partial class AudioManager

@@ -11,7 +11,7 @@ namespace CYNEBEX
     /// <summary>Result of one call: fault_code is the transport's, status_code the server's (0 = ok).</summary>
     public partial class XrpcStatus
     {
-        public const int FAULT_NONE = 0, FAULT_NO_METHOD = 404, FAULT_TOO_LARGE = 413, FAULT_BAD_RESPONSE = 500;
+        public const int FAULT_NO_METHOD = 404, FAULT_TOO_LARGE = 413, FAULT_BAD_RESPONSE = 500;
         public int fault_code;
         public int status_code;
         public bool HasError() { return fault_code != 0 || status_code != 0; }
@@ -110,8 +110,6 @@ namespace CYNEBEX
         public static XmlNode CreateNodeS32(XmlDocument doc, string name, int value) { return Create(doc, name, "s32", value.ToString(CultureInfo.InvariantCulture)); }
         public static XmlNode CreateNodeS64(XmlDocument doc, string name, long value) { return Create(doc, name, "s64", value.ToString(CultureInfo.InvariantCulture)); }
         public static XmlNode CreateNodeBoolean(XmlDocument doc, string name, bool value) { return Create(doc, name, "bool", value ? "1" : "0"); }
-        public static XmlNode CreateNodeDouble(XmlDocument doc, string name, double value) { return Create(doc, name, "double", value.ToString("R", CultureInfo.InvariantCulture)); }
-        public static XmlNode CreateNodeDate(XmlDocument doc, string name, DateTime value) { return Create(doc, name, "time", new DateTimeOffset(value).ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture)); }
 
         static string Text(XmlNode node, string path)
         {

@@ -6,7 +6,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-	public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
 	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 
@@ -23,29 +22,21 @@ namespace UnityEngine
 
 	public partial struct AnimatorStateInfo
 	{
-		internal string m_Name, m_Layer, m_Tag;
+		internal string m_Name, m_Layer;
 		public int fullPathHash => Animator.StringToHash(m_Layer + "." + m_Name);
 		public int shortNameHash => Animator.StringToHash(m_Name);
 		public int nameHash => fullPathHash;
-		public int tagHash => Animator.StringToHash(m_Tag ?? "");
 		public float normalizedTime { get; internal set; }
 		public float length { get; internal set; }
 		public float speed { get; internal set; }
 		public float speedMultiplier { get; internal set; }
 		public bool loop { get; internal set; }
 		public bool IsName(string name) { int h = Animator.StringToHash(name); return m_Name != null && (h == fullPathHash || h == shortNameHash); }
-		public bool IsTag(string tag) => (m_Tag ?? "") == tag;
 	}
 	public partial struct AnimatorClipInfo
 	{
 		public AnimationClip clip { get; internal set; }
 		public float weight { get; internal set; }
-	}
-	public partial struct AnimatorTransitionInfo
-	{
-		public int fullPathHash { get; internal set; }
-		public float normalizedTime { get; internal set; }
-		public bool IsName(string name) => false;
 	}
 
 	public partial class Motion : Object { public bool isLooping { get; set; } }
@@ -55,22 +46,13 @@ namespace UnityEngine
 		public float frameRate = 60f;
 		public bool loop;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; }
 		public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
 		public bool empty => length <= 0f;
 		public void AddEvent(AnimationEvent evt) => events = events.Append(evt).ToArray();
-		public void SampleAnimation(GameObject go, float time) { }
 	}
 	public partial class AnimationEvent
 	{
-		public string functionName { get; set; } = "";
-		public float floatParameter { get; set; }
-		public int intParameter { get; set; }
-		public string stringParameter { get; set; } = "";
-		public Object objectReferenceParameter { get; set; }
 		public float time { get; set; }
-		public AnimatorStateInfo animatorStateInfo { get; internal set; }
-		public AnimatorClipInfo animatorClipInfo { get; internal set; }
 	}
 
 	/// <summary>An animator controller asset; its data (Assets/ JSON) may list the parameters, the states and the clips.</summary>
@@ -91,25 +73,13 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public AnimationClip this[string name] { get => m_Overrides.TryGetValue(name, out var c) ? c : null; set => m_Overrides[name] = value; }
 		public AnimationClip this[AnimationClip clip] { get => this[clip.name]; set => this[clip.name] = value; }
-		public int overridesCount => m_Overrides.Count;
 		public override AnimationClip[] animationClips => (runtimeAnimatorController?.animationClips ?? clips).Select(c => c != null && this[c.name] != null ? this[c.name] : c).ToArray();
-		public void GetOverrides(List<KeyValuePair<AnimationClip, AnimationClip>> overrides)
-		{
-			overrides.Clear();
-			foreach (var c in runtimeAnimatorController?.animationClips ?? clips) overrides.Add(new KeyValuePair<AnimationClip, AnimationClip>(c, c != null ? this[c.name] : null));
-		}
-		public void ApplyOverrides(IList<KeyValuePair<AnimationClip, AnimationClip>> overrides) { foreach (var kv in overrides) if (kv.Key != null) this[kv.Key.name] = kv.Value; }
 	}
 
 	public abstract partial class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
-		public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
 	}
 
 	public partial class Avatar : Object { public bool isValid => true; public bool isHuman { get; set; } }
@@ -146,20 +116,10 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set { m_Controller = value; m_Params = null; m_Layers = null; } }
 		public Avatar avatar { get; set; }
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-		public AnimatorCullingMode cullingMode { get; set; }
 		public AnimatorUpdateMode updateMode { get; set; }
-		public bool keepAnimatorControllerStateOnDisable { get; set; }
-		public bool fireEvents { get; set; } = true;
-		public bool logWarnings { get; set; } = true;
 		public bool isInitialized => m_Controller != null;
-		public bool hasBoundPlayables => false;
 		public bool isHuman => avatar != null && avatar.isHuman;
 		public Vector3 deltaPosition => Vector3.zero;
-		public Quaternion deltaRotation => Quaternion.identity;
-		public Vector3 rootPosition { get => transform.position; set => transform.position = value; }
-		public Quaternion rootRotation { get => transform.rotation; set => transform.rotation = value; }
-		public int layerCount => Layers.Count;
 
 		Dictionary<int, Param> Params
 		{
@@ -175,8 +135,6 @@ namespace UnityEngine
 		List<Layer> Layers => m_Layers ??= new List<Layer> { new Layer { name = "Base Layer", state = m_Controller?.states?.FirstOrDefault() } };
 
 		public AnimatorControllerParameter[] parameters => Params.Values.Select(p => new AnimatorControllerParameter { name = p.name ?? "", type = p.type, defaultFloat = p.f, defaultInt = p.i, defaultBool = p.b }).ToArray();
-		public int parameterCount => Params.Count;
-		public AnimatorControllerParameter GetParameter(int index) => parameters[index];
 
 		Param Get(int id, AnimatorControllerParameterType type)
 		{
@@ -209,8 +167,6 @@ namespace UnityEngine
 		public bool IsParameterControlledByCurve(int id) => false;
 
 		public int GetLayerIndex(string layerName) => Layers.FindIndex(l => l.name == layerName);
-		public string GetLayerName(int layerIndex) => Layers[layerIndex].name;
-		public float GetLayerWeight(int layerIndex) => Layers[layerIndex].weight;
 		public void SetLayerWeight(int layerIndex, float weight) => Layers[layerIndex].weight = weight;
 
 		float Now => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
@@ -241,9 +197,6 @@ namespace UnityEngine
 		/// <summary>Evaluates the animator by deltaTime seconds now.</summary>
 		public void Update(float deltaTime) { Sync(); Advance(deltaTime); }
 		public void Rebind() { m_Params = null; m_Layers = null; }
-		public void WriteDefaultValues() { }
-		public void StopPlayback() { }
-		public void StartPlayback() { }
 
 		float Length(string state) => m_Controller?.FindClip(state)?.length is float f && f > 0 ? f : 1f;
 		void Enter(int layer, string state, float normalizedTime)
@@ -275,7 +228,6 @@ namespace UnityEngine
 		public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Play(stateHashName, layer, normalizedTimeOffset);
 		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => PlayInFixedTime(stateName, layer, fixedTimeOffset);
 		public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => PlayInFixedTime(stateHashName, layer, fixedTimeOffset);
-		public bool HasState(int layerIndex, int stateID) => m_Controller?.states?.Any(s => StringToHash(s) == stateID || StringToHash(Layers[layerIndex].name + "." + s) == stateID) == true;
 
 		AnimatorStateInfo Info(Layer l)
 		{
@@ -286,7 +238,6 @@ namespace UnityEngine
 		}
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { Sync(); var l = Layers[layerIndex]; var i = Info(l); if (l.state == null) i.normalizedTime = l.time; return i; }
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => default;
 		public bool IsInTransition(int layerIndex) => false;
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
 		{
@@ -295,7 +246,6 @@ namespace UnityEngine
 			return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip, weight = 1f } };
 		}
 		public void GetCurrentAnimatorClipInfo(int layerIndex, List<AnimatorClipInfo> clips) { clips.Clear(); clips.AddRange(GetCurrentAnimatorClipInfo(layerIndex)); }
-		public int GetCurrentAnimatorClipInfoCount(int layerIndex) => GetCurrentAnimatorClipInfo(layerIndex).Length;
 		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
 		public void GetNextAnimatorClipInfo(int layerIndex, List<AnimatorClipInfo> clips) => clips.Clear();
 		public int GetNextAnimatorClipInfoCount(int layerIndex) => 0;
@@ -309,10 +259,7 @@ namespace UnityEngine
 			return b;
 		}
 		public T[] GetBehaviours<T>() where T : StateMachineBehaviour => new[] { GetBehaviour<T>() };
-		public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
 	}
-
-	public enum HumanBodyBones { Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head, LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand, LastBone = 55 }
 
 	public enum PlayMode { StopSameLayer, StopAll = 4 }
 	public partial class AnimationState
@@ -334,7 +281,6 @@ namespace UnityEngine
 		[NonSerialized] AnimationState m_Playing;
 		[NonSerialized] float m_Start;
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 		Dictionary<string, AnimationState> States
 		{
@@ -347,9 +293,7 @@ namespace UnityEngine
 			}
 		}
 		public AnimationState this[string name] => States.TryGetValue(name, out var s) ? s : null;
-		public int GetClipCount() => States.Count;
 		public void AddClip(AnimationClip c, string newName) => States[newName] = new AnimationState { clip = c, name = newName };
-		public void RemoveClip(string n) => States.Remove(n);
 		public bool Play() => clip != null && Play(clip.name);
 		public bool Play(PlayMode mode) => Play();
 		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
@@ -359,16 +303,12 @@ namespace UnityEngine
 			return true;
 		}
 		public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
-		public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); return this[animation]; }
 		public void Stop() { if (m_Playing != null) m_Playing.enabled = false; m_Playing = null; }
 		public void Stop(string name) { if (m_Playing?.name == name) Stop(); }
-		public void Rewind() { if (m_Playing != null) m_Start = Time.time; }
-		public void Sample() { }
 		public bool isPlaying => m_Playing != null && (m_Playing.wrapMode == WrapMode.Loop || clip?.wrapMode == WrapMode.Loop || m_Playing.clip?.loop == true || (Time.time - m_Start) * m_Playing.speed < m_Playing.length);
 		public bool IsPlaying(string name) => isPlaying && m_Playing.name == name;
 		public System.Collections.IEnumerator GetEnumerator() => States.Values.GetEnumerator();
 	}
-	public enum QueueMode { CompleteOthers, PlayNow = 2 }
 
 	[Serializable]
 	public partial struct Keyframe
@@ -386,8 +326,6 @@ namespace UnityEngine
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 		public int length => keys.Length;
 		public Keyframe this[int index] => keys[index];
-		public WrapMode preWrapMode { get; set; }
-		public WrapMode postWrapMode { get; set; }
 		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
 		public int AddKey(Keyframe key) { var l = keys.ToList(); l.Add(key); keys = l.OrderBy(k => k.time).ToArray(); return Array.IndexOf(keys, key); }
 		public float Evaluate(float time)
@@ -405,7 +343,6 @@ namespace UnityEngine
 			float s = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, s), new Keyframe(timeEnd, valueEnd, s, 0));
 		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
 	}
 }

@@ -9,9 +9,6 @@ namespace UnityEngine
 		public float length { get; set; }
 		public int samples { get; set; }
 		public int channels { get; set; } = 2;
-		public int frequency { get; set; } = 48000;
-		public bool LoadAudioData() => true;
-		public bool UnloadAudioData() => true;
 	}
 	public sealed partial class AudioListener : Behaviour
 	{
@@ -44,24 +41,9 @@ namespace UnityEngine
 		void LogException(Exception exception);
 		void LogFormat(LogType logType, string format, params object[] args);
 	}
-	/// <summary>Passes the messages allowed by the filter to its handler (by default one that writes as Debug does).</summary>
+	/// <summary>Passes the messages allowed by the filter to its handler.</summary>
 	public partial class Logger : ILogger
 	{
-		sealed class DebugHandler : ILogHandler
-		{
-			public void LogFormat(LogType logType, Object context, string format, params object[] args)
-			{
-				var msg = args == null || args.Length == 0 ? format : string.Format(format, args);
-				switch (logType)
-				{
-					case LogType.Error: case LogType.Assert: Debug.LogError(msg); break;
-					case LogType.Warning: Debug.LogWarning(msg); break;
-					default: Debug.Log(msg); break;
-				}
-			}
-			public void LogException(Exception exception, Object context) => Debug.LogException(exception);
-		}
-		internal static readonly ILogHandler s_Default = new DebugHandler();
 		public Logger(ILogHandler logHandler) { this.logHandler = logHandler; }
 		public ILogHandler logHandler { get; set; }
 		public bool logEnabled { get; set; } = true;
@@ -105,6 +87,5 @@ namespace UnityEngine
 	public static partial class StackTraceUtility
 	{
 		public static string ExtractStackTrace() => new StackTrace(1, true).ToString();
-		public static string ExtractStringFromException(object exception) => exception?.ToString() ?? "";
 	}
 }

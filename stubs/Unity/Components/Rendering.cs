@@ -24,35 +24,15 @@ namespace UnityEngine
 		public int sortingOrder { get; set; }
 		public int sortingLayerID { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public bool receiveShadows { get; set; } = true;
-		public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
 		public int lightmapIndex { get; set; } = -1;
 		public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1, 1, 0, 0);
-		public uint renderingLayerMask { get; set; } = 1;
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-		[NonSerialized] MaterialPropertyBlock m_Block;
-		public void SetPropertyBlock(MaterialPropertyBlock properties) => m_Block = properties;
-		public void GetPropertyBlock(MaterialPropertyBlock dest) { if (m_Block != null) dest.CopyFrom(m_Block); else dest.Clear(); }
-		public bool HasPropertyBlock() => m_Block != null;
 	}
 	public partial class MeshRenderer : Renderer { }
 	public partial class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh { get; set; }
-		public Transform rootBone { get; set; }
 		public Transform[] bones { get; set; } = new Transform[0];
-		public bool updateWhenOffscreen { get; set; }
-		readonly Dictionary<int, float> m_Weights = new Dictionary<int, float>();
-		public float GetBlendShapeWeight(int index) => m_Weights.TryGetValue(index, out var w) ? w : 0f;
-		public void SetBlendShapeWeight(int index, float value) => m_Weights[index] = value;
-	}
-	public partial class SpriteRenderer : Renderer
-	{
-		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
-		public Vector2 size { get; set; } = Vector2.one;
 	}
 	public partial class MeshFilter : Component { public Mesh mesh { get; set; } public Mesh sharedMesh { get => mesh; set => mesh = value; } }
 
@@ -63,19 +43,8 @@ namespace UnityEngine
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Color[] colors { get; set; } = new Color[0];
-		public int vertexCount => vertices.Length;
-		public int subMeshCount { get; set; } = 1;
-		public int blendShapeCount => 0;
 		public Bounds bounds { get; set; }
 		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; normals = new Vector3[0]; colors = new Color[0]; }
-		public void RecalculateNormals() { }
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = default; return; }
-			var lo = vertices[0]; var hi = vertices[0];
-			foreach (var v in vertices) { lo = new Vector3(Mathf.Min(lo.x, v.x), Mathf.Min(lo.y, v.y), Mathf.Min(lo.z, v.z)); hi = new Vector3(Mathf.Max(hi.x, v.x), Mathf.Max(hi.y, v.y), Mathf.Max(hi.z, v.z)); }
-			bounds = new Bounds((lo + hi) * 0.5f, hi - lo);
-		}
 	}
 
 	public partial class Shader : Object
@@ -91,12 +60,7 @@ namespace UnityEngine
 		static readonly HashSet<string> s_Global = new HashSet<string>();
 		public static void SetGlobalFloat(string name, float value) => s_GlobalValues[PropertyToID(name)] = value;
 		public static void SetGlobalFloat(int id, float value) => s_GlobalValues[id] = value;
-		public static void SetGlobalColor(string name, Color value) => s_GlobalValues[PropertyToID(name)] = value;
-		public static void SetGlobalVector(string name, Vector4 value) => s_GlobalValues[PropertyToID(name)] = value;
-		public static void SetGlobalTexture(string name, Texture value) => s_GlobalValues[PropertyToID(name)] = value;
-		public static float GetGlobalFloat(string name) => s_GlobalValues.TryGetValue(PropertyToID(name), out var v) && v is float f ? f : 0f;
 		static readonly Dictionary<int, object> s_GlobalValues = new Dictionary<int, object>();
-		public bool isSupported => true;
 		public int renderQueue { get; set; } = 2000;
 	}
 
@@ -118,13 +82,8 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		int m_Queue = -1;
 		public int renderQueue { get => m_Queue >= 0 ? m_Queue : shader?.renderQueue ?? 2000; set => m_Queue = value; }
-		public string[] shaderKeywords { get => m_Keys.ToArray(); set => m_Keys = ImmutableHashSet.CreateRange(value ?? new string[0]); }
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-		public bool enableInstancing { get; set; }
-		public int passCount => 1;
 
 		T Get<T>(int id, T def) => m_Props.TryGetValue(id, out var v) && v is T t ? t : def;
 		public bool HasProperty(string name) => m_Props.ContainsKey(Shader.PropertyToID(name));
@@ -151,29 +110,9 @@ namespace UnityEngine
 		public void SetTexture(int id, Texture value) => Set(id, value);
 		public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name), null);
 		public Texture GetTexture(int id) => Get<Texture>(id, null);
-		public void SetTextureOffset(string name, Vector2 value) => Set(Shader.PropertyToID(name + "_ST.offset"), value);
-		public Vector2 GetTextureOffset(string name) => Get(Shader.PropertyToID(name + "_ST.offset"), Vector2.zero);
-		public void SetTextureScale(string name, Vector2 value) => Set(Shader.PropertyToID(name + "_ST.scale"), value);
-		public Vector2 GetTextureScale(string name) => Get(Shader.PropertyToID(name + "_ST.scale"), Vector2.one);
 		public void EnableKeyword(string keyword) => m_Keys = m_Keys.Add(keyword);
 		public void DisableKeyword(string keyword) => m_Keys = m_Keys.Remove(keyword);
 		public bool IsKeywordEnabled(string keyword) => m_Keys.Contains(keyword);
-		public void CopyPropertiesFromMaterial(Material mat) { m_Values = m_Values.SetItems(mat.m_Values); m_Keys = mat.m_Keys; }
-	}
-	public sealed partial class MaterialPropertyBlock
-	{
-		readonly Dictionary<int, object> m_Props = new Dictionary<int, object>();
-		public bool isEmpty => m_Props.Count == 0;
-		public void Clear() => m_Props.Clear();
-		internal void CopyFrom(MaterialPropertyBlock o) { m_Props.Clear(); foreach (var kv in o.m_Props) m_Props[kv.Key] = kv.Value; }
-		public void SetFloat(string name, float value) => m_Props[Shader.PropertyToID(name)] = value;
-		public void SetFloat(int id, float value) => m_Props[id] = value;
-		public float GetFloat(int id) => m_Props.TryGetValue(id, out var v) && v is float f ? f : 0f;
-		public void SetColor(string name, Color value) => m_Props[Shader.PropertyToID(name)] = value;
-		public void SetColor(int id, Color value) => m_Props[id] = value;
-		public Color GetColor(int id) => m_Props.TryGetValue(id, out var v) && v is Color c ? c : default;
-		public void SetVector(int id, Vector4 value) => m_Props[id] = value;
-		public void SetTexture(int id, Texture value) => m_Props[id] = value;
 	}
 
 	public enum FilterMode { Point, Bilinear, Trilinear }
@@ -188,9 +127,6 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
-		public Vector2 texelSize => new Vector2(width > 0 ? 1f / width : 0, height > 0 ? 1f / height : 0);
 	}
 	/// <summary>Holds its pixels.</summary>
 	public partial class Texture2D : Texture
@@ -205,20 +141,11 @@ namespace UnityEngine
 		public bool Reinitialize(int width, int height) => Reinitialize(width, height, format, false);
 		public bool Resize(int width, int height) => Reinitialize(width, height);
 		static Texture2D Solid(Color c, string n) { var t = new Texture2D(4, 4) { name = n }; t.SetPixels(Enumerable.Repeat(c, 16).ToArray()); return t; }
-		public static Texture2D whiteTexture => Solid(Color.white, "white");
 		public static Texture2D blackTexture => Solid(Color.black, "black");
-		public static Texture2D grayTexture => Solid(Color.gray, "gray");
-		public Color GetPixel(int x, int y) => m_Pixels.Length == 0 ? default : m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color; }
-		public Color[] GetPixels() => (Color[])m_Pixels.Clone();
 		public void SetPixels(Color[] colors) { if (colors.Length == m_Pixels.Length) Array.Copy(colors, m_Pixels, colors.Length); }
-		public Color32[] GetPixels32() => m_Pixels.Select(c => (Color32)c).ToArray();
-		public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
 		public void Apply() { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-		public void ReadPixels(Rect source, int destX, int destY) { }
-		public byte[] EncodeToPNG() => new byte[0];
-		public bool LoadImage(byte[] data) => false;
 	}
 	public partial class Cubemap : Texture { }
 	public partial class RenderTexture : Texture
@@ -231,15 +158,9 @@ namespace UnityEngine
 		RenderTexture() { }
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		public bool useMipMap { get; set; }
-		public bool autoGenerateMips { get; set; } = true;
-		public int antiAliasing { get; set; } = 1;
-		public bool enableRandomWrite { get; set; }
 		bool m_Created;
 		public bool Create() => m_Created = true;
 		public void Release() => m_Created = false;
-		public bool IsCreated() => m_Created;
-		public void DiscardContents() { }
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
 		{
 			lock (s_Pool)
@@ -257,7 +178,6 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Rect textureRect => rect;
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100f;
 		public Vector4 border { get; private set; }
@@ -267,30 +187,20 @@ namespace UnityEngine
 			=> new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, border = border, name = texture?.name ?? "" };
 	}
 
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 	/// <summary>A camera: holds its settings and maps points with a perspective (or orthographic) projection over the screen size.</summary>
 	public partial class Camera : Behaviour
 	{
 		static readonly List<Camera> s_All = new List<Camera>();
 		public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 		public static Camera current => main;
-		public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
-		public static int allCamerasCount => allCameras.Length;
 		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture { get; set; }
 		public int targetDisplay { get; set; }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-		public bool allowHDR { get; set; } = true;
-		public bool allowMSAA { get; set; } = true;
-		public bool useOcclusionCulling { get; set; } = true;
 		public int pixelWidth => targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width);
 		public int pixelHeight => targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height);
 		public Rect pixelRect { get => new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight); set => rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
@@ -304,32 +214,15 @@ namespace UnityEngine
 			float z = Mathf.Abs(p.z) < 1e-6f ? 1e-6f : p.z;
 			return new Vector3(p.x / (z * h * aspect) + 0.5f, p.y / (z * h) + 0.5f, p.z);
 		}
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			if (orthographic) return transform.TransformPoint(new Vector3((position.x - 0.5f) * orthographicSize * 2 * aspect, (position.y - 0.5f) * orthographicSize * 2, position.z));
-			float h = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * 2f;
-			return transform.TransformPoint(new Vector3((position.x - 0.5f) * position.z * h * aspect, (position.y - 0.5f) * position.z * h, position.z));
-		}
 		public Vector3 WorldToScreenPoint(Vector3 position) { var v = WorldToViewportPoint(position); return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
-		public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
-		public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
-		public Ray ScreenPointToRay(Vector3 pos) { var p = ScreenToWorldPoint(new Vector3(pos.x, pos.y, 1f)); return new Ray(transform.position, p - transform.position); }
-		public Ray ViewportPointToRay(Vector3 pos) { var p = ViewportToWorldPoint(new Vector3(pos.x, pos.y, 1f)); return new Ray(transform.position, p - transform.position); }
 	}
 
 	public enum LightType { Spot, Directional, Point, Area = 3, Rectangle = 3, Disc = 4 }
-	public enum LightShadows { None, Hard, Soft }
 	public partial class Light : Behaviour
 	{
 		public LightType type { get; set; } = LightType.Point;
 		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
 		public float range { get; set; } = 10f;
-		public float spotAngle { get; set; } = 30f;
-		public float bounceIntensity { get; set; } = 1f;
-		public LightShadows shadows { get; set; }
-		public float shadowStrength { get; set; } = 1f;
 		public int cullingMask { get; set; } = -1;
 	}
 
@@ -339,11 +232,9 @@ namespace UnityEngine
 		public Texture2D lightmapDir { get; set; }
 		public Texture2D shadowMask { get; set; }
 	}
-	public enum LightmapsMode { NonDirectional, CombinedDirectional }
 	public static partial class LightmapSettings
 	{
 		public static LightmapData[] lightmaps { get; set; } = new LightmapData[0];
-		public static LightmapsMode lightmapsMode { get; set; } = LightmapsMode.CombinedDirectional;
 	}
 	public static partial class RenderSettings
 	{
@@ -351,15 +242,6 @@ namespace UnityEngine
 		public static Material skybox { get; set; }
 		public static Rendering.DefaultReflectionMode defaultReflectionMode { get; set; }
 		public static Texture customReflection { get; set; }
-		public static Rendering.AmbientMode ambientMode { get; set; }
-		public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-		public static float ambientIntensity { get; set; } = 1f;
-		public static bool fog { get; set; }
-		public static Color fogColor { get; set; } = Color.gray;
-		public static float fogDensity { get; set; } = 0.01f;
-		public static float fogStartDistance { get; set; }
-		public static float fogEndDistance { get; set; } = 300f;
-		public static float reflectionIntensity { get; set; } = 1f;
 	}
 
 	public static partial class Graphics
@@ -384,25 +266,12 @@ namespace UnityEngine
 		public int systemHeight => Screen.height;
 		public void Activate() => active = true;
 		public void Activate(int width, int height, int refreshRate) => active = true;
-		public void SetRenderingResolution(int w, int h) { }
 	}
 
 	public static partial class ColorUtility
 	{
 		static byte B(float v) => (byte)Mathf.Clamp(Mathf.RoundToInt(v * 255f), 0, 255);
-		public static string ToHtmlStringRGB(Color color) => $"{B(color.r):X2}{B(color.g):X2}{B(color.b):X2}";
 		public static string ToHtmlStringRGBA(Color color) => $"{B(color.r):X2}{B(color.g):X2}{B(color.b):X2}{B(color.a):X2}";
-		public static bool TryParseHtmlString(string htmlString, out Color color)
-		{
-			color = Color.white;
-			if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#') return false;
-			var h = htmlString.Substring(1);
-			if (h.Length == 3 || h.Length == 4) h = string.Concat(h.Select(c => new string(c, 2)));
-			if ((h.Length != 6 && h.Length != 8) || !uint.TryParse(h, System.Globalization.NumberStyles.HexNumber, null, out var v)) return false;
-			if (h.Length == 6) v = (v << 8) | 0xFF;
-			color = new Color(((v >> 24) & 0xFF) / 255f, ((v >> 16) & 0xFF) / 255f, ((v >> 8) & 0xFF) / 255f, (v & 0xFF) / 255f);
-			return true;
-		}
 	}
 
 	public static partial class Gizmos
@@ -410,9 +279,6 @@ namespace UnityEngine
 		public static Color color { get; set; } = Color.white;
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawRay(Vector3 from, Vector3 direction) { }
 	}
@@ -426,24 +292,12 @@ namespace UnityEngine
 			public float duration { get => m_PS.m_Duration; set => m_PS.m_Duration = value; }
 			public bool loop { get => m_PS.m_Loop; set => m_PS.m_Loop = value; }
 			public bool playOnAwake { get => m_PS.m_PlayOnAwake; set => m_PS.m_PlayOnAwake = value; }
-			public float simulationSpeed { get => m_PS.m_SimSpeed; set => m_PS.m_SimSpeed = value; }
-			public MinMaxGradient startColor { get => m_PS.m_StartColor; set => m_PS.m_StartColor = value; }
-			public MinMaxCurve startSize { get => m_PS.m_StartSize; set => m_PS.m_StartSize = value; }
-			public MinMaxCurve startLifetime { get => m_PS.m_StartLifetime; set => m_PS.m_StartLifetime = value; }
-			public MinMaxCurve startSpeed { get => m_PS.m_StartSpeed; set => m_PS.m_StartSpeed = value; }
-			public MinMaxCurve startDelay { get => m_PS.m_StartDelay; set => m_PS.m_StartDelay = value; }
-			public int maxParticles { get => m_PS.m_MaxParticles; set => m_PS.m_MaxParticles = value; }
-			public bool useUnscaledTime { get => m_PS.m_Unscaled; set => m_PS.m_Unscaled = value; }
-			public ParticleSystemStopAction stopAction { get; set; }
 		}
 		public partial struct EmissionModule
 		{
 			internal ParticleSystem m_PS;
 			public bool enabled { get => m_PS.m_EmissionEnabled; set => m_PS.m_EmissionEnabled = value; }
-			public MinMaxCurve rateOverTime { get => m_PS.m_RateOverTime; set => m_PS.m_RateOverTime = value; }
-			public float rateOverTimeMultiplier { get => m_PS.m_RateOverTime.constant; set => m_PS.m_RateOverTime = value; }
 			public MinMaxCurve rateOverDistance { get => m_PS.m_RateOverDistance; set => m_PS.m_RateOverDistance = value; }
-			public float rateOverDistanceMultiplier { get => m_PS.m_RateOverDistance.constant; set => m_PS.m_RateOverDistance = value; }
 		}
 		public partial struct MinMaxCurve
 		{
@@ -456,21 +310,10 @@ namespace UnityEngine
 			public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
 			public float Evaluate(float time) => mode == ParticleSystemCurveMode.TwoConstants ? Mathf.Lerp(constantMin, constantMax, 0.5f) : constant;
 		}
-		public partial struct MinMaxGradient
-		{
-			public Color color { get; set; }
-			public Color colorMin { get; set; }
-			public Color colorMax { get; set; }
-			public MinMaxGradient(Color color) { this.color = colorMin = colorMax = color; }
-			public MinMaxGradient(Color min, Color max) { color = max; colorMin = min; colorMax = max; }
-			public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
-		}
 
 		internal float m_Duration = 5f, m_SimSpeed = 1f;
 		internal bool m_Loop = true, m_PlayOnAwake = true, m_Unscaled, m_EmissionEnabled = true;
-		internal MinMaxGradient m_StartColor = new MinMaxGradient(Color.white);
-		internal MinMaxCurve m_StartSize = 1f, m_StartLifetime = 5f, m_StartSpeed = 5f, m_StartDelay = 0f, m_RateOverTime = 10f, m_RateOverDistance = 0f;
-		internal int m_MaxParticles = 1000;
+		internal MinMaxCurve m_StartLifetime = 5f, m_StartDelay = 0f, m_RateOverDistance = 0f;
 		[NonSerialized] bool m_Playing, m_Paused, m_Emitting, m_Started;
 		[NonSerialized] float m_Begin, m_PausedAt;
 
@@ -493,12 +336,7 @@ namespace UnityEngine
 		IEnumerable<ParticleSystem> Tree(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 		public bool isPlaying => Alive && !m_Paused;
 		public bool isPaused => Alive && m_Paused;
-		public bool isStopped => !Alive;
-		public bool isEmitting => Alive && m_Emitting && !m_Paused && (m_Loop || Elapsed < m_Duration + m_StartDelay.constant);
 		public float time { get => Alive ? (m_Loop ? Elapsed % Mathf.Max(m_Duration, 1e-4f) : Mathf.Min(Elapsed, m_Duration)) : 0f; set => m_Begin = Now - value / Mathf.Max(m_SimSpeed, 1e-4f); }
-		public int particleCount => 0;
-		public bool useAutoRandomSeed { get; set; } = true;
-		public uint randomSeed { get; set; }
 		public void Play() => Play(true);
 		public void Play(bool withChildren) { foreach (var p in Tree(withChildren)) { p.m_Started = true; if (p.m_Paused) { p.m_Begin += p.Now - p.m_PausedAt; p.m_Paused = false; p.m_Playing = true; } else if (!p.Alive) p.Begin(); } }
 		public void Stop() => Stop(true);
@@ -509,33 +347,13 @@ namespace UnityEngine
 		public void Clear(bool withChildren) { }
 		public bool IsAlive() => IsAlive(true);
 		public bool IsAlive(bool withChildren) => Tree(withChildren).Any(p => p.Alive);
-		public void Emit(int count) { }
 		public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true) { foreach (var p in Tree(withChildren)) { if (restart || !p.Alive) p.Begin(); p.m_Paused = true; p.m_PausedAt = p.m_Begin + t / Mathf.Max(p.m_SimSpeed, 1e-4f); } }
 	}
 	public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
 	public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
-	public enum ParticleSystemStopAction { None, Disable, Destroy, Callback }
-	public partial class ParticleSystemRenderer : Renderer { }
-	public partial class TrailRenderer : Renderer { public float time { get; set; } = 5f; public bool emitting { get; set; } = true; public void Clear() { } }
-	public partial class LineRenderer : Renderer
-	{
-		Vector3[] m_Positions = new Vector3[0];
-		public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, value); }
-		public bool useWorldSpace { get; set; } = true;
-		public float startWidth { get; set; } = 1f;
-		public float endWidth { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public Color endColor { get; set; } = Color.white;
-		public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-		public Vector3 GetPosition(int index) => m_Positions[index];
-		public void SetPositions(Vector3[] positions) => m_Positions = (Vector3[])positions.Clone();
-		public int GetPositions(Vector3[] positions) { Array.Copy(m_Positions, positions, Math.Min(positions.Length, m_Positions.Length)); return m_Positions.Length; }
-	}
 }
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 	public enum DefaultReflectionMode { Skybox, Custom }
-	public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
 }

@@ -40,16 +40,9 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 		public TObject Result => m_State != null && m_State.result is TObject r ? r : default;
 		public bool IsDone => m_State != null && m_State.done;
 		public AsyncOperationStatus Status => m_State?.status ?? AsyncOperationStatus.None;
-		public float PercentComplete => IsDone ? 1f : 0f;
-		public Exception OperationException => m_State?.error;
 		public bool IsValid() => m_State != null && m_State.valid;
 		public TObject WaitForCompletion() { m_State?.Finish(); return Result; }
 		public System.Threading.Tasks.Task<TObject> Task => System.Threading.Tasks.Task.FromResult(WaitForCompletion());
-		public event Action<AsyncOperationHandle<TObject>> Completed
-		{
-			add { var self = this; if (IsDone) value(self); else m_State.completed += () => value(self); }
-			remove { }
-		}
 		public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> h) => new AsyncOperationHandle(h.m_State);
 		object IEnumerator.Current => null;
 		bool IEnumerator.MoveNext() => !IsDone;
@@ -93,7 +86,6 @@ namespace UnityEngine.ResourceManagement.ResourceProviders
 	{
 		internal Scene m_Scene;
 		public Scene Scene => m_Scene;
-		public AsyncOperation ActivateAsync() { var op = new AsyncOperation(); op.Complete(); return op; }
 	}
 }
 

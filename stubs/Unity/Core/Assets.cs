@@ -35,19 +35,12 @@ namespace UnityEngine
 			s_Cache[(path, type)] = r;
 			return r;
 		}
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			var dir = Path.Combine(Engine.AssetsRoot, "Resources", path);
-			if (!Directory.Exists(dir)) return new T[0];
-			return Directory.GetFiles(dir).Select(f => Load<T>(path + "/" + Path.GetFileNameWithoutExtension(f))).Where(x => x != null).ToArray();
-		}
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object
 		{
 			var req = new ResourceRequest();
 			Engine.NextFrame(() => { req.asset = Load<T>(path); req.Complete(); });
 			return req;
 		}
-		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			var op = new AsyncOperation();

@@ -8,8 +8,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
 	public partial class Object
 	{
 		static int s_NextId = 1;
@@ -18,7 +16,6 @@ namespace UnityEngine
 		string m_Name = "";
 
 		public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() => m_Id;
 		public override int GetHashCode() => m_Id;
 		public override bool Equals(object other) => other is Object o ? this == o : (other == null && m_Destroyed);
@@ -65,7 +62,6 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, Type.EmptyTypes) { }
@@ -181,9 +177,6 @@ namespace UnityEngine
 			}
 			return Engine.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) => Engine.AllObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			var go = new GameObject(type.ToString());
@@ -244,7 +237,6 @@ namespace UnityEngine
 	public partial class MonoBehaviour : Behaviour
 	{
 		internal bool m_Awoken, m_Started, m_OnEnabled;
-		public bool useGUILayout { get; set; }
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -314,7 +306,6 @@ namespace UnityEngine
 
 	public partial class AsyncOperation : YieldInstruction
 	{
-		internal Action m_OnComplete;
 		bool m_Done;
 		public bool isDone { get => m_Done; internal set { m_Done = value; } }
 		public float progress => isDone ? 1f : (allowSceneActivation ? 0f : 0.9f);

@@ -24,7 +24,6 @@ namespace UnityEngine.SceneManagement
 		public string path => Data != null ? "Assets/Scenes/" + Data.name + ".unity" : null;
 		public bool isLoaded => Data != null && Data.loaded;
 		public int buildIndex => Data != null ? Data.buildIndex : -1;
-		public int rootCount => GetRootGameObjects().Length;
 		public bool isDirty => false;
 		public bool IsValid() => Data != null;
 		public GameObject[] GetRootGameObjects() => Engine.RootsOf(this).ToArray();
@@ -69,7 +68,6 @@ namespace UnityEngine.SceneManagement
 		static SceneManager() { Reset(); }
 
 		public static int sceneCount => s_Scenes.Count;
-		public static int sceneCountInBuildSettings => s_Scenes.Count;
 		public static Scene GetSceneAt(int index) => new Scene(s_Scenes[index].handle);
 		public static Scene GetActiveScene() => new Scene(s_Active);
 		public static bool SetActiveScene(Scene scene)
@@ -81,7 +79,6 @@ namespace UnityEngine.SceneManagement
 			return true;
 		}
 		public static Scene GetSceneByName(string name) => new Scene(s_Scenes.FirstOrDefault(s => s.name == name || s.name + ".unity" == name)?.handle ?? 0);
-		public static Scene GetSceneByPath(string path) => GetSceneByName(System.IO.Path.GetFileNameWithoutExtension(path));
 		public static Scene GetSceneByBuildIndex(int i) => new Scene(s_Scenes.FirstOrDefault(s => s.buildIndex == i)?.handle ?? 0);
 		public static Scene CreateScene(string name)
 		{

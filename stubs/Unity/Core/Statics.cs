@@ -13,18 +13,11 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float fixedTime { get; internal set; }
-		public static float fixedUnscaledTime => fixedTime;
 		public static float deltaTime => Engine.InFixed ? s_FixedDelta : FrameLength * timeScale;
-		public static float unscaledDeltaTime => FrameLength;
-		public static float smoothDeltaTime => deltaTime;
 		public static float fixedDeltaTime { get => s_FixedDelta; set => s_FixedDelta = value; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup => unscaledTime;
-		public static double realtimeSinceStartupAsDouble => unscaledTime;
-		public static double timeAsDouble => time;
-		public static float timeSinceLevelLoad => time;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		internal static void Advance()
 		{
 			frameCount++;
@@ -42,7 +35,6 @@ namespace UnityEngine
 		public static bool GetKeyUp(KeyCode key) => Engine.s_Up.Contains(key);
 		public static bool GetKey(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKey(k);
 		public static bool GetKeyDown(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyDown(k);
-		public static bool anyKey => s_Current.Count > 0;
 		public static bool anyKeyDown => Engine.s_Down.Count > 0;
 		public static float GetAxis(string axisName) => GetAxisRaw(axisName);
 		public static float GetAxisRaw(string axisName)
@@ -59,11 +51,9 @@ namespace UnityEngine
 		public static bool GetButtonUp(string buttonName) => false;
 		public static bool GetMouseButton(int button) => false;
 		public static bool GetMouseButtonDown(int button) => false;
-		public static bool GetMouseButtonUp(int button) => false;
 		public static Vector3 mousePosition => Vector3.zero;
 		public static bool multiTouchEnabled { get; set; }
 		public static bool touchSupported => false;
-		public static int touchCount => 0;
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -81,22 +71,17 @@ namespace UnityEngine
 		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null");
 		public static void LogWarning(object message, Object context) => LogWarning(message);
-		public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
 		public static void LogError(object message) => Write(LogType.Error, message?.ToString() ?? "Null");
 		public static void LogError(object message, Object context) => LogError(message);
-		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception?.ToString());
 		public static void LogException(Exception exception, Object context) => LogException(exception);
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
 		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message?.ToString()); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
-		public static void Break() { }
 	}
 
 	public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13 }
-	public enum SystemLanguage { Japanese = 22, English = 10, Unknown = 43 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static partial class Application
 	{
@@ -121,31 +106,17 @@ namespace UnityEngine
 		public static string dataPath => Path.Combine(Engine.RunFolder, "Game_Data");
 		public static string persistentDataPath => Path.Combine(Engine.RunFolder, "persistent");
 		public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-		public static string temporaryCachePath => Path.Combine(Engine.RunFolder, "temp");
 		public static string productName => "Game";
-		public static string companyName => "";
 		public static string version => "1.0";
-		public static string unityVersion => "2021.3";
 		public static bool isPlaying => true;
-		public static bool isEditor => false;
-		public static bool isBatchMode => false;
 		public static bool isFocused => true;
 		public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
-		public static SystemLanguage systemLanguage => SystemLanguage.Japanese;
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static void OpenURL(string url) { }
 	}
 
 	public static partial class Screen
 	{
 		public static int width { get; set; } = 1920;
 		public static int height { get; set; } = 1080;
-		public static bool fullScreen { get; set; }
-		public static float dpi => 96f;
-		public static int sleepTimeout { get; set; }
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
 	}
 
 	public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad, AfterAssembliesLoaded, BeforeSplashScreen, SubsystemRegistration }
@@ -174,7 +145,6 @@ namespace UnityEngine
 	public sealed partial class RequireComponent : Attribute { public RequireComponent(Type t) { } public RequireComponent(Type t, Type t2) { } public RequireComponent(Type t, Type t2, Type t3) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed partial class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }

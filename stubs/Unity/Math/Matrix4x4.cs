@@ -13,18 +13,6 @@ namespace UnityEngine
 
 		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
-		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			Vector3 r = q * Vector3.right * s.x, u = q * Vector3.up * s.y, f = q * Vector3.forward * s.z;
-			return new Matrix4x4
-			{
-				m00 = r.x, m01 = u.x, m02 = f.x, m03 = pos.x,
-				m10 = r.y, m11 = u.y, m12 = f.y, m13 = pos.y,
-				m20 = r.z, m21 = u.z, m22 = f.z, m23 = pos.z,
-				m33 = 1f
-			};
-		}
-
 		public float this[int row, int column]
 		{
 			get
@@ -63,15 +51,5 @@ namespace UnityEngine
 				case 12: m03 = v; break; case 13: m13 = v; break; case 14: m23 = v; break; case 15: m33 = v; break;
 			}
 		}
-
-		public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
-			m00 * p.x + m01 * p.y + m02 * p.z + m03,
-			m10 * p.x + m11 * p.y + m12 * p.z + m13,
-			m20 * p.x + m21 * p.y + m22 * p.z + m23);
-
-		public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-			m00 * v.x + m01 * v.y + m02 * v.z,
-			m10 * v.x + m11 * v.y + m12 * v.z,
-			m20 * v.x + m21 * v.y + m22 * v.z);
 	}
 }

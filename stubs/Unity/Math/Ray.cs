@@ -11,8 +11,6 @@ namespace UnityEngine
 
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 
-		public Vector3 GetPoint(float distance) => origin + direction * distance;
-
 		public override string ToString() => $"Origin: {origin}, Dir: {direction}";
 	}
 }

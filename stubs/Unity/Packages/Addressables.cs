@@ -12,12 +12,8 @@ namespace UnityEngine.AddressableAssets
 		public AssetReference() { }
 		public AssetReference(string guid) { m_AssetGUID = guid ?? ""; }
 		public virtual object RuntimeKey => string.IsNullOrEmpty(m_SubObjectName) ? m_AssetGUID : $"{m_AssetGUID}[{m_SubObjectName}]";
-		public string AssetGUID => m_AssetGUID;
-		public string SubObjectName { get => m_SubObjectName; set => m_SubObjectName = value; }
-		public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
 		public AsyncOperationHandle<TObject> LoadAssetAsync<TObject>() => Addressables.LoadAssetAsync<TObject>(RuntimeKey);
 		public AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null) => Addressables.InstantiateAsync(RuntimeKey, parent);
-		public void ReleaseAsset() { }
 		public void ReleaseInstance(GameObject obj) => Addressables.ReleaseInstance(obj);
 		public override string ToString() => RuntimeKey?.ToString() ?? "";
 	}

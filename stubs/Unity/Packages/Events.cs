@@ -10,16 +10,9 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-	public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
-	public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
-
 	[Serializable]
 	public abstract partial class UnityEventBase
 	{
-		public int GetPersistentEventCount() => 0;
-		public string GetPersistentMethodName(int index) => null;
-		public Object GetPersistentTarget(int index) => null;
-		public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 		public abstract void RemoveAllListeners();
 	}
 
@@ -31,7 +24,6 @@ namespace UnityEngine.Events
 		public void AddListener(TDelegate call) { if (call != null) m_Calls.Add(call); }
 		public void RemoveListener(TDelegate call) { int i = m_Calls.LastIndexOf(call); if (i >= 0) m_Calls.RemoveAt(i); }
 		public override void RemoveAllListeners() => m_Calls.Clear();
-		internal int ListenerCount => m_Calls.Count;
 		protected TDelegate[] Calls => m_Calls.ToArray();
 	}
 

@@ -8,10 +8,7 @@ namespace UnityEngine.Rendering
 		public VolumeProfile sharedProfile { get; set; }
 		/// <summary>The volume's own profile: its shared profile until one is set.</summary>
 		public VolumeProfile profile { get => m_Profile ?? sharedProfile; set => m_Profile = value; }
-		public bool HasInstantiatedProfile() => m_Profile != null;
-		public bool isGlobal { get; set; } = true;
 		public float priority { get; set; }
 		public float weight { get; set; } = 1f;
-		public float blendDistance { get; set; }
 	}
 }

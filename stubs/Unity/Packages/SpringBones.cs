@@ -5,11 +5,7 @@ namespace Unity.Animations.SpringBones
 {
 	public partial class SpringBone : MonoBehaviour
 	{
-		public Vector3 springForce = new Vector3(0f, -0.0001f, 0f);
-		public float stiffnessForce = 0.01f;
-		public float dragForce = 0.4f;
 		public float radius = 0.05f;
-		public Transform pivotNode;
 
 		float springLength;
 		Vector3 currTipPos, prevTipPos;
@@ -45,8 +41,6 @@ namespace Unity.Animations.SpringBones
 		public bool freeze;
 		public bool collideWithGround = true;
 		public float groundHeight;
-		public bool automaticUpdates = true;
 		public SpringBone[] springBones = new SpringBone[0];
-		public void FindSpringBones() => springBones = GetComponentsInChildren<SpringBone>(true);
 	}
 }

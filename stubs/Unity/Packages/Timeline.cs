@@ -12,8 +12,6 @@ namespace UnityEngine.Playables
 		public bool Equals(Playable other) => true;
 	}
 	public enum PlayState { Paused, Playing }
-	public enum DirectorWrapMode { Hold, Loop, None }
-	public abstract partial class PlayableAsset : ScriptableObject { public virtual double duration => 0.0; }
 }
 
 namespace UnityEngine.Timeline
@@ -23,7 +21,5 @@ namespace UnityEngine.Timeline
 	{
 		[SerializeField] double m_Time;
 		public double time { get => m_Time; set => m_Time = value; }
-		public virtual void OnInitialize(TrackAsset aPent) { }
 	}
-	public abstract partial class TrackAsset : Playables.PlayableAsset { }
 }

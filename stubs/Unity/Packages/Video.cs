@@ -15,23 +15,18 @@ namespace UnityEngine.Video
 		public double frameRate { get; set; } = 30.0;
 		public uint width { get; set; }
 		public uint height { get; set; }
-		public string originalPath { get; set; } = "";
 	}
 
 	public sealed partial class VideoPlayer : Behaviour
 	{
 		public delegate void EventHandler(VideoPlayer source);
 		public delegate void ErrorEventHandler(VideoPlayer source, string message);
-		public delegate void FrameReadyEventHandler(VideoPlayer source, long frameIdx);
 		public event EventHandler prepareCompleted, loopPointReached, started, seekCompleted;
 		public event ErrorEventHandler errorReceived;
-		public event FrameReadyEventHandler frameReady;
 
 		public VideoSource source { get; set; }
 		public VideoClip clip { get => m_Clip; set { m_Clip = value; Reset(); } }
 		VideoClip m_Clip;
-		public string url { get => m_Url; set { m_Url = value; Reset(); } }
-		string m_Url;
 		public bool playOnAwake { get; set; } = true;
 		public bool waitForFirstFrame { get; set; } = true;
 		public bool isLooping { get; set; }
@@ -41,20 +36,15 @@ namespace UnityEngine.Video
 		public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.AudioSource;
 		public VideoRenderMode renderMode { get; set; } = VideoRenderMode.RenderTexture;
 		public RenderTexture targetTexture { get; set; }
-		public Camera targetCamera { get; set; }
-		public float targetCameraAlpha { get; set; } = 1f;
 		public Texture texture => isPrepared ? targetTexture : null;
-		public bool sendFrameReadyEvents { get; set; }
 		public bool isPrepared { get; private set; }
 		public bool isPlaying { get; private set; }
 		public bool isPaused => isPrepared && !isPlaying && m_Time > 0;
-		public bool canSetTime => true;
 		public double length => m_Clip != null ? m_Clip.length : 0.0;
 		public ulong frameCount => m_Clip != null ? m_Clip.frameCount : 0;
 		public float frameRate => m_Clip != null ? (float)m_Clip.frameRate : 0f;
 		public long frame { get => (long)(m_Time * frameRate); set => time = frameRate > 0 ? value / frameRate : 0; }
 		public double time { get => m_Time; set { m_Time = Math.Max(0, value); seekCompleted?.Invoke(this); } }
-		public double clockTime => m_Time;
 		double m_Time;
 		int m_Ticket;
 		bool m_Preparing;
@@ -108,9 +98,5 @@ namespace UnityEngine.Video
 		}
 		public void Pause() { if (!isPrepared) Prepare(); isPlaying = false; m_PlayWhenPrepared = false; m_Ticket++; }
 		public void Stop() { isPlaying = false; m_PlayWhenPrepared = false; m_Preparing = false; m_Time = 0; m_Ticket++; isPrepared = false; }
-		public void StepForward() { if (frameRate > 0) m_Time += 1.0 / frameRate; }
-		public void SetDirectAudioMute(ushort trackIndex, bool mute) { }
-		public void SetDirectAudioVolume(ushort trackIndex, float volume) { }
-		public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
 	}
 }

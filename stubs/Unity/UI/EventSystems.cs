@@ -13,7 +13,6 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDisable() { }
 		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() => isActiveAndEnabled;
-		public bool IsDestroyed() => this == null;
 	}
 
 	public interface IEventSystemHandler { }
@@ -41,68 +40,36 @@ namespace UnityEngine.EventSystems
 		public BaseEventData(EventSystem eventSystem) { currentInputModule = null; this.eventSystem = eventSystem; }
 		public EventSystem eventSystem { get; }
 		public BaseInputModule currentInputModule { get; }
-		public GameObject selectedObject { get => eventSystem?.currentSelectedGameObject; set => eventSystem?.SetSelectedGameObject(value); }
 	}
 	public partial struct RaycastResult
 	{
 		public GameObject gameObject { get; set; }
 		public BaseRaycaster module;
 		public float distance, index;
-		public int depth, sortingLayer, sortingOrder;
-		public Vector3 worldPosition, worldNormal;
-		public Vector2 screenPosition;
+		public int depth, sortingOrder;
 		public bool isValid => gameObject != null;
 	}
 	public partial class PointerEventData : BaseEventData
 	{
 		public enum InputButton { Left, Right, Middle }
-		public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public float clickTime { get; set; }
-		public int clickCount { get; set; }
-		public Vector2 scrollDelta { get; set; }
-		public bool dragging { get; set; }
-		public bool eligibleForClick { get; set; }
 		public InputButton button { get; set; }
-		public GameObject pointerEnter { get; set; }
-		public GameObject pointerPress { get; set; }
-		public GameObject rawPointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
-		public GameObject pointerClick { get; set; }
-		public RaycastResult pointerCurrentRaycast { get; set; }
-		public RaycastResult pointerPressRaycast { get; set; }
-		public Camera enterEventCamera => pointerCurrentRaycast.module?.eventCamera;
-		public Camera pressEventCamera => pointerPressRaycast.module?.eventCamera;
-		public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
 	}
 
 	public abstract partial class BaseRaycaster : UIBehaviour
 	{
-		public virtual Camera eventCamera => null;
 		public virtual void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
 	}
-	public partial class PhysicsRaycaster : BaseRaycaster { public LayerMask eventMask { get; set; } = -1; }
 	public abstract partial class BaseInputModule : UIBehaviour { }
-	public partial class StandaloneInputModule : BaseInputModule
-	{
-		public string horizontalAxis { get; set; } = "Horizontal";
-		public string verticalAxis { get; set; } = "Vertical";
-		public string submitButton { get; set; } = "Submit";
-		public string cancelButton { get; set; } = "Cancel";
-	}
 
 	public partial class EventSystem : UIBehaviour
 	{
 		static readonly List<EventSystem> s_Systems = new List<EventSystem>();
 		public static EventSystem current { get => s_Systems.Count > 0 ? s_Systems[s_Systems.Count - 1] : null; set { if (value == null) return; s_Systems.Remove(value); s_Systems.Add(value); } }
 		public GameObject currentSelectedGameObject { get; private set; }
-		public GameObject firstSelectedGameObject { get; set; }
-		public bool sendNavigationEvents { get; set; } = true;
-		public int pixelDragThreshold { get; set; } = 10;
 		public bool alreadySelecting { get; private set; }
 		public bool isFocused => true;
 		public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
@@ -125,18 +92,8 @@ namespace UnityEngine.EventSystems
 	public static partial class ExecuteEvents
 	{
 		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
-		public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick((PointerEventData)d);
-		public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown((PointerEventData)d);
-		public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp((PointerEventData)d);
-		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter((PointerEventData)d);
-		public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit((PointerEventData)d);
-		public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag((PointerEventData)d);
-		public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag((PointerEventData)d);
-		public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag((PointerEventData)d);
 		public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
 		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-		public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
-		public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
 
 		/// <summary>Calls the handler on every active, enabled component of the object that implements it; true when one did.</summary>
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
@@ -150,18 +107,6 @@ namespace UnityEngine.EventSystems
 				any = true;
 			}
 			return any;
-		}
-		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-		{
-			for (var t = root != null ? root.transform : null; t != null; t = t.parent)
-				if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-			return null;
-		}
-		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-		{
-			for (var t = root != null ? root.transform : null; t != null; t = t.parent)
-				if (t.gameObject.GetComponent<T>() != null) return t.gameObject;
-			return null;
 		}
 	}
 

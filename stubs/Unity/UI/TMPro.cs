@@ -12,23 +12,10 @@ namespace TMPro
 		MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100, CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196, Converted = 65535
 	}
 	[Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
-	public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
-	public enum VertexSortingOrder { Normal, Reverse }
 
-	public partial class TMP_Asset : ScriptableObject { public int hashCode { get; set; } public Material material { get; set; } }
-	public partial class TMP_FontAsset : TMP_Asset { public TMP_FontAsset[] fallbackFontAssetTable { get; set; } }
+	public partial class TMP_Asset : ScriptableObject { public Material material { get; set; } }
+	public partial class TMP_FontAsset : TMP_Asset { }
 	public partial class TMP_SpriteAsset : TMP_Asset { }
-	public partial class TMP_ColorGradient : ScriptableObject { }
-	[Serializable] public partial struct VertexGradient
-	{
-		public Color topLeft, topRight, bottomLeft, bottomRight;
-		public VertexGradient(Color color) { topLeft = topRight = bottomLeft = bottomRight = color; }
-		public VertexGradient(Color color0, Color color1, Color color2, Color color3) { topLeft = color0; topRight = color1; bottomLeft = color2; bottomRight = color3; }
-	}
-	public partial class TMP_TextInfo
-	{
-		public int characterCount, lineCount, wordCount, pageCount;
-	}
 
 	public abstract partial class TMP_Text : MaskableGraphic
 	{
@@ -48,52 +35,20 @@ namespace TMPro
 			return f.Length == 0 ? v.ToString(System.Globalization.CultureInfo.InvariantCulture) : f.Length == 1 ? v.ToString("F" + f) : v.ToString(f);
 		});
 		public TMP_FontAsset font { get; set; }
-		public Material fontSharedMaterial { get; set; }
-		public Material fontMaterial { get => fontSharedMaterial; set => fontSharedMaterial = value; }
 		public float fontSize { get; set; } = 36f;
-		public float fontSizeMin { get; set; } = 18f;
-		public float fontSizeMax { get; set; } = 72f;
-		public bool enableAutoSizing { get; set; }
 		public FontStyles fontStyle { get; set; }
 		public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-		public bool enableWordWrapping { get; set; } = true;
-		public TextOverflowModes overflowMode { get; set; }
-		public bool richText { get; set; } = true;
-		public float characterSpacing { get; set; }
-		public float wordSpacing { get; set; }
 		public float lineSpacing { get; set; }
-		public float paragraphSpacing { get; set; }
 		public Vector4 margin { get; set; }
-		public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
-		public Color32 outlineColor { get; set; } = new Color32(0, 0, 0, 255);
-		public float outlineWidth { get; set; }
-		public bool enableVertexGradient { get; set; }
-		public VertexGradient colorGradient { get; set; }
 		public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
-		public int maxVisibleCharacters { get; set; } = 99999;
-		public int maxVisibleLines { get; set; } = 99999;
-		public int firstVisibleCharacter { get; set; }
-		public int pageToDisplay { get; set; } = 1;
-		public bool isRightToLeftText { get; set; }
 		public bool havePropertiesChanged { get; set; }
-		public bool autoSizeTextContainer { get; set; }
-		public bool isTextOverflowing => false;
 		public TMP_SpriteAsset spriteAsset { get; set; }
-		public TMP_TextInfo textInfo => new TMP_TextInfo { characterCount = m_Text.Length, lineCount = 1 + m_Text.Split('\n').Length - 1, wordCount = m_Text.Split(new[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries).Length, pageCount = 1 };
 		public float preferredWidth => m_Text.Length * fontSize * 0.5f;
 		public float preferredHeight => fontSize * m_Text.Split('\n').Length;
 		public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
 		public Vector2 GetPreferredValues(string t) => new Vector2((t ?? "").Length * fontSize * 0.5f, fontSize * (t ?? "").Split('\n').Length);
-		public string GetParsedText() => System.Text.RegularExpressions.Regex.Replace(m_Text, "<[^>]*>", "");
 		public void ForceMeshUpdate() { havePropertiesChanged = false; }
 		public void ForceMeshUpdate(bool ignoreActiveState, bool forceTextReparsing = false) { havePropertiesChanged = false; }
-		public void UpdateMeshPadding() { }
 	}
 	public partial class TextMeshProUGUI : TMP_Text { }
-	public partial class TextMeshPro : TMP_Text
-	{
-		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public Renderer renderer => GetComponent<Renderer>();
-	}
 }
