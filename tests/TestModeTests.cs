@@ -132,8 +132,10 @@ public class TestModeTests
 		var file = Path.Combine(Engine.RunFolder, "dev/nvram/cb_lang.xml");
 		Assert.True(File.Exists(file));
 
+		// The next start from the same run folder reads it.
 		CabinetManager.Lang.Data.Default();
-		RestartCabinet();
+		var boot = Run.BootIn(Engine.RunFolder);
+		Assert.True(Engine.RunUntil(() => boot.Has("common.prefab loaded"), 300));
 		Assert.Equal(CabinetSerializer.Result.Ok, CabinetManager.LoadResult[CabinetManager.Lang.ToString()]);
 		Assert.Equal(changed, CabinetManager.Lang.Data.TestModeLanguage);
 
