@@ -106,6 +106,7 @@ public class TestModeTests
 		   "Clock", "LanguageOptions", "SystemInformation", "RomCheck", "ServiceButtonLog", "AllFactorySettings" })
 			res.Add(Visit(log, "TestModeMain", p));
 		Assert.All(res, r => Assert.EndsWith(": back", r));
+		Assert.False(log.Has("[Exception]"), string.Join("\n", log.Where(l => l.StartsWith("[Exception]"))));
 
 		// The menu's own exit unloads it, and the frame goes back to its main mode.
 		Select("TestModeMain", "", TestModeMenuElement.EventMode.Exit);
