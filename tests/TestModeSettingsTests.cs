@@ -75,6 +75,11 @@ public class TestModeSettingsTests
 		var bgm = AudioManager.GetCategoryVolume("BGM");
 		Assert.Equal((Math.Pow(10, 21 * 0.9 / 30.0) - 1) / 9, bgm, 4);
 		Assert.Equal(coin, AudioManager.GetCategoryVolume("COIN"), 4);
+		// The speaker tests play the page's own sounds: the scale, then the phase pair.
+		Select("SoundOptions", "ScaleCheck");
+		Assert.True(Engine.RunUntil(() => AudioManager.Playing.Any(i => i.label.name.StartsWith("SFX_SCALE")), 300));
+		Select("SoundOptions", "PhaseCheck");
+		Assert.True(Engine.RunUntil(() => AudioManager.Playing.Any(i => i.label.name == "SFX_PHASE_NORMAL"), 60));
 		SaveAndExit("SoundOptions");
 
 		CabinetManager.Sound.Data.Default();
