@@ -95,7 +95,7 @@ public class NetTests
 		XrpcGameServer.Players["REF0001"].Remove(("UserCustomize", "noSlot"));
 		var play = XrpcGameServer.Players["REF0001"][("UserPlayData", "noSlot")];
 		string soft = Avs.GetSoftIdCode();
-		play.jsondata = play.jsondata.Replace(soft, soft.Substring(0, 10) + "9" + soft.Substring(10));
+		play.jsondata = play.jsondata.Replace(soft, soft.Substring(0, 10) + (int.Parse(soft.Substring(10)) + 1));
 		mgr = Renew();
 		Play(mgr.CoLoadAll(null, null));
 		Assert.Equal(XrpcMethodErrorType.E_NON, mgr.ErrorType);
