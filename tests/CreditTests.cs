@@ -118,6 +118,29 @@ public class CreditTests
 	}
 
 	[Fact]
+	public void ServiceInTheGameGivesACreditThatTheServiceButtonLogCounts()
+	{
+		var log = BootBehindLicence();
+		var history = TestModeSkeleton.CabinetManager.ServiceButtonLog.GetOneDataHistory().Count;
+		Press(KeyCode.F2);
+		Assert.Equal(0, Credit);   // only in the game
+		try
+		{
+			typeof(AcFrameDiagnostic).GetProperty("diagnosticFinish").SetValue(null, true);
+			AcError.Clear();
+			AcFrameRoot.ChangeMode(AcSceneMode.Initial);
+			AcFrameRoot.ChangeMainMode();
+			Assert.True(Engine.RunUntil(() => AcFrameRoot.sceneMode == AcSceneMode.Game && !AcFrameRoot.IsModeChanging, 300));
+			Press(KeyCode.F2);
+			Assert.Equal(1, Credit);
+			Assert.True(log.Has("AcPosev.Report /coin/service"));
+			Assert.Equal(history + 1, TestModeSkeleton.CabinetManager.ServiceButtonLog.GetOneDataHistory().Count);
+			Assert.True(Engine.RunUntil(() => System.IO.File.Exists(System.IO.Path.Combine(Engine.RunFolder, "dev/nvram/cb_servicebuttonlog.xml")), 120));
+		}
+		finally { typeof(AcFrameDiagnostic).GetProperty("diagnosticFinish").SetValue(null, false); }
+	}
+
+	[Fact]
 	public void CreditsSurviveARestartThroughTheCreditSave()
 	{
 		var folder = Run.NewFolder();

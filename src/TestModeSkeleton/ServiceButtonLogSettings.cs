@@ -166,6 +166,12 @@ namespace TestModeSkeleton
             m_isDirty = false;
         }
 
+        // A counted press or a clear is saved on the next update.
+        public override void Update(DateTime time)
+        {
+            if (IsDirty() && Save(time)) PostSave();
+        }
+
         public override bool Save(DateTime time = default(DateTime), CoinSettings.SaveData coin = null)
         {
             // Data is set from the working copy just before the base save so it is what gets
