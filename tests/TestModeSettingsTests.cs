@@ -11,14 +11,7 @@ using static TestModeTests;
 
 public class TestModeSettingsTests
 {
-	static void Open(string page) { Select("TestModeMain", page); Press(KeyCode.Return, 10); Assert.True(Engine.RunUntil(() => Page(page) != null, 600), page); Engine.RunFrames(5); }
-
-	static void SaveAndExit(string page)
-	{
-		Select(page, "", TestModeMenuElement.EventMode.SaveAndExit);
-		Press(KeyCode.Return);
-		Assert.True(Engine.RunUntil(() => Page(page) == null, 400), page + " stuck");
-	}
+	static void Open(string page) => TestModeTests.Open("TestModeMain", page);
 
 	static string Nvram(string file) => Path.Combine(Engine.RunFolder, "dev/nvram", file);
 
@@ -119,12 +112,7 @@ public class TestModeSettingsTests
 
 		// The hidden command (three TEST presses, the third held) turns it into the super reset: the clock too, and delconf.
 		Open("AllFactorySettings");
-		Engine.RunFrames(200);
-		for (int i = 0; i < 2; i++) Press(KeyCode.F1, 4);
-		Engine.SetKey(KeyCode.F1, true);
-		Engine.RunFrames(150);
-		Engine.SetKey(KeyCode.F1, false);
-		Engine.RunFrames(3);
+		SecretCommand();
 		Press(KeyCode.LeftArrow);	// the three presses left the cursor on YES; back to NO, then YES
 		for (int i = 0; i < 2; i++) { Press(KeyCode.LeftArrow); Press(KeyCode.Return, 10); }
 		Assert.True(Engine.RunUntil(() => File.Exists(Path.Combine(Engine.RunFolder, "dev/raw/delconf")), 300));

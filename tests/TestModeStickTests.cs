@@ -15,12 +15,9 @@ public class TestModeStickTests
 		Menu();
 		var d = CabinetManager.AStick.Data;
 		d.Default();
-		Select("TestModeMain", "IOCheckMain");
-		Press(KeyCode.Return, 10);
-		Select("IOCheckMain", "AnalogStickCheck", TestModeMenuElement.EventMode.NextScene);
-		Press(KeyCode.Return, 10);
-		Assert.True(Engine.RunUntil(() => Page("AnalogStickCheck") != null, 600));
-		Engine.RunFrames(60);
+		Open("TestModeMain", "IOCheckMain");
+		Open("IOCheckMain", "AnalogStickCheck");
+		Engine.RunFrames(55);
 		// Left and Right together start the calibration. Step 1: the centre is where the stick stands (held up).
 		Engine.SetKey(KeyCode.LeftArrow, true); Hold(KeyCode.RightArrow, true, 3);
 		Engine.SetKey(KeyCode.LeftArrow, false); Hold(KeyCode.RightArrow, false, 3);

@@ -46,6 +46,28 @@ public class TestModeTests
 
 	internal static void Press(KeyCode key, int frames = 3) { Engine.PressKey(key); Engine.RunFrames(frames); }
 
+	/// <summary>Opens a page from its hub and waits until it is loaded.</summary>
+	internal static void Open(string hub, string page) { Select(hub, page); Press(KeyCode.Return, 10); Assert.True(Engine.RunUntil(() => Page(page) != null, 600), page); Engine.RunFrames(5); }
+
+	/// <summary>Leaves a page through its save-and-exit element.</summary>
+	internal static void SaveAndExit(string page)
+	{
+		Select(page, "", TestModeMenuElement.EventMode.SaveAndExit);
+		Press(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => Page(page) == null, 400), page + " stuck");
+	}
+
+	/// <summary>The secret command: after a quiet spell, three TEST presses within a second, the third held over two seconds.</summary>
+	internal static void SecretCommand()
+	{
+		Engine.RunFrames(200);
+		for (int i = 0; i < 2; i++) Press(KeyCode.F1, 4);
+		Engine.SetKey(KeyCode.F1, true);
+		Engine.RunFrames(150);
+		Engine.SetKey(KeyCode.F1, false);
+		Engine.RunFrames(3);
+	}
+
 	/// <summary>Opens a page from its hub and leaves it again: its Exit element, else SERVICE or the Return key.</summary>
 	internal static string Visit(List<string> log, string hub, string page)
 	{
@@ -121,13 +143,10 @@ public class TestModeTests
 		Menu();
 		CabinetManager.Lang.Data.Default();
 		var before = CabinetManager.Lang.Data.TestModeLanguage;
-		Select("TestModeMain", "LanguageOptions");
-		Press(KeyCode.Return, 10);
+		Open("TestModeMain", "LanguageOptions");
 		Select("LanguageOptions", "TestMode");
 		Press(KeyCode.RightArrow);
-		Select("LanguageOptions", "", TestModeMenuElement.EventMode.SaveAndExit);
-		Press(KeyCode.Return);
-		Assert.True(Engine.RunUntil(() => Page("LanguageOptions") == null, 400));
+		SaveAndExit("LanguageOptions");
 		var changed = CabinetManager.Lang.Data.TestModeLanguage;
 		Assert.NotEqual(before, changed);
 		var file = Path.Combine(Engine.RunFolder, "dev/nvram/cb_lang.xml");
@@ -172,13 +191,7 @@ public class TestModeTests
 			Assert.True(Engine.RunUntil(() => Selected(Page("TestModeMain")) != null, 900));
 			Assert.False(Elements(Page("TestModeMain")).Single(e => e.Event == "QCMode").IsSelectable);
 
-			// After a quiet spell, three TEST presses within a second, the third held over two seconds.
-			Engine.RunFrames(200);
-			for (int i = 0; i < 2; i++) Press(KeyCode.F1, 4);
-			Engine.SetKey(KeyCode.F1, true);
-			Engine.RunFrames(150);
-			Engine.SetKey(KeyCode.F1, false);
-			Engine.RunFrames(3);
+			SecretCommand();
 			Assert.Equal("QCMode", Selected(Page("TestModeMain"))?.Event);
 			Press(KeyCode.Return);
 			Assert.True(Engine.RunUntil(() => AcFrameRoot.sceneMode == AcSceneMode.Qc && SceneManager.GetSceneByName("QC").IsValid(), 900));

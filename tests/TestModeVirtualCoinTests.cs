@@ -16,7 +16,6 @@ public class TestModeVirtualCoinTests
 	static string Notice() => ((Text)typeof(TestModeNotice).GetField("messageText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameObject.Find("TestModeMain").GetComponent<TestModeNotice>())).text;
 	static string SubSubTitle() => GameObject.Find("TestModeMain/Canvas/Title/SubSub/Text").GetComponent<Text>().text;
 	static void Type(string digits) { foreach (var c in digits) Press(KeyCode.Keypad0 + (c - '0'), 2); }
-	static void Open(string hub, string page) { Select(hub, page); Press(KeyCode.Return, 10); Assert.True(Engine.RunUntil(() => Page(page) != null, 600)); Engine.RunFrames(5); }
 	static void Closed(string page, string hub) => Assert.True(Engine.RunUntil(() => Page(page) == null && Selected(Page(hub)) != null, 600), page + " stuck");
 
 	/// <summary>The cabinet I/O as the test menu reads cards through it, with one card on the reader.</summary>
@@ -41,8 +40,7 @@ public class TestModeVirtualCoinTests
 		Press(KeyCode.LeftArrow);
 		Select("Pattern", "BalanceOfCredit");
 		Press(KeyCode.RightArrow); Press(KeyCode.RightArrow);
-		Select("Pattern", "", TestModeMenuElement.EventMode.SaveAndExit);
-		Press(KeyCode.Return);
+		SaveAndExit("Pattern");
 		Closed("Pattern", "OperationSettings");
 		// Today (the business day starts at 05:00) takes pattern 2.
 		var t = CabinetManager.Clock.GetTime();
@@ -51,8 +49,7 @@ public class TestModeVirtualCoinTests
 		Open("OperationSettings", "Schedule");
 		Select("Schedule", new[] { "Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Holiday" }[day]);
 		Press(KeyCode.RightArrow);
-		Select("Schedule", "", TestModeMenuElement.EventMode.SaveAndExit);
-		Press(KeyCode.Return);
+		SaveAndExit("Schedule");
 		Closed("Schedule", "OperationSettings");
 
 		var prices = File.ReadAllText(Path.Combine(Engine.RunFolder, "dev/nvram/eacoin.xml"));
@@ -115,14 +112,12 @@ public class TestModeVirtualCoinTests
 			Open("VirtualCoinMain", "Supply");
 			Select("Supply", "ExtraPaseli");
 			Press(KeyCode.RightArrow); Press(KeyCode.RightArrow);
-			Select("Supply", "", TestModeMenuElement.EventMode.SaveAndExit);
-			Press(KeyCode.Return);
+			SaveAndExit("Supply");
 			Closed("Supply", "VirtualCoinMain");
 			Assert.Equal(before + 2, AvsEa3Coin.Ea3EacoinQueryExtra("/opt/eacoin/slot1/player"));
 		}
 		finally
 		{
-			AvsEa3Coin.SetBalanceForTest(null);
 			UJKIO.ReplaceBehaviour(null);
 		}
 	}
