@@ -1,6 +1,7 @@
 // The start: does the engine's part for a built game. It runs the [RuntimeInitializeOnLoadMethod] methods, loads the
 // first scene (which holds AcFrameRoot) and plays frames until Application.Quit, --frames N, or "quit" on standard input.
-// Each other input line names a key (a KeyCode name such as F1) pressed for one frame; "wait N" lets N frames pass.
+// Each other input line names keys (KeyCode names such as F1) pressed together, "F1+F2" or "F1 F2", for one frame, or
+// for N frames with "F1:N"; "wait N" lets N frames pass.
 // Options: --frames N, --run <folder> (the run folder, default ./run); every other argument reaches the game's
 // command-line reader (-io, -nomovie...).
 using System;
@@ -29,6 +30,21 @@ public static class Program
 		Engine.RunInitializeMethods(game, RuntimeInitializeLoadType.BeforeSceneLoad);
 		SceneManager.LoadScene(FirstScene);
 		Engine.RunInitializeMethods(game, RuntimeInitializeLoadType.AfterSceneLoad);
+	}
+
+	/// <summary>One input line of keys pressed together ("Left+Right", "F1 F2"), each held N frames with "F1:N"; false when a key is unknown.</summary>
+	public static bool Keys(string line)
+	{
+		var keys = new List<(KeyCode, int)>();
+		foreach (var part in line.Split(new[] { '+', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+		{
+			var kv = part.Split(':');
+			int n = 1;
+			if (kv.Length > 2 || !Enum.TryParse<KeyCode>(kv[0], true, out var key) || kv.Length == 2 && (!int.TryParse(kv[1], out n) || n < 1)) return false;
+			keys.Add((key, n));
+		}
+		foreach (var (key, n) in keys) Engine.PressKey(key, n);
+		return true;
 	}
 
 	public static int Main(string[] args)
@@ -64,8 +80,7 @@ public static class Program
 				if (!string.IsNullOrEmpty(line))
 				{
 					if (line.StartsWith("wait ")) wait = Math.Max(0, int.Parse(line.Substring(5)) - 1);
-					else if (Enum.TryParse<KeyCode>(line, true, out var key)) Engine.PressKey(key);
-					else Console.WriteLine($"[host] unknown input: {line}");
+					else if (!Keys(line)) Console.WriteLine($"[host] unknown input: {line}");
 				}
 			}
 			Engine.Step();

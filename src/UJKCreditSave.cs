@@ -12,11 +12,15 @@ public class UJKCreditSave : MonoBehaviour
 
 	private UJKCreditSaveData m_Data;
 
+	// Nothing is saved before Load has run, so credits put in during the boot checks don't overwrite the saved ones.
+	private bool m_Loaded;
+
 	/// <summary>
 	/// Reads the saved credits and hands them to CreditManager; false when nothing could be read.
 	/// </summary>
 	public bool Load()
 	{
+		m_Loaded = true;
 		var fno = Avs.FsOpenR( FilePath );
 		if( !Avs.IsFsOpenSuccess( fno ) ) return false;
 		var size = Avs.FsFsize( fno );
@@ -54,7 +58,8 @@ public class UJKCreditSave : MonoBehaviour
 
 	private void Update()
 	{
-		// Saved whenever the credits change.
+		// Saved whenever the credits change, once the save has been loaded.
+		if( !m_Loaded ) return;
 		var credit = GetComponent<CreditManager>().GetCredit( CreditManager.SlotIndex.Slot1 );
 		if( credit.credit != m_Data.remain_credit || credit.coin != m_Data.remain_coin ) Save();
 	}

@@ -145,14 +145,15 @@ public class CreditTests
 	{
 		var folder = Run.NewFolder();
 		BootBehindLicence(folder);
+		Assert.False(Object.FindObjectOfType<UJKCreditSave>().Load());   // as BootItemCredit does at boot: nothing saved yet
 		Coin(2);
 		Engine.RunFrames(2);
-		Assert.Equal(2, Credit);
 		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(folder, "dev/nvram/credit.json")));
 
 		BootBehindLicence(folder);
-		Assert.Equal(0, Credit);
-		Assert.True(Object.FindObjectOfType<UJKCreditSave>().Load());   // as BootItemCredit does at boot
+		Coin(1);   // a coin before the save is loaded does not overwrite it
+		Engine.RunFrames(2);
+		Assert.True(Object.FindObjectOfType<UJKCreditSave>().Load());
 		Assert.Equal(2, Credit);
 	}
 

@@ -19,8 +19,8 @@ public class TestModeStickTests
 		Open("IOCheckMain", "AnalogStickCheck");
 		Engine.RunFrames(55);
 		// Left and Right together start the calibration. Step 1: the centre is where the stick stands (held up).
-		Engine.SetKey(KeyCode.LeftArrow, true); Hold(KeyCode.RightArrow, true, 3);
-		Engine.SetKey(KeyCode.LeftArrow, false); Hold(KeyCode.RightArrow, false, 3);
+		Assert.True(Program.Keys("LeftArrow+RightArrow:3"));	// as an input line of the start presses them
+		Engine.RunFrames(6);
 		Hold(KeyCode.UpArrow, true, 40);
 		Press(KeyCode.Return, 1);
 		// Step 2: the range, 1000 either side of the centred stick, widened downwards.

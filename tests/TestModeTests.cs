@@ -62,10 +62,8 @@ public class TestModeTests
 	{
 		Engine.RunFrames(200);
 		for (int i = 0; i < 2; i++) Press(KeyCode.F1, 4);
-		Engine.SetKey(KeyCode.F1, true);
-		Engine.RunFrames(150);
-		Engine.SetKey(KeyCode.F1, false);
-		Engine.RunFrames(3);
+		Assert.True(Program.Keys("F1:150"));	// held, as an input line of the start holds it
+		Engine.RunFrames(153);
 	}
 
 	/// <summary>Opens a page from its hub and leaves it again: its Exit element, else SERVICE or the Return key.</summary>

@@ -19,7 +19,7 @@ namespace UnityEngine
 		static readonly List<(int frame, Action action)> s_NextFrame = new List<(int, Action)>();
 		static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> s_PressOnce = new HashSet<KeyCode>();
+		static readonly Dictionary<KeyCode, int> s_Pressed = new Dictionary<KeyCode, int>();
 		static readonly List<Assembly> s_GameAssemblies = new List<Assembly>();
 		static int s_Suspend;
 		static bool s_InFixed;
@@ -39,7 +39,7 @@ namespace UnityEngine
 		{
 			foreach (var go in s_Objects.ToArray()) DestroyNow(go, false);
 			s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear(); s_NextFrame.Clear();
-			s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_PressOnce.Clear();
+			s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_Pressed.Clear();
 			SceneManager.Reset();
 			Time.Reset();
 			QuitRequested = false;
@@ -87,15 +87,15 @@ namespace UnityEngine
 		// ---------- frames ----------
 		/// <summary>Holds a key down (true) or lets it go (false) until changed again.</summary>
 		public static void SetKey(KeyCode key, bool down) { if (down) s_Held.Add(key); else s_Held.Remove(key); }
-		/// <summary>Presses a key for the next frame.</summary>
-		public static void PressKey(KeyCode key) => s_PressOnce.Add(key);
+		/// <summary>Presses a key for the next frame, or holds it for the next n frames.</summary>
+		public static void PressKey(KeyCode key, int frames = 1) => s_Pressed[key] = Math.Max(frames, s_Pressed.GetValueOrDefault(key));
 
 		static readonly HashSet<KeyCode> s_Prev = new HashSet<KeyCode>();
 		static void UpdateInput()
 		{
 			var now = new HashSet<KeyCode>(s_Held);
-			now.UnionWith(s_PressOnce);
-			s_PressOnce.Clear();
+			now.UnionWith(s_Pressed.Keys);
+			foreach (var k in s_Pressed.Keys.ToList()) if (--s_Pressed[k] <= 0) s_Pressed.Remove(k);
 			s_Down.Clear(); s_Up.Clear();
 			foreach (var k in now) if (!s_Prev.Contains(k)) s_Down.Add(k);
 			foreach (var k in s_Prev) if (!now.Contains(k)) s_Up.Add(k);
