@@ -159,6 +159,7 @@ public class NetTests
 		Play(PcbControl.CoBoot(e => bootError = e));
 		Assert.True(bootError);
 		var unregistered = OblazaXrpcModule.XrpcMethodPlayerCheckIn.Request("REF0001");
+		Engine.RunFrames(1);
 		Assert.Equal(XrpcStatus.FAULT_NO_METHOD, unregistered.Status.fault_code);
 
 		Run.Boot();
@@ -176,7 +177,9 @@ public class NetTests
 			("verification", "", "verification"), ("rankingdata", "", "open_ranking") })
 		{
 			var json = Resources.Load<TextAsset>("system_data/" + file + ".json")?.text ?? "{\"ranking_id\":\"R1\",\"ranking_mode\":0}";
-			Assert.False(OblazaXrpcModule.XrpcMethodSetSystemData.Request(type, "PCBID", slot, 0, json, 0).Status.HasError());
+			var set = OblazaXrpcModule.XrpcMethodSetSystemData.Request(type, "PCBID", slot, 0, json, 0);
+			Engine.RunFrames(1);
+			Assert.False(set.Status.HasError());
 		}
 		SystemDataManager.Result? sys = null;
 		SystemDataManager.Instance.GetSystemData(r => sys = r);
@@ -209,6 +212,39 @@ public class NetTests
 		Play(net.CoSendOnlineUpdateStatus(new OnlineUpdateStatus()));
 		Play(net.CoSendWin10ActLogStatus(new Win10ActLogStatus()));
 		Assert.Equal(new[] { "error_log", "online_update_status", "win10_actlog" }, XrpcGameServer.Results.Select(r => r.resulttype));
-		Assert.False(OblazaXrpcModule.XrpcMethodSetPcbUpdateStatus.Request(1, 0, 50).Status.HasError());
+		var pcb = OblazaXrpcModule.XrpcMethodSetPcbUpdateStatus.Request(1, 0, 50);
+		Engine.RunFrames(1);
+		Assert.False(pcb.Status.HasError());
+	}
+
+	/// <summary>The transport answers on a later frame, so the fetch's coroutine ends after it started and a second fetch answers too.</summary>
+	[Fact]
+	public void SystemData_SecondFetchAnswers()
+	{
+		Fresh();
+		for (int i = 0; i < 2; i++)
+		{
+			SystemDataManager.Result? sys = null;
+			SystemDataManager.Instance.GetSystemData(r => sys = r);
+			Assert.True(Engine.RunUntil(() => sys != null, 600));
+		}
+	}
+
+	/// <summary>The server keeps its store in its file in the run folder: a player's save loads again after a restart there.</summary>
+	[Fact]
+	public void PlayerSave_SurvivesRestart()
+	{
+		Fresh();
+		var mgr = XrpcDataManager.Instance;
+		mgr.SetNewData();
+		mgr.UserCustomize.SetName("KEPT");
+		Play(mgr.CoSaveAll(true));
+
+		Run.BootIn(Engine.RunFolder);
+		UJKPlaySession.Instance.SetEntryResult(null, false, true, "REF0001", "REF0001", false);
+		mgr = XrpcDataManager.Instance;
+		Play(mgr.CoLoadAll(null, null));
+		Assert.Equal(XrpcMethodErrorType.E_NON, mgr.ErrorType);
+		Assert.Equal("KEPT", mgr.UserCustomize.Name);
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the arcade platform's XRPC transport (CYNEBEX XRPC: request nodes, typed property XML, methods, response helpers): requests go in process to XrpcGameServer.
+// Stand-in for the arcade platform's XRPC transport (CYNEBEX XRPC: request nodes, typed property XML, methods, response helpers): requests go in process to XrpcGameServer and are answered on the next frame, as over a network.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,13 +28,18 @@ namespace CYNEBEX
         internal XmlNode response;
         public XmlNode GetResponseXmlNode() { return response; }
 
-        /// <summary>Hands the request to the server stand-in; fails as the transport would for an unregistered module/method or an oversized reply.</summary>
-        internal static XrpcBase Exec(XmlNode node, int maxResponseSize)
+        /// <summary>Sends the request; as a network does, the answer comes on the next frame: then the server stand-in handles it
+        /// (failing as the transport would for an unregistered module/method or an oversized reply) and answered runs.</summary>
+        internal static XrpcBase Exec(XmlNode node, int maxResponseSize, Action<XrpcBase> answered)
         {
             var x = new XrpcBase { Module = node.Name, Method = node.Attributes?["method"]?.Value, RequestNode = node };
-            if (!AvsEa3Xrpc.IsRegistered(x.Module, x.Method)) { x.Status.fault_code = XrpcStatus.FAULT_NO_METHOD; return x; }
-            x.response = XrpcGameServer.Handle(x.Module, x.Method, node, out x.Status.status_code);
-            if (x.response != null && maxResponseSize > 0 && x.response.OuterXml.Length > maxResponseSize) { x.Status.fault_code = XrpcStatus.FAULT_TOO_LARGE; x.response = null; }
+            UnityEngine.Engine.NextFrame(() =>
+            {
+                if (!AvsEa3Xrpc.IsRegistered(x.Module, x.Method)) x.Status.fault_code = XrpcStatus.FAULT_NO_METHOD;
+                else x.response = XrpcGameServer.Handle(x.Module, x.Method, node, out x.Status.status_code);
+                if (x.response != null && maxResponseSize > 0 && x.response.OuterXml.Length > maxResponseSize) { x.Status.fault_code = XrpcStatus.FAULT_TOO_LARGE; x.response = null; }
+                answered(x);
+            });
             return x;
         }
     }
@@ -47,10 +52,9 @@ namespace CYNEBEX
         public void SetCallback(Action<XrpcBase, T, object> callback, object param) { m_callback = callback; m_param = param; }
         protected abstract T ParseHandler(XrpcBase xrpc, object param);
 
-        /// <summary>Sends the request; the reply is parsed and the callback called before this returns.</summary>
-        public XrpcBase ExecRequest(XmlNode node, object option, int maxResponseSize)
+        /// <summary>Sends the request; on the next frame the reply is parsed and the callback called.</summary>
+        public XrpcBase ExecRequest(XmlNode node, object option, int maxResponseSize) => XrpcBase.Exec(node, maxResponseSize, xrpc =>
         {
-            var xrpc = XrpcBase.Exec(node, maxResponseSize);
             T result = default(T);
             if (!xrpc.Status.HasError())
             {
@@ -58,8 +62,7 @@ namespace CYNEBEX
                 catch (Exception e) { UnityEngine.Debug.LogWarning($"XRPC {xrpc.Module}.{xrpc.Method} parse: {e.Message}"); xrpc.Status.fault_code = XrpcStatus.FAULT_BAD_RESPONSE; result = default(T); }
             }
             m_callback?.Invoke(xrpc, result, m_param);
-            return xrpc;
-        }
+        });
     }
 
     /// <summary>A call whose reply carries no data.</summary>
@@ -70,17 +73,15 @@ namespace CYNEBEX
         public void SetCallback(Action<XrpcBase, object> callback, object param) { m_callback = callback; m_param = param; }
         protected abstract void ParseHandler(XrpcBase xrpc, object param);
 
-        public XrpcBase ExecRequest(XmlNode node, object option, int maxResponseSize)
+        public XrpcBase ExecRequest(XmlNode node, object option, int maxResponseSize) => XrpcBase.Exec(node, maxResponseSize, xrpc =>
         {
-            var xrpc = XrpcBase.Exec(node, maxResponseSize);
             if (!xrpc.Status.HasError())
             {
                 try { ParseHandler(xrpc, m_param); }
                 catch (Exception e) { UnityEngine.Debug.LogWarning($"XRPC {xrpc.Module}.{xrpc.Method} parse: {e.Message}"); xrpc.Status.fault_code = XrpcStatus.FAULT_BAD_RESPONSE; }
             }
             m_callback?.Invoke(xrpc, m_param);
-            return xrpc;
-        }
+        });
     }
 
     public static partial class XrpcUtil

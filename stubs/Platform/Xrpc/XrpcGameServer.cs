@@ -1,8 +1,10 @@
-// Stand-in for the game's server behind XRPC: keeps, in memory, what player/system dataSave stored and answers loads with it;
+// Stand-in for the game's server behind XRPC: keeps what player/system dataSave stored, in "server.json" in the run folder
+// (read again on the next start, as a cabinet's restart does not restart its server), and answers loads with it;
 // answers the other calls with a plain valid reply built from the request; cardmng answers for registered cards only, without e-money.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Xml;
@@ -42,16 +44,67 @@ namespace CYNEBEX
         static int s_nextMatch = 1;
         static Random s_random = new Random(1);
 
+        public const string FileName = "server.json";
+        static string s_folder; // the run folder whose file the store belongs to
+
+        /// <summary>Test hook: the server forgets everything; the store belongs to the current run folder.</summary>
         public static void Reset()
         {
             lock (Players)
             {
                 Players.Clear(); Joins.Clear(); PendingReceipts.Clear(); CheckedIn.Clear(); SystemData.Clear(); GachaSchedules.Clear();
                 Results.Clear(); Reports.Clear(); FailNext.Clear(); Cards.Clear(); Matches.Clear(); BootId = 0; s_nextId = 1; s_nextMatch = 1; s_random = new Random(1);
+                s_folder = UnityEngine.Engine.RunFolder;
             }
         }
 
-        public static void RegisterCard(string uid, string refid, string pin) { lock (Players) Cards[uid] = new Card { uid = uid, refid = refid, dataid = refid, pin = pin }; }
+        /// <summary>What a new process starts with: nothing in memory; the next call reads the store's file again.</summary>
+        public static void Forget() { lock (Players) s_folder = null; }
+
+        public static void RegisterCard(string uid, string refid, string pin) { lock (Players) { Bind(); Cards[uid] = new Card { uid = uid, refid = refid, dataid = refid, pin = pin }; Save(); } }
+
+        /// <summary>The store as its file holds it.</summary>
+        sealed class Store
+        {
+            public Dictionary<string, List<Record>> players;
+            public List<KeyValuePair<(string, string, string), Record>> joins;
+            public Dictionary<string, List<Receipt>> receipts;
+            public HashSet<string> checkedIn;
+            public List<SystemRecord> system;
+            public List<GachaSchedule> gacha;
+            public List<ResultRecord> results;
+            public Dictionary<string, Card> cards;
+            public List<Match> matches;
+            public long bootId, nextId = 1;
+            public int nextMatch = 1;
+        }
+        static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { IncludeFields = true };
+        static string StorePath => Path.Combine(UnityEngine.Engine.RunFolder, FileName);
+
+        /// <summary>On the first call in a run folder (or after Forget), the store is read from that folder's file.</summary>
+        static void Bind()
+        {
+            if (s_folder == UnityEngine.Engine.RunFolder) return;
+            Reset();
+            if (!File.Exists(StorePath)) return;
+            var st = JsonSerializer.Deserialize<Store>(File.ReadAllText(StorePath), s_json);
+            foreach (var p in st.players) Players[p.Key] = p.Value.ToDictionary(r => (r.datatype, r.slotid));
+            foreach (var j in st.joins) Joins[j.Key] = j.Value;
+            foreach (var r in st.receipts) PendingReceipts[r.Key] = r.Value;
+            CheckedIn.UnionWith(st.checkedIn); SystemData.AddRange(st.system); GachaSchedules.AddRange(st.gacha); Results.AddRange(st.results); Matches.AddRange(st.matches);
+            foreach (var c in st.cards) Cards[c.Key] = c.Value;
+            BootId = st.bootId; s_nextId = st.nextId; s_nextMatch = st.nextMatch;
+        }
+
+        static void Save()
+        {
+            Directory.CreateDirectory(UnityEngine.Engine.RunFolder);
+            File.WriteAllText(StorePath, JsonSerializer.Serialize(new Store
+            {
+                players = Players.ToDictionary(p => p.Key, p => p.Value.Values.ToList()), joins = Joins.ToList(), receipts = PendingReceipts, checkedIn = CheckedIn,
+                system = SystemData, gacha = GachaSchedules, results = Results, cards = Cards, matches = Matches, bootId = BootId, nextId = s_nextId, nextMatch = s_nextMatch,
+            }, s_json));
+        }
 
         static long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
@@ -76,10 +129,12 @@ namespace CYNEBEX
             var res = (XmlElement)doc.AppendChild(doc.CreateElement("response")).AppendChild(doc.CreateElement(module));
             lock (Players)
             {
+                Bind();
                 string call = module + "." + method;
                 if (FailNext.TryGetValue(call, out int fails) && fails > 0) { FailNext[call] = fails - 1; status = STATUS_ERROR; }
                 else try { status = Answer(call, req, res); }
                 catch (Exception e) { UnityEngine.Debug.LogWarning($"server {module}.{method}: {e.Message}"); status = STATUS_ERROR; }
+                Save();
             }
             res.SetAttribute("status", status.ToString(CultureInfo.InvariantCulture));
             return res;
