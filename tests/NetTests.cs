@@ -11,17 +11,12 @@ using static JALTEDOR.OblazaXrpcModuleTypes;
 
 public class NetTests
 {
-	/// <summary>A fresh engine and server, the start-up set-up run (it registers the modules), a card entered for refId.</summary>
+	/// <summary>A fresh start (it registers the modules; it ends at the licence screen 1501, the net works behind it) and server, a card entered for refId.</summary>
 	static System.Collections.Generic.List<string> Fresh(string refId = "REF0001")
 	{
-		var log = Run.Scene("NetTest");
-		// The player data rests on master data, another area's: its tables stand empty here (no characters, no items).
-		var set = ScriptableObject.CreateInstance<MasterSet>();
-		foreach (var f in typeof(MasterSet).GetFields().Where(f => typeof(ScriptableObject).IsAssignableFrom(f.FieldType)))
-			f.SetValue(set, ScriptableObject.CreateInstance(f.FieldType));
-		typeof(MasterDataManager).GetField("m_MasterSet", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(MasterDataManager.LoadMasterData(), set);
+		var log = Run.Boot();
+		MasterDataManager.LoadMasterData();	// the shipped master data, loaded as the entry flow (not in the code) would before the player data
 		XrpcGameServer.Reset();
-		ChaseGame.GameSystemInitializer.Setup();
 		UJKPlaySession.Instance.SetEntryResult(null, false, true, refId, refId, false);
 		return log;
 	}
@@ -55,6 +50,7 @@ public class NetTests
 		Assert.Equal(XrpcMethodErrorType.E_NODATA, mgr.ErrorType);
 		mgr.SetNewData();
 		Assert.Equal(ChaseGame.GameConstants.Mode.Local, mgr.UserCustomize.SelectMode);
+		Assert.Equal(ChaseGame.ShogoActionType.Initial, MasterDataManager.GetInstance().Shogo.param.Find(p => p.id == mgr.CharaCustomize.GetCharaData(1).shogoID)?.actionType);
 		string defaultName = mgr.UserCustomize.Name;
 		Play(mgr.CoSaveAll(true));
 		Assert.Equal(XrpcMethodErrorType.E_NON, mgr.ErrorType);
@@ -161,9 +157,7 @@ public class NetTests
 		var unregistered = OblazaXrpcModule.XrpcMethodPlayerCheckIn.Request("REF0001");
 		Assert.Equal(XrpcStatus.FAULT_NO_METHOD, unregistered.Status.fault_code);
 
-		Run.Boot();
-		XrpcGameServer.Reset();
-		UJKPlaySession.Instance.SetEntryResult(null, false, true, "REF0001", "REF0001", false);
+		Fresh();
 		Play(PcbControl.CoBoot(e => bootError = e));
 		Assert.False(bootError);
 		Assert.True(PcbControl.boot_id > 0);
