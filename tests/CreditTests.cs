@@ -93,6 +93,7 @@ public class CreditTests
 		Assert.Equal(BillingType.Invalid, op.result.billingType);
 		Assert.False(UJKPlaySession.Instance.isPaseliSessionOpen);   // refused: checked out at once
 		Assert.Equal(0, UJKPlaySession.Instance.consumePaseliPrice);
+		Assert.False(log.Has("playSfx error"), string.Join("\n", log.Where(l => l.Contains("playSfx error")).Distinct()));	// the dialog's, PASELI's and the timer's sounds play
 	}
 
 	[Fact]
@@ -175,7 +176,7 @@ public class CreditTests
 	[Fact]
 	public void ThreeWrongPinsEndTheReauth()
 	{
-		BootBehindLicence();
+		var log = BootBehindLicence();
 		XrpcGameServer.RegisterCard(Card, RefId, Pin);
 		AvsEa3Coin.SetBalanceForTest(500);
 		var card = new CardUid(AvsTypes.CardType.FELICA, Card);
@@ -219,5 +220,6 @@ public class CreditTests
 		Assert.True(Engine.RunUntil(() => auth.DialogStatus != AuthDialog.Status.PROCESSING, 900));
 		Assert.Equal(AuthDialog.Status.COMPLETE, auth.DialogStatus);
 		Assert.Equal(Pin, auth.CardPass);
+		Assert.False(log.Has("playSfx error"));	// the PIN pad's and the card prompt's sounds play
 	}
 }

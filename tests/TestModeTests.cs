@@ -143,12 +143,15 @@ public class TestModeTests
 		Menu();
 		CabinetManager.Lang.Data.Default();
 		var before = CabinetManager.Lang.Data.TestModeLanguage;
+		var title = GameObject.Find("TestModeMain/Canvas/Title/Main/Text").GetComponent<UnityEngine.UI.Text>();
+		Assert.Equal("メインメニュー", title.text);
 		Open("TestModeMain", "LanguageOptions");
 		Select("LanguageOptions", "TestMode");
 		Press(KeyCode.RightArrow);
 		SaveAndExit("LanguageOptions");
 		var changed = CabinetManager.Lang.Data.TestModeLanguage;
 		Assert.NotEqual(before, changed);
+		Assert.Equal("MAIN MENU", title.text);	// the menu shows its text in the language just set
 		var file = Path.Combine(Engine.RunFolder, "dev/nvram/cb_lang.xml");
 		Assert.True(File.Exists(file));
 

@@ -68,6 +68,7 @@ public class TestModeVirtualCoinTests
 	public void WithAnAccountTheLogAndSupplyPagesDoTheirJobAndReturn()
 	{
 		Menu();
+		CabinetManager.Lang.Data.TestModeLanguage = LanguageOptionsDef.TestMode.English;	// the texts below as the English menu shows them
 		AvsEa3Coin.SetBalanceForTest(700);
 		try
 		{

@@ -107,7 +107,8 @@ namespace UnityEngine
 		}
 		static object CreateOrNull(Type t)
 		{
-			try { return Activator.CreateInstance(t, true); } catch { return null; }
+			// As the engine does, a class without a parameterless constructor is made without running one.
+			try { return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); } catch { return null; }
 		}
 
 		static void WriteObject(StringBuilder sb, object obj, int depth)
