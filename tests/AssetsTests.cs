@@ -48,7 +48,7 @@ public class AssetsTests
 		Assert.Same(md, MasterDataManager.GetInstance());
 		Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("MasterDataLayer").IsValid());
 		Assert.Equal("Chara 2", md.CharaData.param.Find(p => p.charaID == 2).name);
-		Assert.Equal("Stage 1", md.StageData.Find("01").name);
+		Assert.Equal("Stage 1", md.StageData.Find("Shibuya01").name);
 		Assert.Equal("Skill 2", md.GetItemName("SKIL00000002"));
 		Assert.Equal("Let's go", md.GetItemName("CHAT00000003"));
 		Assert.Equal("Ability 2", md.GetItemName("ABIL00000002"));
