@@ -1,4 +1,5 @@
-// Stand-in of the Unity engine's animation side: Animator with real parameters, current state and normalized time (game time), clips, controllers and state machine behaviours.
+// Stand-in of the Unity engine's animation side: Animator with real parameters, current state and normalized time (game time, evaluated
+// each frame before LateUpdate), clips, controllers and state machine behaviours that hear their states' enter, update and exit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +25,7 @@ namespace UnityEngine
 	{
 		internal string m_Name, m_Layer;
 		public int fullPathHash => Animator.StringToHash(m_Layer + "." + m_Name);
-		public int shortNameHash => Animator.StringToHash(m_Name);
+		public int shortNameHash => Animator.StringToHash(m_Name?.Substring(m_Name.LastIndexOf('.') + 1));
 		public int nameHash => fullPathHash;
 		public float normalizedTime { get; internal set; }
 		public float length { get; internal set; }
@@ -62,6 +63,8 @@ namespace UnityEngine
 		/// <summary>State names of the base layer; the first is the default state. A trigger named as a state enters it.</summary>
 		public string[] states = new string[0];
 		public AnimationClip[] clips = new AnimationClip[0];
+		/// <summary>State machine behaviours on states, as "State=TypeName" (one behaviour on each named state).</summary>
+		public string[] behaviours = new string[0];
 		public virtual AnimationClip[] animationClips => clips;
 		internal AnimationClip FindClip(string state) => animationClips.FirstOrDefault(c => c != null && c.name == state);
 	}
@@ -79,6 +82,7 @@ namespace UnityEngine
 	public abstract partial class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
 
@@ -109,11 +113,11 @@ namespace UnityEngine
 
 		[NonSerialized] Dictionary<int, Param> m_Params;
 		[NonSerialized] List<Layer> m_Layers;
-		[NonSerialized] List<StateMachineBehaviour> m_Behaviours;
+		[NonSerialized] List<(string state, StateMachineBehaviour b)> m_Behaviours;
 		[NonSerialized] float m_LastTime = float.NaN;
 		RuntimeAnimatorController m_Controller;
 
-		public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set { m_Controller = value; m_Params = null; m_Layers = null; } }
+		public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set { m_Controller = value; m_Params = null; m_Layers = null; m_Behaviours = null; } }
 		public Avatar avatar { get; set; }
 		public float speed { get; set; } = 1f;
 		public AnimatorUpdateMode updateMode { get; set; }
@@ -182,9 +186,15 @@ namespace UnityEngine
 				Advance(dt);
 			}
 		}
+		internal void Tick() => Sync();
 		void Advance(float dt)
 		{
-			foreach (var l in Layers) l.time += dt * speed;
+			for (int i = 0; i < Layers.Count; i++)
+			{
+				var l = Layers[i];
+				l.time += dt * speed;
+				if (l.state != null) foreach (var b in On(l.state)) b.OnStateUpdate(this, Info(l), i);
+			}
 			var states = m_Controller?.states;
 			if (states == null || states.Length == 0) return;
 			foreach (var p in Params.Values.ToList())
@@ -203,10 +213,10 @@ namespace UnityEngine
 		{
 			var l = Layers[layer < 0 ? 0 : layer];
 			var old = l.state;
-			if (old != null && m_Behaviours != null) foreach (var b in m_Behaviours.ToArray()) b.OnStateExit(this, Info(l), layer);
+			if (old != null) foreach (var b in On(old)) b.OnStateExit(this, Info(l), layer);
 			l.state = state;
 			l.time = normalizedTime * Length(state) ;
-			if (m_Behaviours != null) foreach (var b in m_Behaviours.ToArray()) b.OnStateEnter(this, Info(l), layer);
+			foreach (var b in On(state)) b.OnStateEnter(this, Info(l), layer);
 		}
 		string StateName(string stateName, int layer)
 		{
@@ -250,15 +260,18 @@ namespace UnityEngine
 		public void GetNextAnimatorClipInfo(int layerIndex, List<AnimatorClipInfo> clips) => clips.Clear();
 		public int GetNextAnimatorClipInfoCount(int layerIndex) => 0;
 
-		/// <summary>The state machine behaviour of the type; one is made on first ask, and it hears state enter and exit.</summary>
+		/// <summary>This animator's own copies of the controller's behaviours with their states (null: every state).</summary>
+		List<(string state, StateMachineBehaviour b)> Behaviours => m_Behaviours ??= (m_Controller?.behaviours ?? new string[0]).Select(e => e.Split('='))
+			.Select(e => (e[0], (StateMachineBehaviour)ScriptableObject.CreateInstance(Engine.FindType(e[1], typeof(StateMachineBehaviour))))).ToList();
+		StateMachineBehaviour[] On(string state) => Behaviours.Where(x => x.state == null || x.state == state).Select(x => x.b).ToArray();
+		/// <summary>The state machine behaviour of the type; one that the controller does not place is made on first ask and hears every state.</summary>
 		public T GetBehaviour<T>() where T : StateMachineBehaviour
 		{
-			m_Behaviours ??= new List<StateMachineBehaviour>();
-			var b = m_Behaviours.OfType<T>().FirstOrDefault();
-			if (b == null) m_Behaviours.Add(b = ScriptableObject.CreateInstance<T>());
+			var b = Behaviours.Select(x => x.b).OfType<T>().FirstOrDefault();
+			if (b == null) Behaviours.Add((null, b = ScriptableObject.CreateInstance<T>()));
 			return b;
 		}
-		public T[] GetBehaviours<T>() where T : StateMachineBehaviour => new[] { GetBehaviour<T>() };
+		public T[] GetBehaviours<T>() where T : StateMachineBehaviour { GetBehaviour<T>(); return Behaviours.Select(x => x.b).OfType<T>().ToArray(); }
 	}
 
 	public enum PlayMode { StopSameLayer, StopAll = 4 }

@@ -1,6 +1,6 @@
 // Stand-in of the Unity engine's asset side: Resources, TextAsset and the Assets/ data that a scene, prefab or asset
 // would hold, shipped as JSON (Assets/Scenes/<scene>.json, Assets/Resources/<path>.json, Assets/Addressables/<address>.json).
-// A GameObject file: {"objects":[{"name":..,"parent":..,"active":..,"components":[{"type":..,"fields":{..}}]}]};
+// A GameObject file: {"objects":[{"name":..,"parent":..,"active":..,"tag":..,"layer":..,"components":[{"type":..,"fields":{..}}]}]};
 // a field of an object type may name another object of the file (or of the loaded scenes) as "@name" or "@a/b".
 using System;
 using System.Collections.Generic;
@@ -142,6 +142,7 @@ namespace UnityEngine
 				}
 				if (e.TryGetProperty("active", out var act)) go.m_ActiveSelf = act.GetBoolean();
 				if (e.TryGetProperty("tag", out var tag)) go.tag = tag.GetString();
+				if (e.TryGetProperty("layer", out var layer)) go.layer = layer.ValueKind == JsonValueKind.Number ? layer.GetInt32() : LayerMask.NameToLayer(layer.GetString());
 				if (!e.TryGetProperty("components", out var comps)) continue;
 				foreach (var ce in comps.EnumerateArray())
 				{

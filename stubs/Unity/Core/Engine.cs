@@ -1,5 +1,6 @@
 // Stand-in of the Unity engine's player loop: object registry, life cycle by reflection, coroutines,
-// fixed-step time, destruction at the end of the frame and cloning. The start (host/) and the tests drive it.
+// fixed-step time (the physics step after FixedUpdate), animators evaluated before LateUpdate, destruction at the end of the
+// frame and cloning. The start (host/) and the tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,6 +46,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			CommandLine = new[] { "Game" };
 			Resources.Reset();
+			Physics.Reset();
 		}
 
 		/// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods of an assembly for one load type.</summary>
@@ -126,12 +128,14 @@ namespace UnityEngine
 				Time.fixedTime += Time.fixedDeltaTime;
 				s_InFixed = true;
 				foreach (var mb in Live()) Call(mb, "FixedUpdate");
+				Physics.Simulate(Time.fixedDeltaTime);
 				ResumeCoroutines(c => c.m_Wait is WaitForFixedUpdate);
 				s_InFixed = false;
 			}
 			foreach (var mb in Live()) if (!mb.m_Started) StartBehaviour(mb);
 			foreach (var mb in Live()) if (mb.m_Started) Call(mb, "Update");
 			ResumeCoroutines(Ready);
+			foreach (var a in Components<Animator>()) if (a.enabled) a.Tick();
 			foreach (var mb in Live()) if (mb.m_Started) Call(mb, "LateUpdate");
 			ResumeCoroutines(c => c.m_Wait is WaitForEndOfFrame);
 			ProcessDestroyQueue();
@@ -176,27 +180,37 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
 
-		internal static MethodInfo FindMethod(Type t, string name)
+		internal static MethodInfo FindMethod(Type t, string name, Type arg = null)
 		{
-			if (s_Methods.TryGetValue((t, name), out var m)) return m;
+			if (s_Methods.TryGetValue((t, name + arg), out var m)) return m;
 			for (var x = t; x != null && x != typeof(MonoBehaviour) && x != typeof(ScriptableObject); x = x.BaseType)
 			{
-				m = x.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+				m = x.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, arg == null ? Type.EmptyTypes : new[] { arg }, null);
 				if (m != null) break;
 			}
-			return s_Methods[(t, name)] = m;
+			return s_Methods[(t, name + arg)] = m;
 		}
-		internal static void Call(Object target, string name)
+		/// <summary>Calls the life-cycle or message method of that name (taking one argument of type argType when given).</summary>
+		internal static void Call(Object target, string name, object arg = null, Type argType = null)
 		{
-			var m = FindMethod(target.GetType(), name);
+			var m = FindMethod(target.GetType(), name, argType);
 			if (m == null) return;
-			try { m.Invoke(target, null); }
+			try { m.Invoke(target, argType == null ? null : new[] { arg }); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
 
 		// ---------- registry and life cycle ----------
 		internal static void Register(GameObject go) { if (!s_Objects.Contains(go)) s_Objects.Add(go); }
 		internal static IEnumerable<GameObject> AllObjects() => s_Objects.Where(g => !g.m_Destroyed).ToList();
+		/// <summary>The components of a type on the active objects.</summary>
+		internal static List<T> Components<T>() where T : Component
+		{
+			var list = new List<T>();
+			foreach (var go in s_Objects)
+				if (!go.m_Destroyed && go.activeInHierarchy)
+					foreach (var c in go.m_Components) if (c is T t && !c.m_Destroyed) list.Add(t);
+			return list;
+		}
 		internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
 		{
 			foreach (var go in s_Objects.ToList())
