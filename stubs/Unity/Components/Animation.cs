@@ -198,10 +198,10 @@ namespace UnityEngine
 			var states = m_Controller?.states;
 			if (states == null || states.Length == 0) return;
 			foreach (var p in Params.Values.ToList())
-				if (p.type == AnimatorControllerParameterType.Trigger && p.b && p.name != null && states.Contains(p.name))
+				if (p.type == AnimatorControllerParameterType.Trigger && p.b && p.name != null && states.FirstOrDefault(st => st == p.name || st.EndsWith("." + p.name)) is string state)
 				{
 					p.b = false;
-					Enter(0, p.name, 0f);
+					Enter(0, state, 0f);
 				}
 		}
 		/// <summary>Evaluates the animator by deltaTime seconds now.</summary>

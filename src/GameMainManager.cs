@@ -1,0 +1,233 @@
+using System.Collections;
+using System.Linq;
+using ChaseGame;
+using UnityEngine;
+
+/// <summary>
+/// Owner of one battle (the "GameMainManeger" that holds the stores): creates the stores on the server, loads the stage,
+/// sets up the player units and moves the phases from MatchMaking to the result, then disposes the stores.
+/// </summary>
+public class GameMainManager : MonoBehaviour
+{
+    /// <summary>Stage of the match, as the master data's stage id (the scene is "GameStage" + id).</summary>
+    public string StageId = "Shibuya01";
+    /// <summary>Entry number of the cabinet's player; the other seats are CPU seats.</summary>
+    public int ClientEntryNumber = 0;
+    /// <summary>Length of each of the entry demo's three phases, and of the role change and the battle-is-over display.</summary>
+    public float DemoSeconds = 1f;
+
+    public GameMainDataStores Stores { get; private set; }
+    public BattlePlayerUnitRoot Root { get; private set; }
+    public bool IsFinished { get; private set; }
+
+    GameMainPhaseStore phase;
+    bool roleChangeRequested;
+
+    IEnumerator Start()
+    {
+        MasterDataManager.LoadMasterData();
+        Stores = new GameMainDataStores();
+        Stores.ChangeServerMode();
+
+        bool loaded = false;
+        StageLoader.CreateInstance().Load("GameStage" + StageId, () => loaded = true);
+        while (!loaded) yield return null;
+        var stage = FindObjectsOfType<MonoBehaviour>().OfType<ISyncStageObjects>().First();
+        while (!stage.IsLoaded) yield return null;
+        Stores.SetStage(stage, BattleItems());
+        SetServerJudgements();
+
+        phase = (GameMainPhaseStore)Stores.PhaseStore;
+        phase.ServerSetup();
+        phase.OnReadyOverTime += () => StartCoroutine(CoOverTime());
+        phase.OnReadySuddenDeath += () => StartCoroutine(CoSuddenDeath());
+        // With a pre-fix handler the result store leaves FixResult to the owner, after the battle-is-over phase.
+        Stores.ResultInfoStore.OnPreFixResultInfo = () => StartCoroutine(CoBattleIsOver());
+        Stores.RuleJudgements.Role.OnReady += () => roleChangeRequested = true;
+
+        Enter(GameMainPhaseDefine.Phase.MatchMaking);
+        var teams = (BattleTeamStore)Stores.BattleTeamStore;
+        var coms = MasterDataManager.GetInstance().ComParameter.param;
+        for (int en = 0; en < teams.Members.Length; en++)
+        {
+            var pd = en == ClientEntryNumber ? new MatchingPlayerData(ChaseGame.UserData.XrpcDataManager.Instance) : new MatchingPlayerData(coms[en % coms.Count]);
+            Stores.MatchingStore.Players[en].SetPlayerData(pd);
+            Stores.SkillDataStore.SetSkill(en, pd.USkillId, pd.USkillLevel, pd.CSkillId, pd.CSkillLevel);
+            Stores.AbilityDataStore.SetAbility(en, pd.UAbilityId, pd.CAbility1Id, pd.CAbility2Id, pd.UAbilityLevel, pd.CAbility1Level, pd.CAbility2Level);
+            for (int i = 0; i < pd.ChaserChatIds.Length && i < pd.GetterChatIds.Length; i++) Stores.ChatStore.SetChatId(en, i, pd.ChaserChatIds[i], pd.GetterChatIds[i]);
+        }
+        Stores.MatchingStore.MatchMakeFix(0, StageId, 1, GameConstants.Role.Getter, GameConstants.Role.Chaser);
+
+        // The first half of the seats is team A, the rest team B; the roles are given once the units exist (a role change reaches them).
+        Enter(GameMainPhaseDefine.Phase.MatchTeamMaking);
+        for (int en = 0; en < teams.Members.Length; en++) teams.SetTeam(en, en < teams.Members.Length / 2 ? BattleTeamDefs.EntryTeam.TeamA : BattleTeamDefs.EntryTeam.TeamB);
+        teams.ClientPlayerEntryNumber = ClientEntryNumber;
+        teams.RenewTeamFriends();
+        Stores.RespawnPositionStore.SetupTeamRanking();
+
+        Enter(GameMainPhaseDefine.Phase.BattleLoading);
+        var root = GetComponentInChildren<BattlePlayerUnitRoot>();
+        var forUI = new BattlePlayerForUIDataStore(Stores.MatchingStore);
+        Stores.BattlePlayerUnitRoot = root;
+        Stores.BattlePlayerForUIDataStore = forUI;
+        yield return root.CoGameMainDataStoreSetup(Stores);
+        root.CreateName(forUI);
+        forUI.SetUiId(root);
+        foreach (var unit in root.BattlePlayerUnits)
+        {
+            var pd = Stores.MatchingStore.Players[unit.EntryNumber].PlayerData;
+            CharacterModels models = null;
+            CharacterLoader.CreateInstance().LoadAsync((CharacterSlot)unit.EntryNumber, pd.CharaId, pd.Customize, m => models = m);
+            while (models == null) yield return null;
+            unit.CharaId = pd.CharaId;
+            unit.IsCpu = !pd.IsHuman;
+            var useCase = new BattlePlayerUnitUseCase(unit, Stores, unit.EntryNumber == ClientEntryNumber ? new LocalPlayerInput() : new NopPlayerInput());
+            var player = new ChasePlayer(unit);
+            player.Setup(unit.CharaId, useCase, unit.Effect, models, unit.Item);
+            unit.Player = player;
+        }
+        Root = root;
+        teams.ServerChangeRole(GameConstants.Role.Getter, GameConstants.Role.Chaser);
+        Root.ServerChangeTeamRole(teams);
+        Root.WarpToStartPoint();
+
+        foreach (var p in new[] { GameMainPhaseDefine.Phase.EntryDemoEnter, GameMainPhaseDefine.Phase.EntryDemoKeep, GameMainPhaseDefine.Phase.EntryDemoExit })
+        {
+            Enter(p);
+            yield return new WaitForSeconds(DemoSeconds);
+        }
+        Stores.BattleTimerStore.BattleStart();
+        Enter(GameMainPhaseDefine.Phase.Normal);
+    }
+
+    /// <summary>The battle items of the stage's list in the system game config; null (the store's defaults) when none.</summary>
+    System.Collections.Generic.List<JALTEDOR.OblazaXrpcModuleTypes.SystemGameConfigBattleItemData.Data> BattleItems()
+    {
+        var sys = SystemDataManager.Instance;
+        var listId = sys.PlayStage?.stage_data?.FirstOrDefault(s => s.stage_id == StageId)?.stage_battleitem_list_id?.FirstOrDefault() ?? -1;
+        var lists = sys.GameConfigBattle?.datas;
+        return lists != null && 0 <= listId && listId < lists.Count ? lists[listId].datas : null;
+    }
+
+    /// <summary>The server's rule judgements replace the stores' default (client) ones; the phase judgement first, as the role judgement reads it.</summary>
+    void SetServerJudgements()
+    {
+        var j = Stores.RuleJudgements;
+        j.ChangedToServer?.Invoke();
+        j.Phase = new ServerPhaseJudgement(Stores);
+        j.Attack = new ServerAttackJudgement(Stores);
+        j.Stun = new ServerStunJudgement(Stores);
+        j.Respawn = new ServerRespawnJudgement(Stores);
+        j.Role = new ServerRoleJudgement(Stores);
+        j.ChargePoint = new ServerChargePointJudgement(Stores);
+        j.CheckPoint = new ServerCheckPointJudgement(Stores);
+        j.Shutter = new ServerShutterJudgement(Stores);
+        j.SkillJudgement = new ServerSkillJudgement(Stores);
+        j.AbilityJudgement = new ServerAbilityJudgement(Stores);
+        j.PlayerKeyPowerRuleJudgement = new ServerPlayerKeyPowerRuleJudgement(Stores);
+        j.SakasamaJudgement = new ServerSakasamaJudgement(Stores);
+        j.EscapeJudgement = new ServerEscapeJudgement(Stores);
+        j.ItemJudgement = new ServerItemJudgement(Stores);
+        j.BreakableObject = new ServerBreakableObjectJudgement(Stores);
+        j.AssistKillJudgement = new ServerAssistKillJudgement(Stores);
+    }
+
+    void Enter(GameMainPhaseDefine.Phase p) => phase.OnStateEnter(p, Animator.StringToHash(p.ToString()));
+
+    void FixedUpdate()
+    {
+        if (phase == null || Stores.PhaseStore == null || Root == null || Root.BattlePlayerUnits == null) return;
+        var s = Stores;
+        var j = s.RuleJudgements;
+        Root.OnFixedUpdate(s.IsServer);
+        foreach (var unit in Root.BattlePlayerUnits)
+        {
+            var input = unit.SyncUseCase?.ChaseBattleInput;
+            if (input != null)
+            {
+                s.ShutterStore.OnServerInputUpdate(unit.EntryNumber, input);
+                s.SkillDataStore.OnServerInputUpdate(unit.EntryNumber, input);
+            }
+            j.ClientDanger.ServerCollectedUpdate(unit.EntryNumber, unit.GameObject.transform.position);
+        }
+        j.ClientDanger.ServerCollectedUpdate();
+        j.DashGauge.OnServerFixedUpdate();
+        j.SpeedrateMultiplayUpJudgement.OnFixedUpdate(j.DashGauge, s.BattleTeamStore);
+        j.AssistKillJudgement.OnServerFixiedUpdate();
+        s.BattleTimerStore.OnServerFixedUpdate();
+        s.CheckPointStore.ServerCollectedUpdate();
+        s.ChainScoreStore.OnServerFixedUpdate();
+        s.AbilityDataStore.OnServerFixedUpdate();
+        s.SkillDataStore.OnServerFixedUpdate();
+        s.ItemDataStore.OnServerFixedUpdate();
+        s.InvincibleTimeStore.OnServerFixedUpdate();
+        s.PlayerSurviveTimeStore.OnServerFixedUpdate();
+        s.BigJumpPointStore.OnServerFixedUpdate();
+        s.WarpPointMlapiStore.OnServerFixedUpdate();
+        s.SyncStageObjectAnimatorDataStore.OnServerFixedUpdate();
+        s.StageEffectAreaDataStore.FixedUpdateOnServer();
+        s.ResultInfoStore.OnServerFixedUpdate();
+
+        if (roleChangeRequested && phase.Phase == GameMainPhaseDefine.Phase.Normal)
+        {
+            roleChangeRequested = false;
+            StartCoroutine(CoRoleChange());
+        }
+    }
+
+    /// <summary>The role change: the teams swap their roles and start again from the start points.</summary>
+    IEnumerator CoRoleChange()
+    {
+        Stores.RuleJudgements.Role.ChangeStarted();
+        Enter(GameMainPhaseDefine.Phase.RoleChangeEnter);
+        Root.OnRoleChangeAnimation();
+        yield return new WaitForSeconds(DemoSeconds);
+        Enter(GameMainPhaseDefine.Phase.RoleChanging);
+        Stores.ResultInfoStore.RoleChangeCount++;
+        var teams = (BattleTeamStore)Stores.BattleTeamStore;
+        teams.ServerSwapRole();
+        Root.ServerChangeTeamRole(teams);
+        Root.WarpToStartPoint();
+        yield return new WaitForSeconds(DemoSeconds);
+        Enter(GameMainPhaseDefine.Phase.RoleChangeExit);
+        Stores.RuleJudgements.Role.ChangeCompleted();
+        Enter(GameMainPhaseDefine.Phase.Normal);
+    }
+
+    IEnumerator CoOverTime()
+    {
+        yield return null;
+        Stores.RuleJudgements.Phase.IntoOverTime();
+        Enter(GameMainPhaseDefine.Phase.OverTime);
+        Stores.BattleTimerStore.SetOverTimeTimer();
+    }
+
+    IEnumerator CoSuddenDeath()
+    {
+        yield return null;
+        Stores.RuleJudgements.Phase.IntoSuddenDeath();
+        Enter(GameMainPhaseDefine.Phase.SuddenDeath);
+        Stores.BattleTimerStore.SetSuddenDeathTimer();
+    }
+
+    IEnumerator CoBattleIsOver()
+    {
+        yield return null;
+        if (phase.Phase == GameMainPhaseDefine.Phase.OverTime) Enter(GameMainPhaseDefine.Phase.OverTimeFinish);
+        Enter(GameMainPhaseDefine.Phase.BattleIsOver);
+        yield return new WaitForSeconds(DemoSeconds);
+        Stores.RuleJudgements.Phase.BattleIsOvered();
+        Enter(GameMainPhaseDefine.Phase.BattleResult);
+        Stores.ResultInfoStore.FixResult();
+        Enter(GameMainPhaseDefine.Phase.end);
+        IsFinished = true;
+    }
+
+    void OnDestroy()
+    {
+        Root?.Dispose();
+        Stores?.BattlePlayerForUIDataStore?.Dispose();
+        Stores?.Dispose();
+        StageLoader.DestroyInstance();
+    }
+}

@@ -1,0 +1,38 @@
+// The battle: the game-main owner's scene loaded behind the licence check, with the cabinet player on keys and the other seats idle.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Phase = GameMainPhaseDefine.Phase;
+
+public class BattleTests
+{
+	/// <summary>The cabinet I/O started, then the owner's scene, played until the battle is in the given phase.</summary>
+	internal static GameMainManager Battle(Phase until = Phase.Normal)
+	{
+		var log = Run.Scene("AcFrameEmpty");
+		UJKIO.Instance.Startup();
+		Assert.True(Engine.RunUntil(() => UJKIO.Instance.startupStatus == UJKIO.StartupStatus.Finish, 300));
+		SceneManager.LoadScene("GameMainManager");
+		GameMainManager main = null;
+		Assert.True(Engine.RunUntil(() => (main ??= Object.FindObjectOfType<GameMainManager>())?.Stores?.PhaseStore?.Phase >= until, 1200), until.ToString());
+		Assert.False(log.Has("[Exception]"), string.Join("\n", log.Where(l => l.Contains("Exception"))));
+		return main;
+	}
+
+	[Fact]
+	public void TimeUpEndsTheBattleWithItsResult()
+	{
+		var main = Battle();
+		var s = main.Stores;
+		Assert.Equal(6, main.Root.BattlePlayerUnits.Length);
+		Assert.All(main.Root.BattlePlayerUnits, u => Assert.NotNull(u.Player));
+		s.BattleTimerStore.SetSakasamaTimer(2);
+		IResultInfo result = null;
+		s.ResultInfoStore.OnFixResultInfo += r => result = r;
+		Assert.True(Engine.RunUntil(() => main.IsFinished, 600));
+		Assert.Equal(Phase.end, s.PhaseStore.Phase);
+		Assert.True(result.IsFixed);
+		Assert.Equal(6, result.ResultPlayerInfoList.Count);
+	}
+}
