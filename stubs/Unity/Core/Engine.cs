@@ -1,6 +1,7 @@
 // Stand-in of the Unity engine's player loop: object registry, life cycle by reflection, coroutines,
 // fixed-step time (the physics step after FixedUpdate), animators evaluated before LateUpdate, destruction at the end of the
-// frame and cloning. The start (host/) and the tests drive it.
+// frame and cloning; an await in the frame resumes on a later frame after the coroutines, as the engine's synchronization
+// context does. The start (host/) and the tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,6 +25,13 @@ namespace UnityEngine
 		static readonly List<Assembly> s_GameAssemblies = new List<Assembly>();
 		static int s_Suspend;
 		static bool s_InFixed;
+		/// <summary>The main thread's synchronization context: continuations posted to it run in a later frame's Step.</summary>
+		sealed class FrameContext : System.Threading.SynchronizationContext
+		{
+			internal readonly System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback d, object s)> Queue = new();
+			public override void Post(System.Threading.SendOrPostCallback d, object state) => Queue.Enqueue((d, state));
+		}
+		static FrameContext s_Context = new FrameContext();
 
 		/// <summary>Folder holding Assets/ data (scenes, Resources, Addressables) as JSON.</summary>
 		public static string AssetsRoot = Path.Combine(AppContext.BaseDirectory, "Assets");
@@ -47,6 +55,7 @@ namespace UnityEngine
 			CommandLine = new[] { "Game" };
 			Resources.Reset();
 			Physics.Reset();
+			s_Context = new FrameContext();
 		}
 
 		/// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods of an assembly for one load type.</summary>
@@ -120,6 +129,13 @@ namespace UnityEngine
 		/// <summary>Plays one frame: input, fixed steps, Start, Update, coroutines, LateUpdate, end of frame, destruction.</summary>
 		public static void Step()
 		{
+			var old = System.Threading.SynchronizationContext.Current;
+			System.Threading.SynchronizationContext.SetSynchronizationContext(s_Context);
+			try { StepInContext(); }
+			finally { System.Threading.SynchronizationContext.SetSynchronizationContext(old); }
+		}
+		static void StepInContext()
+		{
 			UpdateInput();
 			Time.Advance();
 			RunNextFrameActions();
@@ -135,6 +151,10 @@ namespace UnityEngine
 			foreach (var mb in Live()) if (!mb.m_Started) StartBehaviour(mb);
 			foreach (var mb in Live()) if (mb.m_Started) Call(mb, "Update");
 			ResumeCoroutines(Ready);
+			for (int n = s_Context.Queue.Count; n > 0 && s_Context.Queue.TryDequeue(out var t); n--)
+			{
+				try { t.d(t.s); } catch (Exception e) { Debug.LogException(e); }
+			}
 			foreach (var a in Components<Animator>()) if (a.enabled) a.Tick();
 			foreach (var mb in Live()) if (mb.m_Started) Call(mb, "LateUpdate");
 			ResumeCoroutines(c => c.m_Wait is WaitForEndOfFrame);
