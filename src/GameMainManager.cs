@@ -90,6 +90,8 @@ public class GameMainManager : MonoBehaviour
         teams.ServerChangeRole(GameConstants.Role.Getter, GameConstants.Role.Chaser);
         Root.ServerChangeTeamRole(teams);
         Root.WarpToStartPoint();
+        Stores.ItemDataStore.SetGameStartItemList();
+        Stores.ItemDataStore.ResetItem();
 
         foreach (var p in new[] { GameMainPhaseDefine.Phase.EntryDemoEnter, GameMainPhaseDefine.Phase.EntryDemoKeep, GameMainPhaseDefine.Phase.EntryDemoExit })
         {
@@ -188,6 +190,7 @@ public class GameMainManager : MonoBehaviour
         teams.ServerSwapRole();
         Root.ServerChangeTeamRole(teams);
         Root.WarpToStartPoint();
+        Stores.ItemDataStore.ResetItem();
         yield return new WaitForSeconds(DemoSeconds);
         Enter(GameMainPhaseDefine.Phase.RoleChangeExit);
         Stores.RuleJudgements.Role.ChangeCompleted();
