@@ -87,6 +87,9 @@ public class GameMainManager : MonoBehaviour
             unit.Player = player;
         }
         Root = root;
+        // The server's respawn (after the respawn judgement's time) puts the runner back; a down plays the downed state.
+        Stores.RespawnStore.ServerOnRespawn += root.OnRespawn;
+        teams.OnDown += (killer, en, remain) => root.BattlePlayerUnit(en).Player?.RequestDown();
         teams.ServerChangeRole(GameConstants.Role.Getter, GameConstants.Role.Chaser);
         Root.ServerChangeTeamRole(teams);
         Root.WarpToStartPoint();
@@ -139,6 +142,9 @@ public class GameMainManager : MonoBehaviour
         if (phase == null || Stores.PhaseStore == null || Root == null || Root.BattlePlayerUnits == null) return;
         var s = Stores;
         var j = s.RuleJudgements;
+        // The last physics step's hits that the attack judgement accepted down their targets, before the units' step clears them.
+        if (j.Attack.LastTarget != null) j.Respawn.Entry(j.Attack.LastKiller.EntryNumber, j.Attack.LastTarget.EntryNumber);
+        foreach (var t in j.Attack.TargetList.ToArray()) j.Respawn.Entry(j.Attack.SkillKiller.EntryNumber, t.EntryNumber);
         Root.OnFixedUpdate(s.IsServer);
         foreach (var unit in Root.BattlePlayerUnits)
         {

@@ -31,11 +31,11 @@ namespace ChaseGame
         // Animation event: the skill takes effect.
         public void SkillActivate() { skillEvent?.Invoke(); }
 
+        // Ends what the events started (an open attack window) when the model's state is reset. The listeners stay:
+        // ChasePlayer registers them once at Setup and calls this on every role change and reset.
         public void ClearEvent()
         {
-            attackColliderEvent = null;
-            attackEffect = null;
-            skillEvent = null;
+            attackColliderEvent?.Invoke(Status.End);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in of the Unity engine's animation side: Animator with real parameters, current state and normalized time (game time, evaluated
-// each frame before LateUpdate), clips, controllers and state machine behaviours that hear their states' enter, update and exit.
+// each frame before LateUpdate), clips with their events, controllers and state machine behaviours that hear their states' enter, update and exit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,9 +51,14 @@ namespace UnityEngine
 		public bool empty => length <= 0f;
 		public void AddEvent(AnimationEvent evt) => events = events.Append(evt).ToArray();
 	}
+	/// <summary>A clip's event: at its time the animator calls functionName on the MonoBehaviours of its object, with the parameter that the method takes.</summary>
 	public partial class AnimationEvent
 	{
 		public float time { get; set; }
+		public string functionName { get; set; }
+		public string stringParameter { get; set; }
+		public float floatParameter { get; set; }
+		public int intParameter { get; set; }
 	}
 
 	/// <summary>An animator controller asset; its data (Assets/ JSON) may list the parameters, the states and the clips.</summary>
@@ -193,6 +198,7 @@ namespace UnityEngine
 			{
 				var l = Layers[i];
 				l.time += dt * speed;
+				if (l.state != null) Fire(l.state, l.time - dt * speed, l.time);
 				if (l.state != null) foreach (var b in On(l.state)) b.OnStateUpdate(this, Info(l), i);
 			}
 			var states = m_Controller?.states;
@@ -203,6 +209,24 @@ namespace UnityEngine
 					p.b = false;
 					Enter(0, state, 0f);
 				}
+		}
+		/// <summary>Calls the events of the state's clip whose time the state passed from a to b (once each loop of a looping clip).</summary>
+		void Fire(string state, float a, float b)
+		{
+			var clip = m_Controller?.FindClip(state);
+			if (clip == null || b <= a) return;
+			foreach (var e in clip.events)
+			{
+				int n = clip.loop || clip.isLooping ? Mathf.FloorToInt((b - e.time) / clip.length) - Mathf.FloorToInt((a - e.time) / clip.length) : a < e.time && e.time <= b ? 1 : 0;
+				for (; n > 0; n--)
+					foreach (var mb in GetComponents<MonoBehaviour>())
+						if (mb.GetType().GetMethod(e.functionName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) is System.Reflection.MethodInfo m)
+						{
+							var t = m.GetParameters().FirstOrDefault()?.ParameterType;
+							try { m.Invoke(mb, t == null ? null : new[] { t == typeof(string) ? e.stringParameter : t == typeof(float) ? e.floatParameter : t == typeof(int) ? e.intParameter : (object)e }); }
+							catch (System.Reflection.TargetInvocationException x) { Debug.LogException(x.InnerException); }
+						}
+			}
 		}
 		/// <summary>Evaluates the animator by deltaTime seconds now.</summary>
 		public void Update(float deltaTime) { Sync(); Advance(deltaTime); }

@@ -1,6 +1,6 @@
 // Stand-in of the Unity engine's player loop: object registry, life cycle by reflection, coroutines,
-// fixed-step time (the physics step after FixedUpdate), animators evaluated before LateUpdate, destruction at the end of the
-// frame and cloning. The start (host/) and the tests drive it.
+// fixed-step time (the physics step after FixedUpdate), the main thread's synchronization context, animators evaluated before
+// LateUpdate, destruction at the end of the frame and cloning. The start (host/) and the tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,6 +47,7 @@ namespace UnityEngine
 			CommandLine = new[] { "Game" };
 			Resources.Reset();
 			Physics.Reset();
+			s_MainThread.Clear();
 		}
 
 		/// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods of an assembly for one load type.</summary>
@@ -120,6 +121,8 @@ namespace UnityEngine
 		/// <summary>Plays one frame: input, fixed steps, Start, Update, coroutines, LateUpdate, end of frame, destruction.</summary>
 		public static void Step()
 		{
+			var outer = System.Threading.SynchronizationContext.Current;
+			System.Threading.SynchronizationContext.SetSynchronizationContext(s_MainThread);
 			UpdateInput();
 			Time.Advance();
 			RunNextFrameActions();
@@ -135,11 +138,30 @@ namespace UnityEngine
 			foreach (var mb in Live()) if (!mb.m_Started) StartBehaviour(mb);
 			foreach (var mb in Live()) if (mb.m_Started) Call(mb, "Update");
 			ResumeCoroutines(Ready);
+			s_MainThread.Run();
 			foreach (var a in Components<Animator>()) if (a.enabled) a.Tick();
 			foreach (var mb in Live()) if (mb.m_Started) Call(mb, "LateUpdate");
 			ResumeCoroutines(c => c.m_Wait is WaitForEndOfFrame);
 			ProcessDestroyQueue();
+			System.Threading.SynchronizationContext.SetSynchronizationContext(outer);
 		}
+
+		/// <summary>The main thread's context, as the engine's: what an await in a frame posts (its rest after a Task.Delay...) runs in
+		/// the frame loop after the coroutines, not on another thread.</summary>
+		sealed class MainThreadContext : System.Threading.SynchronizationContext
+		{
+			readonly System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)> m_Posted = new System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)>();
+			public override void Post(System.Threading.SendOrPostCallback d, object state) => m_Posted.Enqueue((d, state));
+			internal void Run()
+			{
+				for (int n = m_Posted.Count; n > 0 && m_Posted.TryDequeue(out var p); n--)
+				{
+					try { p.Item1(p.Item2); } catch (Exception e) { Debug.LogException(e); }
+				}
+			}
+			internal void Clear() { while (m_Posted.TryDequeue(out _)) { } }
+		}
+		static readonly MainThreadContext s_MainThread = new MainThreadContext();
 
 		static void RunNextFrameActions()
 		{

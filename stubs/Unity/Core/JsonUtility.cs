@@ -83,6 +83,9 @@ namespace UnityEngine
 				// A sub-asset written in place (a ScriptableObject held by an asset, e.g. the tables of a master set).
 				if (e.ValueKind == JsonValueKind.Object && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract)
 					return ReadObject(current ?? Engine.BlankAsset(t, t.Name), t, e, resolve);
+				// A clip written in place in its controller, named by its "name".
+				if (e.ValueKind == JsonValueKind.Object && typeof(Motion).IsAssignableFrom(t))
+					return ReadObject(current ?? Engine.BlankAsset(t, e.TryGetProperty("name", out var n) ? n.GetString() : t.Name), t, e, resolve);
 				return current;
 			}
 			if (t.IsArray)

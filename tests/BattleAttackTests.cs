@@ -1,0 +1,60 @@
+// The cabinet player's keys in a battle, and a chaser's attack that downs a runner until the respawn.
+using System.Diagnostics;
+using ChaseGame;
+using UnityEngine;
+using Xunit;
+
+public class BattleAttackTests
+{
+	static string State(IBattlePlayerUnit u) => PlayerCharaStateKey.FullPathHash2Name(u.Player.StateBehaviour.CurrentHash);
+
+	[Fact]
+	public void KeysMoveJumpSlideAndDashTheCabinetPlayer()
+	{
+		var u = BattleTests.Battle().Root.BattlePlayerUnits[0];
+		var rb = u.Rigidbody;
+		var start = rb.position;
+		Engine.SetKey(KeyCode.UpArrow, true);
+		Engine.RunFrames(30);
+		Engine.SetKey(KeyCode.UpArrow, false);
+		Assert.True(rb.position.z - start.z > 2f, rb.position.ToString());
+		Engine.PressKey(KeyCode.Space);
+		Assert.True(Engine.RunUntil(() => rb.position.y > 1f, 60));
+		Assert.True(Engine.RunUntil(() => rb.position.y < 0.01f && State(u) == "Base Layer.Idle", 120));
+		Engine.PressKey(KeyCode.V);
+		Assert.True(Engine.RunUntil(() => State(u) == "Base Layer.Sliding", 10));
+		Engine.SetKey(KeyCode.Z, true);
+		Assert.True(Engine.RunUntil(() => u.Dash.IsActivatingDash(), 90));
+		Engine.SetKey(KeyCode.Z, false);
+	}
+
+	[Fact]
+	public void AChasersAttackDownsARunnerWhoRespawnsAfterTheRulesTime()
+	{
+		var main = BattleTests.Battle();
+		var s = main.Stores;
+		var teams = (BattleTeamStore)s.BattleTeamStore;
+		teams.ServerChangeRole(GameConstants.Role.Chaser, GameConstants.Role.Getter);
+		main.Root.ServerChangeTeamRole(teams);
+		int thread = 0;
+		s.RespawnStore.ServerOnRespawn += en => thread = System.Environment.CurrentManagedThreadId;
+		Engine.RunFrames(2);
+		var (chaser, runner) = (main.Root.BattlePlayerUnits[0], main.Root.BattlePlayerUnits[3]);
+		chaser.Rigidbody.position = runner.Rigidbody.position - runner.Rigidbody.transform.forward * 0.8f;
+		chaser.Rigidbody.rotation = runner.Rigidbody.rotation;
+		Engine.PressKey(KeyCode.C);
+		Assert.True(Engine.RunUntil(() => State(chaser) == "Base Layer.Attack.StandAttack1", 10));
+		Assert.True(Engine.RunUntil(() => runner.TeamMember.IsDown, 60));
+		var clock = Stopwatch.StartNew();
+		var downAt = runner.Rigidbody.position;
+		Assert.Equal(1, teams.ServerKillCount(0));
+		Assert.True(Engine.RunUntil(() => State(runner) == "Base Layer.Down", 5));
+		Assert.True(Engine.RunUntil(() => !runner.TeamMember.IsDown || clock.Elapsed.TotalSeconds > 10, 1000000));
+		Assert.InRange(clock.Elapsed.TotalSeconds, 2.9, 10);
+		Assert.Equal(System.Environment.CurrentManagedThreadId, thread);	// the respawn timer's rest runs in the frame loop
+		Engine.RunFrames(2);
+		Assert.Equal("Base Layer.Idle", State(runner));
+		Assert.True(s.InvincibleTimeStore.IsInvincible(3));
+		Assert.True((runner.Rigidbody.position - downAt).magnitude > 1f);
+	}
+}
