@@ -29,7 +29,6 @@ public class BattleItemTests
 		var s = main.Stores;
 		var o = Engine.Output; string ex = null;
 		Engine.Output = l => { o(l); if (l.Contains("[Exception]")) ex ??= l; };
-		s.RespawnStore.ServerEntried(3, 0);
 		s.ItemDataStore.SetPlayerPossessItem(0, (int)ChaseGame.GameConstants.ItemType.KeyPowerBox);
 		Engine.PressKey(KeyCode.X, 2);
 		Engine.RunFrames(3);
@@ -38,6 +37,7 @@ public class BattleItemTests
 		Engine.PressKey(KeyCode.C, 2);
 		Assert.True(Engine.RunUntil(() => s.PlayerKeyPowerStore.IsCharging(0), 10));
 		Assert.True(Engine.RunUntil(() => !s.PlayerKeyPowerStore.IsCharging(0), 6000));	// the charge ticks in real time
+		s.RespawnStore.ServerEntried(3, 0);	// a down, as an attack's hit enters it
 		IResultInfo result = null;
 		s.ResultInfoStore.OnFixResultInfo += r => result = r;
 		s.BattleTimerStore.SetSakasamaTimer(2);
