@@ -56,7 +56,7 @@ public class GameMainManager : MonoBehaviour
             Stores.AbilityDataStore.SetAbility(en, pd.UAbilityId, pd.CAbility1Id, pd.CAbility2Id, pd.UAbilityLevel, pd.CAbility1Level, pd.CAbility2Level);
             for (int i = 0; i < pd.ChaserChatIds.Length && i < pd.GetterChatIds.Length; i++) Stores.ChatStore.SetChatId(en, i, pd.ChaserChatIds[i], pd.GetterChatIds[i]);
         }
-        Stores.MatchingStore.MatchMakeFix(0, StageId, 1, GameConstants.Role.Getter, GameConstants.Role.Chaser);
+        Stores.MatchingStore.MatchMakeFix(0, StageId, Stores.MatchingStore.Players.Count(p => p.PlayerData.IsHuman), GameConstants.Role.Getter, GameConstants.Role.Chaser);
 
         // The first half of the seats is team A, the rest team B; the roles are given once the units exist (a role change reaches them).
         Enter(GameMainPhaseDefine.Phase.MatchTeamMaking);

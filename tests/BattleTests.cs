@@ -35,4 +35,18 @@ public class BattleTests
 		Assert.True(result.IsFixed);
 		Assert.Equal(6, result.ResultPlayerInfoList.Count);
 	}
+
+	[Fact]
+	public void RunnersDownedOutSwapRolesWithTheChasers()
+	{
+		var main = Battle();
+		var s = main.Stores;
+		var phases = new System.Collections.Generic.List<Phase>();
+		s.PhaseStore.OnChange += (_, p) => phases.Add(p);
+		for (int en = 0; en < 3; en++) s.RespawnStore.ServerEntried(3, en);	// each runner downed, as an attack's hit enters it
+		Assert.True(Engine.RunUntil(() => phases.Contains(Phase.Normal), 300));
+		Assert.Equal(new[] { Phase.RoleChangeEnter, Phase.RoleChanging, Phase.RoleChangeExit, Phase.Normal }, phases);
+		Assert.Equal(ChaseGame.GameConstants.Role.Chaser, s.BattleTeamStore.ServerGetRole(BattleTeamDefs.EntryTeam.TeamA));
+		Assert.Equal(1, s.ResultInfoStore.RoleChangeCount);
+	}
 }
