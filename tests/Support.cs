@@ -58,6 +58,8 @@ static class Run
 		Reset(typeof(BootItemCredit), "processed");
 		Reset(typeof(BootItemEamusement), "s_ResumeErrored");
 		Reset(typeof(TestModeSkeleton.CabinetManager), "<IsStartup>k__BackingField", "<IsQCMode>k__BackingField");
+		Reset(typeof(JALTEDOR.PcbControl), "status");	// the boot parameters, fetched once a process
+		TestModeSkeleton.CabinetManager.IOCounter.SuperFactory();	// a play's I/O counts, which a new process reads again from its run folder
 	}
 
 	static void Reset(Type type, params string[] fields)

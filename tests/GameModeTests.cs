@@ -1,0 +1,69 @@
+// The game mode: its root (scene "UJKGameRoot") as the frame's game mode loads it behind the licence check, waiting for a player, and a play through the entry, the battle and the result.
+using CYNEBEX;
+using TestModeSkeleton;
+using UnityEngine;
+using Xunit;
+
+public class GameModeTests
+{
+	const string Card = "E004010000000002", RefId = "REF0002";
+
+	/// <summary>A card on the reader (the keyboard I/O has none), as a player puts it there.</summary>
+	class CardReader : DebugIO, IOBehaviour { public new CardUid GetCardUid() => new CardUid(AvsTypes.CardType.FELICA, Card); }
+
+	/// <summary>Boots to the licence screen 1501, then the frame's game mode behind the check, until its root waits for a player.</summary>
+	static System.Collections.Generic.List<string> GameMode()
+	{
+		var log = Run.Boot();
+		Assert.True(Engine.RunUntil(() => log.Has("Diagnostic -> Error") && !AcFrameRoot.IsModeChanging, 900));
+		AcError.Clear();
+		AcFrameRoot.ChangeMode(AcSceneMode.Game);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UJKGameRoot>() != null && AcFrameGame.EnableEnterTestMode, 900));
+		return log;
+	}
+
+	static int Credit => CreditManager.Instance.GetCredit(CreditManager.SlotIndex.Slot1).credit;
+	static void Press(KeyCode key) { Engine.PressKey(key); Engine.RunFrames(2); }
+
+	[Fact]
+	public void TooFewCreditsStartNothingAndTestLeavesToTheMenu()
+	{
+		GameMode();
+		Press(KeyCode.X);	// no credit
+		var coin = CabinetManager.Coin.Data;
+		coin.Start = TestModeSkeleton.CabinetDef.CoinOptionsDef.Start.Credit02;
+		try { Press(KeyCode.F3); Press(KeyCode.X); Engine.RunFrames(30); }
+		finally { coin.Start = TestModeSkeleton.CabinetDef.CoinOptionsDef.Start.Credit01; }
+		Assert.Null(Object.FindObjectOfType<BillingDialog>());
+		Assert.Equal(1, Credit);
+		Press(KeyCode.F1);
+		Assert.True(Engine.RunUntil(() => AcFrameRoot.sceneMode == AcSceneMode.Test && !AcFrameRoot.IsModeChanging, 300));
+	}
+
+	[Fact]
+	public void CoinsAndDecidePlayThroughTheBattleAndSaveThePlayer()
+	{
+		var log = GameMode();
+		XrpcGameServer.RegisterCard(Card, RefId, "1234");
+		UJKIO.ReplaceBehaviour(new CardReader());
+		Press(KeyCode.F3);
+		Press(KeyCode.X);
+		Assert.False(AcFrameGame.EnableEnterTestMode);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<BillingDialog>() != null, 120));
+		Engine.RunFrames(3);
+		Press(KeyCode.LeftArrow);	// credit
+		Press(KeyCode.C);
+		GameMainManager main = null;
+		Assert.True(Engine.RunUntil(() => (main ??= Object.FindObjectOfType<GameMainManager>())?.Stores?.PhaseStore?.Phase >= GameMainPhaseDefine.Phase.Normal, 1800));
+		Assert.Equal(0, Credit);
+		Assert.Contains(RefId, XrpcGameServer.CheckedIn);
+		main.Stores.BattleTimerStore.SetSakasamaTimer(2);
+		Assert.True(Engine.RunUntil(() => AcFrameGame.EnableEnterTestMode, 1200));
+		Assert.True(XrpcGameServer.Players.ContainsKey(RefId));
+		Assert.Contains(XrpcGameServer.Results, r => r.resulttype == "play_log");
+		Assert.Empty(XrpcGameServer.CheckedIn);
+		Assert.Equal(1ul, CabinetManager.IOCounter.Data.count);	// the play's I/O counts
+		Assert.True(log.Has("AcPosev.Report /coin/start 1"));
+		Assert.False(log.Has("[Exception]"));
+	}
+}
