@@ -95,6 +95,8 @@ public class GameMainManager : MonoBehaviour
         Root.WarpToStartPoint();
         Stores.ItemDataStore.SetGameStartItemList();
         Stores.ItemDataStore.ResetItem();
+        // The stage's CPU manager gives the CPU seats their brains, before the entry demo whose end they watch.
+        stage.CpuManager?.Initialize(Stores, root, false);
 
         foreach (var p in new[] { GameMainPhaseDefine.Phase.EntryDemoEnter, GameMainPhaseDefine.Phase.EntryDemoKeep, GameMainPhaseDefine.Phase.EntryDemoExit })
         {
@@ -229,6 +231,7 @@ public class GameMainManager : MonoBehaviour
         Enter(GameMainPhaseDefine.Phase.BattleResult);
         Stores.ResultInfoStore.FixResult();
         Enter(GameMainPhaseDefine.Phase.end);
+        Stores.SyncStageObjects.CpuManager?.FinalizeMng();
         IsFinished = true;
     }
 

@@ -33,6 +33,7 @@ public class BattleAttackTests
 	{
 		var main = BattleTests.Battle();
 		var s = main.Stores;
+		s.SyncStageObjects.CpuManager.FinalizeMng();	// the COM seats stand still
 		var teams = (BattleTeamStore)s.BattleTeamStore;
 		teams.ServerChangeRole(GameConstants.Role.Chaser, GameConstants.Role.Getter);
 		main.Root.ServerChangeTeamRole(teams);

@@ -29,6 +29,7 @@ public class BattleItemTests
 		var s = main.Stores;
 		var o = Engine.Output; string ex = null;
 		Engine.Output = l => { o(l); if (l.Contains("[Exception]")) ex ??= l; };
+		s.SyncStageObjects.CpuManager.FinalizeMng();	// the COM seats stand still
 		s.ItemDataStore.SetPlayerPossessItem(0, (int)ChaseGame.GameConstants.ItemType.KeyPowerBox);
 		Engine.PressKey(KeyCode.X, 2);
 		Engine.RunFrames(3);
