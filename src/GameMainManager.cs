@@ -34,8 +34,9 @@ public class GameMainManager : MonoBehaviour
         while (!loaded) yield return null;
         var stage = FindObjectsOfType<MonoBehaviour>().OfType<ISyncStageObjects>().First();
         while (!stage.IsLoaded) yield return null;
+        // The server's judgements are in place when the stores set up, as the stores that subscribe to them then (abilities) need.
+        Stores.OnSetup += SetServerJudgements;
         Stores.SetStage(stage, BattleItems());
-        SetServerJudgements();
 
         phase = (GameMainPhaseStore)Stores.PhaseStore;
         phase.ServerSetup();
@@ -137,6 +138,9 @@ public class GameMainManager : MonoBehaviour
         j.AssistKillJudgement = new ServerAssistKillJudgement(Stores);
     }
 
+    /// <summary>The abilities' part of the world snapshot that the server collects each step; the collection ends the span of the abilities' staging effects, so an ability whose effect ended turns its staging off.</summary>
+    static readonly bool[][] abilitySnapshotRows = Enumerable.Repeat(new bool[0], 6).ToArray();
+
     void Enter(GameMainPhaseDefine.Phase p) => phase.OnStateEnter(p, Animator.StringToHash(p.ToString()));
 
     void FixedUpdate()
@@ -166,6 +170,7 @@ public class GameMainManager : MonoBehaviour
         s.CheckPointStore.ServerCollectedUpdate();
         s.ChainScoreStore.OnServerFixedUpdate();
         s.AbilityDataStore.OnServerFixedUpdate();
+        s.AbilityDataStore.ServerCollectWorldSnapshot(new System.Collections.Generic.Dictionary<(int, int), bool[]>(), new float[0], abilitySnapshotRows);
         s.SkillDataStore.OnServerFixedUpdate();
         s.ItemDataStore.OnServerFixedUpdate();
         s.InvincibleTimeStore.OnServerFixedUpdate();

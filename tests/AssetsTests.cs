@@ -52,7 +52,7 @@ public class AssetsTests
 		Assert.Equal("Skill 2", md.GetItemName("SKIL00000002"));
 		Assert.Equal("Let's go", md.GetItemName("CHAT00000003"));
 		Assert.Equal("Ability 2", md.GetItemName("ABIL00000002"));
-		Assert.Equal("None", md.AbilityData.GetAbilityData(99).name); // unknown ids fall back to the none ability
+		Assert.Equal("Ability 1", md.AbilityData.GetAbilityData(99).name); // unknown ids fall back to ability 1 (NONE_ABILITY_ID)
 		Assert.Null(md.GetItemName("SKIL00000099"));
 	}
 
