@@ -1,7 +1,7 @@
 using UnityEngine;
 using ChaseGame;
 
-public class BattleConditionVoiceEventReceiver : MonoBehaviour
+public class BattleConditionVoiceEventReceiver : MonoBehaviour, IUIReceiver
 {
     // voice
 	BattleConditionVoice m_BattleConditionVoice;

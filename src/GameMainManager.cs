@@ -95,6 +95,7 @@ public class GameMainManager : MonoBehaviour
         Root.WarpToStartPoint();
         Stores.ItemDataStore.SetGameStartItemList();
         Stores.ItemDataStore.ResetItem();
+        yield return CoGameUI();
 
         foreach (var p in new[] { GameMainPhaseDefine.Phase.EntryDemoEnter, GameMainPhaseDefine.Phase.EntryDemoKeep, GameMainPhaseDefine.Phase.EntryDemoExit })
         {
@@ -103,6 +104,14 @@ public class GameMainManager : MonoBehaviour
         }
         Stores.BattleTimerStore.BattleStart();
         Enter(GameMainPhaseDefine.Phase.Normal);
+    }
+
+    /// <summary>The HUD: scene "GameUI" loaded beside the battle; GameUIMain hands its receivers the UI events that it raises from the stores.</summary>
+    IEnumerator CoGameUI()
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene("GameUI", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        yield return null;
+        gameObject.AddComponent<GameUIMain>().Setup(Stores, StageId);
     }
 
     /// <summary>The battle items of the stage's list in the system game config; null (the store's defaults) when none.</summary>

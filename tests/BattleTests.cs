@@ -11,8 +11,9 @@ public class BattleTests
 	internal static GameMainManager Battle(Phase until = Phase.Normal)
 	{
 		var log = Run.Scene("AcFrameEmpty");
+		UJKAudio.Instance.Initialize();	// the audio, as the start's set-up initialises it
 		UJKIO.Instance.Startup();
-		Assert.True(Engine.RunUntil(() => UJKIO.Instance.startupStatus == UJKIO.StartupStatus.Finish, 300));
+		Assert.True(Engine.RunUntil(() => UJKIO.Instance.startupStatus == UJKIO.StartupStatus.Finish && UJKAudio.isInitialLoaded, 300));
 		SceneManager.LoadScene("GameMainManager");
 		GameMainManager main = null;
 		Assert.True(Engine.RunUntil(() => (main ??= Object.FindObjectOfType<GameMainManager>())?.Stores?.PhaseStore?.Phase >= until, 1200), until.ToString());

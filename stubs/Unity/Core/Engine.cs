@@ -588,7 +588,7 @@ namespace UnityEngine
 			FillPlaceholders(comp, depth - 1);
 			return comp;
 		}
-		static bool IsUiType(Type t) => t == typeof(RectTransform) || (t.Namespace != null && (t.Namespace.StartsWith("UnityEngine.UI") || t.Namespace.StartsWith("TMPro")));
+		internal static bool IsUiType(Type t) => t == typeof(RectTransform) || (t.Namespace != null && (t.Namespace.StartsWith("UnityEngine.UI") || t.Namespace.StartsWith("TMPro")));
 		/// <summary>A blank asset of the asked type.</summary>
 		public static Object BlankAsset(Type t, string name, string json = null)
 		{

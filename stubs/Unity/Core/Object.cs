@@ -111,6 +111,8 @@ namespace UnityEngine
 				}
 				return transform;
 			}
+			// A UI component brings a RectTransform, as its RequireComponent makes the engine do.
+			if (Engine.IsUiType(type) && !(transform is RectTransform)) AddComponent(typeof(RectTransform));
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
 			m_Components.Add(c);
