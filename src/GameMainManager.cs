@@ -98,6 +98,7 @@ public class GameMainManager : MonoBehaviour
         Stores.ItemDataStore.ResetItem();
         // The stage's CPU manager gives the CPU seats their brains, before the entry demo whose end they watch.
         stage.CpuManager?.Initialize(Stores, root, false);
+        yield return CoGameUI();
 
         foreach (var p in new[] { GameMainPhaseDefine.Phase.EntryDemoEnter, GameMainPhaseDefine.Phase.EntryDemoKeep, GameMainPhaseDefine.Phase.EntryDemoExit })
         {
@@ -106,6 +107,14 @@ public class GameMainManager : MonoBehaviour
         }
         Stores.BattleTimerStore.BattleStart();
         Enter(GameMainPhaseDefine.Phase.Normal);
+    }
+
+    /// <summary>The HUD: scene "GameUI" loaded beside the battle; GameUIMain hands its receivers the UI events that it raises from the stores.</summary>
+    IEnumerator CoGameUI()
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene("GameUI", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        yield return null;
+        gameObject.AddComponent<GameUIMain>().Setup(Stores, StageId);
     }
 
     /// <summary>The battle items of the stage's list in the system game config; null (the store's defaults) when none.</summary>
