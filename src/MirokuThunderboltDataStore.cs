@@ -9,12 +9,13 @@ using UnityEngine;
 public class MirokuThunderboltDataStore : SkillAreaDataStore<SkillEffectArea>, IMirokuThunderboltDataStore
 {
     // Plain values (nothing in the code gives them): four bolts for each of six players; a bolt lasts 3 s,
-    // strikes 2 m wide and halves the speed of everyone within 4 m; bolts after the first fall 2 m from the target.
+    // strikes 2 m wide and halves the speed of the runners within 4 m (rate 1 + speedRate; chasers unchanged);
+    // bolts after the first fall 2 m from the target.
     [SerializeField] int count = 24;
     [SerializeField] float time = 3f;
     [SerializeField] float attackRadius = 2f;
     [SerializeField] float slowRadius = 4f;
-    [SerializeField] float speedRate = 0.5f;
+    [SerializeField] float speedRate = -0.5f;
     [SerializeField] float spread = 2f;
     SkillEffectArea[] speedAreas = new SkillEffectArea[0];
 
@@ -25,7 +26,7 @@ public class MirokuThunderboltDataStore : SkillAreaDataStore<SkillEffectArea>, I
     {
         CreateAreas(iGMDS, count, GameConstants.SkillType.MirokuThunderbolt, GameConstants.AreaEffectType.Attack, Vector3.zero, attackRadius);
         speedAreas = SkillEffectArea.Kind(SkillObject.CreatePool(transform, speedAreas, count), GameConstants.SkillType.MirokuThunderbolt,
-            GameConstants.AreaEffectType.SpeedUp, new Vector3(speedRate, speedRate, 0f), slowRadius);
+            GameConstants.AreaEffectType.SpeedUp, new Vector3(speedRate, 0f, 0f), slowRadius);
     }
 
     public List<int> Activate(int actor, Transform actorTransform, Transform target, int objCount = 4)

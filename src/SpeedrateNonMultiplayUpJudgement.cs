@@ -14,7 +14,7 @@ public class SpeedrateNonMultiplayUpJudgement : ISpeedrateNonMultiplayUpJudgemen
         {
             switch (source)
             {
-                case BattleBuffConstants.BuffSource.ABILITY:
+                case BattleBuffConstants.BuffSource.SKILL:
                     RenewSkillRate(type, val);
                     break;
             }

@@ -1,5 +1,5 @@
 // Stand-in of the Unity engine's animation side: Animator with real parameters, current state and normalized time (game time, evaluated
-// each frame before LateUpdate), clips with their events, controllers and state machine behaviours that hear their states' enter, update and exit.
+// each frame before LateUpdate), clips with their events, controllers with their exit-time transitions and state machine behaviours that hear their states' enter, update and exit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,6 +70,8 @@ namespace UnityEngine
 		public AnimationClip[] clips = new AnimationClip[0];
 		/// <summary>State machine behaviours on states, as "State=TypeName" (one behaviour on each named state).</summary>
 		public string[] behaviours = new string[0];
+		/// <summary>Transitions on exit time, as "State=Next": a state that reaches the end of its clip enters Next.</summary>
+		public string[] exits = new string[0];
 		public virtual AnimationClip[] animationClips => clips;
 		internal AnimationClip FindClip(string state) => animationClips.FirstOrDefault(c => c != null && c.name == state);
 	}
@@ -200,6 +202,7 @@ namespace UnityEngine
 				l.time += dt * speed;
 				if (l.state != null) Fire(l.state, l.time - dt * speed, l.time);
 				if (l.state != null) foreach (var b in On(l.state)) b.OnStateUpdate(this, Info(l), i);
+				if (l.state != null && l.time >= Length(l.state) && m_Controller?.exits?.FirstOrDefault(e => e.StartsWith(l.state + "=")) is string exit) Enter(i, exit.Substring(l.state.Length + 1), 0f);
 			}
 			var states = m_Controller?.states;
 			if (states == null || states.Length == 0) return;

@@ -80,8 +80,8 @@ namespace UnityEngine
 			if (typeof(Object).IsAssignableFrom(t))
 			{
 				if (e.ValueKind == JsonValueKind.String && resolve != null) return resolve(t, e.GetString());
-				// A sub-asset written in place (a ScriptableObject held by an asset, e.g. the tables of a master set).
-				if (e.ValueKind == JsonValueKind.Object && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract)
+				// A sub-asset written in place (a ScriptableObject held by an asset, e.g. the tables of a master set, or an animator's controller).
+				if (e.ValueKind == JsonValueKind.Object && (typeof(ScriptableObject).IsAssignableFrom(t) || t == typeof(RuntimeAnimatorController)) && !t.IsAbstract)
 					return ReadObject(current ?? Engine.BlankAsset(t, t.Name), t, e, resolve);
 				// A clip written in place in its controller, named by its "name".
 				if (e.ValueKind == JsonValueKind.Object && typeof(Motion).IsAssignableFrom(t))
