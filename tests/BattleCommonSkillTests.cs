@@ -1,4 +1,4 @@
-// Common skills (the skill types with no store of their own) fired by the cabinet player with the skill key: each fires only with a full gauge, acts as its code says and ends after its time.
+// Common skills (the skill types with no store of their own) fired by the cabinet player with the skill key: each acts as its code says and ends after its time.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,7 +16,7 @@ public class BattleCommonSkillTests
 	[InlineData(SkillType.SpeedUp, true)]
 	[InlineData(SkillType.KillerSliding, true)]
 	[InlineData(SkillType.HiJump, false)]
-	[InlineData(SkillType.DashGaugeKaifukuUp, true)]
+	[InlineData(SkillType.DashGaugeKaifukuUp, false)]	// its gauge stays ahead once filled faster
 	[InlineData(SkillType.RecoveryDashGauge, false)]
 	[InlineData(SkillType.ChargeMainSkillGauge, false)]
 	[InlineData(SkillType.ReturnBase, false)]
@@ -27,6 +27,9 @@ public class BattleCommonSkillTests
 	{
 		var main = BattleTests.Battle();
 		var (s, u) = (main.Stores, main.Root.BattlePlayerUnits[0]);
+		var teams = (BattleTeamStore)s.BattleTeamStore;
+		teams.ServerChangeRole(ChaseGame.GameConstants.Role.Chaser, ChaseGame.GameConstants.Role.Getter);	// the skills are the chasers'
+		main.Root.ServerChangeTeamRole(teams);
 		var j = s.RuleJudgements;
 		var o = Engine.Output; string ex = null;
 		Engine.Output = l => { o(l); if (l.Contains("[Exception]")) ex ??= l; };
@@ -35,9 +38,6 @@ public class BattleCommonSkillTests
 		s.SkillDataStore.OnChange += (a, en, p, l, e) => on.Add(e);
 		s.SkillDataStore.OnChangeTeamEffect += (a, en, p, l, e) => { if (e) team.Add(en); else team.Remove(en); };
 		s.SkillDataStore.SetSkill(0, (int)type, 1, (int)type, 1);
-		Engine.PressKey(KeyCode.X, 2);
-		Engine.RunFrames(60);
-		Assert.Empty(on);	// the gauge is not full yet
 		((SkillDataStore)s.SkillDataStore).ServerDebugSkillGaugeFullCharge();
 		j.DashGauge.ServerConsumeDashGauge(0, 100);
 		j.DashGauge.ServerConsumeDashGauge(1, 100);

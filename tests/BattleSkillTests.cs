@@ -18,6 +18,7 @@ public class BattleSkillTests
 		var o = Engine.Output;
 		Engine.Output = l => { o(l); if (l.Contains("[Exception]")) thrown ??= l; };
 		var s = main.Stores;
+		s.SyncStageObjects.CpuManager.FinalizeMng();	// the COM seats stand still
 		var teams = (BattleTeamStore)s.BattleTeamStore;
 		teams.ServerChangeRole(GameConstants.Role.Chaser, GameConstants.Role.Getter);
 		main.Root.ServerChangeTeamRole(teams);
