@@ -198,7 +198,7 @@ public class SkillDataStore : ISkillDataStore, System.IDisposable
         // gauge per tick, or 1.0 per second; with the debug speed-up it is 100 times that.
         v.OnRecoverEnergy(value * clampedRecoverRate, OnChangeGauge, (entryNumber, uEnough, cEnough) =>
         {
-          OnChangeEnough?.Invoke(entryNumber, uEnough, cEnough);
+          OnChangeEnough(entryNumber, uEnough, cEnough);
         });
 
         // Per-player fixed updates still run when recovery is forced to 0 by notAllowed, so timed
@@ -262,7 +262,7 @@ public class SkillDataStore : ISkillDataStore, System.IDisposable
       bool isClientPlayer = entryNumber == gameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber;
 
       // ゲージの適用
-      bp.ClientApplyGauges(gauges, OnChangeGauge, ((en, uEnough, cEnough) => OnChangeEnough?.Invoke(en, uEnough, cEnough)));
+      bp.ClientApplyGauges(gauges, OnChangeGauge, ((en, uEnough, cEnough) => OnChangeEnough(en, uEnough, cEnough)));
 
       // 追加と更新
       for (int j = 0; j < activeSks.Length; ++j)
@@ -726,8 +726,8 @@ public class SkillDataStore : ISkillDataStore, System.IDisposable
       // receives.
       if (vol > 0)
       {
-        bpTarget.OnConsumeEnergy(vol, OnChangeGauge, (entryNumber, uEnough, cEnough_) => OnChangeEnough?.Invoke(entryNumber, uEnough, cEnough_));
-        bpKiller.OnRecoverEnergy(vol, OnChangeGauge, (entryNumber, uEnough, cEnough_) => OnChangeEnough?.Invoke(entryNumber, uEnough, cEnough_));
+        bpTarget.OnConsumeEnergy(vol, OnChangeGauge, (entryNumber, uEnough, cEnough_) => OnChangeEnough(entryNumber, uEnough, cEnough_));
+        bpKiller.OnRecoverEnergy(vol, OnChangeGauge, (entryNumber, uEnough, cEnough_) => OnChangeEnough(entryNumber, uEnough, cEnough_));
       }
     }
 
@@ -753,11 +753,11 @@ public class SkillDataStore : ISkillDataStore, System.IDisposable
           // A value of exactly 0 changes nothing.
           if (val > 0)
           {
-            bp.OnRecoverEnergy(UnityEngine.Mathf.Abs(val), OnChangeGauge, (entryNumber, uEnough, cEnough_) => OnChangeEnough?.Invoke(entryNumber, uEnough, cEnough_), main, sub);
+            bp.OnRecoverEnergy(UnityEngine.Mathf.Abs(val), OnChangeGauge, (entryNumber, uEnough, cEnough_) => OnChangeEnough(entryNumber, uEnough, cEnough_), main, sub);
           }
           else if (val < 0)
           {
-            bp.OnConsumeEnergy(UnityEngine.Mathf.Abs(val), OnChangeGauge, (entryNumber, uEnough, cEnough_) => OnChangeEnough?.Invoke(entryNumber, uEnough, cEnough_), main, sub);
+            bp.OnConsumeEnergy(UnityEngine.Mathf.Abs(val), OnChangeGauge, (entryNumber, uEnough, cEnough_) => OnChangeEnough(entryNumber, uEnough, cEnough_), main, sub);
           }
         }
       }
@@ -777,7 +777,7 @@ public class SkillDataStore : ISkillDataStore, System.IDisposable
       foreach (var bp in skillDataPlayerStores)
       {
         // Adds 100 to each player's gauge regardless of the current amount.
-        bp.OnRecoverEnergy(UnityEngine.Mathf.Abs(100f), OnChangeGauge, (entryNumber, uEnough, cEnough_) => OnChangeEnough?.Invoke(entryNumber, uEnough, cEnough_));
+        bp.OnRecoverEnergy(UnityEngine.Mathf.Abs(100f), OnChangeGauge, (entryNumber, uEnough, cEnough_) => OnChangeEnough(entryNumber, uEnough, cEnough_));
       }
     }
 
