@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// One player's game handling: its input, body and audio, and its per-player use cases, which it also
-/// puts on the unit (both hold a reference to each). The cabinet's player hears itself, the others are
+/// One player's game handling: its input, body and audio, and its per-player use cases, which the unit
+/// holds (this hands on the unit's). The cabinet's player hears itself, the others are
 /// heard in 3D. Set unit.CharaId before creating it.
 /// </summary>
 public class BattlePlayerUnitUseCase : IBattlePlayerUnitUseCase
@@ -20,13 +20,13 @@ public class BattlePlayerUnitUseCase : IBattlePlayerUnitUseCase
             ? new ChasePlayerAudioSelfPlayer { slot = slot, charaId = unit.CharaId }
             : new ChasePlayerAudioOtherPlayer { slot = slot, charaId = unit.CharaId, target = unit.GameObject };
         ChaseBattleInput = input;
-        unit.SpeedRate = SpeedRate = new PlayerSpeedRate(en, iGMDS.RuleJudgements);
-        unit.Dash = Dash = new PlayerDash(en, iGMDS.RuleJudgements.DashGauge);
-        unit.PlayerSkill = PlayerSkill = new PlayerSkillUseCase(en, iGMDS);
-        unit.PlayerSkill006 = PlayerSkill006 = new PlayerSkill006(() => ChaseBattleInput, iGMDS);
-        unit.PlayerAbility = PlayerAbility = new PlayerAbilityUseCase(en, iGMDS);
-        unit.PlayerItem = PlayerItem = new PlayerItemUseCase(en, iGMDS);
-        unit.KeyPowerCharge = KeyPowerCharge = new PlayerKeyPowerChargeUseCase(en, iGMDS);
+        unit.SpeedRate = new PlayerSpeedRate(en, iGMDS.RuleJudgements);
+        unit.Dash = new PlayerDash(en, iGMDS.RuleJudgements.DashGauge);
+        unit.PlayerSkill = new PlayerSkillUseCase(en, iGMDS);
+        unit.PlayerSkill006 = new PlayerSkill006(() => ChaseBattleInput, iGMDS);
+        unit.PlayerAbility = new PlayerAbilityUseCase(en, iGMDS);
+        unit.PlayerItem = new PlayerItemUseCase(en, iGMDS);
+        unit.KeyPowerCharge = new PlayerKeyPowerChargeUseCase(en, iGMDS);
         unit.GameMainDataStores = iGMDS;
         unit.Result = new BattlePlayerUnitResult();
         unit.ResultApply = new BattlePlayerUnitResult();
@@ -46,13 +46,13 @@ public class BattlePlayerUnitUseCase : IBattlePlayerUnitUseCase
 
     public void ChangeAudio(IChasePlayerAudio iAudio) => audio = iAudio;
 
-    public IPlayerSpeedRate SpeedRate { get; set; }
-    public IPlayerDash Dash { get; set; }
-    public IPlayerSkillUseCase PlayerSkill { get; set; }
-    public PlayerSkill006 PlayerSkill006 { get; set; }
-    public IPlayerAbilityUseCase PlayerAbility { get; set; }
-    public IPlayerItemUseCase PlayerItem { get; set; }
-    public IPlayerKeyPowerChargeUseCase KeyPowerCharge { get; set; }
+    public IPlayerSpeedRate SpeedRate { get => unit.SpeedRate; set => unit.SpeedRate = value; }
+    public IPlayerDash Dash { get => unit.Dash; set => unit.Dash = value; }
+    public IPlayerSkillUseCase PlayerSkill { get => unit.PlayerSkill; set => unit.PlayerSkill = value; }
+    public PlayerSkill006 PlayerSkill006 { get => unit.PlayerSkill006; set => unit.PlayerSkill006 = value; }
+    public IPlayerAbilityUseCase PlayerAbility { get => unit.PlayerAbility; set => unit.PlayerAbility = value; }
+    public IPlayerItemUseCase PlayerItem { get => unit.PlayerItem; set => unit.PlayerItem = value; }
+    public IPlayerKeyPowerChargeUseCase KeyPowerCharge { get => unit.KeyPowerCharge; set => unit.KeyPowerCharge = value; }
 
     /// <summary>The state machine's output of this step becomes the unit's result, which its fixed step applies.</summary>
     public void SetUpdateResult(int stateNumber, int sequenceNumber, int emoteId, Vector3 velocity, Quaternion rotation, float run,

@@ -149,7 +149,9 @@ public class GameMainManager : MonoBehaviour
         j.AssistKillJudgement = new ServerAssistKillJudgement(Stores);
     }
 
-    /// <summary>The abilities' part of the world snapshot that the server collects each step; the collection ends the span of the abilities' staging effects, so an ability whose effect ended turns its staging off.</summary>
+    /// <summary>The abilities' part of the world snapshot that the server collects each step (empty: no client reads it); the collection ends the span of the abilities' staging effects, so an ability whose effect ended turns its staging off.</summary>
+    static readonly System.Collections.Generic.Dictionary<(int, int), bool[]> abilitySnapshotTargets = new System.Collections.Generic.Dictionary<(int, int), bool[]>();
+    static readonly float[] abilitySnapshotPoints = new float[0];
     static readonly bool[][] abilitySnapshotRows = Enumerable.Repeat(new bool[0], 6).ToArray();
 
     void Enter(GameMainPhaseDefine.Phase p) => phase.OnStateEnter(p, Animator.StringToHash(p.ToString()));
@@ -181,7 +183,7 @@ public class GameMainManager : MonoBehaviour
         s.CheckPointStore.ServerCollectedUpdate();
         s.ChainScoreStore.OnServerFixedUpdate();
         s.AbilityDataStore.OnServerFixedUpdate();
-        s.AbilityDataStore.ServerCollectWorldSnapshot(new System.Collections.Generic.Dictionary<(int, int), bool[]>(), new float[0], abilitySnapshotRows);
+        s.AbilityDataStore.ServerCollectWorldSnapshot(abilitySnapshotTargets, abilitySnapshotPoints, abilitySnapshotRows);
         s.SkillDataStore.OnServerFixedUpdate();
         s.ItemDataStore.OnServerFixedUpdate();
         s.InvincibleTimeStore.OnServerFixedUpdate();

@@ -3,11 +3,10 @@ using System.Diagnostics;
 using ChaseGame;
 using UnityEngine;
 using Xunit;
+using static BattleTests;
 
 public class BattleAttackTests
 {
-	static string State(IBattlePlayerUnit u) => PlayerCharaStateKey.FullPathHash2Name(u.Player.StateBehaviour.CurrentHash);
-
 	[Fact]
 	public void KeysMoveJumpSlideAndDashTheCabinetPlayer()
 	{
@@ -35,8 +34,7 @@ public class BattleAttackTests
 		var s = main.Stores;
 		s.SyncStageObjects.CpuManager.FinalizeMng();	// the COM seats stand still
 		var teams = (BattleTeamStore)s.BattleTeamStore;
-		teams.ServerChangeRole(GameConstants.Role.Chaser, GameConstants.Role.Getter);
-		main.Root.ServerChangeTeamRole(teams);
+		ClientChaser(main);
 		int thread = 0;
 		s.RespawnStore.ServerOnRespawn += en => thread = System.Environment.CurrentManagedThreadId;
 		Engine.RunFrames(2);

@@ -3,12 +3,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static BattleTests;
 using SkillType = ChaseGame.GameConstants.SkillType;
 
 public class BattleCommonSkillTests
 {
-	static string State(IBattlePlayerUnit u) => PlayerCharaStateKey.FullPathHash2Name(u.Player.StateBehaviour.CurrentHash);
-
 	[Theory]
 	[InlineData(SkillType.OniSearch, true)]
 	[InlineData(SkillType.ZoomOut, true)]
@@ -27,12 +26,8 @@ public class BattleCommonSkillTests
 	{
 		var main = BattleTests.Battle();
 		var (s, u) = (main.Stores, main.Root.BattlePlayerUnits[0]);
-		var teams = (BattleTeamStore)s.BattleTeamStore;
-		teams.ServerChangeRole(ChaseGame.GameConstants.Role.Chaser, ChaseGame.GameConstants.Role.Getter);	// the skills are the chasers'
-		main.Root.ServerChangeTeamRole(teams);
+		ClientChaser(main);	// the skills are the chasers'
 		var j = s.RuleJudgements;
-		var o = Engine.Output; string ex = null;
-		Engine.Output = l => { o(l); if (l.Contains("[Exception]")) ex ??= l; };
 		var on = new List<bool>();
 		var team = new HashSet<int>();
 		s.SkillDataStore.OnChange += (a, en, p, l, e) => on.Add(e);
@@ -63,6 +58,6 @@ public class BattleCommonSkillTests
 		Engine.RunFrames(2);
 		if (endsWithTheSkill) Assert.False(acts());
 		Assert.Empty(s.BattleBuffEffectStore.GetBuffList(0));
-		Assert.Null(ex);
+		Assert.False(BattleTests.Log.Has("[Exception]"));
 	}
 }

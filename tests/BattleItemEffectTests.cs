@@ -3,12 +3,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static BattleTests;
 using ItemType = ChaseGame.GameConstants.ItemType;
 
 public class BattleItemEffectTests
 {
-	static string State(IBattlePlayerUnit u) => PlayerCharaStateKey.FullPathHash2Name(u.Player.StateBehaviour.CurrentHash);
-
 	[Theory]
 	[InlineData(ItemType.DashDrink, false)]
 	[InlineData(ItemType.SpeedupShoes, true)]
@@ -24,8 +23,6 @@ public class BattleItemEffectTests
 		var main = BattleTests.Battle();
 		var (s, u) = (main.Stores, main.Root.BattlePlayerUnits[0]);
 		var j = s.RuleJudgements;
-		var o = Engine.Output; string ex = null;
-		Engine.Output = l => { o(l); if (l.Contains("[Exception]")) ex ??= l; };
 		var on = new List<bool>();
 		s.ItemDataStore.OnChangeEffect += (en, id, e) => on.Add(e);
 		j.DashGauge.ServerConsumeDashGauge(0, 100);
@@ -49,7 +46,7 @@ public class BattleItemEffectTests
 		Engine.RunFrames(2);
 		if (endsWithTheEffect) Assert.False(acts());
 		Assert.Empty(s.BattleBuffEffectStore.GetBuffList(0));
-		Assert.Null(ex);
+		Assert.False(BattleTests.Log.Has("[Exception]"));
 	}
 
 	[Fact]

@@ -27,8 +27,6 @@ public class BattleItemTests
 	{
 		var main = BattleTests.Battle();
 		var s = main.Stores;
-		var o = Engine.Output; string ex = null;
-		Engine.Output = l => { o(l); if (l.Contains("[Exception]")) ex ??= l; };
 		s.SyncStageObjects.CpuManager.FinalizeMng();	// the COM seats stand still
 		s.ItemDataStore.SetPlayerPossessItem(0, (int)ChaseGame.GameConstants.ItemType.KeyPowerBox);
 		Engine.PressKey(KeyCode.X, 2);
@@ -43,7 +41,7 @@ public class BattleItemTests
 		s.ResultInfoStore.OnFixResultInfo += r => result = r;
 		s.BattleTimerStore.SetSakasamaTimer(2);
 		Assert.True(Engine.RunUntil(() => main.IsFinished, 600));
-		Assert.Null(ex);
+		Assert.False(BattleTests.Log.Has("[Exception]"));
 		var p = result.ResultPlayerInfoList;
 		Assert.True(p[0].RunDistance > 0 && p[0].ChargedKeyPower > 0 && p[0].DownCount == 1, $"{p[0].RunDistance} {p[0].ChargedKeyPower} {p[0].DownCount}");
 		Assert.Equal(1, p[3].KillGetterCount);

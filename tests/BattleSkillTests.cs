@@ -5,23 +5,17 @@ using System.Collections.Generic;
 using ChaseGame;
 using UnityEngine;
 using Xunit;
+using static BattleTests;
 
 public class BattleSkillTests
 {
-	string thrown;
-	static string State(IBattlePlayerUnit u) => PlayerCharaStateKey.FullPathHash2Name(u.Player.StateBehaviour.CurrentHash);
-
 	/// <summary>A battle where entry 0 is a chaser with the unique skill, runner 3 just ahead of it and its teammate 1 behind.</summary>
 	(GameMainDataStores s, IBattlePlayerUnit[] u) Chaser(int skillId)
 	{
 		var main = BattleTests.Battle();
-		var o = Engine.Output;
-		Engine.Output = l => { o(l); if (l.Contains("[Exception]")) thrown ??= l; };
 		var s = main.Stores;
 		s.SyncStageObjects.CpuManager.FinalizeMng();	// the COM seats stand still
-		var teams = (BattleTeamStore)s.BattleTeamStore;
-		teams.ServerChangeRole(GameConstants.Role.Chaser, GameConstants.Role.Getter);
-		main.Root.ServerChangeTeamRole(teams);
+		ClientChaser(main);
 		Engine.RunFrames(2);
 		var u = main.Root.BattlePlayerUnits;
 		var at = u[0].Rigidbody.transform;
@@ -72,7 +66,7 @@ public class BattleSkillTests
 		Assert.True(Engine.RunUntil(() => reached(u[whom]), 150), State(u[whom]));
 		Assert.False(reached(u[whom == 1 ? 3 : 1]));
 		Engine.RunFrames(60);
-		Assert.Null(thrown);
+		Assert.False(Log.Has("[Exception]"));
 	}
 
 	[Fact]

@@ -7,10 +7,13 @@ using Phase = GameMainPhaseDefine.Phase;
 
 public class BattleTests
 {
+	/// <summary>Every line logged since the last battle's scene loaded.</summary>
+	internal static System.Collections.Generic.List<string> Log { get; private set; }
+
 	/// <summary>The cabinet I/O started, then the owner's scene, played until the battle is in the given phase.</summary>
 	internal static GameMainManager Battle(Phase until = Phase.Normal)
 	{
-		var log = Run.Scene("AcFrameEmpty");
+		var log = Log = Run.Scene("AcFrameEmpty");
 		UJKAudio.Instance.Initialize();	// the audio, as the start's set-up initialises it
 		UJKIO.Instance.Startup();
 		Assert.True(Engine.RunUntil(() => UJKIO.Instance.startupStatus == UJKIO.StartupStatus.Finish && UJKAudio.isInitialLoaded, 300));
@@ -19,6 +22,17 @@ public class BattleTests
 		Assert.True(Engine.RunUntil(() => (main ??= Object.FindObjectOfType<GameMainManager>())?.Stores?.PhaseStore?.Phase >= until, 1200), until.ToString());
 		Assert.False(log.Has("[Exception]"), string.Join("\n", log.Where(l => l.Contains("Exception"))));
 		return main;
+	}
+
+	/// <summary>The name of the unit's current character state.</summary>
+	internal static string State(IBattlePlayerUnit u) => PlayerCharaStateKey.FullPathHash2Name(u.Player.StateBehaviour.CurrentHash);
+
+	/// <summary>Team A (entry 0's) becomes the chasers and team B the runners, as a role change makes them.</summary>
+	internal static void ClientChaser(GameMainManager main)
+	{
+		var teams = (BattleTeamStore)main.Stores.BattleTeamStore;
+		teams.ServerChangeRole(ChaseGame.GameConstants.Role.Chaser, ChaseGame.GameConstants.Role.Getter);
+		main.Root.ServerChangeTeamRole(teams);
 	}
 
 	[Fact]
