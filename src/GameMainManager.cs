@@ -253,9 +253,13 @@ public class GameMainManager : MonoBehaviour
 
     void OnDestroy()
     {
+        // What the battle loaded goes with it: its players' models, the stage, the HUD's scene and the character loader.
+        foreach (var unit in Root?.BattlePlayerUnits ?? System.Array.Empty<IBattlePlayerUnit>()) unit.Player?.Dispose();
         Root?.Dispose();
         Stores?.BattlePlayerForUIDataStore?.Dispose();
         Stores?.Dispose();
         StageLoader.DestroyInstance();
+        UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync("GameUI");
+        CharacterLoader.DestroyInstance();
     }
 }

@@ -40,12 +40,9 @@ public class GameModeTests
 		Assert.True(Engine.RunUntil(() => AcFrameRoot.sceneMode == AcSceneMode.Test && !AcFrameRoot.IsModeChanging, 300));
 	}
 
-	[Fact]
-	public void CoinsAndDecidePlayThroughTheBattleAndSaveThePlayer()
+	/// <summary>One play from waiting: a coin, decide, credit in the billing dialog, the battle shortened to 2 s, until the root waits again.</summary>
+	static GameMainManager Play()
 	{
-		var log = GameMode();
-		XrpcGameServer.RegisterCard(Card, RefId, "1234");
-		UJKIO.ReplaceBehaviour(new CardReader());
 		Press(KeyCode.F3);
 		Press(KeyCode.X);
 		Assert.False(AcFrameGame.EnableEnterTestMode);
@@ -59,10 +56,21 @@ public class GameModeTests
 		Assert.Contains(RefId, XrpcGameServer.CheckedIn);
 		main.Stores.BattleTimerStore.SetSakasamaTimer(2);
 		Assert.True(Engine.RunUntil(() => AcFrameGame.EnableEnterTestMode, 1200));
+		return main;
+	}
+
+	[Fact]
+	public void CoinsAndDecidePlayThroughTheBattleAndSaveThePlayerTwice()
+	{
+		var log = GameMode();
+		XrpcGameServer.RegisterCard(Card, RefId, "1234");
+		UJKIO.ReplaceBehaviour(new CardReader());
+		Play();
 		Assert.True(XrpcGameServer.Players.ContainsKey(RefId));
 		Assert.Contains(XrpcGameServer.Results, r => r.resulttype == "play_log");
 		Assert.Empty(XrpcGameServer.CheckedIn);
 		Assert.Equal(1ul, CabinetManager.IOCounter.Data.count);	// the play's I/O counts
+		Play();	// a second play in the same start reaches its battle and ends back at waiting too
 		Assert.True(log.Has("AcPosev.Report /coin/start 1"));
 		Assert.False(log.Has("[Exception]"));
 	}
