@@ -58,6 +58,8 @@ public class UJKGameRoot : MonoBehaviour
         billing.Destroy();
         if (billing.result.result == BillingResult.Result.Success)
         {
+            // The play's I/O counts start with it, without the keys pressed before it.
+            TestModeSkeleton.CabinetManager.IOCounter.Start();
             session.GameStartEvent();
             session.GamePlayStartEvent(billing.result.billingType == BillingType.Paseli);
             yield return CoGame(session);

@@ -69,8 +69,10 @@ public class GameModeTests
 		Assert.True(XrpcGameServer.Players.ContainsKey(RefId));
 		Assert.Contains(XrpcGameServer.Results, r => r.resulttype == "play_log");
 		Assert.Empty(XrpcGameServer.CheckedIn);
-		Assert.Equal(1ul, CabinetManager.IOCounter.Data.count);	// the play's I/O counts
 		Play();	// a second play in the same start reaches its battle and ends back at waiting too
+		var counts = CabinetManager.IOCounter.Data;	// each play's I/O counts, from its start (the billing's Left is before it)
+		Assert.Equal(2ul, counts.count);
+		Assert.Equal(0ul, counts.records[(int)IOCounter.Kind.AnalogStick_Op_L].sum);
 		Assert.True(log.Has("AcPosev.Report /coin/start 1"));
 		Assert.False(log.Has("[Exception]"));
 	}
