@@ -44,6 +44,8 @@ public class GameMainManager : MonoBehaviour
         phase.OnReadySuddenDeath += () => StartCoroutine(CoSuddenDeath());
         // With a pre-fix handler the result store leaves FixResult to the owner, after the battle-is-over phase.
         Stores.ResultInfoStore.OnPreFixResultInfo = () => StartCoroutine(CoBattleIsOver());
+        // The fixed result goes into the cabinet player's data before the result views, added later, show it.
+        Stores.ResultInfoStore.OnFixResultInfo += RecordPlay;
         Stores.RuleJudgements.Role.OnReady += () => roleChangeRequested = true;
 
         Enter(GameMainPhaseDefine.Phase.MatchMaking);
@@ -249,6 +251,21 @@ public class GameMainManager : MonoBehaviour
         Enter(GameMainPhaseDefine.Phase.end);
         Stores.SyncStageObjects.CpuManager?.FinalizeMng();
         IsFinished = true;
+    }
+
+    /// <summary>The cabinet player's play in its data, from the fixed result: the play count, the contribution score and its character's stats on the stage.</summary>
+    void RecordPlay(IResultInfo r)
+    {
+        var data = ChaseGame.UserData.XrpcDataManager.Instance;
+        var me = r.ResultPlayerInfoList[r.ListIndexClientPlayer];
+        var scores = r.GetContributionScores();
+        var settlement = r.GetBattleSettlement(me.Team);
+        var win = settlement == BattleSettlement.Win ? GameConstants.WINTYPE.WIN : settlement == BattleSettlement.Draw ? GameConstants.WINTYPE.DRAW : GameConstants.WINTYPE.LOSE;
+        data.UserPlay.IncrementPlayCount();
+        data.UserPlay.AddContributePointHistory(scores[r.ListIndexClientPlayer]);
+        data.StatsData.AddPlay(data.UserCustomize.SelectMode, r.StageId, me.CharacterId, win, MedalJudger.GetResultMedalList(r).Select(m => m.medalID).ToArray(), scores[r.ListIndexClientPlayer] == scores.Max(),
+            me.KillGetterCount, me.AssistKillCount, me.DownCount, r.KeyPowertGetCount, me.ChainCount, me.ShutterDestroyedCount, me.ShutterHitCount, me.KillGetter3ComboCount, r.EscapeBlockCount[(int)me.Team],
+            r.ResultPlayerInfoList.All(p => p.CharacterId == me.CharacterId), r.ChatCount, me.WarpCount, me.JumpPointCount, r.MainSkillToKill, r.MainAbilityCount, me.RunDistance, me.DangerPoint);
     }
 
     void OnDestroy()

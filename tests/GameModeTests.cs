@@ -40,8 +40,8 @@ public class GameModeTests
 		Assert.True(Engine.RunUntil(() => AcFrameRoot.sceneMode == AcSceneMode.Test && !AcFrameRoot.IsModeChanging, 300));
 	}
 
-	/// <summary>One play from waiting: a coin, decide, credit in the billing dialog, the battle shortened to 2 s, until the root waits again.</summary>
-	static GameMainManager Play()
+	/// <summary>One play from waiting: a coin, decide, credit in the billing dialog, the battle shortened to 2 s (where <paramref name="inBattle"/> looks at it), until the root waits again.</summary>
+	static void Play(System.Action<GameMainManager> inBattle = null)
 	{
 		Press(KeyCode.F3);
 		Press(KeyCode.X);
@@ -54,9 +54,9 @@ public class GameModeTests
 		Assert.True(Engine.RunUntil(() => (main ??= Object.FindObjectOfType<GameMainManager>())?.Stores?.PhaseStore?.Phase >= GameMainPhaseDefine.Phase.Normal, 1800));
 		Assert.Equal(0, Credit);
 		Assert.Contains(RefId, XrpcGameServer.CheckedIn);
+		inBattle?.Invoke(main);
 		main.Stores.BattleTimerStore.SetSakasamaTimer(2);
 		Assert.True(Engine.RunUntil(() => AcFrameGame.EnableEnterTestMode, 1200));
-		return main;
 	}
 
 	[Fact]
@@ -69,7 +69,18 @@ public class GameModeTests
 		Assert.True(XrpcGameServer.Players.ContainsKey(RefId));
 		Assert.Contains(XrpcGameServer.Results, r => r.resulttype == "play_log");
 		Assert.Empty(XrpcGameServer.CheckedIn);
-		Play();	// a second play in the same start reaches its battle and ends back at waiting too
+		ChaseGame.UserData.CharaStats stats = null;
+		int plays = -1, contribution = -1;
+		Play(main =>	// a second play in the same start reaches its battle and ends back at waiting too, with the first play in its data
+		{
+			var data = ChaseGame.UserData.XrpcDataManager.Instance;
+			(plays, contribution) = (data.UserPlay.PlayCount, data.UserPlay.GetContributePointAverage());
+			stats = data.StatsData.GetAchievementByCharacter(main.Stores.MatchingStore.Players[0].PlayerData.CharaId);
+		});
+		Assert.Equal(1, plays);
+		Assert.True(contribution > 0);
+		Assert.Equal(1, stats.play);
+		Assert.Equal(1, stats.win + stats.lose + stats.draw);
 		var counts = CabinetManager.IOCounter.Data;	// each play's I/O counts, from its start (the billing's Left is before it)
 		Assert.Equal(2ul, counts.count);
 		Assert.Equal(0ul, counts.records[(int)IOCounter.Kind.AnalogStick_Op_L].sum);

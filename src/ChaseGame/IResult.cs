@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using static JALTEDOR.OblazaXrpcModuleTypes;
 using UnityEngine;
 
@@ -18,6 +19,15 @@ namespace ChaseGame
             if (result.IsDraw) { return BattleSettlement.Draw; }
             if (result.WinTeam == selfTeam) { return BattleSettlement.Win; }
             return BattleSettlement.Lose;
+        }
+
+        /// <summary>
+        /// Every player's contribution score, in the order of the result's player list.
+        /// </summary>
+        public static int[] GetContributionScores(this IResultInfo result)
+        {
+            var pre = result.ResultPlayerInfoList.Select(p => p.GetContributionPreScore()).ToArray();
+            return result.ResultPlayerInfoList.Select(p => p.GetContributionScore(pre)).ToArray();
         }
     }
 
