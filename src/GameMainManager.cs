@@ -44,7 +44,7 @@ public class GameMainManager : MonoBehaviour
         phase.OnReadySuddenDeath += () => StartCoroutine(CoSuddenDeath());
         // With a pre-fix handler the result store leaves FixResult to the owner, after the battle-is-over phase.
         Stores.ResultInfoStore.OnPreFixResultInfo = () => StartCoroutine(CoBattleIsOver());
-        // The fixed result goes into the cabinet player's data before the result views, added later, show it.
+        // The fixed result goes into the play log and the cabinet player's data before the result views, added later, show it.
         Stores.ResultInfoStore.OnFixResultInfo += RecordPlay;
         Stores.RuleJudgements.Role.OnReady += () => roleChangeRequested = true;
 
@@ -253,19 +253,36 @@ public class GameMainManager : MonoBehaviour
         IsFinished = true;
     }
 
-    /// <summary>The cabinet player's play in its data, from the fixed result: the play count, the contribution score and its character's stats on the stage.</summary>
+    /// <summary>The play log of the fixed result, from the match and the cabinet player's result (the network statistics stay blank: nothing here measures them).</summary>
+    public LocaPlayLogData PlayLog { get; private set; }
+
+    /// <summary>The cabinet player's play from the fixed result: the play log, and in its data the play count, the contribution score and its character's stats on the stage.</summary>
     void RecordPlay(IResultInfo r)
     {
         var data = ChaseGame.UserData.XrpcDataManager.Instance;
-        var me = r.ResultPlayerInfoList[r.ListIndexClientPlayer];
+        var en = r.ListIndexClientPlayer;
+        var me = r.ResultPlayerInfoList[en];
+        var pd = Stores.MatchingStore.Players[en].PlayerData;
         var scores = r.GetContributionScores();
         var settlement = r.GetBattleSettlement(me.Team);
         var win = settlement == BattleSettlement.Win ? GameConstants.WINTYPE.WIN : settlement == BattleSettlement.Draw ? GameConstants.WINTYPE.DRAW : GameConstants.WINTYPE.LOSE;
+        int team = (int)me.Team;
+        var log = PlayLog = new LocaPlayLogData
+        {
+            modeSelect = (int)data.UserCustomize.SelectMode, matchingId = r.MatchingId, stageId = r.StageId, teamId = team, humanCount = r.HumCount, entryNumber = en,
+            firstHito = r.aFirstRole == GameConstants.Role.Getter ? 0 : 1, result = (int)win, roleChangeCount = r.RoleChangeCount, timeRemain = r.TimeRemain,
+            myTeamScore = r.MasterKeys[team], rivalTeamScore = r.MasterKeys[1 - team], contributePoint = scores[en], isMvp = scores[en] == scores.Max(), mvpEntryNumber = System.Array.IndexOf(scores, scores.Max()),
+            killCount = me.KillGetterCount, assistKillCount = me.AssistKillCount, downCount = me.DownCount, downCountNonFullCharge = me.DownCountNonFullCharge, charge = me.ChargedKeyPower,
+            keyPowerGetCount = r.KeyPowertGetCount, chainCount = me.ChainCount, maxEscapeTime = me.MaxSurviveTime, dangerPoint = me.DangerPoint, medals = MedalJudger.GetResultMedalList(r).Select(m => m.medalID).ToArray(),
+            matchingRank = (int)me.MatchingRank, matchingPower = me.MatchingPower, charaId = me.CharacterId, mainSkillCount = r.MainSkillCount, subSkillCount = r.SubSkillCount, dashCount = r.DashCount,
+            shutterDestroy = me.ShutterDestroyedCount, shutterHit = me.ShutterHitCount, chatCount = r.ChatCount, killGetter3ComboCount = me.KillGetter3ComboCount, escapeBlockCount = r.EscapeBlockCount[team],
+            warpCount = me.WarpCount, jumpPointCount = me.JumpPointCount, isAllChara = r.ResultPlayerInfoList.All(p => p.CharacterId == me.CharacterId),
+            MainSkillToKillCount = r.MainSkillToKill, MainAbilityCount = r.MainAbilityCount, modelCustomize = pd.Customize, subSkillId = pd.CSkillId, ability1 = pd.UAbilityId, ability2 = pd.CAbility1Id, ability3 = pd.CAbility2Id,
+        };
         data.UserPlay.IncrementPlayCount();
-        data.UserPlay.AddContributePointHistory(scores[r.ListIndexClientPlayer]);
-        data.StatsData.AddPlay(data.UserCustomize.SelectMode, r.StageId, me.CharacterId, win, MedalJudger.GetResultMedalList(r).Select(m => m.medalID).ToArray(), scores[r.ListIndexClientPlayer] == scores.Max(),
-            me.KillGetterCount, me.AssistKillCount, me.DownCount, r.KeyPowertGetCount, me.ChainCount, me.ShutterDestroyedCount, me.ShutterHitCount, me.KillGetter3ComboCount, r.EscapeBlockCount[(int)me.Team],
-            r.ResultPlayerInfoList.All(p => p.CharacterId == me.CharacterId), r.ChatCount, me.WarpCount, me.JumpPointCount, r.MainSkillToKill, r.MainAbilityCount, me.RunDistance, me.DangerPoint);
+        data.UserPlay.AddContributePointHistory(log.contributePoint);
+        data.StatsData.AddPlay(data.UserCustomize.SelectMode, log.stageId, log.charaId, win, log.medals, log.isMvp, log.killCount, log.assistKillCount, log.downCount, log.keyPowerGetCount, log.chainCount,
+            log.shutterDestroy, log.shutterHit, log.killGetter3ComboCount, log.escapeBlockCount, log.isAllChara, log.chatCount, log.warpCount, log.jumpPointCount, log.MainSkillToKillCount, log.MainAbilityCount, me.RunDistance, log.dangerPoint);
     }
 
     void OnDestroy()

@@ -83,7 +83,7 @@ public class UJKGameRoot : MonoBehaviour
         yield return SceneLoader.LoadSceneAsync("GameMainManager", LoadSceneMode.Additive);
         var main = FindObjectOfType<GameMainManager>();
         while (!main.IsFinished) yield return null;
-        var log = new LocaPlayLogData { stageId = main.StageId, entryNumber = main.ClientEntryNumber, roleChangeCount = main.Stores.ResultInfoStore.RoleChangeCount };
+        var log = main.PlayLog;
         yield return SceneLoader.UnloadSceneAsync(main.gameObject.scene);
 
         if (save) yield return data.CoSaveAll(isNew);

@@ -1,4 +1,5 @@
 // The game mode: its root (scene "UJKGameRoot") as the frame's game mode loads it behind the licence check, waiting for a player, and a play through the entry, the battle and the result.
+using System.Linq;
 using CYNEBEX;
 using TestModeSkeleton;
 using UnityEngine;
@@ -65,22 +66,23 @@ public class GameModeTests
 		var log = GameMode();
 		XrpcGameServer.RegisterCard(Card, RefId, "1234");
 		UJKIO.ReplaceBehaviour(new CardReader());
-		Play();
+		int chara = 0;
+		Play(main => { chara = main.Stores.MatchingStore.Players[0].PlayerData.CharaId; main.Stores.RespawnStore.ServerEntried(3, 0); });	// the chaser 3 downs the cabinet player
 		Assert.True(XrpcGameServer.Players.ContainsKey(RefId));
-		Assert.Contains(XrpcGameServer.Results, r => r.resulttype == "play_log");
 		Assert.Empty(XrpcGameServer.CheckedIn);
+		// The play log holds the match's and the result's values: the only point of the battle is 3's, which takes the 1000.
+		var playLog = JsonUtility.FromJson<LocaPlayLogData>(XrpcGameServer.Results.Single(r => r.resulttype == "play_log").jsondata);
+		Assert.Equal((1, chara, 1, 50, false, 3), (playLog.humanCount, playLog.charaId, playLog.downCount, playLog.contributePoint, playLog.isMvp, playLog.mvpEntryNumber));
 		ChaseGame.UserData.CharaStats stats = null;
 		int plays = -1, contribution = -1;
 		Play(main =>	// a second play in the same start reaches its battle and ends back at waiting too, with the first play in its data
 		{
 			var data = ChaseGame.UserData.XrpcDataManager.Instance;
 			(plays, contribution) = (data.UserPlay.PlayCount, data.UserPlay.GetContributePointAverage());
-			stats = data.StatsData.GetAchievementByCharacter(main.Stores.MatchingStore.Players[0].PlayerData.CharaId);
+			stats = data.StatsData.GetAchievementByCharacter(chara);
 		});
-		Assert.Equal(1, plays);
-		Assert.True(contribution > 0);
-		Assert.Equal(1, stats.play);
-		Assert.Equal(1, stats.win + stats.lose + stats.draw);
+		Assert.Equal((1, 50), (plays, contribution));
+		Assert.Equal((1, 1, 1), (stats.play, stats.down, stats.win + stats.lose + stats.draw));
 		var counts = CabinetManager.IOCounter.Data;	// each play's I/O counts, from its start (the billing's Left is before it)
 		Assert.Equal(2ul, counts.count);
 		Assert.Equal(0ul, counts.records[(int)IOCounter.Kind.AnalogStick_Op_L].sum);
