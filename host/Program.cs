@@ -1,7 +1,8 @@
 // The start: does the engine's part for a built game. It runs the [RuntimeInitializeOnLoadMethod] methods, loads the
 // first scene (which holds AcFrameRoot) and plays frames until Application.Quit, --frames N, or "quit" on standard input.
 // Each other input line names keys (KeyCode names such as F1) pressed together, "F1+F2" or "F1 F2", for one frame, or
-// for N frames with "F1:N"; "wait N" lets N frames pass.
+// for N frames with "F1:N"; "wait N" lets N frames pass; "card <uid>" puts that card on the keyboard I/O's reader, "card"
+// takes it off.
 // Options: --frames N, --run <folder> (the run folder, default ./run); every other argument reaches the game's
 // command-line reader (-io, -nomovie...).
 using System;
@@ -32,9 +33,16 @@ public static class Program
 		Engine.RunInitializeMethods(game, RuntimeInitializeLoadType.AfterSceneLoad);
 	}
 
-	/// <summary>One input line of keys pressed together ("Left+Right", "F1 F2"), each held N frames with "F1:N"; false when a key is unknown.</summary>
+	/// <summary>One input line of keys pressed together ("Left+Right", "F1 F2"), each held N frames with "F1:N", or the card on the
+	/// keyboard I/O's reader ("card &lt;uid&gt;", a FeliCa card; "card" alone takes it off); false when a key is unknown.</summary>
 	public static bool Keys(string line)
 	{
+		if (line == "card" || line.StartsWith("card "))
+		{
+			string uid = line.Substring(4).Trim();
+			DebugIO.Card = uid.Length > 0 ? new CardUid(CYNEBEX.AvsTypes.CardType.FELICA, uid) : null;
+			return true;
+		}
 		var keys = new List<(KeyCode, int)>();
 		foreach (var part in line.Split(new[] { '+', ' ' }, StringSplitOptions.RemoveEmptyEntries))
 		{

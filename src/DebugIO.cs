@@ -9,6 +9,7 @@ using CabinetManager = TestModeSkeleton.CabinetManager;
 /// PC implementation of the cabinet IO: the keyboard stands in for the buttons and the stick
 /// (F1 TEST, F2 SERVICE, F3 coin, arrows stick, Z dash, X skill, C attack, Space jump, V sliding,
 /// H headphone held). Outputs are only kept. Also reads the debug switches of patches.txt.
+/// Its card reader holds the card that the start's "card &lt;uid&gt;" line puts there.
 /// </summary>
 public class DebugIO : IOBehaviour
 {
@@ -17,6 +18,9 @@ public class DebugIO : IOBehaviour
     /// dressup/&lt;character&gt;.json beside the data folder.
     /// </summary>
     public static bool LoadLocalCustomize { get; private set; }
+
+    /// <summary>The card on the reader, null when none.</summary>
+    public static CardUid Card { get; set; }
 
     /// <summary>
     /// Reads the "Key=Value" lines of patches.txt one folder above the data path; a missing file
@@ -139,7 +143,7 @@ public class DebugIO : IOBehaviour
 
     public void SetByteArray(ByteArrayOutputType type, byte[] val) { m_BytesOut[type] = val; }
 
-    public CardUid GetCardUid() => null;
+    public CardUid GetCardUid() => Card;
 
     public void MoveGimmick(short speed, short length) { }
 

@@ -8,9 +8,6 @@ public class GameModeTests
 {
 	const string Card = "E004010000000002", RefId = "REF0002";
 
-	/// <summary>A card on the reader (the keyboard I/O has none), as a player puts it there.</summary>
-	class CardReader : DebugIO, IOBehaviour { public new CardUid GetCardUid() => new CardUid(AvsTypes.CardType.FELICA, Card); }
-
 	/// <summary>Boots to the licence screen 1501, then the frame's game mode behind the check, until its root waits for a player.</summary>
 	static System.Collections.Generic.List<string> GameMode()
 	{
@@ -45,7 +42,7 @@ public class GameModeTests
 	{
 		var log = GameMode();
 		XrpcGameServer.RegisterCard(Card, RefId, "1234");
-		UJKIO.ReplaceBehaviour(new CardReader());
+		Program.Keys("card " + Card);	// the card on the keyboard I/O's reader, as a try puts it there
 		Press(KeyCode.F3);
 		Press(KeyCode.X);
 		Assert.False(AcFrameGame.EnableEnterTestMode);

@@ -51,6 +51,7 @@ static class Run
 		AcError.Clear();
 		CYNEBEX.AvsEa3Coin.SetBalanceForTest(null);	// e-money answers unpaid unless the test itself opens an account
 		CYNEBEX.XrpcGameServer.Forget();	// the server's store is read again from the run folder's file, as by a new process
+		DebugIO.Card = null;	// no card on the keyboard I/O's reader
 		// The frame keeps its state in statics, which a new process would start without.
 		Reset(typeof(AcFrameRoot), "<sceneMode>k__BackingField", "<requestSceneMode>k__BackingField", "<prevSceneMode>k__BackingField", "<IsModeChanging>k__BackingField", "<bootFromRoot>k__BackingField");
 		Reset(typeof(AcFrameDiagnostic), "<diagnosticFinish>k__BackingField");
