@@ -1,4 +1,5 @@
 using System.Collections;
+using ChaseGame.Auth;
 using ChaseGame.Timer;
 using ChaseGame.UserData;
 using CYNEBEX;
@@ -50,6 +51,23 @@ public class UJKGameRoot : MonoBehaviour
             yield return inquire;
             var r = inquire.result2;
             if (!inquire.result1.Status.HasError()) session.SetEntryResult(card, r.ecflag, r.binded, r.refid, r.dataid, r.expired);
+        }
+
+        // A card with e-money gives its PIN on the pad and is checked in to e-money, so that the billing offers PASELI.
+        if (session.IsPaseliEnable())
+        {
+            AuthDialogCreator.Create(AuthDialogCreator.DialogAuthType.AUTH_CARD, m_Canvas, m_SubCanvas);
+            yield return AuthDialogCreator.CoWaitSettingAuthDialogComponet();
+            var auth = AuthDialogCreator.AuthDialogComponent;
+            auth.SetTimerSystem(auth.gameObject.AddComponent<TimerSystem>());
+            while (auth.DialogStatus == AuthDialog.Status.PROCESSING) yield return null;
+            auth.Destroy();
+            if (auth.DialogStatus == AuthDialog.Status.COMPLETE)
+            {
+                var checkin = BillingDialog.CreateCheckin(m_Canvas, auth.CardPass, m_Timer);
+                yield return checkin;
+                checkin.Destroy();
+            }
         }
 
         // Billing ends the play unless it succeeds (a timeout, PASELI refused, a reserved game over).

@@ -1,4 +1,5 @@
 // The game mode: its root (scene "UJKGameRoot") as the frame's game mode loads it behind the licence check, waiting for a player, and a play through the entry, the battle and the result.
+using System.Linq;
 using CYNEBEX;
 using TestModeSkeleton;
 using UnityEngine;
@@ -61,6 +62,34 @@ public class GameModeTests
 		Assert.Empty(XrpcGameServer.CheckedIn);
 		Assert.Equal(1ul, CabinetManager.IOCounter.Data.count);	// the play's I/O counts
 		Assert.True(log.Has("AcPosev.Report /coin/start 1"));
+		Assert.False(log.Has("[Exception]"));
+	}
+
+	[Fact]
+	public void AnEmoneyCardIsCheckedInAndPaseliRefusedEndsThePlayWithoutABattle()
+	{
+		var log = GameMode();
+		XrpcGameServer.RegisterCard(Card, RefId, "1234", ecflag: true);
+		AvsEa3Coin.SetBalanceForTest(0);	// the account that the test opens holds nothing
+		Program.Keys("card " + Card);
+		Press(KeyCode.F3);
+		Press(KeyCode.X);
+		Assert.True(Engine.RunUntil(() => ChaseGame.Auth.AuthDialogCreator.AuthDialogComponent != null, 120));
+		Engine.RunFrames(2);
+		var plates = ChaseGame.Auth.AuthDialogCreator.AuthDialogComponent.GetComponentsInChildren<ChaseGame.Entry.NumberPad.NumberPlate>(true);
+		foreach (var c in "1234") { plates.First(p => (int)p.GetLabel() == c - '0').OnButtonPressed(); Engine.RunFrames(1); }
+		Assert.True(Engine.RunUntil(() => UJKPlaySession.Instance.isPaseliSessionOpen, 900));	// the PIN, then the e-money check-in
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<BillingDialog>()?.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Any(t => t.name == "TextPaseli" && t.text == "100") == true, 1200));	// offered, at its price
+		Engine.RunFrames(3);
+		Press(KeyCode.RightArrow);	// PASELI
+		Press(KeyCode.C);
+		bool battle = false;
+		Assert.True(Engine.RunUntil(() => { battle |= Object.FindObjectOfType<GameMainManager>() != null; return AcFrameGame.EnableEnterTestMode; }, 1800));
+		Assert.True(log.Has("SFX_SYS_PASELI_ERROR"));	// refused
+		Assert.False(battle);
+		Assert.Equal(1, Credit);
+		Assert.Equal(0, UJKPlaySession.Instance.consumePaseliPrice);
+		Assert.False(UJKPlaySession.Instance.isPaseliSessionOpen);
 		Assert.False(log.Has("[Exception]"));
 	}
 }

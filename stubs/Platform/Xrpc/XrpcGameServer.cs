@@ -1,6 +1,6 @@
 // Stand-in for the game's server behind XRPC: keeps what player/system dataSave stored, in "server.json" in the run folder
 // (read again on the next start, as a cabinet's restart does not restart its server), and answers loads with it;
-// answers the other calls with a plain valid reply built from the request; cardmng answers for registered cards only, without e-money.
+// answers the other calls with a plain valid reply built from the request; cardmng answers for registered cards only, with each card's e-money flag.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,7 +23,7 @@ namespace CYNEBEX
         /// <summary>omake is in hundredths; items is the lineup a draw picks from (omakeitems when empty).</summary>
         public sealed class GachaSchedule { public string gachaid, gachatype = "1"; public long starttime, endtime; public int omake; public List<string> omakeitems = new List<string>(), items = new List<string>(); }
         public sealed class ResultRecord { public string resulttype, id, ref_id, jsondata; public int data_ev, version; public long time; }
-        public sealed class Card { public string uid, refid, dataid, pin; }
+        public sealed class Card { public string uid, refid, dataid, pin; public bool ecflag; }
         public sealed class Match { public int matchid, members, capacity; public string matchtype, hostRefId, globalip; public int globalport; public long outtime; }
 
         public static readonly Dictionary<string, Dictionary<(string, string), Record>> Players = new Dictionary<string, Dictionary<(string, string), Record>>();
@@ -61,7 +61,7 @@ namespace CYNEBEX
         /// <summary>What a new process starts with: nothing in memory; the next call reads the store's file again.</summary>
         public static void Forget() { lock (Players) s_folder = null; }
 
-        public static void RegisterCard(string uid, string refid, string pin) { lock (Players) { Bind(); Cards[uid] = new Card { uid = uid, refid = refid, dataid = refid, pin = pin }; Save(); } }
+        public static void RegisterCard(string uid, string refid, string pin, bool ecflag = false) { lock (Players) { Bind(); Cards[uid] = new Card { uid = uid, refid = refid, dataid = refid, pin = pin, ecflag = ecflag }; Save(); } }
 
         /// <summary>The store as its file holds it.</summary>
         sealed class Store
@@ -245,7 +245,7 @@ namespace CYNEBEX
                     if (!Cards.TryGetValue(S(req, "cardid") ?? "", out var card)) return STATUS_NO_CARD;
                     Str(res, "refid", card.refid); Str(res, "dataid", card.dataid);
                     Add(res, "newflag", "bool", "0"); Add(res, "binded", "bool", "1"); Add(res, "expired", "bool", "0");
-                    Add(res, "ecflag", "bool", "0"); // no e-money on this card
+                    Add(res, "ecflag", "bool", card.ecflag ? "1" : "0");
                     return STATUS_OK;
                 }
             }
