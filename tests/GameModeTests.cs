@@ -9,9 +9,6 @@ public class GameModeTests
 {
 	const string Card = "E004010000000002", RefId = "REF0002";
 
-	/// <summary>A card on the reader (the keyboard I/O has none), as a player puts it there.</summary>
-	class CardReader : DebugIO, IOBehaviour { public new CardUid GetCardUid() => new CardUid(AvsTypes.CardType.FELICA, Card); }
-
 	/// <summary>Boots to the licence screen 1501, then the frame's game mode behind the check, until its root waits for a player.</summary>
 	static System.Collections.Generic.List<string> GameMode()
 	{
@@ -65,7 +62,7 @@ public class GameModeTests
 	{
 		var log = GameMode();
 		XrpcGameServer.RegisterCard(Card, RefId, "1234");
-		UJKIO.ReplaceBehaviour(new CardReader());
+		Program.Keys("card " + Card);	// the card on the keyboard I/O's reader, as a try puts it there
 		int chara = 0;
 		Play(main => { chara = main.Stores.MatchingStore.Players[0].PlayerData.CharaId; main.Stores.RespawnStore.ServerEntried(3, 0); });	// the chaser 3 downs the cabinet player
 		Assert.True(XrpcGameServer.Players.ContainsKey(RefId));
@@ -87,6 +84,34 @@ public class GameModeTests
 		Assert.Equal(2ul, counts.count);
 		Assert.Equal(0ul, counts.records[(int)IOCounter.Kind.AnalogStick_Op_L].sum);
 		Assert.True(log.Has("AcPosev.Report /coin/start 1"));
+		Assert.False(log.Has("[Exception]"));
+	}
+
+	[Fact]
+	public void AnEmoneyCardIsCheckedInAndPaseliRefusedEndsThePlayWithoutABattle()
+	{
+		var log = GameMode();
+		XrpcGameServer.RegisterCard(Card, RefId, "1234", ecflag: true);
+		AvsEa3Coin.SetBalanceForTest(0);	// the account that the test opens holds nothing
+		Program.Keys("card " + Card);
+		Press(KeyCode.F3);
+		Press(KeyCode.X);
+		Assert.True(Engine.RunUntil(() => ChaseGame.Auth.AuthDialogCreator.AuthDialogComponent != null, 120));
+		Engine.RunFrames(2);
+		var plates = ChaseGame.Auth.AuthDialogCreator.AuthDialogComponent.GetComponentsInChildren<ChaseGame.Entry.NumberPad.NumberPlate>(true);
+		foreach (var c in "1234") { plates.First(p => (int)p.GetLabel() == c - '0').OnButtonPressed(); Engine.RunFrames(1); }
+		Assert.True(Engine.RunUntil(() => UJKPlaySession.Instance.isPaseliSessionOpen, 900));	// the PIN, then the e-money check-in
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<BillingDialog>()?.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Any(t => t.name == "TextPaseli" && t.text == "100") == true, 1200));	// offered, at its price
+		Engine.RunFrames(3);
+		Press(KeyCode.RightArrow);	// PASELI
+		Press(KeyCode.C);
+		bool battle = false;
+		Assert.True(Engine.RunUntil(() => { battle |= Object.FindObjectOfType<GameMainManager>() != null; return AcFrameGame.EnableEnterTestMode; }, 1800));
+		Assert.True(log.Has("SFX_SYS_PASELI_ERROR"));	// refused
+		Assert.False(battle);
+		Assert.Equal(1, Credit);
+		Assert.Equal(0, UJKPlaySession.Instance.consumePaseliPrice);
+		Assert.False(UJKPlaySession.Instance.isPaseliSessionOpen);
 		Assert.False(log.Has("[Exception]"));
 	}
 }
