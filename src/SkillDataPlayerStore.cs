@@ -570,7 +570,7 @@ public class SkillDataPlayerStore : IDisposable
 
     public bool CanGaugeUse(GameConstants.Skill skill)
     {
-        return this.skillGaugeSet(skill).CanUse;
+        return this.skillGaugeSet(skill)?.CanUse ?? false;
     }
 
     public bool ClientIsActivated(int aId, out IPlayerSkill activatedSkill)

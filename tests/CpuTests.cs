@@ -76,6 +76,19 @@ public class CpuTests
 	}
 
 	[Fact]
+	public void ChaserAtLevelSixWithAnEmptyUniqueGaugeThinksOn()
+	{
+		var main = BattleTests.Battle();
+		var unit = main.Root.BattlePlayerUnits[5];	// after entry 3 in the manager's step
+		Cpu(main).ChangeCpuLevel(3, 6);	// from level 6 a chaser weighs switching to its unique skill, selected and not yet usable
+		Assert.Equal(ChaseGame.GameConstants.Skill.Unique, unit.PlayerSkill.SelectedSkill);
+		var start = unit.Rigidbody.position;
+		Engine.RunFrames(180);
+		Assert.DoesNotContain(BattleTests.Log, l => l.Contains("[Exception]"));
+		Assert.True((unit.Rigidbody.position - start).magnitude > 1);
+	}
+
+	[Fact]
 	public void CpuOnlyBattleRunsToItsResult()
 	{
 		var main = BattleTests.Battle();
