@@ -201,9 +201,10 @@ public class GameMainManager : MonoBehaviour
         }
     }
 
-    /// <summary>The role change: the teams swap their roles and start again from the start points.</summary>
+    /// <summary>The role change: the pending respawns are cancelled, the teams swap their roles and start again from the start points.</summary>
     IEnumerator CoRoleChange()
     {
+        Stores.RuleJudgements.Respawn.Reset();
         Stores.RuleJudgements.Role.ChangeStarted();
         Enter(GameMainPhaseDefine.Phase.RoleChangeEnter);
         Root.OnRoleChangeAnimation();

@@ -56,12 +56,23 @@ public class BattleTests
 	{
 		var main = Battle();
 		var s = main.Stores;
+		s.SyncStageObjects.CpuManager.FinalizeMng();	// the COM seats stand still
 		var phases = new System.Collections.Generic.List<Phase>();
 		s.PhaseStore.OnChange += (_, p) => phases.Add(p);
-		for (int en = 0; en < 3; en++) s.RespawnStore.ServerEntried(3, en);	// each runner downed, as an attack's hit enters it
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int en = 0; en < 3; en++) s.RuleJudgements.Respawn.Entry(3, en);	// each runner downed, as an attack's hit enters it
 		Assert.True(Engine.RunUntil(() => phases.Contains(Phase.Normal), 300));
 		Assert.Equal(new[] { Phase.RoleChangeEnter, Phase.RoleChanging, Phase.RoleChangeExit, Phase.Normal }, phases);
 		Assert.Equal(ChaseGame.GameConstants.Role.Chaser, s.BattleTeamStore.ServerGetRole(BattleTeamDefs.EntryTeam.TeamA));
 		Assert.Equal(1, s.ResultInfoStore.RoleChangeCount);
+		// Each unit stands at its new role's start point with its role's model, also once the downs' respawn time (3 s of the machine's clock) is over.
+		System.Threading.Thread.Sleep(System.Math.Max(0, 3500 - (int)clock.ElapsedMilliseconds));
+		Engine.RunFrames(10);
+		Assert.All(main.Root.BattlePlayerUnits, u =>
+		{
+			var off = s.RespawnPositionStore.GetRespawnPoint(u.EntryNumber).transform.position - u.Rigidbody.position;
+			Assert.True(new Vector2(off.x, off.z).magnitude < 0.5f, u.EntryNumber.ToString());
+			Assert.Equal(u.EntryNumber < 3 ? BattlePlayerUnitDefines.ModelType.Oni : BattlePlayerUnitDefines.ModelType.Hito, u.ModelType);
+		});
 	}
 }
