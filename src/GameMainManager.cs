@@ -13,7 +13,7 @@ public class GameMainManager : MonoBehaviour
     public string StageId = "Shibuya01";
     /// <summary>Entry number of the cabinet's player; the other seats are CPU seats.</summary>
     public int ClientEntryNumber = 0;
-    /// <summary>Length of each of the entry demo's three phases, and of the role change and the battle-is-over display.</summary>
+    /// <summary>Length of each of the entry demo's three phases and of the role change's (the ready voice ends within its last), and of the battle-is-over display.</summary>
     public float DemoSeconds = 1f;
 
     public GameMainDataStores Stores { get; private set; }
@@ -219,6 +219,7 @@ public class GameMainManager : MonoBehaviour
         yield return new WaitForSeconds(DemoSeconds);
         Enter(GameMainPhaseDefine.Phase.RoleChangeExit);
         Stores.RuleJudgements.Role.ChangeCompleted();
+        yield return new WaitForSeconds(DemoSeconds);
         Enter(GameMainPhaseDefine.Phase.Normal);
     }
 

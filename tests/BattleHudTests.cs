@@ -50,6 +50,19 @@ public class BattleHudTests
 	}
 
 	[Fact]
+	public void TheGoPlaysAtTheStartAndAfterARoleChange()
+	{
+		var main = BattleTests.Battle(GameMainPhaseDefine.Phase.EntryDemoKeep);
+		var s = main.Stores;
+		bool Normal() => s.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal;
+		var ready = new[] { "VOX_SYS_W_READYGO1", "VOX_SYS_W_READYGO2" };
+		Assert.Equal(ready, Voices(Normal, 300).Where(v => v.Contains("READYGO")));
+		for (int en = 0; en < 3; en++) s.RespawnStore.ServerEntried(3, en);	// the runners downed out
+		Assert.True(Engine.RunUntil(() => s.PhaseStore.Phase == GameMainPhaseDefine.Phase.RoleChanging, 120));	// the first go has ended
+		Assert.Equal(ready, Voices(Normal, 400).Where(v => v.Contains("READYGO")));
+	}
+
+	[Fact]
 	public void TheCountdownVoicesPlayAtTheEndOfTime()
 	{
 		var main = BattleTests.Battle();
