@@ -13,7 +13,7 @@ public class GameMainManager : MonoBehaviour
     public string StageId = "Shibuya01";
     /// <summary>Entry number of the cabinet's player; the other seats are CPU seats.</summary>
     public int ClientEntryNumber = 0;
-    /// <summary>Length of each of the entry demo's three phases, and of the role change and the battle-is-over display.</summary>
+    /// <summary>Length of each of the entry demo's three phases and of the role change's (the ready voice ends within its last), and of the battle-is-over display.</summary>
     public float DemoSeconds = 1f;
 
     public GameMainDataStores Stores { get; private set; }
@@ -203,9 +203,10 @@ public class GameMainManager : MonoBehaviour
         }
     }
 
-    /// <summary>The role change: the teams swap their roles and start again from the start points.</summary>
+    /// <summary>The role change: the pending respawns are cancelled, the teams swap their roles and start again from the start points.</summary>
     IEnumerator CoRoleChange()
     {
+        Stores.RuleJudgements.Respawn.Reset();
         Stores.RuleJudgements.Role.ChangeStarted();
         Enter(GameMainPhaseDefine.Phase.RoleChangeEnter);
         Root.OnRoleChangeAnimation();
@@ -220,6 +221,7 @@ public class GameMainManager : MonoBehaviour
         yield return new WaitForSeconds(DemoSeconds);
         Enter(GameMainPhaseDefine.Phase.RoleChangeExit);
         Stores.RuleJudgements.Role.ChangeCompleted();
+        yield return new WaitForSeconds(DemoSeconds);
         Enter(GameMainPhaseDefine.Phase.Normal);
     }
 
