@@ -91,6 +91,8 @@ public class GameMainManager : MonoBehaviour
         // The server's respawn (after the respawn judgement's time) puts the runner back; a down plays the downed state.
         Stores.RespawnStore.ServerOnRespawn += root.OnRespawn;
         teams.OnDown += (killer, en, remain) => root.BattlePlayerUnit(en).Player?.RequestDown();
+        // The stage shows the turned objects of the cabinet player's role, from the start and after each role change.
+        teams.OnServerChangeTeamRole += t => stage.Change(t.Member(ClientEntryNumber).Role);
         teams.ServerChangeRole(GameConstants.Role.Getter, GameConstants.Role.Chaser);
         Root.ServerChangeTeamRole(teams);
         Root.WarpToStartPoint();

@@ -64,4 +64,26 @@ public class BattleTests
 		Assert.Equal(ChaseGame.GameConstants.Role.Chaser, s.BattleTeamStore.ServerGetRole(BattleTeamDefs.EntryTeam.TeamA));
 		Assert.Equal(1, s.ResultInfoStore.RoleChangeCount);
 	}
+
+	[Fact]
+	public void StageGimmicksJumpAndWarpTheRunner()
+	{
+		var main = Battle();
+		var s = main.Stores;
+		var unit = main.Root.BattlePlayerUnits[0];
+		unit.RespawnWarp.SetPositionAndRotation(GameObject.Find("BigJumpPoint01").transform);
+		Assert.True(Engine.RunUntil(() => State(unit) == "Base Layer.BigJump", 60));
+		Assert.Equal(1, s.BigJumpPointStore.ServerBigJumpCount(0));
+		Assert.True(Engine.RunUntil(() => State(unit) == "Base Layer.Idle", 300));	// landed on the pad, which waits its reuse time
+		var pair = GameObject.Find("WarpPoint01B").transform.position;
+		unit.RespawnWarp.SetPositionAndRotation(GameObject.Find("WarpPoint01A").transform);
+		Assert.True(Engine.RunUntil(() => (unit.GameObject.transform.position - pair).magnitude < 0.5f, 200));
+		Assert.Equal(1, s.WarpPointMlapiStore.WarpedCount(0));
+		// The turned object shows the cabinet player's side: the runner's, then the chaser's after a role change.
+		var turned = GameObject.Find("TurnedObjects").transform.GetChild(0);
+		Assert.True(turned.Find("GetterSide").gameObject.activeSelf && !turned.Find("ChaserSide").gameObject.activeSelf);
+		ClientChaser(main);
+		Assert.True(!turned.Find("GetterSide").gameObject.activeSelf && turned.Find("ChaserSide").gameObject.activeSelf);
+		Assert.False(Log.Has("[Exception]"), string.Join("\n", Log.Where(l => l.Contains("Exception"))));
+	}
 }
