@@ -43,10 +43,29 @@ public class BattleHudTests
 		var main = BattleTests.Battle();
 		main.Stores.RespawnStore.ServerEntried(3, 0);	// a chaser downs the cabinet player
 		var down = Part<Animator>("downAnimator");
-		var voices = Voices(() => down.GetBool("in"), 120);
-		Assert.True(down.GetBool("in"));
+		var voices = Voices(() => down.GetCurrentAnimatorStateInfo(0).IsName("in"), 120);
+		Assert.True(down.GetCurrentAnimatorStateInfo(0).IsName("in"));
 		Assert.NotNull(Part<CharacterImage>("downImage").Dataset);
 		Assert.Contains($"VOX_{main.Root.BattlePlayerUnits[0].CharaId:000}_H_DOWN1", voices);
+	}
+
+	[Fact]
+	public void ThreeDownsInARowShowThreeNotices()
+	{
+		var main = BattleTests.Battle();
+		var down = Part<Animator>("downAnimator");
+		int notices = 0;
+		bool shown = false;
+		foreach (var en in new[] { 0, 1, 2 })	// the cabinet player's team downed one after another
+		{
+			main.Stores.RespawnStore.ServerEntried(3, en);
+			Engine.RunUntil(() =>
+			{
+				if (down.GetCurrentAnimatorStateInfo(0).IsName("in") != shown && (shown = !shown)) notices++;
+				return notices > en;
+			}, 600);
+		}
+		Assert.Equal(3, notices);
 	}
 
 	[Fact]
