@@ -69,6 +69,27 @@ public class BattleHudTests
 	}
 
 	[Fact]
+	public void AChatPressShowsItsBalloonAndPlaysItsVoiceAndASecondPressInsideTheLockIsRefused()
+	{
+		var main = BattleTests.Battle();
+		var chats = new List<int>();
+		main.Stores.ChatStore.OnBattleChat += (en, id) => chats.Add(id);
+		var button = GameObject.Find("ChatButton0").GetComponentInChildren<UnityEngine.UI.Button>();
+		int taken = 0;
+		button.onClick.AddListener(() => taken++);
+		var click = new UnityEngine.EventSystems.PointerEventData(null);	// a touch on the button, as the event system hands it on
+		button.OnPointerClick(click);
+		var voices = Voices(() => false, 20);
+		button.OnPointerClick(click);	// inside the chat's lock of 1 s
+		Engine.RunFrames(20);
+		int id = main.Stores.MatchingStore.Players[0].PlayerData.GetterChatIds[0];	// the cabinet player runs: its runner's chat
+		Assert.Equal(1, taken);
+		Assert.Equal(new[] { id }, chats);
+		Assert.Contains(MasterDataManager.GetInstance().ChatData.Find(id).callLabel, voices);
+		Assert.True(Part<Animator>("Balloon0").GetBool("in"));
+	}
+
+	[Fact]
 	public void TheCountdownVoicesPlayAtTheEndOfTime()
 	{
 		var main = BattleTests.Battle();
