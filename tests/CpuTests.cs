@@ -82,6 +82,7 @@ public class CpuTests
 		var unit = main.Root.BattlePlayerUnits[0];
 		var log = new System.Collections.Generic.List<string>();
 		Engine.Output += l => { lock (log) log.Add(l); };
+		ChaseGame.GameSystemInitializer.Setup();	// as at a start: it starts the sub display's touch system, which the aging's touch simulation uses
 		var aging = new GameObject("Aging").AddComponent<OBLAZAAgingPlayManager>();	// the aging run switches every unit to its CPU input
 		try
 		{
@@ -91,8 +92,7 @@ public class CpuTests
 			Assert.True(Engine.RunUntil(() => main.IsFinished, 600));
 			Assert.True((unit.Rigidbody.position - start).magnitude > 3);
 			Assert.Null(Cpu(main).CpuAgents);
-			// The aging's touch simulation needs the sub display's touch system, which nothing in the program starts.
-			Assert.DoesNotContain(log, l => l.Contains("[Exception]") && !l.Contains("SubTouchSystem"));
+			Assert.DoesNotContain(log, l => l.Contains("[Exception]"));
 		}
 		finally { Object.DestroyImmediate(aging.gameObject); }
 	}

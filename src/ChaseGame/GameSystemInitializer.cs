@@ -9,7 +9,8 @@ namespace ChaseGame
     {
         /// <summary>
         /// Registers the server modules once, switches on every connected display after the main
-        /// one (the sub touch screen of SubTouchSystem) and initialises the audio once.
+        /// one (the sub touch screen of SubTouchSystem), starts SubTouchSystem and initialises the
+        /// audio once.
         /// </summary>
         public static void Setup()
         {
@@ -18,6 +19,7 @@ namespace ChaseGame
             {
                 Display.displays[i].Activate();
             }
+            SubTouchSystem.Initialize();
             UJKAudio.Instance.Initialize();
         }
     }
