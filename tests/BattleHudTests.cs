@@ -43,8 +43,8 @@ public class BattleHudTests
 		var main = BattleTests.Battle();
 		main.Stores.RespawnStore.ServerEntried(3, 0);	// a chaser downs the cabinet player
 		var down = Part<Animator>("downAnimator");
-		var voices = Voices(() => down.GetBool("in"), 120);
-		Assert.True(down.GetBool("in"));
+		var voices = Voices(() => down.GetCurrentAnimatorStateInfo(0).IsName("in"), 120);
+		Assert.True(down.GetCurrentAnimatorStateInfo(0).IsName("in"));
 		Assert.NotNull(Part<CharacterImage>("downImage").Dataset);
 		Assert.Contains($"VOX_{main.Root.BattlePlayerUnits[0].CharaId:000}_H_DOWN1", voices);
 	}
@@ -60,6 +60,46 @@ public class BattleHudTests
 		for (int en = 0; en < 3; en++) s.RespawnStore.ServerEntried(3, en);	// the runners downed out
 		Assert.True(Engine.RunUntil(() => s.PhaseStore.Phase == GameMainPhaseDefine.Phase.RoleChanging, 120));	// the first go has ended
 		Assert.Equal(ready, Voices(Normal, 400).Where(v => v.Contains("READYGO")));
+	}
+
+	[Fact]
+	public void ThreeDownsInARowShowThreeNotices()
+	{
+		var main = BattleTests.Battle();
+		var down = Part<Animator>("downAnimator");
+		int notices = 0;
+		bool shown = false;
+		foreach (var en in new[] { 0, 1, 2 })	// the cabinet player's team downed one after another
+		{
+			main.Stores.RespawnStore.ServerEntried(3, en);
+			Engine.RunUntil(() =>
+			{
+				if (down.GetCurrentAnimatorStateInfo(0).IsName("in") != shown && (shown = !shown)) notices++;
+				return notices > en;
+			}, 600);
+		}
+		Assert.Equal(3, notices);
+	}
+
+	[Fact]
+	public void AChatPressShowsItsBalloonAndPlaysItsVoiceAndASecondPressInsideTheLockIsRefused()
+	{
+		var main = BattleTests.Battle();
+		var chats = new List<int>();
+		main.Stores.ChatStore.OnBattleChat += (en, id) => chats.Add(id);
+		var button = GameObject.Find("ChatButton0").GetComponentInChildren<UnityEngine.UI.Button>();
+		int taken = 0;
+		button.onClick.AddListener(() => taken++);
+		var click = new UnityEngine.EventSystems.PointerEventData(null);	// a touch on the button, as the event system hands it on
+		button.OnPointerClick(click);
+		var voices = Voices(() => false, 20);
+		button.OnPointerClick(click);	// inside the chat's lock of 1 s
+		Engine.RunFrames(20);
+		int id = main.Stores.MatchingStore.Players[0].PlayerData.GetterChatIds[0];	// the cabinet player runs: its runner's chat
+		Assert.Equal(1, taken);
+		Assert.Equal(new[] { id }, chats);
+		Assert.Contains(MasterDataManager.GetInstance().ChatData.Find(id).callLabel, voices);
+		Assert.True(Part<Animator>("Balloon0").GetBool("in"));
 	}
 
 	[Fact]
