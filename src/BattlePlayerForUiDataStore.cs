@@ -13,7 +13,7 @@ public class BattlePlayerForUIDataStore : IBattlePlayerForUIDataStore
 
     public BattlePlayerForUIDataStore(IMatchingDataStore matching)
     {
-        var skills = MasterDataManager.GetInstance().SkillData.param;
+        var skills = MasterDataManager.GetInstance().SkillData;
         players = new BattlePlayerForUI[matching.Players.Length];
         for (int i = 0; i < players.Length; i++)
         {
@@ -22,7 +22,7 @@ public class BattlePlayerForUIDataStore : IBattlePlayerForUIDataStore
             players[i].SetCharacterId(pd.CharaId);
             players[i].SetPlayerName(pd.Name);
             players[i].SetPlayerTitle(pd.TitleId);
-            players[i].SetSkill(skills.Find(s => s.skillID == pd.USkillId)?.name, skills.Find(s => s.skillID == pd.CSkillId)?.name);
+            players[i].SetSkill(skills.GetSkillData(pd.USkillId)?.name, skills.GetSkillData(pd.CSkillId)?.name);
         }
     }
 

@@ -11,7 +11,7 @@ public class BotanEquipGhostEffect : SkillObject, IBotanEquipGhostEffect
     public void Init(IGameMainDataStores iGMDS)
     {
         gameMainDataStores = iGMDS;
-        AddTrigger("Ghost", Radius).OnEnter = c => OnTriggerEnteredPlayer?.Invoke(this, c);
+        AddTrigger("Ghost", Radius).onTriggerEnter.AddListener(c => { if (c.tag == "Player") OnTriggerEnteredPlayer?.Invoke(this, c); });
     }
 
     /// <summary>Follows the player until Deactivate.</summary>
@@ -38,7 +38,7 @@ public class BotanEquipGhostDataStore : MonoBehaviour, IBotanEquipGhostDataStore
     public void Init(IGameMainDataStores iGMDS)
     {
         if (effects.Length > 0) { foreach (var e in effects) e.Deactivate(); return; }
-        effects = SkillObject.CreatePool(transform, effects, iGMDS.BattleTeamStore.Members.Length);
+        effects = SkillObject.CreatePool<BotanEquipGhostEffect>(transform, iGMDS.BattleTeamStore.Members.Length);
         foreach (var e in effects)
         {
             e.Radius = radius;

@@ -22,7 +22,6 @@ public class CpuManager : MonoBehaviour, ICpuManager
     public bool IsFinishInitialize { get; private set; }
 
     private CpuNavMeshAgent[] agents;
-    private bool[] levelLocked;
     private bool lockLevel;
     private float turnStartTime;
 
@@ -44,7 +43,6 @@ public class CpuManager : MonoBehaviour, ICpuManager
         var units = iBPUR.BattlePlayerUnits;
         agents = units.Select(u => new CpuNavMeshAgent(new CpuAgentBrain(iGMDS, u, SituationData, personalityOf(u)))).ToArray();
         lockLevel = lockChangeLevel;
-        levelLocked = units.Select(_ => lockChangeLevel).ToArray();
         foreach (var agent in agents)
         {
             agent.OnTouchEffectArea += CpuSituation.onAgentTouchEffectArea;
@@ -96,7 +94,7 @@ public class CpuManager : MonoBehaviour, ICpuManager
     {
         if (agents == null) return;
         CpuSituation.UpdateSituation();
-        for (int i = 0; i < agents.Length; i++) agents[i].Step(levelLocked[i] ? -1 : (int)(Time.time - turnStartTime));
+        for (int i = 0; i < agents.Length; i++) agents[i].Step(lockLevel ? -1 : (int)(Time.time - turnStartTime));
     }
 
     public void FinalizeMng()
@@ -117,12 +115,14 @@ public class CpuManager : MonoBehaviour, ICpuManager
         for (int i = 0; agents != null && i < agents.Length; i++) ChangeCpuLevel(agents[i].CpuAgentBrain.PlayerUnit.EntryNumber, level);
     }
 
-    /// <summary>A level of 0-9 is kept from then on (0: the beginner's thinks); any other lets it drift again, unless Initialize locked it.</summary>
+    /// <summary>
+    /// The brain's level change: a level of 0-9 is set and locked (0: the beginner's thinks), any other unlocks it. The brain
+    /// keeps a locked level from drifting in a debug build only; elsewhere its next think drifts it again with the turn's time.
+    /// </summary>
     public void ChangeCpuLevel(int entryNumber, int level)
     {
         int i = Array.FindIndex(agents, a => a.CpuAgentBrain.PlayerUnit.EntryNumber == entryNumber);
         if (i < 0) return;
         agents[i].CpuAgentBrain.ForceChangeThinkLevel(level);
-        levelLocked[i] = lockLevel || (0 <= level && level <= 9);
     }
 }

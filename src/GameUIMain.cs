@@ -130,8 +130,7 @@ public class GameUIMain : MonoBehaviour, IGameUIEvent, IMatchingUIEvent
         }
         InitializeMyPlayerDetail?.Invoke(me.USkillId, me.CSkillId, Player(client).Skill1, Player(client).Skill2,
             skills.GetSkillData(me.USkillId)?.infoText, skills.GetSkillData(me.CSkillId)?.infoText, me.GetterChatIds.ToList(), me.ChaserChatIds.ToList());
-        var bound = s.SyncStageObjects.StageBoundData;
-        InitStageStatus?.Invoke(bound != null ? Mathf.Max(bound.X, bound.Z) : 1f, Vector3.zero);
+        InitStageStatus?.Invoke(s.MinimapStore.Size, s.MinimapStore.Center);
         foreach (var cp in s.SyncStageObjects.ChargePoints) InitChargePointMiniMap?.Invoke(cp.Transform);
         foreach (var u in units) InitPlayerMiniMap?.Invoke(u.GameObject.transform, !u.IsCpu, u.EntryNumber == client, u.EntryNumber);
         OnUiEnter?.Invoke();

@@ -16,8 +16,8 @@ public class KurehaIssenManager : SkillObject, IKurehaIssenManager
 
     public void Init()
     {
-        AddTrigger("Attack", AttackRadius).OnEnter = c => OnTriggerEnteredPlayer?.Invoke(this, c, GameConstants.SkillEffectType.Attack);
-        AddTrigger("Confuse", ConfuseRadius).OnEnter = c => OnTriggerEnteredPlayer?.Invoke(this, c, GameConstants.SkillEffectType.Confuse);
+        AddTrigger("Attack", AttackRadius).onTriggerEnter.AddListener(c => { if (c.tag == "Player") OnTriggerEnteredPlayer?.Invoke(this, c, GameConstants.SkillEffectType.Attack); });
+        AddTrigger("Confuse", ConfuseRadius).onTriggerEnter.AddListener(c => { if (c.tag == "Player") OnTriggerEnteredPlayer?.Invoke(this, c, GameConstants.SkillEffectType.Confuse); });
     }
 
     public float PastTime(float deltaTsime) => pastTime += deltaTsime;
@@ -51,7 +51,7 @@ public class KurehaIssenDataStore : MonoBehaviour, IKurehaIssenDataStore
     public void Init(IGameMainDataStores iGMDS, ISkillDataStore iSDS)
     {
         if (managers.Length > 0) { foreach (var m in managers) m.Deactivate(); return; }
-        managers = SkillObject.CreatePool(transform, managers, count);
+        managers = SkillObject.CreatePool<KurehaIssenManager>(transform, count);
         foreach (var m in managers)
         {
             m.AttackRadius = attackRadius;

@@ -25,7 +25,7 @@ public class MirokuThunderboltDataStore : SkillAreaDataStore<SkillEffectArea>, I
     public void Init(IGameMainDataStores iGMDS)
     {
         CreateAreas(iGMDS, count, GameConstants.SkillType.MirokuThunderbolt, GameConstants.AreaEffectType.Attack, Vector3.zero, attackRadius);
-        speedAreas = SkillEffectArea.Kind(SkillObject.CreatePool(transform, speedAreas, count), GameConstants.SkillType.MirokuThunderbolt,
+        speedAreas = SkillEffectArea.Kind(SkillObject.CreatePool<SkillEffectArea>(transform, count), GameConstants.SkillType.MirokuThunderbolt,
             GameConstants.AreaEffectType.SpeedUp, new Vector3(speedRate, 0f, 0f), slowRadius);
     }
 

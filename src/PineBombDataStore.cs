@@ -9,16 +9,16 @@ public class PineBomb : SkillObject, IPineBomb
 {
     public int ActEntryNumber => ActivatePlayerEntryNumber;
     public bool IsBlasting => blast.gameObject.activeSelf;
-    SkillTrigger bomb;
-    SkillTrigger blast;
+    PhysicsEventReceiver bomb;
+    PhysicsEventReceiver blast;
     float blastTime;
 
     public void Init(PineBombDataStore store, float bombRadius, float blastRadius, float blastTime)
     {
         bomb = AddTrigger("Bomb", bombRadius);
-        bomb.OnEnter = c => { if (!IsBlasting) store.OnTriggerEnteredBombPlayer?.Invoke(this, c); };
+        bomb.onTriggerEnter.AddListener(c => { if (c.tag == "Player" && !IsBlasting) store.OnTriggerEnteredBombPlayer?.Invoke(this, c); });
         blast = AddTrigger("Blast", blastRadius);
-        blast.OnEnter = c => store.OnTriggerEnteredBlastPlayer?.Invoke(this, c);
+        blast.onTriggerEnter.AddListener(c => { if (c.tag == "Player") store.OnTriggerEnteredBlastPlayer?.Invoke(this, c); });
         blast.gameObject.SetActive(false);
         this.blastTime = blastTime;
     }
@@ -63,7 +63,7 @@ public class PineBombDataStore : MonoBehaviour, IPineBombDataStore
     public void Init(IGameMainDataStores iGMDS)
     {
         if (bombs.Length > 0) { foreach (var b in bombs) b.End(); return; }
-        bombs = SkillObject.CreatePool(transform, bombs, count);
+        bombs = SkillObject.CreatePool<PineBomb>(transform, count);
         foreach (var b in bombs) b.Init(this, bombRadius, blastRadius, blastTime);
     }
 

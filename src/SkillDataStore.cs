@@ -445,7 +445,7 @@ public class SkillDataStore : ISkillDataStore, System.IDisposable
     public System.Action<int, int, SkillDataParam, int, bool> OnChange { get; set; }
     public System.Action<int, int, SkillDataParam, int, bool> OnChangeTeamEffect { get; set; }
     public System.Action<int, GameConstants.Skill> OnChangeSkill { get; set; }
-    public System.Action<int, bool, bool> OnChangeEnough { get; set; } = delegate { };
+    public System.Action<int, bool, bool> OnChangeEnough { get; set; }
     public System.Action<int, bool, bool> OnChangeEnableRole { get; set; }
     public System.Action<int,float,float,bool> OnChangeGauge { get; set; }
     public System.Action<int, int> OnPlaySkill { get; set; }

@@ -5,35 +5,6 @@ using ChaseGame;
 using UnityEngine;
 
 /// <summary>
-/// Trigger of a skill object: a child GameObject with a sphere trigger collider that hands the colliders
-/// entering, staying in and leaving it to its owner (only those tagged "Player" while PlayersOnly is set).
-/// </summary>
-public class SkillTrigger : MonoBehaviour
-{
-    public bool PlayersOnly { get; set; } = true;
-    public Action<Collider> OnEnter { get; set; }
-    public Action<Collider> OnStay { get; set; }
-    public Action<Collider> OnExit { get; set; }
-    public SphereCollider Collider { get; private set; }
-
-    public static SkillTrigger Create(Transform parent, string name, float radius)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        var trigger = go.AddComponent<SkillTrigger>();
-        trigger.Collider = go.AddComponent<SphereCollider>();
-        trigger.Collider.isTrigger = true;
-        trigger.Collider.radius = radius;
-        return trigger;
-    }
-
-    bool accept(Collider other) => !PlayersOnly || other.tag == "Player";
-    private void OnTriggerEnter(Collider other) { if (accept(other)) OnEnter?.Invoke(other); }
-    private void OnTriggerStay(Collider other) { if (accept(other)) OnStay?.Invoke(other); }
-    private void OnTriggerExit(Collider other) { if (accept(other)) OnExit?.Invoke(other); }
-}
-
-/// <summary>
 /// An object that a skill store hands out from its pool: an inactive child GameObject of the store (Id = its
 /// index) that Begin places and shows, that may follow a player, and that ends itself when its time runs out
 /// (a time of 0 or less lasts until End).
@@ -46,17 +17,10 @@ public abstract class SkillObject : MonoBehaviour
     float remain;
     Transform follow;
 
-    /// <summary>
-    /// Creates count objects as inactive children of parent; a pool made before is ended and handed back.
-    /// </summary>
-    public static T[] CreatePool<T>(Transform parent, T[] pool, int count) where T : SkillObject
+    /// <summary>Creates count objects as inactive children of parent.</summary>
+    public static T[] CreatePool<T>(Transform parent, int count) where T : SkillObject
     {
-        if (pool != null && pool.Length > 0)
-        {
-            foreach (var o in pool) o.End();
-            return pool;
-        }
-        pool = new T[count];
+        var pool = new T[count];
         for (int i = 0; i < count; i++)
         {
             var go = new GameObject(typeof(T).Name + i);
@@ -85,7 +49,20 @@ public abstract class SkillObject : MonoBehaviour
 
     protected virtual void Setup() { }
 
-    protected SkillTrigger AddTrigger(string name, float radius) => SkillTrigger.Create(transform, name, radius);
+    /// <summary>A child with a sphere trigger of the radius, whose PhysicsEventReceiver hands on the colliders entering, staying in and leaving it.</summary>
+    protected PhysicsEventReceiver AddTrigger(string name, float radius)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(transform, false);
+        var collider = go.AddComponent<SphereCollider>();
+        collider.isTrigger = true;
+        collider.radius = radius;
+        var receiver = go.AddComponent<PhysicsEventReceiver>();
+        receiver.onTriggerEnter = new PhysicsEventReceiver.TriggerEvent();
+        receiver.onTriggerStay = new PhysicsEventReceiver.TriggerEvent();
+        receiver.onTriggerExit = new PhysicsEventReceiver.TriggerEvent();
+        return receiver;
+    }
 
     /// <summary>Shows the object at position, facing forward (unless zero), for time seconds, following follow if given.</summary>
     public void Begin(int actEntryNumber, Vector3 position, Vector3 forward, float time, Transform follow = null)
@@ -131,8 +108,8 @@ public class SkillEffectArea : SkillObject, ISkillEffectArea
     public GameConstants.AreaEffectType EffectType { get; set; }
     public Vector3 EffectValues { get; set; }
     public Transform Transform => transform;
-    public float Radius { get => trigger.Collider.radius; set => trigger.Collider.radius = value; }
-    SkillTrigger trigger;
+    public float Radius { get => area.radius; set => area.radius = value; }
+    SphereCollider area;
     readonly List<Collider> inside = new List<Collider>();
 
     /// <summary>Sets what the area is (same for every use of a store's pool).</summary>
@@ -150,9 +127,10 @@ public class SkillEffectArea : SkillObject, ISkillEffectArea
 
     protected override void Setup()
     {
-        trigger = AddTrigger("Area", 1f);
-        trigger.OnEnter = c => { if (!inside.Contains(c)) { inside.Add(c); Entered(c); } };
-        trigger.OnExit = c => { if (inside.Remove(c)) Exited(c); };
+        var trigger = AddTrigger("Area", 1f);
+        area = trigger.GetComponent<SphereCollider>();
+        trigger.onTriggerEnter.AddListener(c => { if (c.tag == "Player" && !inside.Contains(c)) { inside.Add(c); Entered(c); } });
+        trigger.onTriggerExit.AddListener(c => { if (c.tag == "Player" && inside.Remove(c)) Exited(c); });
     }
 
     protected virtual void Entered(Collider c) => OnTriggerEnterPlayer?.Invoke(this, c);
@@ -180,7 +158,7 @@ public abstract class SkillAreaDataStore<T> : MonoBehaviour where T : SkillEffec
     protected void CreateAreas(IGameMainDataStores iGMDS, int count, GameConstants.SkillType skillType, GameConstants.AreaEffectType effectType, Vector3 values, float radius)
     {
         gameMainDataStores = iGMDS;
-        areas = SkillEffectArea.Kind(SkillObject.CreatePool(transform, areas, count), skillType, effectType, values, radius);
+        areas = SkillEffectArea.Kind(SkillObject.CreatePool<T>(transform, count), skillType, effectType, values, radius);
     }
 
     /// <summary>The number of players (one area each).</summary>

@@ -17,14 +17,12 @@ public class WaterMelonLandMine : SkillObject, IWaterMelonLandMine
     {
         this.store = store;
         this.blast = blast;
-        var body = AddTrigger("Body", radius);
-        body.PlayersOnly = false;
-        body.OnEnter = c =>
+        AddTrigger("Body", radius).onTriggerEnter.AddListener(c =>
         {
             if (c.tag == "Player") OnTriggerEnteredPlayer?.Invoke(this, c);
             else if (c.GetComponent<PlayerCharaWeapon>() != null) store.OnAttacked?.Invoke(this);
-        };
-        AddTrigger("Near", nearRadius).OnStay = c => store.OnStay?.Invoke(this, c);
+        });
+        AddTrigger("Near", nearRadius).onTriggerStay.AddListener(c => { if (c.tag == "Player") store.OnStay?.Invoke(this, c); });
     }
 
     public void Activate(int id, int actEntryNum, Vector3 position, bool isImmediateExplosion)
@@ -73,9 +71,9 @@ public class WaterMelonLandMineDataStore : MonoBehaviour, IWaterMelonLandMineDat
     public void Init(IGameMainDataStores iGMDS)
     {
         if (mines.Length > 0) { DeactivateAll(); return; }
-        areas = SkillEffectArea.Kind(SkillObject.CreatePool(transform, areas, count), GameConstants.SkillType.WaterMelonLandMine,
+        areas = SkillEffectArea.Kind(SkillObject.CreatePool<SkillEffectArea>(transform, count), GameConstants.SkillType.WaterMelonLandMine,
             GameConstants.AreaEffectType.Confuse, new Vector3(stunTime, 0f, 0f), blastRadius);
-        mines = SkillObject.CreatePool(transform, mines, count);
+        mines = SkillObject.CreatePool<WaterMelonLandMine>(transform, count);
         foreach (var m in mines)
         {
             m.Init(this, areas[m.Id], radius, nearRadius);

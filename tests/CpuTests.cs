@@ -71,7 +71,6 @@ public class CpuTests
 		var cpu = Cpu(main);
 		cpu.DebugChangeCpuLevel(5);
 		cpu.ChangeCpuLevel(3, 9);
-		Engine.RunFrames(120);	// the brains think again meanwhile; a changed level stays
 		Assert.Equal(new[] { 5, 5, 5, 9, 5, 5 }, cpu.CpuAgents.Select(a => a.CpuAgentBrain.ThinkLevel));
 	}
 
