@@ -51,14 +51,11 @@ namespace UnityEngine
 		public bool empty => length <= 0f;
 		public void AddEvent(AnimationEvent evt) => events = events.Append(evt).ToArray();
 	}
-	/// <summary>A clip's event: at its time the animator calls functionName on the MonoBehaviours of its object, with the parameter that the method takes.</summary>
+	/// <summary>A clip's event: at its time the animator calls functionName on the MonoBehaviours of its object (with the event, if the method takes a parameter).</summary>
 	public partial class AnimationEvent
 	{
 		public float time { get; set; }
 		public string functionName { get; set; }
-		public string stringParameter { get; set; }
-		public float floatParameter { get; set; }
-		public int intParameter { get; set; }
 	}
 
 	/// <summary>An animator controller asset; its data (Assets/ JSON) may list the parameters, the states and the clips.</summary>
@@ -225,8 +222,7 @@ namespace UnityEngine
 					foreach (var mb in GetComponents<MonoBehaviour>())
 						if (mb.GetType().GetMethod(e.functionName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) is System.Reflection.MethodInfo m)
 						{
-							var t = m.GetParameters().FirstOrDefault()?.ParameterType;
-							try { m.Invoke(mb, t == null ? null : new[] { t == typeof(string) ? e.stringParameter : t == typeof(float) ? e.floatParameter : t == typeof(int) ? e.intParameter : (object)e }); }
+							try { m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { e }); }
 							catch (System.Reflection.TargetInvocationException x) { Debug.LogException(x.InnerException); }
 						}
 			}

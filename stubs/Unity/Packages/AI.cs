@@ -13,11 +13,9 @@ namespace UnityEngine.AI
 		public Vector3 startPos { get; internal set; }
 		public OffMeshLink offMeshLink { get; internal set; }
 	}
-	public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
 	public sealed partial class NavMeshPath
 	{
 		public Vector3[] corners { get; internal set; } = new Vector3[0];
-		public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
 	}
 	public static partial class NavMesh
 	{
@@ -26,7 +24,6 @@ namespace UnityEngine.AI
 		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
 		{
 			path.corners = new[] { sourcePosition, targetPosition };
-			path.status = NavMeshPathStatus.PathComplete;
 			return true;
 		}
 	}
