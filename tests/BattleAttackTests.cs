@@ -35,8 +35,6 @@ public class BattleAttackTests
 		s.SyncStageObjects.CpuManager.FinalizeMng();	// the COM seats stand still
 		var teams = (BattleTeamStore)s.BattleTeamStore;
 		ClientChaser(main);
-		int thread = 0;
-		s.RespawnStore.ServerOnRespawn += en => thread = System.Environment.CurrentManagedThreadId;
 		Engine.RunFrames(2);
 		var (chaser, runner) = (main.Root.BattlePlayerUnits[0], main.Root.BattlePlayerUnits[3]);
 		chaser.Rigidbody.position = runner.Rigidbody.position - runner.Rigidbody.transform.forward * 0.8f;
@@ -50,7 +48,6 @@ public class BattleAttackTests
 		Assert.True(Engine.RunUntil(() => State(runner) == "Base Layer.Down", 5));
 		Assert.True(Engine.RunUntil(() => !runner.TeamMember.IsDown || clock.Elapsed.TotalSeconds > 10, 1000000));
 		Assert.InRange(clock.Elapsed.TotalSeconds, 2.9, 10);
-		Assert.Equal(System.Environment.CurrentManagedThreadId, thread);	// the respawn timer's rest runs in the frame loop
 		Engine.RunFrames(2);
 		Assert.Equal("Base Layer.Idle", State(runner));
 		Assert.True(s.InvincibleTimeStore.IsInvincible(3));

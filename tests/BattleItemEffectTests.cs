@@ -48,12 +48,4 @@ public class BattleItemEffectTests
 		Assert.Empty(s.BattleBuffEffectStore.GetBuffList(0));
 		Assert.False(BattleTests.Log.Has("[Exception]"));
 	}
-
-	[Fact]
-	public void TheStagesOneBoxHoldsTheConfirmedKeyPowerBox()
-	{
-		// Boxes are filled in turn from the match's selection, whose first item is the confirmed key power box.
-		var s = BattleTests.Battle().Stores;
-		Assert.Equal((int)ItemType.KeyPowerBox, s.ItemDataStore.itemBoxes[0].SettingItemId);
-	}
 }

@@ -15,7 +15,7 @@ public class BattleItemTests
 		main.Root.BattlePlayerUnits[0].Rigidbody.position = new Vector3(0, 0, -15);
 		Engine.RunFrames(3);
 		int item = s.ItemDataStore.GetPlayerPossessItem(0);
-		Assert.InRange(item, 1, 8);
+		Assert.Equal((int)ChaseGame.GameConstants.ItemType.KeyPowerBox, item);	// the stage's one box holds the match selection's first item, the confirmed key power box
 		Engine.PressKey(KeyCode.X, 2);
 		Engine.RunFrames(3);
 		Assert.Equal(0, s.ItemDataStore.GetPlayerPossessItem(0));

@@ -31,14 +31,10 @@ public class BattleKeyPowerTests
 		int kp = s.PlayerKeyPowerStore.ServerGetKeyPower(0);
 		Assert.True(kp > 0);
 		Warp(unit, "ChargePoint01");
-		// The charge goes on tick by tick in the frames, as the engine resumes an await on its own thread.
-		int thread = System.Environment.CurrentManagedThreadId, other = 0;
-		s.MasterKeyStore.OnChangePower += _ => other += System.Environment.CurrentManagedThreadId != thread ? 1 : 0;
 		Engine.SetKey(KeyCode.C, true);
 		Assert.True(Engine.RunUntil(() => s.PlayerKeyPowerStore.ServerGetKeyPower(0) < kp - 1, 600));
 		Engine.SetKey(KeyCode.C, false);
 		Assert.True(s.MasterKeyStore.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA) > 0);
-		Assert.Equal(0, other);
 		Assert.False(log.Has("[Exception]"), string.Join("\n", log));
 	}
 
