@@ -77,9 +77,13 @@ public class CpuTests
 	[Fact]
 	public void ChaserAtLevelSixWithAnEmptyUniqueGaugeThinksOn()
 	{
-		var main = BattleTests.Battle();
+		var main = BattleTests.Battle(GameMainPhaseDefine.Phase.EntryDemoKeep);
 		var unit = main.Root.BattlePlayerUnits[5];	// after entry 3 in the manager's step
-		Cpu(main).ChangeCpuLevel(3, 6);	// from level 6 a chaser weighs switching to its unique skill, selected and not yet usable
+		var cpu = Cpu(main);
+		cpu.FinalizeMng();
+		cpu.Initialize(main.Stores, main.Root, true);	// levels that do not drift with the turn's time
+		cpu.ChangeCpuLevel(3, 6);	// from level 6 a chaser weighs switching to its unique skill, selected and not yet usable
+		Assert.True(Engine.RunUntil(() => main.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 300));
 		Assert.Equal(ChaseGame.GameConstants.Skill.Unique, unit.PlayerSkill.SelectedSkill);
 		var start = unit.Rigidbody.position;
 		Engine.RunFrames(180);
