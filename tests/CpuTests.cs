@@ -26,7 +26,7 @@ public class CpuTests
 		Place(units[2], 0, -12);
 		(int killer, int target) down = (-1, -1);
 		main.Stores.BattleTeamStore.OnDown += (k, t, _) => { if (down.killer < 0) down = (k, t); };
-		Assert.True(Engine.RunUntil(() => down.killer >= 0, 300));
+		Assert.True(Engine.RunUntil(() => down.killer >= 0, 600));	// the runners flee: a chase takes 3-6 s (its timing varies with the machine's clock)
 		Assert.Equal(1, down.target);
 		Assert.True(down.killer >= 3);
 	}
