@@ -366,11 +366,11 @@ public abstract class ACpuThinkAction : IDisposable
                     {
                         //障害物の場所から距離を判定
                         StageObjectAttribute component = StageObjectAttribute.FindStageObjectAttribute(d.collider.gameObject);
-                        if(component != null)
+                        if(component != null && (component.type == StageObjectType.Wall || useHeight == true))
                         {
-                            // The first qualifying hit decides the result. It is a wall only if
-                            // typed Wall, unless useHeight makes any attributed obstacle count.
-                            return (component.type == StageObjectType.Wall || useHeight == true);
+                            // Any qualifying hit typed Wall reports a wall, unless useHeight makes
+                            // any attributed obstacle count.
+                            return true;
                         }
                     }
                 }
