@@ -201,6 +201,10 @@ public class AbilityDataPlayerStore
     /// </summary>
     public void FluctuateAbilityPoint(AbilityDataSet dataSet, bool isMultiple = false)
     {
+        if (isLockFluctureAPByTimeErapsed)
+        {
+            return;
+        }
         var ap = UniqueAbility;
         switch (dataSet.ParentAbilitySetPos)
         {
