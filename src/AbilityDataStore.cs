@@ -706,7 +706,7 @@ public class AbilityDataStore :
                 return;
             }
 
-            for (var i = 0; i < uniqueAbility.RelativeAbilities.Count; i++)
+            for (var i = 0; i < uniqueAbility.RelativeAbilities.Count && i < this.uniqueAbilityContainabilityEffectDic[entryNum].Length; i++)
             {
                 if ( uniqueAbility.RelativeAbilities[i].ID == abilityDataSet.ID )
                 {
