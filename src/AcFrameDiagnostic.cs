@@ -179,6 +179,7 @@ public class AcFrameDiagnostic : MonoBehaviour
         // SUPER ALL FACTORY SETTING : 5秒間テストボタンを押したら工場出荷状態に戻す
         yield return null;
         float time = 0;
+        bool paused = false;
         // The button must be held for 5 seconds in a row; releasing it resets the timer and
         // resumes the checks.
         while (time < 5)
@@ -189,6 +190,7 @@ public class AcFrameDiagnostic : MonoBehaviour
                 // Pauses the checks while the button is held; StartCoroutine on the same
                 // enumerator resumes where it stopped.
                 StopCoroutine(m_CoMain);
+                paused = true;
                 m_TextFinalStatus.text = "KEEP PUSHING TEST BUTTON TO CLEAR SETTING DATA.";
                 m_TextFinalStatus.color = Color.red;
                 m_TextFinalStatus.gameObject.SetActive(true);
@@ -197,7 +199,10 @@ public class AcFrameDiagnostic : MonoBehaviour
             else
             {
                 time = 0;
-                StartCoroutine(m_CoMain);
+                if (paused)
+                {
+                    StartCoroutine(m_CoMain);
+                }
                 m_TextFinalStatus.text = "";
                 m_TextFinalStatus.gameObject.SetActive(false);
                 yield break;
