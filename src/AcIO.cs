@@ -49,9 +49,8 @@ public abstract class AcIO
 				{
 					if (mi.GetCustomAttributes(typeof(AcIOGetterAttribute), true).Length == 0) continue;
 					io = mi.Invoke(null, null) as AcIO;
-					// This break only leaves the method loop; later types are still searched and
-					// can replace io.
-					if(io != null) break;
+					// The first non-null result ends the search.
+					if(io != null) return io;
 				}
 			}
 		}
