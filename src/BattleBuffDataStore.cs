@@ -121,9 +121,8 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 	}
 
 	/// <summary>
-	/// Add and Delete store the raw GetEffectVal without the AbilityPoint multiplier.
-	/// UpdateAbilityEffect applies that multiplier, so Add and Update can give different values for
-	/// the same ability.
+	/// Add and Delete apply the AbilityPoint multiplier when isMultiplyAp is set, in the same way
+	/// as UpdateAbilityEffect, so Add and Update give the same value for the same ability.
 	/// </summary>
 	public void ApplyAbilityEffect( int actor, int target, IAbilityDataSet param, bool enable )
 	{
@@ -136,7 +135,7 @@ public class BattleBuffDataStore : IBattleBuffDataStore, IDisposable
 		BuffSource bsSource = BuffSource.ABILITY;
 
 		// 追加する値の算出
-		float value = param.GetEffectVal();
+		float value = param.GetEffectVal() * (param.Parameter.isMultiplyAp ? param.AbilityPoint : 1);
 
 		// BuffTarget の算出
 		BuffTarget bfTarget = ConvertToEffectTarget( param.Parameter.targetParam );
