@@ -360,8 +360,7 @@ public class BattleBuffPlayerStore : IDisposable
         float val = 0f;
 
         // The group is every entry with the same target, source and type from any actor and any
-        // identifier. The descending order by Value matters for the first-applied and diminishing
-        // branches.
+        // identifier, sorted by descending Value.
         var targetList = BuffList.Where(x =>
             x.Target == target &&
             x.Source == source &&
@@ -406,9 +405,9 @@ public class BattleBuffPlayerStore : IDisposable
         // 最初に適用された値が有効値(上書きはされない)
         else if (IsApplyFirst(target, source, type))
         {
-            // After the descending sort, "first" is the entry with the largest value, not the
-            // earliest one added. An empty group gives 0.
-            var info = targetList.FirstOrDefault();
+            // "First" is the earliest entry added, taken in list order. An empty group gives 0.
+            var info = BuffList.FirstOrDefault(x =>
+                x.Target == target && x.Source == source && x.BuffType == type);
             val = info != null ? info.Value : 0f;
         }
         // 内容の値を単純に加算していくのみ
