@@ -851,9 +851,8 @@ public class BattlePlayerUnit : IBattlePlayerUnit, IDisposable
                 effectPos.y = this.Rigidbody.position.y + 0.6f;
                 var effect = GameObject.FindObjectOfType<PlayerHitEffect>();
                 effect?.Fire(effectPos);
-                // Uses effect.gameObject even when FindObjectOfType returned null, which would
-                // throw here.
-                UJKAudio.Play3DSfx("SFX_BTL_DAMAGE1", effect.gameObject);
+                // The sound plays only when a hit effect object exists in the scene.
+                if (effect != null) UJKAudio.Play3DSfx("SFX_BTL_DAMAGE1", effect.gameObject);
             }
         }
         return false;
@@ -956,9 +955,8 @@ public class BattlePlayerUnit : IBattlePlayerUnit, IDisposable
             //スキル「発煙」
             case 15:
                 var t = Rigidbody.transform;
-                // skillLevel is 1-based. Levels outside 1 to Length-1 use the first entry, so the
-                // last array entry is never chosen.
-                var effectLevel = (1 <= skillLevel && skillLevel < param.effectLevel2.Length) ? param.effectLevel2[skillLevel - 1] : param.effectLevel2[0];
+                // skillLevel is 1-based. Levels outside 1 to Length use the first entry.
+                var effectLevel = (1 <= skillLevel && skillLevel <= param.effectLevel2.Length) ? param.effectLevel2[skillLevel - 1] : param.effectLevel2[0];
                 SkillWarp.ActiveSubSkillStepIn(t.position, t.eulerAngles, t.forward, effectLevel);
                 break;
             default:
