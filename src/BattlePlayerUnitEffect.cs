@@ -98,7 +98,7 @@ public class BattlePlayerUnitEffect : MonoBehaviour, IChasePlayerEffect
 
     public void StartOniSearchEffect()
     {
-    	FPlayerCharaEffects.StopEffect(ChaseGame.PlayerCharaEffects.EffectType.ONISEARCH);
+    	FPlayerCharaEffects.PlayEffect(ChaseGame.PlayerCharaEffects.EffectType.ONISEARCH);
     }
 
     public void HiJumpEffect(){
