@@ -736,6 +736,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot, IDispo
         Debug.Log($"{GetType()} PineBomb OTEP {pb} {colPlayer}");
         var actor = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnit(pb.ActEntryNumber);
         var unit = unitsCollider(colPlayer);
+        if (unit == null) return;
 
         // The team comes from the bomb's owner, so the judgement can tell allies from enemies. The
         // bomb is ignited only on an accepted hit.
@@ -749,6 +750,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot, IDispo
         Debug.Log($"{GetType()} PineBombBlast OTEP {blast} {colPlayer}");
         var actor = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnit(blast.ActEntryNumber);
         var unit = unitsCollider(colPlayer);
+        if (unit == null) return;
         var stun = gameMainDataStores.RuleJudgements.Stun;
 
         // The hit is counted for the result screen before the stun is applied. Both use the blast
@@ -765,6 +767,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot, IDispo
         Debug.Log($"{GetType()} watermelonLandMine OTEP {wmLandMine} {colPlayer}");
         var actor = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnit(wmLandMine.ActEntryNumber);
         var unit = unitsCollider(colPlayer);
+        if (unit == null) return;
 
         if (gameMainDataStores.RuleJudgements.SkillJudgement.WaterMelonLandMineJudgement.CheckPlayerHit(unit.EntryNumber, actor.TeamMember.Team))
         {
@@ -784,6 +787,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot, IDispo
     void onNearWaterMelonLandMine(IWaterMelonLandMine wmLandMine, Collider colPlayer)
     {
         var unit = unitsCollider(colPlayer);
+        if (unit == null) return;
         // This fires while a player stays near the mine, and the blast starts when that player's
         // input passes the boot check.
         if (gameMainDataStores.RuleJudgements.SkillJudgement.WaterMelonLandMineJudgement.CheckBooting(unit.SyncUseCase.ChaseBattleInput))
