@@ -9,13 +9,13 @@ using BcvCore = BattleConditionVoice.BcvCore;
 partial class BcvTime : BcvBehaviour
 {
 	/// <summary>
-	/// Keys are sorted in ascending order before the first target is picked.
+	/// Keys are sorted in descending order before the first target is picked.
 	/// </summary>
 	public override void GameStart( BcvCore core )
 	{
 		base.GameStart( core );
 
-		m_Keys.Sort();
+		m_Keys.Sort( ( a, b ) => b.CompareTo( a ) );
 		PlayNextCall();
 	}
 
