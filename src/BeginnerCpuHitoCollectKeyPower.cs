@@ -99,7 +99,8 @@ public class BeginnerCpuHitoCollectKeyPower : ACpuHitoCollectKeyPower
                     // Picks the check point whose direction from this unit is closest in angle to
                     // the hunter vector, skipping points within 15 units.
                     targetKeyPowerIndex = RunawayKeyPowerIndex();
-                    setTargetPosistion = gameMainDataStores.CheckPointStore.CheckPoints[targetKeyPowerIndex.Value].GetTransform.position;
+                    if (targetKeyPowerIndex.HasValue)
+                        setTargetPosistion = gameMainDataStores.CheckPointStore.CheckPoints[targetKeyPowerIndex.Value].GetTransform.position;
                     resultAction = CpuTargetAction.TO_HITO_RUNAWAY;
                 }
 
@@ -317,7 +318,7 @@ public class BeginnerCpuHitoCollectKeyPower : ACpuHitoCollectKeyPower
 
     public bool IsReceptionPlayer(IBattlePlayerUnit target)
     {
-        if(target == null && playerUnit.TeamMember.IsDown == false)
+        if(target == null)
             return false;
 
         // Among living units on the other team from target, the one nearest to target is found.
