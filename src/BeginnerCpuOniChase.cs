@@ -71,6 +71,7 @@ public class BeginnerCpuOniChase : ACpuOniChase
                 // Mutates the caller's list; each recursion removes one runner, so it ends when
                 // the list yields no target.
                 inSightEnemyList.Remove(targetPlayer);
+                TargetBPU = null;
                 targetPlayer = SearchTarget(inSightEnemyList);
             }
             else//自分より近い仲間がいたら
@@ -377,9 +378,8 @@ public class BeginnerCpuOniChase : ACpuOniChase
     public bool IsReceptionEnemyPlayer(IBattlePlayerUnit target) => IsReceptionPlayer(target, false);
     public bool IsReceptionPlayer(IBattlePlayerUnit target, bool isFriend)
     {
-        // With a null target and this unit down the query still runs and dereferences the null
-        // target.
-        if (target == null && playerUnit.TeamMember.IsDown == false) return false;
+        // A null target is never a reception player.
+        if (target == null) return false;
 
         return gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits
             .Where(x => isFriend
