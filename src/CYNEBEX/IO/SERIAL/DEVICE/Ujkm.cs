@@ -132,7 +132,7 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
         #region メンバ変数
         /// <summary>
         /// The public Move enqueues from the caller's thread while UpdateThread dequeues, and
-        /// neither side takes a lock.
+        /// both sides lock on the queue itself.
         /// </summary>
         private Queue<MoveCommand> moveCommand = new Queue<MoveCommand>();
         private Queue<SearchOriginCommand> searchOriginCommand = new Queue<SearchOriginCommand>();
@@ -235,7 +235,10 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
             };
             // Only queued here. UpdateThread sends it once the reader is not busy, and the
             // callback runs after the reply arrives.
-            moveCommand.Enqueue(cmd);
+            lock (moveCommand)
+            {
+                moveCommand.Enqueue(cmd);
+            }
         }
 
         private void Move(MoveCommand cmd, Action callback)
@@ -517,11 +520,20 @@ namespace CYNEBEX.IO.SERIAL.DEVICE
                     SioUtil.WaitWhile(() => !finish);
                 }
 
-                if (!st.busy && moveCommand.Count > 0)
+                MoveCommand nextMove = default(MoveCommand);
+                bool hasMove = false;
+                lock (moveCommand)
+                {
+                    if (!st.busy && moveCommand.Count > 0)
+                    {
+                        nextMove = moveCommand.Dequeue();
+                        hasMove = true;
+                    }
+                }
+                if (hasMove)
                 {
                     finish = false;
-                    MoveCommand cmd = moveCommand.Dequeue();
-                    Move(cmd, () =>
+                    Move(nextMove, () =>
                     {
                         finish = true;
                     });
