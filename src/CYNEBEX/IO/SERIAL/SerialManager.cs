@@ -590,7 +590,7 @@ namespace CYNEBEX.IO.SERIAL
                     throw new ArgumentException();
                 }
             }
-            else if (data.Length > offset + length)
+            else if (data.Length < offset + length)
             {
                 throw new ArgumentOutOfRangeException();
             }
@@ -614,7 +614,7 @@ namespace CYNEBEX.IO.SERIAL
                 StoreSendData(buff, ref idx, ref sum, (byte)length);
                 for (int i = 0; i < length; ++i)
                 {
-                    StoreSendData(buff, ref idx, ref sum, data[i]);
+                    StoreSendData(buff, ref idx, ref sum, data[offset + i]);
                 }
                 // The checksum is the low byte of the unescaped sum of ID, command, subcommand,
                 // tag, length and payload. It is escaped like any other byte if it equals a mark.
@@ -711,7 +711,7 @@ namespace CYNEBEX.IO.SERIAL
                     i = 0;
                 }
             }
-            if (recvIndex != sendIndex)
+            if (recvIndex != sendIndex || m_SendReceiveData[sendIndex].status == SendReceiveData.Status.Wait)
             {
                 var srd = m_SendReceiveData[sendIndex];
                 TimeoutCheck((byte)sendIndex, srd, now);
@@ -975,11 +975,14 @@ namespace CYNEBEX.IO.SERIAL
                 // 抜けていた受信データのタイムアウト処理
                 for (int index = receiveIndex; index != tag; )
                 {
-                    srd = FindSendReceive(0, (byte)tag);
-                    if (srd.status == SendReceiveData.Status.Wait)
+                    srd = FindSendReceive(0, (byte)index);
+                    lock (srd.lock_obj)
                     {
-                        srd.status = SendReceiveData.Status.FinishTimeout;
-                        srd.InvokeCallack();
+                        if (srd.status == SendReceiveData.Status.Wait)
+                        {
+                            srd.status = SendReceiveData.Status.FinishTimeout;
+                            srd.InvokeCallack();
+                        }
                     }
                     ++index;
                     if (index > 0xFF)
