@@ -72,10 +72,9 @@ public class ChainScoreStore : IChainScoreStore
 	public void OnServerFixedUpdate()
 	{
 		var isChanged = false;
-		// add is the same array as counts, so the reset below writes straight into counts.
-		// applyCounts then sees no difference and raises OnChange only if the other team's count
-		// changed.
-		var add = counts;
+		// add is a copy of counts, so the reset below leaves counts untouched until applyCounts
+		// compares them and raises OnChange for any team whose count changed.
+		var add = (int[])counts.Clone();
 
 		for(int i = 0; i < addTimer.Length; i++) {
 			if(0 < addTimer[i])

@@ -39,6 +39,21 @@ public class BattleKeyPowerTests
 	}
 
 	[Fact]
+	public void TheTeamsChainFromACheckPointEndsWhenItsTimeRunsOut()
+	{
+		var (main, unit, log) = Battle();
+		var s = main.Stores;
+		s.SyncStageObjects.CpuManager.FinalizeMng();	// the COM seats stand still
+		var chainsA = new List<int>();
+		s.ChainScoreStore.OnChange += (a, b, extraA, extraB) => chainsA.Add(a);
+		Warp(unit, "CheckPoint01");
+		Assert.Equal(1, chainsA[^1]);
+		Warp(unit, "GetterRespawn1");
+		Engine.RunFrames(8 * 60);
+		Assert.Equal(0, chainsA[^1]);	// the name plates hear that the chain ended
+	}
+
+	[Fact]
 	public void FullKeyOpensTheEscapeAndTheRunnersWin()
 	{
 		var (main, unit, log) = Battle();
