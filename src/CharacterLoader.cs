@@ -116,7 +116,7 @@ public class CharacterLoader : MonoBehaviour
 		if( m_loadedModels.ContainsKey( slot ) )
 		{
 			// 同じキャラクターかつ同じカスタマイズ情報の場合
-			if( m_loadedModels[ slot ].idChara == idChara && m_loadedModels[ slot ].Item2.Equals( param ) )
+			if( m_loadedModels[ slot ].idChara == idChara && ( m_loadedModels[ slot ].Item2 == null ? param == null : param != null && m_loadedModels[ slot ].Item2.Equals( param ) ) )
 			{
 				// ロード完了前の場合はスキップ
 				if( m_loadedModels[ slot ].operation != null )
