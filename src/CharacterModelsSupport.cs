@@ -152,7 +152,7 @@ public static class CharacterModelsSupport {
 	static public void SetMotion(this CharacterModels models, string motion) {
 		if (models != null && models.HitoModel != null) {
 
-			var playerCharaAnimEvent = models.HitoModel.GetComponentInChildren<ChaseGame.PlayerCharaAnimEvent>();
+			var playerCharaAnimEvent = models.HitoModel.GetComponentInChildren<ChaseGame.PlayerCharaAnimEvent>(true);
 			if (playerCharaAnimEvent != null) {
 				var animator = playerCharaAnimEvent.GetComponent<Animator>();
 				if (animator != null && animator.parameters != null) {
@@ -169,7 +169,7 @@ public static class CharacterModelsSupport {
 
 		if (models != null && models.OniModel != null) {
 
-			var playerCharaAnimEvent = models.OniModel.GetComponentInChildren<ChaseGame.PlayerCharaAnimEvent>();
+			var playerCharaAnimEvent = models.OniModel.GetComponentInChildren<ChaseGame.PlayerCharaAnimEvent>(true);
 			if (playerCharaAnimEvent != null) {
 				var animator = playerCharaAnimEvent.GetComponent<Animator>();
 				if (animator != null && animator.parameters != null) {
