@@ -31,6 +31,7 @@ public class ChaseCharaBodyCc : MonoBehaviour, IChaseCharaBody
 
     void Start()
     {
+        m_Cc = GetComponent<CharacterController>();
         this.position = this.transform.position;
         this.velocity = Vector3.zero;
         this.rotation = this.transform.rotation;
