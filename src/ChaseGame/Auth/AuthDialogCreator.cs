@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace ChaseGame.Auth
 {
@@ -63,9 +64,22 @@ namespace ChaseGame.Auth
             var authComponent = go.GetComponent<AuthDialog>();
             AuthDialogComponent = authComponent;
             authComponent.SetAuthType(type);
-            // The handle is released after Instantiate; the instance keeps its own copy of the
-            // prefab.
-            Addressables.Release(dispLoadHandle);
+            // The handle is released when the instance is destroyed, since the instance still
+            // references the prefab's assets.
+            go.AddComponent<ReleaseHandleOnDestroy>().Handle = dispLoadHandle;
+        }
+
+        private class ReleaseHandleOnDestroy : MonoBehaviour
+        {
+            public AsyncOperationHandle<GameObject> Handle;
+
+            void OnDestroy()
+            {
+                if (Handle.IsValid())
+                {
+                    Addressables.Release(Handle);
+                }
+            }
         }
     }
 }
