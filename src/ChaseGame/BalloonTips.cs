@@ -229,6 +229,7 @@ namespace ChaseGame
                 imageAsset.completed += _aop =>
                     {
                         m_ImgHint.sprite = imageAsset.resource;
+                        m_ImgHint.gameObject.SetActive(true);
                         m_TextTitle.text = title;
                         m_TextInfo.text = main_text;
                     };
