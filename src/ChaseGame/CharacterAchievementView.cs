@@ -249,11 +249,10 @@ namespace ChaseGame
 			{
 				element.view.IsUnlocked = false;
 			}
-			// With a null list the method stops here, so the counts and marks keep their previous
-			// values.
+			// With a null list no medal is unlocked, but the counts and marks are still written.
 			if (unlocked == null)
 			{
-				return;
+				unlocked = Enumerable.Empty<string>();
 			}
 			foreach (string item in unlocked)
 			{
