@@ -136,8 +136,7 @@ namespace ChaseGame
                 int loadCount = 0;
                 // SetIcon runs only once every started load has completed. If both ids change and
                 // both exist in master data, loadCount is 4 and the fourth completion applies the
-                // icon. If nothing is loaded, loadCount stays 0 and this callback never applies
-                // it.
+                // icon. If nothing is loaded, the icon is applied at once after the loads below.
                 Action<CallbackReceiver<object, Sprite>> completedCallback = _obj =>
                 {
                     if (++loadEndCount == loadCount)
@@ -208,6 +207,11 @@ namespace ChaseGame
                         m_ButtonTextAssetOni.completed += completedCallback;
                         loadCount += 2;
                     }
+                }
+
+                if (loadCount == 0)
+                {
+                    SetIcon(role, isBlankEnable);
                 }
             }
 
@@ -281,6 +285,7 @@ namespace ChaseGame
         void OnEnable()
         {
             // Registered on each enable. Fin removes every onClick listener.
+            button.onClick.RemoveListener(OnClick);
             button.onClick.AddListener(OnClick);
         }
 
