@@ -103,7 +103,7 @@ namespace ChaseGame
         public void LoadStageName(string stageID, Action finished)
         {
             // The asset is loaded only when the id differs from the last one. For a repeated id
-            // nothing is loaded and finished is not invoked.
+            // nothing is loaded and finished is invoked at once.
             if (m_StageId.CompareTo(stageID) != 0)
             {
                 // For stageID "01" this becomes "Textures/StageName/ui_stage_name_01.png".
@@ -124,6 +124,10 @@ namespace ChaseGame
                 };
 
                 m_StageId = stageID;
+            }
+            else
+            {
+                CallbackUtil.InvokeSafety(finished);
             }
         }
 
