@@ -452,7 +452,7 @@ namespace ChaseGame
 
             // エフェクトのアニメーター取得
             var anim = effectObj.GameObject.GetComponent<Animator>();
-            StartCoroutine(CoSkill002EndMonitor(anim));
+            m_CoSkill002End = StartCoroutine(CoSkill002EndMonitor(anim));
         }
 
         /// <summary>
@@ -482,8 +482,8 @@ namespace ChaseGame
             }
 
             StopEffect(EffectType.SKILL002);
-            // Only this method clears m_CoSkill002End; Skill002End does not store the coroutine it
-            // starts, so the null check in CoSkill002Start finds no handle for a running monitor.
+            // Skill002End stores the coroutine it starts, so CoSkill002Start can stop a running
+            // monitor; the handle is cleared here once the monitor finishes.
             m_CoSkill002End = null;
         }
 
@@ -900,10 +900,10 @@ namespace ChaseGame
             // アニメーターステート反映
             m_ArrowAnimator.SetInteger("state", (int)type);
 
-            // Loops once per frame while the arrow is enabled and the target reference is alive,
-            // so DisableArrow or StopAllEffect clearing the flag ends it. Each ShowArrow call
-            // starts another such loop without stopping earlier ones.
-            while (isEnableArrow && targetRef.IsAlive)
+            // Loops once per frame while the arrow is enabled and the target is alive and not
+            // destroyed, so DisableArrow or StopAllEffect clearing the flag ends it. Each ShowArrow
+            // call starts another such loop without stopping earlier ones.
+            while (isEnableArrow && targetRef.IsAlive && (Transform)targetRef.Target != null)
             {
                 // 目標への方向ベクトルを計算して、常に目標を向かせる
                 Vector3 toVec = ((Transform)targetRef.Target).position - m_ArrowAnimator.transform.position;
