@@ -250,18 +250,18 @@ namespace ChaseGame
         }   //OnTriggerEnter()
 
         /// <summary>
-        /// Despite its name, this calls the shutter variant, so Shutter-tagged colliders never
-        /// block. Two rays are cast, at 1.0 and 0.15 above both positions. Either one hitting a
+        /// Shutter-tagged colliders block like any other solid collider.
+        /// Two rays are cast, at 1.0 and 0.15 above both positions. Either one hitting a
         /// solid collider cancels the hit.
         /// </summary>
         bool CheckObstacle(Transform target, out GameObject hitObstacle)
         {
-            if (CheckObstacleForShutter(target, out hitObstacle, 1.0f))
+            if (CheckObstacle(target, out hitObstacle, 1.0f))
             {
                 UnityEngine.Debug.Log("CheckObstacle phase1 ng");
                 return true;
             }
-            if (CheckObstacleForShutter(target, out hitObstacle, 0.15f))
+            if (CheckObstacle(target, out hitObstacle, 0.15f))
             {
                 UnityEngine.Debug.Log("CheckObstacle phase2 ng");
                 return true;
