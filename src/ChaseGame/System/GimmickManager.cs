@@ -151,6 +151,7 @@ public class GimmickManager : MonoBehaviour
         // Relative move back to PosMin, for example from 500 the step is -500, sent at top speed.
         short shakeSize = (short)(PosMin-m_currentPos);
         UJKIO.MoveGimmick(SpeedMax, shakeSize);
+        m_currentPos = PosMin;
 
         m_currentGimmick = GimmickPattern.Non;
         m_nextGimmick = GimmickPattern.Non;
