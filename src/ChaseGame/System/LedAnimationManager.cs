@@ -180,6 +180,13 @@ namespace ChaseGame.System
             if (m_coroutine != null)
                 StopCoroutine(m_coroutine);
 
+            // ロード完了前は読込み完了を待ってから名前を解決する
+            if (IsLoadCompleted == false)
+            {
+                m_coroutine = StartCoroutine(PlayLedAnimationAfterLoad(animationName, suddenStop));
+                return;
+            }
+
             int number = -1;
             // The first part whose name matches wins; an unknown name plays nothing and leaves the
             // previous effect stopped.
@@ -193,6 +200,20 @@ namespace ChaseGame.System
             }
             if (number != -1)
                 m_coroutine = StartCoroutine(PlayWaveAnimation(number,suddenStop));
+        }
+
+        // ロード完了を待ってから名前指定で模様を再生する
+        private IEnumerator PlayLedAnimationAfterLoad(string animationName, bool suddenStop)
+        {
+            yield return new WaitUntil(() => { return IsLoadCompleted; });
+            for (int i = 0; i < m_animePatterns.parts.Count; i++)
+            {
+                if (m_animePatterns.parts[i].name == animationName)
+                {
+                    yield return PlayWaveAnimation(i, suddenStop);
+                    break;
+                }
+            }
         }
 
         // LED演出を終了させる
