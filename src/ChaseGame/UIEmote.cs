@@ -236,6 +236,10 @@ namespace ChaseGame
         private void EmoteUpdateNext()
         {
             // Paging wraps: from the last page Next returns to page 0.
+            if (PageMax == 0)
+            {
+                return;
+            }
             PageNum = (++PageNum) % PageMax;
             EmoteUpdate(PageNum);
         }
@@ -244,6 +248,10 @@ namespace ChaseGame
         {
             // C# remainder keeps the sign, so from page 0 this gives -1 and the next line wraps it
             // to the last page.
+            if (PageMax == 0)
+            {
+                return;
+            }
             PageNum = (--PageNum) % PageMax;
             if (PageNum < 0) PageNum = PageMax - 1;
             EmoteUpdate(PageNum);
@@ -313,6 +321,12 @@ namespace ChaseGame
             {
                 iconAsset[index].Release();
                 iconAsset[index] = null;
+            }
+
+            if (EmoteData.Count == 0)
+            {
+                finish(index);
+                return;
             }
 
             EmoteParam emote = EmoteData[(page * MAX_PAGE_ICON_NUM + index) % EmoteData.Count];
