@@ -392,7 +392,11 @@ namespace ChaseGame
 			}
 
 			// Slot index maps to the list by page*6+index; the modulo wraps slots past the end
-			// onto earlier tracks. With an empty list this divides by zero.
+			// onto earlier tracks. An empty list has no track to press.
+			if (BGMData.Count == 0)
+			{
+				return;
+			}
 			var data = BGMData[(PageNum * MAX_PAGE_ICON_NUM + index) % BGMData.Count];
 
 			Debug.Log($"OnPressIcon {index} => {data.id}");
@@ -422,7 +426,11 @@ namespace ChaseGame
 
 		private void BGMUpdateNext()
 		{
-			// Wraps forward: with 3 pages, page 2 goes to 0. PageMax of 0 would throw here.
+			// Wraps forward: with 3 pages, page 2 goes to 0. PageMax of 0 leaves the page as it is.
+			if (PageMax == 0)
+			{
+				return;
+			}
 			PageNum = (++PageNum) % PageMax;
 			BGMUpdate(PageNum);
 		}
@@ -431,6 +439,10 @@ namespace ChaseGame
 		{
 			// C# remainder keeps the sign, so -1 % 3 is -1; the check below maps it to the last
 			// page.
+			if (PageMax == 0)
+			{
+				return;
+			}
 			PageNum = (--PageNum) % PageMax;
 			if (PageNum < 0)
 			{
@@ -500,6 +512,12 @@ namespace ChaseGame
 			{
 				iconAsset[index].Release();
 				iconAsset[index] = null;
+			}
+
+			if (BGMData.Count == 0)
+			{
+				finish(index);
+				return;
 			}
 
 			var data = BGMData[(page * MAX_PAGE_ICON_NUM + index) % BGMData.Count];
