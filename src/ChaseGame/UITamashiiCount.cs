@@ -112,6 +112,7 @@ namespace ChaseGame
             
             // Splits the count into digits, e.g. 127 gives 1, 2, 7; values of 1000 or more lose
             // the extra digit.
+            remainCount = Math.Max(0, remainCount);
             int k = remainCount / 100;
             int j = remainCount / 10 % 10;
             int i = remainCount % 10;
