@@ -461,8 +461,11 @@ namespace ChaseGame.UserData
             if (m_userSlotDataList.ContainsKey(charaID.ToString()))
             {
                 tgtChara.possessFragment = value;
-                tgtChara.unlock = true;
-                tgtChara.possessFragment = needKakeraNumber;
+                if (needKakeraNumber <= tgtChara.possessFragment)
+                {
+                    tgtChara.unlock = true;
+                    tgtChara.possessFragment = needKakeraNumber;
+                }
                 if (tgtChara.possessFragment < 0)
                 {
                     tgtChara.possessFragment = 0;
