@@ -33,7 +33,7 @@ namespace ChaseGame.UserData {
 			titleId = id;
 			// Creates size zero counts, one per mission.
 			missionCounts=new List<int>(new int[size]);
-			allCleared = true;
+			allCleared = false;
         }
 		
     }
