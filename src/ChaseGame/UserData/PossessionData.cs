@@ -233,13 +233,12 @@ namespace ChaseGame.UserData
                 AbilityLevelKey.Add(pair.Key);
                 AbilityLevelValue.Add(pair.Value);
             }
-            foreach (var pair in AbilityIsMasterDic)
+            foreach (int abilityKey in AbilityLevelKey)
             {
-                // A master flag is written only for ids that also have a level entry.
-                if (AbilityLevelKey.Contains(pair.Key))
-                {
-                    AbilityIsMasterValue.Add(pair.Value);
-                }
+                // One master flag is written per level entry, in key order; a missing flag is false.
+                bool isMaster;
+                AbilityIsMasterDic.TryGetValue(abilityKey, out isMaster);
+                AbilityIsMasterValue.Add(isMaster);
             }
 
             ChatPossessionKey = new List<int>();
@@ -248,6 +247,14 @@ namespace ChaseGame.UserData
             {
                 ChatPossessionKey.Add(pair.Key);
                 ChatPossessionValue.Add(pair.Value);
+            }
+
+            ShogoPossessionKey = new List<int>();
+            ShogoPossessionValue = new List<bool>();
+            foreach (var pair in ShogoPossessionDic)
+            {
+                ShogoPossessionKey.Add(pair.Key);
+                ShogoPossessionValue.Add(pair.Value);
             }
         }
     }
