@@ -822,10 +822,11 @@ namespace ChaseGame.UserData
                 }
             }
 
-            // On a final failure the event dirty flags, the received ids and the SAVE end
-            // notification are all left untouched.
+            // On a final failure the event dirty flags and the received ids are left untouched,
+            // and only the SAVE end notification is raised.
             if ( !isSuccessSaved )
             {
+                OnChangeConnectionState?.Invoke(ConnectionType.SAVE, false);
                 Debug.LogError( $"{GetType()} CoSaveAll failed.");
                 ErrorType = XrpcMethodErrorType.E_SAVE;
                 yield break;
