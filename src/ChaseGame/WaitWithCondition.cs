@@ -20,18 +20,18 @@ namespace ChaseGame
         /// </summary>
         public override bool keepWaiting
         {
-            // The predicate ends the wait right away; otherwise it runs for the full duration, so
-            // this is "either", not "both" as the summary says.
+            // The wait lasts at least the full duration and then until the predicate holds,
+            // so both conditions must be met, as the summary says.
             get
             {
-                // A null predicate counts as false, so only the time limit applies.
-                if (m_predicate?.Invoke() ?? false)
+                // Uses scaled Time.time, so a timeScale of 0 never lets the wait time out.
+                if (Time.time - m_startTime < m_duration)
                 {
-                    return false;
+                    return true;
                 }
 
-                // Uses scaled Time.time, so a timeScale of 0 never lets the wait time out.
-                return Time.time - m_startTime < m_duration;
+                // A null predicate counts as met, so only the time limit applies.
+                return !(m_predicate?.Invoke() ?? true);
             }
         }
 
