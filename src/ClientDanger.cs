@@ -328,17 +328,16 @@ public class ClientDanger : IClientDanger
 				dis.y = 0.0f;
 				float afterSqrDis = dis.sqrMagnitude;
 
-				for (int idx = 0; idx < ThresholdDistanceList.Length; idx++)
+				for (int idx = 0; idx <= ThresholdDistanceList.Length; idx++)
 				{
 					float before = 0 < idx ? ThresholdDistanceList[idx - 1] : 0f;
-					float after = ThresholdDistanceList.Length - 1 <= idx ? 200f : ThresholdDistanceList[idx + 1];
+					float after = ThresholdDistanceList.Length <= idx ? 200f : ThresholdDistanceList[idx];
 					// 前回
 					float beforeThreshold1Sq = before * before;
 					float beforeThreshold2Sq = after * after;
 
-					// Compares squared distance with unsquared edges, unlike the squared test
-					// below.
-					if (beforeSqrDis <= before || after < beforeSqrDis)
+					// Compares squared distance with squared edges, like the test below.
+					if (beforeSqrDis <= beforeThreshold1Sq || beforeThreshold2Sq < beforeSqrDis)
 					{
 						if (beforeThreshold1Sq < afterSqrDis && afterSqrDis <= beforeThreshold2Sq)
 						{
