@@ -32,6 +32,13 @@ public class CoinEvent : MonoBehaviour
 		SingletonBehaviour<CreditManager>.Instance.ClearCallback -= ClearEvent;
 	}
 
+	void OnDisable()
+	{
+		// Deactivating the object stops its running coroutines, so the running event never clears
+		// this itself.
+		if (!gameObject.activeInHierarchy) m_Coroutine = null;
+	}
+
 	/// <summary>
 	/// Changing slot drops any queued counts from the old slot.
 	/// </summary>
