@@ -8,6 +8,8 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 /// </summary>
 public static class ContentsAssetLoader
 {
+    // One handle per address of synchronous loads; kept so the returned assets stay loaded.
+    private static readonly Dictionary<string, AsyncOperationHandle> s_syncLoadHandles = new Dictionary<string, AsyncOperationHandle>();
     /// <summary>
     /// Addressabels Key にアドレスが登録されているか判定
     /// Contents として扱っているアドレスの判定が目的であるため、Unity標準で存在しているアドレスの判定には使えない。
@@ -421,9 +423,12 @@ public static class ContentsAssetLoader
         // is unacceptable.
         var op = Addressables.LoadAssetAsync<T>(address);
         var ret = op.WaitForCompletion();
-        // The handle is released right after taking the result, so the returned object is still
-        // referenced but its load is no longer held by this call.
-        Addressables.Release<T>(op);
+        // The first handle of each address is kept for the lifetime of the application so the
+        // returned object stays loaded; later ones are released.
+        if (!s_syncLoadHandles.TryAdd(address, op))
+        {
+            Addressables.Release<T>(op);
+        }
 
         return ret;
     }
@@ -443,7 +448,10 @@ public static class ContentsAssetLoader
 
         var op = Addressables.LoadAssetAsync<T>(address);
         var ret = op.WaitForCompletion();
-        Addressables.Release<T>(op);
+        if (!s_syncLoadHandles.TryAdd(address, op))
+        {
+            Addressables.Release<T>(op);
+        }
 
         return ret;
     }
