@@ -365,23 +365,26 @@ public class CpuAgentBrain : IDisposable
                 // later passes if the copy is written back into corners[i].
                 var c = corners[i];
                 c.SetPosition( pos + addValue * vec.normalized );
+                corners[i] = c;
                 
             }
         }
 
         var obstacles = situationData.GetObstacles();
-        // The foreach variable is a copy of each struct element, so SetIsOnObstacle changes only
-        // that copy and not the list.
-        foreach( var c in corners )
+        // Each struct element is copied, updated and stored back, so the first obstacle that
+        // contains the corner sets its id.
+        for( int k = 0; k < corners.Count; ++k )
         {
+            var c = corners[k];
             c.SetIsOnObstacle( -1 );
             foreach(var o in obstacles)
             {
-                if( o.IsTargetPointExistInObstacle(c.position) && c.obstacleId != -1)
+                if( o.IsTargetPointExistInObstacle(c.position) && c.obstacleId == -1)
                 {
                     c.SetIsOnObstacle( o.Id );
                 }
             }
+            corners[k] = c;
         }
 
         // A path segment that crosses an obstacle gets replacement corners from that obstacle
@@ -442,6 +445,7 @@ public class CpuAgentBrain : IDisposable
                             ++j;
                         }
                         i += cs.Count();
+                        break;
                     }
                 }while (nexti < corners.Count());
             }
