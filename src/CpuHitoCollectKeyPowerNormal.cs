@@ -178,9 +178,12 @@ public class CpuHitoCollectKeyPowerNormal : ACpuHitoCollectKeyPower
             if (!targetPosition.HasValue)
             {
                 // RunawayKeyPowerIndex returns null when no check point lies farther than 15
-                // units, and .Value then throws InvalidOperationException.
+                // units, and the previous target is then kept.
                 targetKeyPowerIndex = RunawayKeyPowerIndex();
-                targetPosition = gameMainDataStores.CheckPointStore.CheckPoints[targetKeyPowerIndex.Value].GetTransform.position;
+                if (targetKeyPowerIndex.HasValue)
+                {
+                    targetPosition = gameMainDataStores.CheckPointStore.CheckPoints[targetKeyPowerIndex.Value].GetTransform.position;
+                }
                 renewCpuTargetAction = CpuTargetAction.TO_HITO_RUNAWAY;
             }
             if (targetPosition.HasValue)
@@ -208,9 +211,9 @@ public class CpuHitoCollectKeyPowerNormal : ACpuHitoCollectKeyPower
         }
         else if (action == CpuTargetAction.TO_HITO_COLLECT_WAIT_WARP)
         {
-            // This compares a squared distance with 9.0, a plain distance constant, so the wait
-            // ends once the chaser is within 3 units.
-            return sqrDistanceToEnemy >= BOOT_SHUTTER_THRESHOLD_PLAYER_TO_ENEMYDISTANCE;
+            // The constant is squared here to compare with a squared distance, so the wait
+            // ends once the chaser is within 9 units.
+            return sqrDistanceToEnemy >= Mathf.Pow(BOOT_SHUTTER_THRESHOLD_PLAYER_TO_ENEMYDISTANCE, 2);
         }
         return false;
     }
@@ -553,9 +556,12 @@ public class CpuHitoCollectKeyPowerNormal : ACpuHitoCollectKeyPower
                 || ((sqrDistance < forceDashThrSqrDist) && (dashGauge.GaugeRate(playerUnit.EntryNumber) >= 5)))
                 {
                     // Even when the gauge allows it, no dash starts until the interval has run
-                    // out; the interval is reset either way.
+                    // out; the interval is reset only when a dash starts.
                     doDash = dashIntervalTime <= 0;
-                    dashIntervalTime = NEXT_DASH_INTERVAL_TIME;
+                    if (doDash)
+                    {
+                        dashIntervalTime = NEXT_DASH_INTERVAL_TIME;
+                    }
                 }
                 else
                 {

@@ -274,10 +274,11 @@ public class CpuOniChaseNormal : ACpuOniChase {
         if (this.doDash == false) {
             int startVal = (this.isNearEnemy) ? dashStartGaugeValNearEnemy : dashStartGaugeVal;
             // Dash only starts from idle or the listed skill-start state, and no sooner than 0.3
-            // seconds after the previous start attempt.
+            // seconds after the previous dash start.
             if ((state == PlayerCharaStateKey.STATE_HASH_IDLE || state == PlayerCharaStateKey.STATE_HASH_UNIQUESKILL006START) && dashGauge.GaugeRate(playerUnit.EntryNumber) >= startVal) {
                 doDash = this.dashIntervalTime <= 0;
-                this.dashIntervalTime = NEXT_DASH_INTERVAL_TIME;
+                if (doDash)
+                    this.dashIntervalTime = NEXT_DASH_INTERVAL_TIME;
             }
         }
         else {
