@@ -68,11 +68,11 @@ public class CpuHitoGoToGoalNormal : ACpuHitoGoToGoal
         //近くに鬼が来たら
         if (sqrDistanceThreshold < NEAR_ENEMY_SQR_DISTANCE && TargetBPU != null)
         {
-            // Assumes at least one attack point exists; .Value throws when the list is empty.
+            // With no attack point both distances are float.MaxValue; later uses also check HasValue.
             int? nearAttackPositionIndex = searchNearAttackPositionIndex();
-            float mySqrDistanceHitoWithAttackPoint = situationData.GetSqrDistanceBwPlayerAndAttackPosition(playerUnit.EntryNumber, nearAttackPositionIndex.Value);
+            float mySqrDistanceHitoWithAttackPoint = nearAttackPositionIndex.HasValue ? situationData.GetSqrDistanceBwPlayerAndAttackPosition(playerUnit.EntryNumber, nearAttackPositionIndex.Value) : float.MaxValue;
             // Despite the name, this is the Oni's squared distance to the same attack point.
-            float myDisByAttackPoint = situationData.GetSqrDistanceBwPlayerAndAttackPosition(TargetBPU.EntryNumber, nearAttackPositionIndex.Value);
+            float myDisByAttackPoint = nearAttackPositionIndex.HasValue ? situationData.GetSqrDistanceBwPlayerAndAttackPosition(TargetBPU.EntryNumber, nearAttackPositionIndex.Value) : float.MaxValue;
             bool IsEnemyOnGoalPlayerSide = isEnemyOnGoalPlayerSide(inSightEnemyList);
 
             //攻撃ポイントに向かっていたら
@@ -176,7 +176,7 @@ public class CpuHitoGoToGoalNormal : ACpuHitoGoToGoal
             if (cpuTargetAction == CpuTargetAction.TO_HITO_ESCAPE_ATTACKPOINT)
             {
                 int? nearAttackPositionIndex = searchNearAttackPositionIndex();
-                // Same assumption as above: this needs at least one attack point.
+                // This needs at least one attack point, as the attack point target implies.
                 float MySqrDistanceHitoWithAttackPoint = situationData.GetSqrDistanceBwPlayerAndAttackPosition(playerUnit.EntryNumber, nearAttackPositionIndex.Value);
                 //強制アタック状態で間に合わないなら脱出ボタンに
                 if (forceAttack && MySqrDistanceHitoWithAttackPoint < IGNORE_ATTACK_POINT_SQR_DISTANCE_THRESHOLD)
