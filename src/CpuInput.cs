@@ -177,8 +177,9 @@ public class CpuInput : IChaseBattleNetInput, IChaseBattleInput
             case BoolInputType.SKILL_CHANGE:
                 isSkillChangeButton = value;
                 break;
-            // DASH changes nothing, so IsDashButtonOn only ever returns false.
+            // DASH sets the held flag that IsDashButtonOn returns.
             case BoolInputType.DASH:
+                isDashButtonOn = value;
                 break;
             case BoolInputType.DASH_PRESS:
                 isDashButtonPress = value;
