@@ -58,7 +58,7 @@ public class CpuOniDefenceTutorial : ACpuOniDefence {
                 Vector3 vec = LAST_BATTLE_RUN_DISTANCE * Vector3.forward;
                 // The angle is taken from the target's world position vector relative to the
                 // origin, not relative to the goal.
-                float angle = Vector3.Angle(TargetBPU.Rigidbody.position, Vector3.forward) * Mathf.Deg2Rad;
+                float angle = Vector3.SignedAngle(TargetBPU.Rigidbody.position, Vector3.forward, Vector3.up) * Mathf.Deg2Rad;
                 float cArc  = Mathf.Cos(angle);
                 float sArc  = Mathf.Sin(angle);
                 var escapePosition = gameMainDataStores.SyncStageObjects.EscapeButton.Transform.position;

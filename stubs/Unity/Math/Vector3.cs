@@ -84,6 +84,9 @@ namespace UnityEngine
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
 		}
 
+		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis) =>
+			Dot(axis, Cross(from, to)) < 0f ? -Angle(from, to) : Angle(from, to);
+
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
