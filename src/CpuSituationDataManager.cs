@@ -188,7 +188,7 @@ public class CpuSituationDataManager
 
         for (int playerLoop = 0; playerLoop < playerUnits.Length; playerLoop++)
         {
-            for (int checkPointLoop = 0; checkPointLoop < checkPoints.Length; checkPointLoop++)
+            for (int checkPointLoop = 0; checkPointLoop < (checkPoints == null ? 0 : checkPoints.Length); checkPointLoop++)
             {
                 var playerUnit = playerUnits[playerLoop];
                 var ckPoint    = checkPoints[checkPointLoop];
@@ -211,7 +211,7 @@ public class CpuSituationDataManager
 
         for (int playerLoop = 0; playerLoop < playerUnits.Length; playerLoop++)
         {
-            for (int chargePointLoop = 0; chargePointLoop < chargePoints.Length; chargePointLoop++)
+            for (int chargePointLoop = 0; chargePointLoop < (chargePoints == null ? 0 : chargePoints.Length); chargePointLoop++)
             {
                 var playerUnit = playerUnits[playerLoop];
                 var chargePoint = chargePoints[chargePointLoop];
@@ -229,7 +229,7 @@ public class CpuSituationDataManager
     /// </summary>
     private void storeSqrDistanceCharaAndWaitPoint()
     {
-        if (situationData.WaitPoints == null && situationData.WaitPoints.Count() <= 0)
+        if (situationData.WaitPoints == null || situationData.WaitPoints.Count() <= 0)
         {
             return;
         }
@@ -256,7 +256,7 @@ public class CpuSituationDataManager
     /// </summary>
     private void storeSqrDistanceCharaAndAttackPoint()
     {   //AttackPointを使用しない場合の対策。
-        if (situationData.AttackPoints == null && situationData.AttackPoints.Count() <= 0)
+        if (situationData.AttackPoints == null || situationData.AttackPoints.Count() <= 0)
         {
             return;
         }
@@ -287,7 +287,7 @@ public class CpuSituationDataManager
 
         for (int playerLoop = 0; playerLoop < playerUnits.Length; playerLoop++)
         {
-            for (int itemboxLoop = 0; itemboxLoop < itemBoxes.Length; itemboxLoop++)
+            for (int itemboxLoop = 0; itemboxLoop < (itemBoxes == null ? 0 : itemBoxes.Length); itemboxLoop++)
             {
                 var playerUnit = playerUnits[playerLoop];
                 var itemBox = itemBoxes[itemboxLoop];
