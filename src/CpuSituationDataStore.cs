@@ -536,7 +536,6 @@ public class CpuSituationDataStore : ICpuSituationData
     /// <param name="datasets"></param>
     public void ReplaceAbilityDataSets(int entryNum, List<IAbilityDataSet> datasets)
     {
-        playerAbilityDataSets[entryNum].Clear();
         // The list passed in is stored itself, so the caller's list and this store share it
         // afterwards.
         playerAbilityDataSets[entryNum] = datasets;
@@ -557,7 +556,6 @@ public class CpuSituationDataStore : ICpuSituationData
     /// <returns></returns>
     public void SetObstacles(List<ICpuObstacle> obstacles)
     {
-        cpuObstacles.Clear();
         // The list passed in is stored itself, so the caller's list and this store share it
         // afterwards.
         cpuObstacles = obstacles;
