@@ -37,6 +37,15 @@ public class DialogManager : MonoBehaviour
         Init();
     }
 
+    private void OnEnable()
+    {
+        if (button != null && entryOnButtonDown != null)
+        {
+            button.triggers.Add(entryOnButtonUp);
+            button.triggers.Add(entryOnButtonDown);
+        }
+    }
+
     private void OnDisable()
     {
         if (button != null)
