@@ -83,6 +83,7 @@ public class DownCountUI : MonoBehaviour
 
             // ダウンカウント数表示
             m_ImgBigAscii.sprite = m_SprBigAsciiList[downRemain];
+            m_AnimatorBig.SetTrigger("in");
         }
     }
 
