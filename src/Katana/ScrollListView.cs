@@ -333,7 +333,7 @@ namespace Katana
                                     pos = beginLine - rectSize.width / 2 + _stride / 2;
                                     break;
                                 case Alignment.Back:
-                                    pos = beginLine - rectSize.width - _stride;
+                                    pos = beginLine + _stride - rectSize.width;
                                     break;
                             }
 
