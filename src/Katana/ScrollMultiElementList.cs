@@ -288,7 +288,7 @@ namespace Katana
                 // The target offset is the header padding, plus the strides of every earlier
                 // element, plus one spacing per earlier element. For example, header 10, strides
                 // 100 and 50, spacing 5 and index 2 give 10 + 150 + 10 = 170.
-                var offset = this._elements.Take(index).Sum(e => e.Value.Stride);
+                var offset = this._elements.Take(index).Sum(e => e.Value == null ? 0 : e.Value.Stride);
                 var spacing = index * this._spacing;
                 var position = this._headerPadding + offset + spacing;
 
@@ -396,7 +396,7 @@ namespace Katana
                         var spacing = index * this._spacing;
                         var start = +offset + spacing;
                         var start2 = start + this._headerPadding;
-                        var stop = start2 + self.Value.Stride;
+                        var stop = start2 + (self.Value == null ? 0 : self.Value.Stride);
                         return (start: start2, stop);
                     }).ToList();
 
@@ -491,7 +491,7 @@ namespace Katana
                     // Viewの位置をスケールに反映
                     // エレメント配置用Hierarchyのローカル位置がWorld座標に影響されるため (Content)
                     // posionOffsetで-X方向にスクロールした時の最初の位置からの偏移分割り出し
-                    var contentShape = viewport.GetHorizontalLocalPosition() - content.GetHorizontalPosition();
+                    var contentShape = viewport.GetHorizontalPosition() - content.GetHorizontalPosition();
                     var boxWidth = viewport.GetShape(RectTransform.Axis.Horizontal);
                     var viewLeftPosition = contentShape;
                     var viewRightPosition = viewLeftPosition + boxWidth;
@@ -506,7 +506,7 @@ namespace Katana
                         var spacing = index * this._spacing;
                         var start = offset + spacing;
                         var start2 = +start + this._headerPadding;
-                        var stop = start2 + self.Value.Stride;
+                        var stop = start2 + (self.Value == null ? 0 : self.Value.Stride);
                         return (start: start2, stop);
                     }).ToList();
 
