@@ -778,7 +778,8 @@ public class PlayerKeyPowerStore : IPlayerKeyPowerStore, System.IDisposable
         {
             //定数でキーパワーを増減させる場合
             case EffectKeyPowerType.CHANGE_FIXED_VAL:
-                w_byPlayer.AddKeyPower((int)val, false, false);
+                if (val < 0) w_byPlayer.SubKeyPowerBy(-(int)val);
+                else w_byPlayer.AddKeyPower((int)val, false, false);
                 break;
 
             //増減を率で行う場合
@@ -818,7 +819,7 @@ public class PlayerKeyPowerStore : IPlayerKeyPowerStore, System.IDisposable
             //0以下から上に上がる
             if (oldKey <= 0 && newKey > 0 ||
                 //継続可能キーパワーを下回った状態から上に上がる
-                (oldKey <= w_byPlayer.ChargeRequireNum && newKey > w_byPlayer.ChargeRequireNum)
+                (oldKey < w_byPlayer.ChargeRequireNum && newKey >= w_byPlayer.ChargeRequireNum)
                 )
             {
                 OnAutoCharging?.Invoke(entryNumber, w_enable);
@@ -827,7 +828,7 @@ public class PlayerKeyPowerStore : IPlayerKeyPowerStore, System.IDisposable
             //0以上から下に下がる
             else if (newKey <= 0 && oldKey > 0 ||
                 //継続可能キーパワーを上回った状態から下に下がる
-                (oldKey >  w_byPlayer.ChargeRequireNum && newKey <= w_byPlayer.ChargeRequireNum)
+                (oldKey >= w_byPlayer.ChargeRequireNum && newKey < w_byPlayer.ChargeRequireNum)
                 )
             {
                 //充填主状態を解除する
