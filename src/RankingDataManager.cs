@@ -83,6 +83,8 @@ public class RankingDataManager : MonoBehaviour
 	/// <param name="ranking_id">表示するランキングのID</param>
 	IEnumerator coGetRankingData(string ranking_id)
 	{
+		// Defer one frame so the handle is stored before coGet is reset below.
+		yield return null;
 		var res = SystemDataManager.Result.Failed;
 		// When offline, the result stays Failed and callbacks still fire.
 		if (CynebexInstance.isEa3Boot)

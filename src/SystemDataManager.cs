@@ -452,6 +452,8 @@ public class SystemDataManager : MonoBehaviour
 
 	private IEnumerator coGetSystemData()
 	{
+		// Defer one frame so the handle is stored before coGet is reset below.
+		yield return null;
 		Result res = Result.Success;
 
 		// Without this boot mode nothing is fetched and the result is Success, so the built-in
