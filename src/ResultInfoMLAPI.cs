@@ -150,7 +150,10 @@ public class ResultInfoMLAPI : IResultInfo
         this.EscapeBlockCount[1] = ebs.ServerGetEscapeBlockCount(BattleTeamDefs.EntryTeam.TeamB);
 
         // メインスキルでのヒット数
-        this.MainSkillToKill = this.ResultPlayerInfoList[iGMDS.BattleTeamStore.ClientPlayerEntryNumber].HitSkillCount;
+        if (iGMDS.BattleTeamStore.ClientPlayerEntryNumber >= 0)
+        {
+            this.MainSkillToKill = this.ResultPlayerInfoList[iGMDS.BattleTeamStore.ClientPlayerEntryNumber].HitSkillCount;
+        }
         UnityEngine.Debug.Log($"{this.GetType()} skill hit count {this.MainSkillCount} ability count {this.MainAbilityCount}");
 
         // さかさまタワーモード情報
