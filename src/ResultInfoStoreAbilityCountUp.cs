@@ -181,6 +181,10 @@ public class ResultInfoStoreAbilityCountUp
             {
                 CountUpEffectiveTime();
             }
+            else
+            {
+                effectHeadCount = 0;
+            }
         }
         else // ０より大きい
         {
