@@ -56,7 +56,7 @@ public class ResultNetInfo
     {
         // Bit layout: 0 IsFixed, 1 IsDraw, 2 WinTeam is TeamB, 3 and 4 each team's role is Getter,
         // and 5 to 7 the low three bits of MvpEntryNumber. An MVP of -1 is masked to 7, and
-        // Deserialize gives back 7, not -1.
+        // Deserialize turns 7 back into -1.
         return (byte)((IsFixed ? 1 : 0)
             | ((IsDraw ? 1 : 0) << 1)
             | (((WinTeam == BattleTeamDefs.EntryTeam.TeamB) ? 1 : 0) << 2)
@@ -77,6 +77,7 @@ public class ResultNetInfo
         WinTeam = (BattleTeamDefs.EntryTeam)((val >> 2) & 1);
         TeamRoles[0] = (GameConstants.Role)((val >> 3) & 1);
         TeamRoles[1] = (GameConstants.Role)((val >> 4) & 1);
-        MvpEntryNumber = (val >> 5) & 7;
+        int mvp = (val >> 5) & 7;
+        MvpEntryNumber = (mvp == 7) ? -1 : mvp;
     }
 }
