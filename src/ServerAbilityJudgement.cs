@@ -149,18 +149,21 @@ public class ServerAbilityJudgement : IAbilityJudgement {
         // role
         if (CheckRoleRequirement(unit.TeamMember.Role, abilityDataSet.Parameter.requirementRole) == false)
         {
+            ResetTarget(targetList);
             return;
         }
 
         // input 
         if (CheckInputRequirement(unit.SyncUseCase.ChaseBattleInput, abilityDataSet.Parameter.requirementInput) == false)
         {
+            ResetTarget(targetList);
             return;
         }
 
         // motion
         if (CheckMotionRequirement(unit, abilityDataSet.Parameter.motionRequirement) == false)
         { 
+            ResetTarget(targetList);
             return;
         }
 
