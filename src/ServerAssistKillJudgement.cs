@@ -199,9 +199,9 @@ public class ServerAssistKillJudgement : IAssistKillJudgement
 	{
 		var effectInfos = gameMainDataStores.BattleBuffEffectStore.GetBuffList(targetEntryNumber).Where(x => x.ActorEntryNumber == affecterEntryNumber && x.Source == source);
 
-		// Neither lookup checks for null, so both entry numbers must exist among the units.
-		var affecter = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits.FirstOrDefault(x => x.EntryNumber == affecterEntryNumber);
-		var target = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits.FirstOrDefault(x => x.EntryNumber == targetEntryNumber);
+		// Neither result is checked for null, so both entry numbers must exist among the units.
+		var affecter = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits.FirstOrDefault(x => x != null && x.EntryNumber == affecterEntryNumber);
+		var target = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits.FirstOrDefault(x => x != null && x.EntryNumber == targetEntryNumber);
 
 		int point = 0;
 		foreach (var effectInfo in effectInfos)
