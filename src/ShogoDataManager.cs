@@ -164,8 +164,9 @@ public class ShogoDataManager
 
         shogos.AddRange(GetTALBETOR11THShogo());
 
+        var result = RemoveGotShogo(manager, shogos);
         SetAchieveShogo(manager, RemoveGotShogo(manager, shogos));
-        return RemoveGotShogo(manager, shogos);
+        return result;
     }
 
     /// <summary>
