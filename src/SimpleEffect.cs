@@ -11,12 +11,14 @@ public class SimpleEffect : MonoBehaviour {
     }
 
     public void Play() {
+        if (m_particleSystems == null) m_particleSystems = transform.GetComponentsInChildren<ParticleSystem>();
         foreach (var ps in m_particleSystems)
         {
             ps.Play();
         }
     }
     public void Stop() {
+        if (m_particleSystems == null) m_particleSystems = transform.GetComponentsInChildren<ParticleSystem>();
         foreach ( var ps in m_particleSystems )
         {
             ps.Stop();
