@@ -82,14 +82,14 @@ public class SkillDataStoreEnki : System.IDisposable
 
         // Rate falls linearly with the count and is floored at 0.1 past 60: a count of 30 gives 1
         // - 30/60 = 0.5, 54 gives 0.1, 61 or more gives 0.1. Exactly 60 takes the else branch and
-        // yields 0.
+        // is clamped to 0.1.
         if (60 < byPlayer.LeverGachaCount)
         {
             byPlayer.Rate = 0.1f;
         }
         else
         {
-            byPlayer.Rate = 1 - byPlayer.LeverGachaCount / 60f;
+            byPlayer.Rate = Mathf.Max(0.1f, 1 - byPlayer.LeverGachaCount / 60f);
         }
     }
 
@@ -98,6 +98,7 @@ public class SkillDataStoreEnki : System.IDisposable
     {
         // Clears every stacked application at once, which completes the pending curse task
         // regardless of how many activations are still queued.
+        deactivateEntryNumberQueue.RemoveAll(_item => _item.Item2 == targetEntryNumber);
         byPlayers[targetEntryNumber].DeactiveComplete();
     }
 
