@@ -11,7 +11,7 @@ public class SkillDataStoreJiangshilize : System.IDisposable
     IGameMainDataStores gameMainDataStores;
 
     /// <summary>効果を解除するエントリーナンバーのキュー</summary>
-    Queue<int> deactivateEntryNumberQueue;
+    List<(int actEntryNumber, int target)> deactivateEntryNumberQueue;
 
     /// <summary>デバッグ機能味方チェンジ</summary>
     bool isDebugChangeTargetTeam;
@@ -20,7 +20,7 @@ public class SkillDataStoreJiangshilize : System.IDisposable
     public SkillDataStoreJiangshilize(IGameMainDataStores iGMDS)
     {
         gameMainDataStores = iGMDS;
-        deactivateEntryNumberQueue = new Queue<int>();
+        deactivateEntryNumberQueue = new List<(int actEntryNumber, int target)>();
     }
 
     /// <summary>ゲームオブジェクト開放</summary>
@@ -54,6 +54,7 @@ public class SkillDataStoreJiangshilize : System.IDisposable
     {
         // Assumes the entry number exists; an unknown one yields null and the next line throws.
         var player = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits.FirstOrDefault(x => x.EntryNumber == targetEntryNumber);
+        deactivateEntryNumberQueue.RemoveAll(_item => _item.target == targetEntryNumber);
         // -1 as the actor with false lifts the effect from this player.
         player.Player.ActivateUniqueSkill003(-1, false);
         OnJiangshilized?.Invoke(player.EntryNumber, false);
@@ -103,18 +104,20 @@ public class SkillDataStoreJiangshilize : System.IDisposable
                     var id = playerUnit.EntryNumber;
                     playerUnit.Player.ActivateUniqueSkill003(actEntryNumber, isActive);
                     OnJiangshilized?.Invoke(playerUnit.EntryNumber, isActive);
-                    // Targets are queued in activation order; each Deactivate releases the oldest,
-                    // whatever actor triggered it.
-                    deactivateEntryNumberQueue.Enqueue(id);
+                    // Targets are queued in activation order with their actor; each Deactivate
+                    // releases the oldest target of that actor.
+                    deactivateEntryNumberQueue.Add((actEntryNumber, id));
 
                     onSuffer?.Invoke(playerUnit.EntryNumber);
                 }
             }
             else
             {
-                if (deactivateEntryNumberQueue.Count > 0)
+                int index = deactivateEntryNumberQueue.FindIndex(_item => _item.actEntryNumber == actEntryNumber);
+                if (0 <= index)
                 {
-                    int i = deactivateEntryNumberQueue.Dequeue();
+                    int i = deactivateEntryNumberQueue[index].target;
+                    deactivateEntryNumberQueue.RemoveAt(index);
                     // Only the effect is lifted here; OnJiangshilized is not raised with false on
                     // this path.
                     gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnit(i).Player.ActivateUniqueSkill003(-1, isActive);
