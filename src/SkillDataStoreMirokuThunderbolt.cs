@@ -45,11 +45,11 @@ public class SkillDataStoreMirokuThunderbolt : System.IDisposable
     {
         // 発動者のユニット
         IBattlePlayerUnit[] unitRoot = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnits;
-        IBattlePlayerUnit actor = unitRoot.FirstOrDefault(x => x.EntryNumber == actEntryNumber);
+        IBattlePlayerUnit actor = unitRoot.FirstOrDefault(x => x != null && x.EntryNumber == actEntryNumber);
         Transform actTrans = actor.Rigidbody.transform;
         // Enemies sorted by distance; the query is deferred, so each Count, foreach and First call
         // re-evaluates it.
-        var enemies = unitRoot.Where(x => x.TeamMember.Team != actor.TeamMember.Team && !x.TeamMember.IsDown)
+        var enemies = unitRoot.Where(x => x != null && x.TeamMember.Team != actor.TeamMember.Team && !x.TeamMember.IsDown)
             .Select(x =>
 	    {
 		var temp = x;
