@@ -82,7 +82,7 @@ public class StageEffectArea : MonoBehaviour, IStageEffectArea
     private void OnTriggerEnter(Collider other)
     {
         Debug.Log(string.Format("{0} OTE {1} {2}", this.GetType(), other.name, other.tag));
-        if (other.tag == "Player")
+        if (other.tag == "Player" && this.durationList != null)
         {
             Debug.Log(string.Format("{0} is Player", this.GetType()));
             // Re-entering while a timed exit is still pending ends that effect first, so listeners
@@ -105,7 +105,7 @@ public class StageEffectArea : MonoBehaviour, IStageEffectArea
 
     private void OnTriggerExit(Collider other)
     {
-        if (this.isContinueEffectInThis)
+        if (this.isContinueEffectInThis && this.durationList != null)
         {
             // Continuous mode only: on leaving, the effect lasts effectDuration more and then
             // expires in FixedUpdateOnServer.
