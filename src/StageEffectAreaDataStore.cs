@@ -267,9 +267,9 @@ public class StageEffectAreaDataStore : IStageEffectAreaDataStore, IDisposable
     /// </summary>
     private void ClearEffect()
     {
-        // Clears a fixed six entry numbers; ClearEffect(int) indexes the stage grid by entry
-        // number, so this assumes the member count is at least six.
-        for (int i = 0; i < 6; ++i)
+        // Clears every entry number up to the member count; ClearEffect(int) indexes the stage
+        // grid by entry number.
+        for (int i = 0; i < this.currentAreaId.Length; ++i)
         {
             ClearEffect(i);
         }
@@ -389,7 +389,7 @@ public class StageEffectAreaDataStore : IStageEffectAreaDataStore, IDisposable
                 IBattlePlayerUnit unit = this.FindBattlePlayerUnit(col);
                 // Skill areas run on both server and client, and a downed player neither enters
                 // nor leaves them.
-                if (this.isEnableFireEvent && !unit.TeamMember.IsDown)
+                if (this.isEnableFireEvent && unit != null && !unit.TeamMember.IsDown)
                 {
                     this.InvokeSkillAreaEvent(true, unit.EntryNumber, eff);
                     this.AddAreaEffectToList(unit.EntryNumber, eff);
@@ -399,7 +399,7 @@ public class StageEffectAreaDataStore : IStageEffectAreaDataStore, IDisposable
             {
                 IBattlePlayerUnit unit = this.FindBattlePlayerUnit(col);
                 List<ISkillEffectArea> areaList;
-                if(this.activeSkillAreaEffect.TryGetValue(unit.EntryNumber, out areaList))
+                if(unit != null && this.activeSkillAreaEffect.TryGetValue(unit.EntryNumber, out areaList))
                 {
                     ISkillEffectArea activeArea = areaList.FirstOrDefault(x => x == eff);
                     // Only an area that recorded an entry fires an exit, so an exit without a
