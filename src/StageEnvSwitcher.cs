@@ -113,6 +113,7 @@ public class StageEnvSwitcher : MonoBehaviour
                 lightMapData[i] = new UnityEngine.LightmapData();
                 lightMapData[i].lightmapColor = findEnv.lightMap[i].lightmapColor;
                 lightMapData[i].lightmapDir = findEnv.lightMap[i].lightmapDir;
+                lightMapData[i].shadowMask = findEnv.lightMap[i].shadowMask;
             }
 
             // Replaces the lightmap list as a whole, so the attach indices below refer to
