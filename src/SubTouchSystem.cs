@@ -175,7 +175,7 @@ public class SubTouchSystem:MonoBehaviour
 	/// <note>ディスプレイの座標をGetWindowRect関数で得られる矩形とする</note>
 	public static Vector2 GetDisplayOffset(int idx)
 	{
-		if (idx < s_ScreenData.Length)
+		if (s_ScreenData != null && idx < s_ScreenData.Length && s_ScreenData[idx] != null)
 		{
 			// x is the window's left edge. y is how far this window's bottom edge is from display
 			// 0's bottom edge, so display 0 itself always gives (0,0).
@@ -192,7 +192,7 @@ public class SubTouchSystem:MonoBehaviour
 	/// <note>ディスプレイの矩形をGetWindowRect関数で得られる矩形とする</note>
 	public static Vector2 GetDisplaySize(int idx)
 	{
-		if (idx < s_ScreenData.Length)
+		if (s_ScreenData != null && idx < s_ScreenData.Length && s_ScreenData[idx] != null)
 		{
 			return new Vector2(
 				s_ScreenData[idx].rect.width,
@@ -323,10 +323,10 @@ public class SubTouchSystem:MonoBehaviour
                     ScreenData scr = s_ScreenData[i];
                     if (scr == null)
                         continue;
-                    // The window procedure is restored only for windows other than index 0. If the
+                    // The window procedure is restored for every window this system hooked. If the
                     // value replaced is not this system's handler, another hook was installed over
                     // it, and that value is written back so the later hook stays in place.
-                    if(i != 0 )
+                    if(scr.prevWinProcPtr != IntPtr.Zero )
                     {
                         //なんか取得できる関数だったみたい
                         IntPtr ptr = NativeMethods.SetWindowLongPtrW(scr.hwnd, NativeMethods.GWLP_WNDPROC, scr.prevWinProcPtr);
@@ -462,7 +462,7 @@ public class SubTouchSystem:MonoBehaviour
 	{
 		// Unmanaged buffer for the title. It is freed right after being copied into a managed
 		// string.
-		IntPtr buf = Marshal.AllocHGlobal(1024);
+		IntPtr buf = Marshal.AllocHGlobal(1024 * sizeof(char));
 		NativeMethods.GetWindowText(hwnd, buf, 1024);
 		string name = Marshal.PtrToStringUni(buf);
 		Marshal.FreeHGlobal(buf);
