@@ -148,6 +148,7 @@ public class SyncStageObjectAnimator : MonoBehaviour, ISyncStageObjectAnimator, 
 
                 break;
         }
+        gameMainDataStores.PhaseStore.OnChange -= OnChangePhase;
         gameMainDataStores = null;
     }
 
