@@ -81,7 +81,7 @@ public class SyncStageObjectAnimatorDataStore : ISyncStageObjectAnimationDataSto
         // Advances before reading, so the first snapshot sends animator 1 rather than 0.
         this.targetAnimatorIndex++;
         //指定したギミックのサイクル数を越えている場合
-        if (this.targetAnimatorIndex + 1 >= this.syncSwitches[this.targetSwitchIndex].AnimatorSetCount)
+        if (this.targetAnimatorIndex >= this.syncSwitches[this.targetSwitchIndex].AnimatorSetCount)
         {
             this.targetAnimatorIndex = 0;
             this.targetSwitchIndex++;
