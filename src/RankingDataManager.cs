@@ -99,15 +99,16 @@ public class RankingDataManager : MonoBehaviour
 				}
 			});
 		}
-		// Callbacks fire before the timestamp update, so LsatRanking read inside them still
-		// measures from the previous refresh.
-		CallbackUtil.InvokeSafety(finishCallback, res);
+		// Callbacks fire after coGet is cleared and before the timestamp update, so LsatRanking
+		// read inside them still measures from the previous refresh.
+		Action<SystemDataManager.Result> callbacks = finishCallback;
 		finishCallback = null;
+		coGet = null;
+		CallbackUtil.InvokeSafety(callbacks, res);
 		if (res == SystemDataManager.Result.Success)
 		{
 			timestamp = DateTimeOffset.UtcNow;
 		}
-		coGet = null;
 	}
 
 	public void Clear()

@@ -500,16 +500,16 @@ public class SystemDataManager : MonoBehaviour
 			}
 		}
 
-		// Callbacks run before the timestamp is updated and before coGet is cleared.
-		CallbackUtil.InvokeSafety(finishCallback, res);
+		// Callbacks run after coGet is cleared and before the timestamp is updated.
+		Action<Result> callbacks = finishCallback;
 		finishCallback = null;
+		coGet = null;
+		CallbackUtil.InvokeSafety(callbacks, res);
 
 		if (res == Result.Success)
 		{
 			timestamp = DateTimeOffset.UtcNow;
 		}
-
-		coGet = null;
 	}
 
 	/// <summary>
