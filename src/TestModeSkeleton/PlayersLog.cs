@@ -125,7 +125,7 @@ namespace TestModeSkeleton
 							notice.StartPaseliUnExpectedError();
 							manager.SetStep("ng");
 							break;
-						// A boot delay, an unregistered card, money errors and the
+						// A boot delay, money errors and the
 						// read-in-progress status only update the notice and keep polling.
 						case EA3_EACOIN_ERROR.AVSEA3COIN_ERR_STARTUP_FUG:
 							notice.StartPaseliBootUpDelay();
@@ -136,6 +136,7 @@ namespace TestModeSkeleton
 							break;
 						case EA3_EACOIN_ERROR.AVSEA3COIN_UNREGISTERED_CARD:
 							notice.StartCardIsNotRegistered();
+							manager.SetStep("ng");
 							break;
 						case EA3_EACOIN_ERROR.AVSEA3COIN_DOUBLECHARGE_ERR:
 						case EA3_EACOIN_ERROR.AVSEA3COIN_WITHDRAWALLIMIT_ERR:
