@@ -33,6 +33,7 @@ public class Trackball : IDisposable
         public IntPtr ptr;
         public NativeMethods.WindowProc proc;
     }
+    static NativeMethods.WindowProc s_WindowProcDelegate;
     private IntPtr m_hHook = IntPtr.Zero;
     private IntPtr m_hHook2 = IntPtr.Zero;
 
@@ -146,12 +147,13 @@ public class Trackball : IDisposable
 		{
 			return Error.GetRawInputDeviceList2;
 		}
-		// strSize is passed by reference and may be changed by the call, so later devices are
-		// queried with the size left by the previous one.
+		// strSize is passed by reference and may be changed by the call, so it is reset to the
+		// buffer's character count before each device is queried.
 		UInt32 strSize = 1024;
-		var lpBufferName = Marshal.AllocHGlobal((int)strSize);
+		var lpBufferName = Marshal.AllocHGlobal((int)strSize * 2);
 		foreach (var device in deciList)
 		{
+			strSize = 1024;
 			var getInfoCode = NativeMethods.GetRawInputDeviceInfo(device.hDevice, 0x20000007, lpBufferName, ref strSize);
 			if (getInfoCode >= 0)
 			{
@@ -172,9 +174,10 @@ public class Trackball : IDisposable
 		}
 
         IntPtr[] hwndList = Trackball.EnumWindow.GetWindowHandle();
-        // One delegate is shared by every replaced window. Nothing keeps a managed reference to
-        // it, so its lifetime is not tied to this object.
-        IntPtr funcPtr = Marshal.GetFunctionPointerForDelegate(new NativeMethods.WindowProc(WindowHookProc));
+        // One delegate is shared by every replaced window. A static field keeps a managed
+        // reference to it, so its lifetime is not tied to this object.
+        s_WindowProcDelegate = new NativeMethods.WindowProc(WindowHookProc);
+        IntPtr funcPtr = Marshal.GetFunctionPointerForDelegate(s_WindowProcDelegate);
         for (int i = 0; i < hwndList.Length; i++)
         {
             string s = GetTile(hwndList[i]);
@@ -399,7 +402,7 @@ public class Trackball : IDisposable
     /// </summary>
     public static string GetTile(IntPtr hwnd)
     {
-        var p = Marshal.AllocHGlobal(1024);
+        var p = Marshal.AllocHGlobal(2048);
         NativeMethods.GetWindowText(hwnd, p, 1024);
         var s = Marshal.PtrToStringUni(p);
         Marshal.FreeHGlobal(p);
