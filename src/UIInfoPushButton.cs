@@ -32,7 +32,7 @@ public class UIInfoPushButton : MonoBehaviour
 
     private void OnDisable()
     {
-        activeSkillList = null;
+        activeSkillList.Clear();
     }
 
     /// <summary>スキル情報表示開始</summary>
