@@ -266,6 +266,18 @@ public class UJKAudio : SingletonBehaviour<UJKAudio>{
             Callback(callback);
             return;
         }
+        // A load still running answers this caller when it ends; a finished one that stored no
+        // clips failed, so it is dropped and loaded again.
+        if (IsExistsId(multi_req_id))
+        {
+            var request = loaded[multi_req_id] as MultiLoadRequest<AudioClip>;
+            if (!request.IsFinish)
+            {
+                request.Callback += (_address, _list) => Callback(callback);
+                return;
+            }
+            Unload(multi_req_id);
+        }
 
         var load = ContentsAssetLoader.LoadAudioSfx(kind.ToString().ToLower(), (_address, _list) =>
         {
@@ -415,6 +427,13 @@ public class UJKAudio : SingletonBehaviour<UJKAudio>{
 
         var data_id = label;
         var multi_req_id = "LD_" + label;
+        // A failed load drops its request below, so one still held here is running: this caller
+        // is answered when it ends.
+        if (IsExistsId(multi_req_id))
+        {
+            StartCoroutine(coWaitLoad(data_id, multi_req_id, callback));
+            return;
+        }
         // The label is turned into a clip name through the loaded label settings, so those
         // settings must be in place first. The clip is stored under the label itself.
         var load = ContentsAssetLoader.LoadAudioBgm(clip_name, (address, ac) =>
@@ -426,10 +445,23 @@ public class UJKAudio : SingletonBehaviour<UJKAudio>{
                 else
                 {
                     LogError("bgm load error " + label);
+                    Unload(multi_req_id);
                 }
                 Callback(callback);
             });
         AddLoaded(multi_req_id, load);
+    }
+
+    /// <summary>
+    /// Answers a caller once the running load of data_id has stored its clips or failed.
+    /// </summary>
+    IEnumerator coWaitLoad(string data_id, string multi_req_id, System.Action callback)
+    {
+        while (!IsExistsId(data_id) && IsExistsId(multi_req_id))
+        {
+            yield return null;
+        }
+        Callback(callback);
     }
 
     /// <summary>
@@ -1161,12 +1193,18 @@ public class UJKAudio : SingletonBehaviour<UJKAudio>{
             Callback(callback);
             return;
         }
+        if (IsExistsId(multi_req_id))
+        {
+            StartCoroutine(coWaitLoad(data_id, multi_req_id, callback));
+            return;
+        }
 
         var load = ContentsAssetLoader.LoadAudioVoxLabel(label, (_keys, _list) =>
         {
             if (_list == null || _list.Count == 0)
             {
                 LogError("vox multi keys load error " + data_id);
+                Unload(multi_req_id);
             }
             else
             {
