@@ -494,8 +494,8 @@ public class UJKHardwareIO : IOBehaviour, IDisposable {
 
             if (m_GetValue != null) {
                 var devCoinCount = m_GetValue.GetCoinCount();
-                // Byte subtraction is done in int, so a wrap from 255 to 2 gives -253, not 3.
-                var coinDiff = devCoinCount - m_DeviceCointCountPrev;
+                // Byte subtraction is taken modulo 256, so a wrap from 255 to 2 gives 3.
+                var coinDiff = (devCoinCount - m_DeviceCointCountPrev) & 0xFF;
                 m_DeviceCointCountPrev = devCoinCount;
                 m_CoinCount += coinDiff;
             }
