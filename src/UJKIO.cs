@@ -126,8 +126,8 @@ public class UJKIO : SingletonBehaviour<UJKIO>
     }
 
     /// <summary>
-    /// Callable once. A later call only logs a warning. In headless server mode only m_Current is
-    /// set here and m_MainBehaviour stays null, so CoStartup would dereference null.
+    /// Callable once. A later call only logs a warning. Every mode sets m_MainBehaviour here, and
+    /// CoStartup publishes it as m_Current.
     /// </summary>
     public void Startup()
     {
@@ -142,7 +142,7 @@ public class UJKIO : SingletonBehaviour<UJKIO>
         // 起動引数でモードを指定する必要がある
         if ( NetworkingsCommandLineArgs.IsHeadlessServer )
         {
-            m_Current = new DebugIO();
+            m_MainBehaviour = new DebugIO();
         }
         else if (CommandLineArgument.IsExists("-io"))
         {

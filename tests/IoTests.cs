@@ -63,6 +63,17 @@ public class IoTests
 	}
 
 	[Fact]
+	public void HeadlessServerStartsTheKeyboardIo()
+	{
+		// As BootItemIO starts the IO, with "-batchmode" (the headless server) on the command line.
+		Run.Scene("AcFrameEmpty");
+		Engine.CommandLine = new[] { "Game", "-batchmode" };
+		UJKIO.Instance.Startup();
+		Assert.True(Engine.RunUntil(IoStarted, 60));
+		Assert.IsType<DebugIO>(UJKIO.GetMainBehaviour());
+	}
+
+	[Fact]
 	public void IoCountsAddUpPerPlayAndClear()
 	{
 		// Behind the licence check, as AcFrameRoot joins them: the cabinet settings, the common prefab's counter, the IO.
