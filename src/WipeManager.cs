@@ -67,8 +67,9 @@ public class WipeManager : SingletonBehaviour<WipeManager>
                 // The current behaviour is passed in so the library can reuse or replace it; the
                 // result becomes the new current wipe.
                 var obj = libraryCrr.CreateWipe(type, GetCurrentBehaviour(sc));
-                obj.WipeIn(libraryCrr.GetParam(type), immediate);
                 SetCurrentBehaviour(sc, obj);
+                if (obj == null) continue;
+                obj.WipeIn(libraryCrr.GetParam(type), immediate);
             }
         }
     }
