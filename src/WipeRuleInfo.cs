@@ -101,6 +101,7 @@ public class WipeRuleInfo : WipeBehaviour
             // Waits one frame first so the Animator has switched to the triggered state before its
             // time is read.
             yield return null;
+            if (m_Animator.IsInTransition(0)) continue;
             AnimatorStateInfo info = m_Animator.GetCurrentAnimatorStateInfo(0);
             if (info.normalizedTime >= 1.0f) break;
         }
