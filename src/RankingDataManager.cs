@@ -83,6 +83,8 @@ public class RankingDataManager : MonoBehaviour
 	/// <param name="ranking_id">表示するランキングのID</param>
 	IEnumerator coGetRankingData(string ranking_id)
 	{
+		// Defer one frame so the handle is stored before coGet is reset below.
+		yield return null;
 		var res = SystemDataManager.Result.Failed;
 		// When offline, the result stays Failed and callbacks still fire.
 		if (CynebexInstance.isEa3Boot)
@@ -97,15 +99,16 @@ public class RankingDataManager : MonoBehaviour
 				}
 			});
 		}
-		// Callbacks fire before the timestamp update, so LsatRanking read inside them still
-		// measures from the previous refresh.
-		CallbackUtil.InvokeSafety(finishCallback, res);
+		// Callbacks fire after coGet is cleared and before the timestamp update, so LsatRanking
+		// read inside them still measures from the previous refresh.
+		Action<SystemDataManager.Result> callbacks = finishCallback;
 		finishCallback = null;
+		coGet = null;
+		CallbackUtil.InvokeSafety(callbacks, res);
 		if (res == SystemDataManager.Result.Success)
 		{
 			timestamp = DateTimeOffset.UtcNow;
 		}
-		coGet = null;
 	}
 
 	public void Clear()

@@ -452,6 +452,8 @@ public class SystemDataManager : MonoBehaviour
 
 	private IEnumerator coGetSystemData()
 	{
+		// Defer one frame so the handle is stored before coGet is reset below.
+		yield return null;
 		Result res = Result.Success;
 
 		// Without this boot mode nothing is fetched and the result is Success, so the built-in
@@ -498,16 +500,16 @@ public class SystemDataManager : MonoBehaviour
 			}
 		}
 
-		// Callbacks run before the timestamp is updated and before coGet is cleared.
-		CallbackUtil.InvokeSafety(finishCallback, res);
+		// Callbacks run after coGet is cleared and before the timestamp is updated.
+		Action<Result> callbacks = finishCallback;
 		finishCallback = null;
+		coGet = null;
+		CallbackUtil.InvokeSafety(callbacks, res);
 
 		if (res == Result.Success)
 		{
 			timestamp = DateTimeOffset.UtcNow;
 		}
-
-		coGet = null;
 	}
 
 	/// <summary>
