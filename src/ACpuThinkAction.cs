@@ -323,7 +323,7 @@ public abstract class ACpuThinkAction : IDisposable
     /// <summary>
     /// 指定エネミーと対象の間、指定視覚の壁が間にないことを判断
     /// </summary>
-    protected bool IsWallInSight(IBattlePlayerUnit target, float isExistInDistance = float.MaxValue, bool useHeight = false)
+    protected bool IsWallInSight(IBattlePlayerUnit target, float maxHitDistance = float.MaxValue, bool useHeight = false)
     {
         // The ray length is the full 3D distance. When useHeight is false, the ray is cast
         // horizontally over that length.
@@ -332,24 +332,24 @@ public abstract class ACpuThinkAction : IDisposable
         direction = playerUnit.Rigidbody.position;
         direction = target.Rigidbody.position - playerUnit.Rigidbody.position;
         if(!useHeight)direction.y = 0;
-        return IsWallInSight(distance, direction, isExistInDistance, useHeight);
+        return IsWallInSight(distance, direction, maxHitDistance, useHeight);
     }
 
     /// <summary>
     /// 指定ベクトルに対して、指定視覚の壁が間にないことを判断
     /// </summary>
-    protected bool IsWallInSight(Vector3 target, float isExistInDistance = float.MaxValue, bool useHeight = false)
+    protected bool IsWallInSight(Vector3 target, float maxHitDistance = float.MaxValue, bool useHeight = false)
     {
         float distance = Vector3.Magnitude(target - playerUnit.Rigidbody.position);
         Vector3 direction = target;
         direction = playerUnit.Rigidbody.position;
         direction = target - playerUnit.Rigidbody.position;
         if(!useHeight)direction.y = 0;
-        return IsWallInSight(distance, direction, isExistInDistance);
+        return IsWallInSight(distance, direction, maxHitDistance);
     }
 
 
-    protected bool IsWallInSight(float distance, Vector3 direction, float isExistInDistance = float.MaxValue, bool useHeight = false)
+    protected bool IsWallInSight(float distance, Vector3 direction, float maxHitDistance = float.MaxValue, bool useHeight = false)
     {
         // Mask 512 is bit 9, so only colliders on layer 9 are hit. RaycastAll does not order its
         // hits by distance.
@@ -360,9 +360,9 @@ public abstract class ACpuThinkAction : IDisposable
             {
                 if(d.collider != null)
                 {
-                    // Hits beyond isExistInDistance are ignored, and so are colliders without a
+                    // Hits beyond maxHitDistance are ignored, and so are colliders without a
                     // StageObjectAttribute.
-                    if(d.distance <= isExistInDistance)
+                    if(d.distance <= maxHitDistance)
                     {
                         //障害物の場所から距離を判定
                         StageObjectAttribute component = StageObjectAttribute.FindStageObjectAttribute(d.collider.gameObject);

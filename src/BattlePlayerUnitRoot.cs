@@ -1333,7 +1333,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot, IDispo
 
         // The hit effect plays only on a unit from a different team than the caster. Allies inside
         // the area still get the buff but no hit effect.
-        bool isSelfOnly = !(unit.TeamMember.Team == actor.TeamMember.Team);
+        bool isEnemy = unit.TeamMember.Team != actor.TeamMember.Team;
         bool isCountUp = false;
         switch (area.EffectType)
         {
@@ -1365,7 +1365,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot, IDispo
         }
 
         //発動者（Actor）ではなくヒットしたプレイヤー（Unit）に対してエフェクト再生
-        if (isSelfOnly) unit.Player.PlaySkillHitEffect(area.SkillType);
+        if (isEnemy) unit.Player.PlaySkillHitEffect(area.SkillType);
     }
 
     void OnTriggerPlayerExitSkillEffectArea(int entryNumber, ISkillEffectArea area)

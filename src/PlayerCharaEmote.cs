@@ -280,9 +280,9 @@ public class PlayerCharaEmote : MonoBehaviour
             Logger?.Log("PlayEmote load finish");
         }
 
-        EmoteParam SoundParam = MasterDataManager.GetInstance().Emote.param.Find(_item => _item.id == idEmote);
+        EmoteParam emoteParam = MasterDataManager.GetInstance().Emote.param.Find(_item => _item.id == idEmote);
         // An id missing from master data plays as a one shot.
-        bool isLoop = (SoundParam != null) ? (SoundParam.playType == EmotePlayType.Loop) : false;
+        bool isLoop = (emoteParam != null) ? (emoteParam.playType == EmotePlayType.Loop) : false;
         PlayEmote(acb, acf, isLoop);
 
         CallbackUtil.InvokeSafety(playCallback);

@@ -300,15 +300,15 @@ public class PlayerCharaStateAttackBase : ChaseGamePlayerCharaState
         // Range(0, 3) on ints excludes 3, so the result is 0, 1 or 2. The default arm only catches
         // 2.
         int random = UnityEngine.Random.Range(0, 3);
-        string hash = random switch
+        string pattern = random switch
         {
             0 => "A",
             1 => "B",
             _ => "C",
         };
 
-        this.shareData.AttackVoicePattern = hash;
-        PlayVox(true, $"O_ATTACK_{hash}1", IChasePlayerAudio.Priority.Normal);
+        this.shareData.AttackVoicePattern = pattern;
+        PlayVox(true, $"O_ATTACK_{pattern}1", IChasePlayerAudio.Priority.Normal);
     }
     void SecondVoice()
     {

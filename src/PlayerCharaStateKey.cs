@@ -356,9 +356,9 @@ public static class PlayerCharaStateKey
 	public static readonly int STATE_HASH_GATEOPEN = Animator.StringToHash("Base Layer.GateOpen");
 
 	/// <summary>
-	/// Despite its name this maps a full-path hash back to the state path string.
+	/// Maps a full-path hash back to the state path string.
 	/// </summary>
-	private static readonly Dictionary<int, string> nametoHash = new Dictionary<int, string>
+	private static readonly Dictionary<int, string> FullPathHash2NameMap = new Dictionary<int, string>
 	{
 		{
 			STATE_HASH_IDLE,
@@ -518,9 +518,9 @@ public static class PlayerCharaStateKey
 	/// </summary>
 	public static string FullPathHash2Name(int hash)
 	{
-		if (nametoHash.ContainsKey(hash))
+		if (FullPathHash2NameMap.ContainsKey(hash))
 		{
-			return nametoHash[hash];
+			return FullPathHash2NameMap[hash];
 		}
 		return "unknown";
 	}

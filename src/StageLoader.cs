@@ -58,10 +58,10 @@ public class StageLoader : SceneFlowBase
         }
 
         AsyncOperation ret = null;
-        var uploadScene = SceneManager.GetSceneByName(stageName);
-        if (uploadScene.IsValid())
+        var unloadScene = SceneManager.GetSceneByName(stageName);
+        if (unloadScene.IsValid())
         {
-            ret = SceneLoader.UnloadSceneAsync(uploadScene);
+            ret = SceneLoader.UnloadSceneAsync(unloadScene);
         }
 
         // The name is cleared even when no scene was found, so the next Load of the same name is
