@@ -214,11 +214,11 @@ public class AbilityDataStore :
     public void ServerCollectWorldSnapshot(Dictionary<(int, int), bool[]> effectTargetDic, float[] apList, bool[][] UniqueAbilityContainAbilityEffect)
     {
         // 有効化状態を送る
-        for (int alephEntryNum = 0; alephEntryNum < 6; alephEntryNum++)
+        for (int entryNum = 0; entryNum < 6; entryNum++)
         {
             for (int abiSetIdx = 0; abiSetIdx < 3; abiSetIdx++)
             {
-                var EntryAbilitySetPairKey = (alephEntryNum, abiSetIdx);
+                var EntryAbilitySetPairKey = (entryNum, abiSetIdx);
                 if (effectTargetDic.ContainsKey(EntryAbilitySetPairKey) && abilityStagingEffectDic.ContainsKey(EntryAbilitySetPairKey))
                 {
                     bool[] targetList = effectTargetDic[EntryAbilitySetPairKey];
@@ -253,11 +253,11 @@ public class AbilityDataStore :
 
     public void ClientApplyWorldSnapShot(Dictionary<(int, int), bool[]> effectTargetDic, float[] apList, bool[][] UniqueAbilityContainAbilityEffect)
     {
-        for (int alephEntryNum = 0; alephEntryNum < 6; alephEntryNum++)
+        for (int entryNum = 0; entryNum < 6; entryNum++)
         {
             for (int abiSetIdx = 0; abiSetIdx < 3; abiSetIdx++)
             {
-                var EntryAbilitySetPairKey = (alephEntryNum, abiSetIdx);
+                var EntryAbilitySetPairKey = (entryNum, abiSetIdx);
                 if (effectTargetDic.ContainsKey(EntryAbilitySetPairKey) && abilityStagingEffectDic.ContainsKey(EntryAbilitySetPairKey))
                 {
                     bool[] targetList = effectTargetDic[EntryAbilitySetPairKey];
@@ -283,7 +283,7 @@ public class AbilityDataStore :
                             statingList[abiStageIdx] = targetList[abiStageIdx];
                             if (abilityDataSet != null)
                             {
-                                OnChangeEnableAbility?.Invoke(alephEntryNum, abiStageIdx, abilityDataSet, targetList[abiStageIdx]);
+                                OnChangeEnableAbility?.Invoke(entryNum, abiStageIdx, abilityDataSet, targetList[abiStageIdx]);
                             }
                         }
                     }
@@ -294,7 +294,7 @@ public class AbilityDataStore :
 
         for (int playerIdx = 0; playerIdx < 6; playerIdx++)
         {
-            var alephUniqueAbilityContainAbilityEffect = UniqueAbilityContainAbilityEffect[playerIdx];
+            var receivedContainEffect = UniqueAbilityContainAbilityEffect[playerIdx];
             var uniqueAbilityContainAbilityEffect = this.uniqueAbilityContainabilityEffectDic[playerIdx];       // 効果適応判定用
             var uniqueAbility = abilityDataPlayerStores[playerIdx]?.GetAbilityDataSet(GameConstants.AbilitySetPosition.Unique);
             if (uniqueAbility != null)
@@ -305,21 +305,21 @@ public class AbilityDataStore :
                     if (relativeAbility != null)
                     {
                         // effect判定
-                        if (alephUniqueAbilityContainAbilityEffect[abilityIdx])
+                        if (receivedContainEffect[abilityIdx])
                         {
                             abilityDataPlayerStores[playerIdx].applyAbilityEffect(relativeAbility.Parameter.targetParam, relativeAbility);
                         }
 
                         // エフェクト表示判定
-                        if (uniqueAbilityContainAbilityEffect[abilityIdx] != alephUniqueAbilityContainAbilityEffect[abilityIdx])
+                        if (uniqueAbilityContainAbilityEffect[abilityIdx] != receivedContainEffect[abilityIdx])
                         {
-                            uniqueAbilityContainAbilityEffect[abilityIdx] = alephUniqueAbilityContainAbilityEffect[abilityIdx];
+                            uniqueAbilityContainAbilityEffect[abilityIdx] = receivedContainEffect[abilityIdx];
 
                             // The visual is raised only for self-targeted relative abilities;
                             // effects on other players are applied without an event.
                             if (relativeAbility.Parameter.targetPlayer == GameConstants.AbilityEffectTargetPlayer.Myself)
                             {
-                                OnChangeEnableAbility?.Invoke(playerIdx, playerIdx, relativeAbility, alephUniqueAbilityContainAbilityEffect[abilityIdx]);
+                                OnChangeEnableAbility?.Invoke(playerIdx, playerIdx, relativeAbility, receivedContainEffect[abilityIdx]);
                             }
                         }
                     }
@@ -658,20 +658,20 @@ public class AbilityDataStore :
     }
     private void setAbilityStagingEffectives(int entryNum, AbilityDataSet abilityDataSet, List<bool> targetList)
     {
-        var alephAbilitySetPos = abilityDataSet.AbilitySetPos;
+        var abilitySetPos = abilityDataSet.AbilitySetPos;
 
         // 関連アビリティで親のエフェクトと扱われるもの
-        if (alephAbilitySetPos == GameConstants.AbilitySetPosition.Relative && abilityDataSet.Parameter.isTreatAsParentEffect)
+        if (abilitySetPos == GameConstants.AbilitySetPosition.Relative && abilityDataSet.Parameter.isTreatAsParentEffect)
         {
             // A relative ability flagged as a parent effect is shown in its parent's slot.
-            alephAbilitySetPos = abilityDataSet.ParentAbilitySetPos;
+            abilitySetPos = abilityDataSet.ParentAbilitySetPos;
         }
 
         // Relies on Unique, Common1 and Common2 being consecutive in the enum, and on their values
         // matching dictionary slots 0..2.
-        if (GameConstants.AbilitySetPosition.Unique <= alephAbilitySetPos && alephAbilitySetPos <= GameConstants.AbilitySetPosition.Common2)
+        if (GameConstants.AbilitySetPosition.Unique <= abilitySetPos && abilitySetPos <= GameConstants.AbilitySetPosition.Common2)
         {
-            var abiPosition = (entryNum, (int)alephAbilitySetPos);
+            var abiPosition = (entryNum, (int)abilitySetPos);
 
             for (var i = 0; i < targetList.Count; i++)
             {

@@ -279,12 +279,12 @@ public class ServerDashGaugeJudgement : IDashGauge, IDisposable
 			return;
 		}
 		var bp = byPlayers[entryNumber];
-        float cgaugeF = Mathf.Clamp((float)MAX_GAUGE * ((float)gaugeRate/100f), 0f, MAX_GAUGE);
-        float cxg = bp.Gauge - cgaugeF;
-        bool changed = (float.Epsilon < cxg * cxg);
+        float clampedGauge = Mathf.Clamp((float)MAX_GAUGE * ((float)gaugeRate/100f), 0f, MAX_GAUGE);
+        float diff = bp.Gauge - clampedGauge;
+        bool changed = (float.Epsilon < diff * diff);
         if (changed)
         {
-            bp.Gauge = cgaugeF;
+            bp.Gauge = clampedGauge;
             OnChangeGaugeEnergy?.Invoke(entryNumber, bp.Gauge);
         }
 

@@ -46,9 +46,9 @@ public class ShutterStore : IShutterStore
 
 		#endregion
 
-		public ShutterStore(ISwitchedShutter[] sss, IGameMainDataStores iGMDS)
+		public ShutterStore(ISwitchedShutter[] switchedShutters, IGameMainDataStores iGMDS)
 		{
-			switchedShutters = sss;
+			this.switchedShutters = switchedShutters;
 
 			_destroyedCount = new int[iGMDS.BattleTeamStore.Members.Length];
 			_resultHitCount = new int[iGMDS.BattleTeamStore.Members.Length];

@@ -68,13 +68,13 @@ public class SkillDataStoreJiangshilize : System.IDisposable
     /// <summary>コア発動・終了共通処理</summary>
     void changeActive(int actEntryNumber, bool isActive, Action<int> onSuffer)
     {
-        var bac = gameMainDataStores.BattlePlayerUnitRoot;
+        var unitRoot = gameMainDataStores.BattlePlayerUnitRoot;
 
         // Fires before target selection, so it is raised even when no enemy is found.
         OnJiangshilize?.Invoke(actEntryNumber, isActive);
 
         // 発動者のユニット
-        IBattlePlayerUnit activeUnit = bac.BattlePlayerUnits[actEntryNumber];
+        IBattlePlayerUnit activeUnit = unitRoot.BattlePlayerUnits[actEntryNumber];
         if (!isDebugChangeTargetTeam)
         {
             if (isActive)
@@ -127,7 +127,7 @@ public class SkillDataStoreJiangshilize : System.IDisposable
         else
         {
             // 敵も味方も対象にする
-            foreach (var item in bac.BattlePlayerUnits)
+            foreach (var item in unitRoot.BattlePlayerUnits)
             {
                 // Debug mode applies to the actor's own team including the actor, on both activate
                 // and deactivate, and does not use the queue.

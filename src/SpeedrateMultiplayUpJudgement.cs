@@ -109,8 +109,8 @@ public class SpeedrateMultiplayUpJudgement : ISpeedrateMultiplayUpJudgement
                 float judgeDistPow = 0f;
                 judgeDistPow = JUDGE_DIST * JUDGE_DIST;//比較判定は^2で行う
 
-                IBattleTeamMember[] bterr = this.gameMainDataStores.BattleTeamStore.Members;
-                BattleTeamDefs.EntryTeam team = bterr[i].Team;
+                IBattleTeamMember[] members = this.gameMainDataStores.BattleTeamStore.Members;
+                BattleTeamDefs.EntryTeam team = members[i].Team;
 
                 int sameCount = 0;
                 //別のプレイヤーとの距離を測る
@@ -118,7 +118,7 @@ public class SpeedrateMultiplayUpJudgement : ISpeedrateMultiplayUpJudgement
                 {
                     if (bpuArr[j] != null && j != i)
                     {
-                        IBattleTeamMember otherMem = bterr[j];
+                        IBattleTeamMember otherMem = members[j];
                         if (team == otherMem.Team)
                         {
                             float dist = (bpuArr[j].Rigidbody.position - iBpu.Rigidbody.position).sqrMagnitude;
