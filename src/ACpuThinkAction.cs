@@ -328,9 +328,7 @@ public abstract class ACpuThinkAction : IDisposable
         // The ray length is the full 3D distance. When useHeight is false, the ray is cast
         // horizontally over that length.
         float distance = Mathf.Sqrt(situationData.GetSqrDistanceBwCharacters(playerUnit.EntryNumber,target.EntryNumber));
-        Vector3 direction = target.Rigidbody.position;
-        direction = playerUnit.Rigidbody.position;
-        direction = target.Rigidbody.position - playerUnit.Rigidbody.position;
+        Vector3 direction = target.Rigidbody.position - playerUnit.Rigidbody.position;
         if(!useHeight)direction.y = 0;
         return IsWallInSight(distance, direction, maxHitDistance, useHeight);
     }
@@ -341,9 +339,7 @@ public abstract class ACpuThinkAction : IDisposable
     protected bool IsWallInSight(Vector3 target, float maxHitDistance = float.MaxValue, bool useHeight = false)
     {
         float distance = Vector3.Magnitude(target - playerUnit.Rigidbody.position);
-        Vector3 direction = target;
-        direction = playerUnit.Rigidbody.position;
-        direction = target - playerUnit.Rigidbody.position;
+        Vector3 direction = target - playerUnit.Rigidbody.position;
         if(!useHeight)direction.y = 0;
         return IsWallInSight(distance, direction, maxHitDistance);
     }
@@ -450,8 +446,7 @@ public abstract class ACpuThinkAction : IDisposable
     /// <param name="distance">基準距離</param>
     protected bool IsTargetPlayerNearGoal(IBattlePlayerUnit bpu ,float distance)
     {
-        IBattlePlayerUnit tmpBpu = bpu;
-        return (this.situationData.GetSqrDistanceBwCharaAndGate(tmpBpu.EntryNumber) < (distance * distance));
+        return (this.situationData.GetSqrDistanceBwCharaAndGate(bpu.EntryNumber) < (distance * distance));
     }
     
     /// <summary>

@@ -642,7 +642,7 @@ public class AbilityDataStore :
 
                             // クライアントプレイヤーのユニークアビリティのゲージ変更イベントの発行
                             // ユニークアビリティをサーバー値で適応するべく、クライアントとサーバーの両面で処理する
-                            if ((GameConstants.AbilitySetPosition)abilityDataSet.AbilitySetPos == GameConstants.AbilitySetPosition.Unique
+                            if (abilityDataSet.AbilitySetPos == GameConstants.AbilitySetPosition.Unique
                                 && gameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber == entryNum
                                 && abiDataStore.UniqueAbility.Parameter.costType == GameConstants.AbilityCostType.AbilityPoint)
                             {

@@ -346,10 +346,8 @@ public class BeginnerCpuHitoCollectKeyPower : ACpuHitoCollectKeyPower
     /// <returns></returns>
     private bool IsGoingToChargePoint(float keyPower)
     {
-        var ToChargeKeyPowerThresholdPoint = TO_CHARGE_KEY_POWER_THRESHOLD_POINT;
-
         // Requires both room under the team charge cap and at least 2.5 key power held.
-        return IsEnableChargeAction() && keyPower >= ToChargeKeyPowerThresholdPoint;
+        return IsEnableChargeAction() && keyPower >= TO_CHARGE_KEY_POWER_THRESHOLD_POINT;
     }
 
 

@@ -144,7 +144,7 @@ public class PlayerCharaStateAttackBase : ChaseGamePlayerCharaState
             Vector3 inputStick = new Vector3(this.BattleInput.GetHorizontal(), 0, this.BattleInput.GetVertical());
             // With no stick input, keep moving along the current facing. y is zeroed so the result
             // stays horizontal.
-            if ((float)inputStick.sqrMagnitude < float.Epsilon)
+            if (inputStick.sqrMagnitude < float.Epsilon)
             {
                 // 入力を検知しなかった場合は、前方向として扱う。
                 inputStick = this.parameter.rotation * Vector3.forward;

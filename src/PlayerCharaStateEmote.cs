@@ -90,7 +90,7 @@ public class PlayerCharaStateEmote : ChaseGamePlayerCharaState
         else
         {
             Vector3 inputStick = new Vector3(this.BattleInput.GetHorizontal(), 0, this.BattleInput.GetVertical());
-            if ((float)inputStick.sqrMagnitude <= float.Epsilon)
+            if (inputStick.sqrMagnitude <= float.Epsilon)
             {
                 this.stickNeutral = true;
             } 

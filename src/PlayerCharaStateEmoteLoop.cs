@@ -70,7 +70,7 @@ public class PlayerCharaStateEmoteLoop : ChaseGamePlayerCharaState
             Vector3 inputStick = new Vector3(this.BattleInput.GetHorizontal(), 0, this.BattleInput.GetVertical());
             // Same neutral-first rule as the one-shot emote, so a held stick does not end the pose
             // at once.
-            if ((float)inputStick.sqrMagnitude <= float.Epsilon)
+            if (inputStick.sqrMagnitude <= float.Epsilon)
             {
                 this.stickNeutral = true;
             } 

@@ -34,8 +34,7 @@ public class PlayerCharaStateJumpAttack : PlayerCharaStateJump
 		FirstVoice();
 		// Sound names are built from the chara id padded to three digits, e.g. id 7 gives
 		// "SFX_BTL_007_ATTACK1".
-		string str = "SFX_BTL_" + parameter.idChara.ToString("000");
-		PlaySfx(false, str + "_ATTACK1");
+		PlaySfx(false, "SFX_BTL_" + parameter.idChara.ToString("000") + "_ATTACK1");
 	}
 
 	public override void OnExit(Animator animator, int hashFrom, int hashTo)
@@ -52,7 +51,7 @@ public class PlayerCharaStateJumpAttack : PlayerCharaStateJump
 		// time.
 		DateTime utcNow = DateTime.UtcNow;
 		IChaseBattleInput battleInput = BattleInput;
-		ChaseGamePlayerCharaState.Request.Type request2 = request.GetRequest();
+		ChaseGamePlayerCharaState.Request.Type requestType = request.GetRequest();
 		IPlayerDash dash = parameter.events.Dash;
 		// After a transition trigger is set, end stays true, so no second trigger is fired from
 		// this state.
@@ -125,7 +124,7 @@ public class PlayerCharaStateJumpAttack : PlayerCharaStateJump
 		}
 		// External jump requests are served only while no landing transition was chosen; any other
 		// request type leaves the state running.
-		switch (request2)
+		switch (requestType)
 		{
 		default:
 			return;
@@ -163,7 +162,6 @@ public class PlayerCharaStateJumpAttack : PlayerCharaStateJump
 			text = "C";
 			break;
 		}
-		string text2 = "O_ATTACK_" + text + "1";
-		PlayVox(true, text2, IChasePlayerAudio.Priority.Normal);
+		PlayVox(true, "O_ATTACK_" + text + "1", IChasePlayerAudio.Priority.Normal);
 	}
 }

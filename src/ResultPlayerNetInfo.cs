@@ -147,7 +147,7 @@ public class ResultPlayerNetInfo : IResultPlayerNetInfo
 	/// </summary>
 	public int SerializeBattleAchivementData()
 	{
-		byte[] bytes = System.BitConverter.GetBytes((int)0);	// 0 で埋めてビット幅を拡張する。
+		byte[] bytes = System.BitConverter.GetBytes(0);	// 0 で埋めてビット幅を拡張する。
 
 		bytes[0] = (byte)(this.ShutterDestroyedCount & BYTE_MASK);
 		bytes[1] = (byte)(this.KillGetter3ComboCount & BYTE_MASK);

@@ -279,7 +279,7 @@ public class ServerDashGaugeJudgement : IDashGauge, IDisposable
 			return;
 		}
 		var bp = byPlayers[entryNumber];
-        float clampedGauge = Mathf.Clamp((float)MAX_GAUGE * ((float)gaugeRate/100f), 0f, MAX_GAUGE);
+        float clampedGauge = Mathf.Clamp(MAX_GAUGE * ((float)gaugeRate/100f), 0f, MAX_GAUGE);
         float diff = bp.Gauge - clampedGauge;
         bool changed = (float.Epsilon < diff * diff);
         if (changed)
@@ -319,7 +319,7 @@ public class ServerDashGaugeJudgement : IDashGauge, IDisposable
         
         // タイマー以外の方法でのDashゲージロジック
         // ゲージの回復をサーバーが処理する方向に
-        var gaugeF = (float)MAX_GAUGE * ((float)gaugeRate / 100f);
+        var gaugeF = MAX_GAUGE * ((float)gaugeRate / 100f);
         if (isServer)
 		{
             is_full = MAX_GAUGE > bp.Gauge; // 満タンでなかったか
@@ -345,7 +345,7 @@ public class ServerDashGaugeJudgement : IDashGauge, IDisposable
 
         // タイマー以外の方法でのDashゲージロジック
         // ゲージの消費をサーバーが処理する方向に
-        var gaugeF = (float)MAX_GAUGE * ((float)gaugeRate / 100f);
+        var gaugeF = MAX_GAUGE * ((float)gaugeRate / 100f);
 		if (isServer)
 		{
             is_empty = bp.Gauge <= 0f; // ダッシュゲージが０かどうか

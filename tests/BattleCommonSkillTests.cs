@@ -33,7 +33,7 @@ public class BattleCommonSkillTests
 		s.SkillDataStore.OnChange += (a, en, p, l, e) => on.Add(e);
 		s.SkillDataStore.OnChangeTeamEffect += (a, en, p, l, e) => { if (e) team.Add(en); else team.Remove(en); };
 		s.SkillDataStore.SetSkill(0, (int)type, 1, (int)type, 1);
-		((SkillDataStore)s.SkillDataStore).ServerDebugSkillGaugeFullCharge();
+		s.SkillDataStore.ServerDebugSkillGaugeFullCharge();
 		j.DashGauge.ServerConsumeDashGauge(0, 100);
 		j.DashGauge.ServerConsumeDashGauge(1, 100);
 		var start = u.Rigidbody.position;

@@ -194,7 +194,7 @@ namespace ChaseGame
 				if( null != m_DashEnergyFillImage){
 					// Dash energy is shown against a fixed maximum of 150, clamped to 0..1, so 75
 					// fills half the bar and anything above 150 shows full.
-					m_DashEnergyFillImage.fillAmount = Mathf.Clamp((float)_dashEnergy / 150.0f, 0f, 1f);
+					m_DashEnergyFillImage.fillAmount = Mathf.Clamp(_dashEnergy / 150.0f, 0f, 1f);
 				}
 			}
 		}

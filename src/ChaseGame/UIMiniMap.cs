@@ -116,7 +116,7 @@ namespace ChaseGame
 				var cameraObj = new GameObject("camera", typeof(Image));
 				cameraObj.transform.SetParent(player.root);
 
-				var rTfm = (RectTransform)cameraObj.GetComponent<RectTransform>();
+				var rTfm = cameraObj.GetComponent<RectTransform>();
 				rTfm.localScale = Vector3.one / 2.0f;
 				// A pivot at the bottom edge makes the camera cone turn around the player's
 				// position rather than around its own center.
@@ -149,7 +149,7 @@ namespace ChaseGame
 				// Teammates' arrows are blue and opponents' are pink, matching the role sprites
 				// below.
 				player.dir.color = isMyTeam ? new Color(2.0f / 255, 194f / 255, 252.0f / 255) : new Color(1.0f, 62f / 255, 159.0f / 255);
-				var dirRTfm = (RectTransform)dirObj.GetComponent<RectTransform>();
+				var dirRTfm = dirObj.GetComponent<RectTransform>();
 				dirRTfm.sizeDelta = new Vector2(playerDirSprite.rect.width, playerDirSprite.rect.height);
 
 				var roleObj = new GameObject("role", typeof(Image));
@@ -158,7 +158,7 @@ namespace ChaseGame
 				player.role = roleObj.GetComponent<Image>();
 				player.role.sprite = GetRoleIconSprite(isMyTeam, role);
 				roleObj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f) / 2.0f;
-				var roleRTfm = (RectTransform)roleObj.GetComponent<RectTransform>();
+				var roleRTfm = roleObj.GetComponent<RectTransform>();
 				roleRTfm.sizeDelta = new Vector2(player.role.sprite.rect.width, player.role.sprite.rect.height);
 
 				player.camera = null;

@@ -60,9 +60,9 @@ namespace TestModeSkeleton
                         // The image's original colour only chooses which channels are lit; the
                         // brightness comes from the step.
                         m_Tex.SetPixel(x, 0, new Color32(
-                            (image.color.r > 0f) ? (byte)t : (byte)0,
-                            (image.color.g > 0f) ? (byte)t : (byte)0,
-                            (image.color.b > 0f) ? (byte)t : (byte)0, 255));
+                            (image.color.r > 0f) ? t : (byte)0,
+                            (image.color.g > 0f) ? t : (byte)0,
+                            (image.color.b > 0f) ? t : (byte)0, 255));
 
                         image.sprite = Sprite.Create(m_Tex, new Rect(x, 0, 1, 1), new Vector2(0, 0));
                         // The tint is set to white so that the sprite texel is shown unaltered.

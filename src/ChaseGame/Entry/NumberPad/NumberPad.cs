@@ -154,7 +154,7 @@ namespace ChaseGame.Entry.NumberPad
                 for (int k = 0; k < this.numberPlates.Length; ++k)
                 {
                     // If no plate carries a given label, that slot keeps a zero position.
-                    if (this.numberPlates[k].GetLabel() == (NumberPlateLabel)(NumberPlateLabel.LABEL_0 + (int)i))
+                    if (this.numberPlates[k].GetLabel() == NumberPlateLabel.LABEL_0 + i)
                     {
                         this.m_InitPlatesPos[i] = this.numberPlates[k].transform.localPosition;
                     }
