@@ -21,7 +21,7 @@ public class CameraSpeedSetting : MonoBehaviour
     [SerializeField] private CanvasGroup m_CanvasGroup = default;
     [SerializeField] private GameObject m_MatchingSettingDisable = default;
 
-    private int m_Spped = 3;
+    private int m_Spped = CAM_SPEED_DEFAULT;
     private const int CAM_SPEED_MIN = 1;
     private const int CAM_SPEED_DEFAULT = 3;
     private const int CAM_SPEED_MAX = 10;

@@ -259,7 +259,7 @@ public class ClientDanger : IClientDanger
 				{
 					// Leaving danger waits out the 3-second grace period, unless the player is
 					// down.
-					if ((DateTime.Now - dangerDT[mine]).TotalSeconds > 3.0 || me.IsDown)
+					if ((DateTime.Now - dangerDT[mine]).TotalSeconds > dangerSecMax || me.IsDown)
 					{
 						Debug.Log($"{this.GetType()} Danger:{isDanger} {sqrMagnitude}<{dangerRangeSqrMag}　IsDown:{me.IsDown}");
 						lastIsDanger[mine] = false;

@@ -840,7 +840,7 @@ public class CpuThinkUseSkillTimingNormal : ACpuThinkUseSkillTiming
 			return false;
 		}
 		// Skill switching is only allowed from level 6 up and never during a charging motion.
-		if (this.ThinkLevel < 6) {
+		if (this.ThinkLevel < CHANGE_SELECT_SKILL_THRESHOLD_LEVEL) {
 			return false;
 		}
 		IPlayerSkillUseCase playerSkill = this.playerUnit.PlayerSkill;

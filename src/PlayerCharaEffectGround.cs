@@ -12,7 +12,7 @@ public class PlayerCharaEffectGround : MonoBehaviour
 		Vector3 localPos = gameObject.transform.localPosition;
 		// The anchor is set back to 0.1 m above the parent each frame before casting, so the ray
 		// does not start from last frame's lowered position.
-		localPos.y = 0.1f;
+		localPos.y = HightOffset;
 		gameObject.transform.localPosition = localPos;
 
 		bool isHitGround = false;

@@ -58,7 +58,7 @@ public class PlayerCharaStateChargingUniqueSkillCharacterMovable : ChaseGamePlay
         Debug.Log(string.Format("isPress:{0} timer:{1}", pressSkillButton, m_timer));
 
         // 一定時間停滞か発射ボタンが離されたら射撃に移行する
-        if (!pressSkillButton || m_timer > 5.0f)
+        if (!pressSkillButton || m_timer > FORCE_SHOT_TIME)
         {
             animator.SetTrigger(PlayerCharaStateKey.TRIGGER_HASH_UNIQUESKILL006FIRE);
             isEnd = true;

@@ -20,7 +20,7 @@ public class RespawnPointList : MonoBehaviour
         {
             get
             {
-                idx = idx % 3;
+                idx = idx % POINT_COUNT;
                 switch (idx)
                 {
                     case 0: return point1;

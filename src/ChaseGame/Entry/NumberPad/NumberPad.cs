@@ -325,7 +325,7 @@ namespace ChaseGame.Entry.NumberPad
                 if (number == nonInput)
                 {
                     // Any empty slot turns the result into a fresh all-empty array.
-                    passCode = new int[4] { nonInput, nonInput, nonInput, nonInput };
+                    passCode = new int[InputDigitNum] { nonInput, nonInput, nonInput, nonInput };
                 }
             }
             return passCode;
@@ -337,7 +337,7 @@ namespace ChaseGame.Entry.NumberPad
         public void ResetInput()
         {
             // A new array replaces the old one, so arrays handed out earlier keep their values.
-            this.m_passCode = new int[4] { nonInput, nonInput, nonInput, nonInput };
+            this.m_passCode = new int[InputDigitNum] { nonInput, nonInput, nonInput, nonInput };
             this.m_pushEvent.Invoke();
         }
 
