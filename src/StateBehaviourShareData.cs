@@ -45,7 +45,7 @@ public class StateBehaviourShareData
 	/// The slide recast counts down each frame in UpdateParameter.
 	/// </summary>
 	public RecastTime SlidingRecast = new RecastTime(0.0f, 0.25f);
-	public float stunTime;  //初めて喰らう感じがでない問題対処(CSQC #4098)
+	public float stunTime;  //初めて喰らう感じがでない問題対処
 	public Vector3 wallMoveVector;
 	public float wallMoveTimer;
 	/// <summary>

@@ -38,7 +38,7 @@ namespace ChaseGame
 
             e.OnChangeRole += RoleChange;
 
-			// 残余表示更新用 (イベントの発火位置が違うようでので追加、 traker#665953) 
+			// 残余表示更新用 (イベントの発火位置が違うようでので追加) 
 			e.InitializeCharacters += InitializeCharacters;
 			// These three feed the role and remaining-down state kept in this class, separately
 			// from the KillUI handlers above.

@@ -174,7 +174,6 @@ namespace ChaseGame
 		/// <summary>
 		/// 終了時処理
 		/// </summary>
-		/// NET-8025
 		public void JukeboxFinalize()
 		{
 			//ボタンを非表示
@@ -307,7 +306,7 @@ namespace ChaseGame
 		/// <param name="isOpen"></param>
 		public void WindowOpen(bool isOpen)
 		{
-			// NET-8949 過去のコードと重複しているが、
+			// 過去のコードと重複しているが、
 			// 何度もキー入力をしてアニメーションが再生できないバグを修正するため追加
 			WindowOpenAction(isOpen);
 

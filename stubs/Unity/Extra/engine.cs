@@ -1,4 +1,4 @@
-// Stand-in of Unity engine members that the engine helper adds to the lead's core types: Mathf's many-value Min/Max.
+// Stand-in of Unity engine members: Mathf's many-value Min/Max.
 using System.Linq;
 
 namespace UnityEngine
