@@ -117,6 +117,7 @@ public class BattleHudTests
 	{
 		var main = BattleTests.Battle();
 		main.Stores.RespawnStore.ServerEntried(3, 1);	// one kill for the chaser 3, one down for the runner 1
+		main.Stores.PlayerSurviveTimeStore.ClientSetTime(0, 7.5f);	// the cabinet player's longest escape
 		main.Stores.BattleTimerStore.SetSakasamaTimer(1);
 		Assert.True(Engine.RunUntil(() => main.IsFinished, 300));
 		// The only point of the battle is the kill: its chaser takes the 1000, the others at least 50, ranked below.
@@ -129,5 +130,6 @@ public class BattleHudTests
 		Assert.True(medals.Get("超人").IsMarked);
 		Assert.False(medals.Get("巧者").IsMarked);
 		Assert.Equal("０", Part<TMPro.TMP_Text>("m_downCountLabel").text);
+		Assert.Equal("７", Part<TMPro.TMP_Text>("m_escapeDurationLabel").text);
 	}
 }

@@ -15,8 +15,7 @@ namespace ChaseGame
                 // 40.5.
                 view.ChargeAmount = personalResult.ChargedKeyPower / 10.0f;
                 view.DownCount = personalResult.DownCount;
-                // The escape label shows DangerPoint floored, not MaxSurviveTime.
-                view.EscapeDuration = Mathf.FloorToInt(personalResult.DangerPoint);
+                view.EscapeDuration = Mathf.FloorToInt(personalResult.MaxSurviveTime);
                 view.AssistKillCount = personalResult.AssistKillCount / 10.0f;
                 view.KillCount = personalResult.KillGetterCount;
             }
