@@ -546,7 +546,7 @@ public class ChasePlayer : IChasePlayerStateObserver, IDisposable
 
 		if(m_SetAttackIdBreakableObject)
 		{
-			m_Weapon.SetHitEndShutter();
+			m_Weapon.SetHitEndBreakableObject();
 			m_SetAttackIdBreakableObject = false;
 		}
 

@@ -53,4 +53,27 @@ public class BattleAttackTests
 		Assert.True(s.InvincibleTimeStore.IsInvincible(3));
 		Assert.True((runner.Rigidbody.position - downAt).magnitude > 1f);
 	}
+
+	[Fact]
+	public void ASwingDamagesABreakableObjectOnce()
+	{
+		var main = BattleTests.Battle();
+		main.Stores.SyncStageObjects.CpuManager.FinalizeMng();
+		ClientChaser(main);
+		Engine.RunFrames(2);
+		var chaser = main.Root.BattlePlayerUnits[0];
+		var target = Object.FindObjectOfType<BreakableObject>();
+		var body = new GameObject("SecondBody") { tag = "BreakableObject" };	// a second body, out of reach at first
+		body.transform.SetParent(target.transform, false);
+		body.transform.position = Vector3.up * 50;
+		body.AddComponent<BoxCollider>();
+		chaser.Rigidbody.position = target.transform.position - Vector3.forward * 1.5f;
+		chaser.Rigidbody.rotation = Quaternion.identity;
+		Engine.PressKey(KeyCode.C);
+		Assert.True(Engine.RunUntil(() => target.LifePoint == 2, 60));
+		Engine.RunFrames(1);
+		body.transform.position = target.transform.GetChild(0).position;	// where the swing hit the first
+		Engine.RunFrames(3);
+		Assert.Equal(2, target.LifePoint);
+	}
 }
