@@ -200,6 +200,10 @@ public class NetTests
 		var match = new NetGameMatching { Refid = "REF0001" };
 		Play(match.MatchMake());
 		Assert.True(match.isSucceeded && match.isHost);
+		// the next player here joins that open match: each answer repeats the ID sent, so the third answer stands
+		var join = new NetGameMatching { Refid = "REF0002" };
+		Play(join.MatchMake());
+		Assert.True(join.isSucceeded && !join.isHost && join.MatchID == match.MatchID);
 
 		var net = new NetGameData();
 		Play(net.CoSendErrorLog(new ErrorLog()));

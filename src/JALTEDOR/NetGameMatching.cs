@@ -123,18 +123,18 @@ namespace JALTEDOR
 			var retryCount = 0;
 			while (true)
 			{
-				// Each retry needs a fresh response helper so the old result is not read again.
-				if (retryCount > 0)
-				{
-					Debug.Log($"MatchMake : retry count={retryCount} matchId={matchId}");
-					resp = new XrpcResponseHelper<OblazaXrpcModuleTypes.GameMatchMakeResponse>();
-				}
 				// At most three requests are sent; after the third the loop exits with the last
 				// response, which is still treated as success below.
 				if (retryCount >= 3)
 				{
 					Debug.Log($"MatchMake : retry max matchId={matchId}");
 					break;
+				}
+				// Each retry needs a fresh response helper so the old result is not read again.
+				if (retryCount > 0)
+				{
+					Debug.Log($"MatchMake : retry count={retryCount} matchId={matchId}");
+					resp = new XrpcResponseHelper<OblazaXrpcModuleTypes.GameMatchMakeResponse>();
 				}
 				++retryCount;
 
