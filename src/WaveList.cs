@@ -28,10 +28,10 @@ public class WaveList : MonoBehaviour
 	 */
 	public void AddItem( ByteArrayOutputType type, int index, float wait, int colorIndex )
 	{
-		// The arguments are not passed on to the created item.
 		var itemObj = Instantiate( prefab, transform );
 
 		var itemInfo = itemObj.GetComponent<WaveMiniInfo>();
+		itemInfo.SetInfo( type, index, wait, colorIndex );
 
 		m_item.Add( itemInfo );
 	}
