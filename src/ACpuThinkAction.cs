@@ -427,14 +427,12 @@ public abstract class ACpuThinkAction : IDisposable
     /// <param name="distance">基準距離</param>
     protected bool IsEnemyNearGoal(float distance)
     {
-        // Only the first unit found on the other team is measured, and the result is returned
-        // immediately. Later enemies are never examined.
         for(int i = 0; i < 6; i++)
         {
             IBattlePlayerUnit bpu = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnit(i);
-            if(bpu.TeamMember.Team != playerUnit.TeamMember.Team)
+            if(bpu.TeamMember.Team != playerUnit.TeamMember.Team && this.situationData.GetSqrDistanceBwCharaAndGate(bpu.EntryNumber) < (distance * distance))
             {
-                return (this.situationData.GetSqrDistanceBwCharaAndGate(bpu.EntryNumber) < (distance * distance));
+                return true;
             }
         }
         return false;

@@ -32,6 +32,19 @@ public class CpuTests
 	}
 
 	[Fact]
+	public void AnEnemyAtTheGateCountsWhereverTheFirstEnemyIs()
+	{
+		var main = BattleTests.Battle();
+		var units = main.Root.BattlePlayerUnits;
+		var gate = main.Stores.SyncStageObjects.EscapeButton.Transform.position;
+		Place(units[0], gate.x + 30, gate.z);	// the first runner far from the gate, the next one beside it
+		Place(units[1], gate.x + 2, gate.z);
+		Engine.RunFrames(2);
+		var near = typeof(ACpuThinkAction).GetMethod("IsEnemyNearGoal", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		Assert.True((bool)near.Invoke(Chase(Cpu(main), 3), new object[] { 10f }));
+	}
+
+	[Fact]
 	public void CpuRunnerChargesItsKeyPowerAtTheChargePoint()
 	{
 		var main = BattleTests.Battle();
