@@ -72,7 +72,7 @@ namespace ChaseGame.UserData
         /// <summary>
         /// 保存されているKAC得点を取得
         /// </summary>
-        public GameConstants.MatchingRank TALBETORPoint { get { return (GameConstants.MatchingRank)m_userData.maxTalbetorScore; } }
+        public int TALBETORPoint { get { return m_userData.maxTalbetorScore; } }
 
         public override void SetDefaultData()
         {
