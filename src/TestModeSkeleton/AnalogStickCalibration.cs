@@ -18,7 +18,7 @@ namespace TestModeSkeleton
         /// Returns the deflection on a -1 to 1 scale. The usable travel is 90% of the distance from
         /// centre to the limit on that side, and the dead zone is ignorePercent of that travel.
         /// Example: center 128, max 228, 20% ignore gives tmp 90, dead zone 18 and range 72; value
-        /// 200 gives (72 - 18) / 72 = 0.75.
+        /// 200 gives (72 - 18) / 72 = 0.75, returned as -0.75 (see the sign below).
         /// </summary>
         public static float GetCalibratedData(int value, int center, int min, int max, int ignorePercent)
         {
