@@ -430,7 +430,7 @@ public abstract class ACpuThinkAction : IDisposable
         for(int i = 0; i < 6; i++)
         {
             IBattlePlayerUnit bpu = gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnit(i);
-            if(bpu.TeamMember.Team != playerUnit.TeamMember.Team && this.situationData.GetSqrDistanceBwCharaAndGate(bpu.EntryNumber) < (distance * distance))
+            if(bpu.TeamMember.Team != playerUnit.TeamMember.Team && this.IsTargetPlayerNearGoal(bpu, distance))
             {
                 return true;
             }
